@@ -1,0 +1,22 @@
+using System.Text.Json.Serialization;
+using Newtonsoft.Json.Converters;
+namespace PredictionSystems
+{
+    /// <summary>
+    /// Serialized by name, so renaming a member breaks saved data.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum ArrayFrameOptionType
+    {
+        /// <summary>
+        /// Comes first, so an unset option is None.
+        /// </summary>
+        None,
+        ExtensionBarPosition,
+        ExtensionBarLocation,
+        ArrayFrameOrientation,
+        BottomFrameType,
+        PullBack,
+        PullBackLoad
+    }
+}

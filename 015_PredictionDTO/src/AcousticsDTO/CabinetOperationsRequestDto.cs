@@ -1,0 +1,13 @@
+namespace PredictionDTO.AcousticsDTO
+{
+    /// <summary>
+    /// Request to apply an operation to one acoustic unit, with a boolean state for it.
+    /// </summary>
+    public class CabinetOperationsRequestDto
+    {
+        public string LoudSpeakerId { get; set; }
+        public string AcousticUnitId { get; set; }
+        public CabinetOperationType OperationType { get; set; }
+        public bool State { get; set; }
+    }
+}

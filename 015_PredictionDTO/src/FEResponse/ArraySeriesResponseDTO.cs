@@ -1,0 +1,20 @@
+using System.Text.Json.Serialization;
+using Newtonsoft.Json;
+using PredictionDTO.AcousticsDTO;
+
+namespace PredictionDTO.FEResponse;
+
+/// <summary>
+/// Front-end response that carries the array series under "data".
+/// </summary>
+public class ArraySeriesResponseDTO : FEResponseDTO
+{
+    public ArraySeriesResponseDTO(ArraySeriesDTO arraySeriesDTO, string eventType, string status,
+        string message = "") : base(eventType, status, message)
+    {
+        Data = arraySeriesDTO;
+    }
+
+    [JsonProperty("data")] 
+    public ArraySeriesDTO Data { get; set; }
+}

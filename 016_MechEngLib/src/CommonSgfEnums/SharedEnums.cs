@@ -1,0 +1,7 @@
+namespace CommonSgfEnums
+{
+    public class SharedEnums
+    {
+        public const int JustForExample = 333; 
+    }
+}

@@ -1,0 +1,14 @@
+using Utilities;
+using static Utilities.Constants;
+
+namespace MechEngLib
+{
+    public abstract class UnitFactory
+    {
+        /// <summary>
+        /// Implementations parse JsonString and add the products they find into the given store.
+        /// </summary>
+        public abstract void GetProducts(string JsonString, ProductStore products);
+
+    }
+}
