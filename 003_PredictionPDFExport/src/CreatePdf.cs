@@ -21,7 +21,7 @@ namespace PredictionPDFExport
             return document;
         }
 
-        public (XGraphics gfx, XUnit Width) CreatePage(PdfDocument pdfDocument)
+        public (XGraphics xGraphics, XUnit pageWidth) CreatePage(PdfDocument pdfDocument)
         {
             PdfPage page = pdfDocument.AddPage();
             page.Size = PageSize.Letter;

@@ -230,7 +230,7 @@ namespace PredictionPDFExport
                     firstSystemGroupArray.GeneratedLoudSpeakerId);
 
                 // With no panel information the group falls back to the default configuration.
-                Configuration configuration = Configuration.Default;
+                Configuration configuration = Configuration.Unknown;
                 if (arrayPanelInfo != null)
                 {
                     configuration = arrayPanelInfo.Configuration;
@@ -391,7 +391,7 @@ namespace PredictionPDFExport
                 var pdfDataAccess = sgData.PdfGeneratorDataAccess;
 
                 // --- Distributed Subwoofer ---
-                if (sgData.Configuration == Configuration.DistributedSubwoofer)
+                if (sgData.Configuration == Configuration.DistributedSubwooferArray)
                 {
                     var provider = new DistributedSubwooferProvider(pdfDataAccess, _solrozoManager, arrayImages);
 
@@ -421,8 +421,8 @@ namespace PredictionPDFExport
                     // uses the suspended provider.
                     IGenericProvider provider = sgData.Configuration switch
                     {
-                        Configuration.Suspended => new SuspendedProvider(pdfDataAccess, listValue, _solrozoManager, arrayImages),
-                        Configuration.Stacked => new GroundStackProvider(pdfDataAccess, listValue, _solrozoManager, arrayImages),
+                        Configuration.SuspendedArray => new SuspendedProvider(pdfDataAccess, listValue, _solrozoManager, arrayImages),
+                        Configuration.GroundStackArray => new GroundStackProvider(pdfDataAccess, listValue, _solrozoManager, arrayImages),
                         _ => new SuspendedProvider(pdfDataAccess, listValue, _solrozoManager, arrayImages),
                     };
 

@@ -3,7 +3,6 @@ using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Mechanics;
 using PredictionSystems;
 using System.Collections.Generic;
-using CommonSgfEnums = Common.Enums;
 
 
 namespace PredictionAdapter

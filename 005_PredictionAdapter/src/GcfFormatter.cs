@@ -137,7 +137,7 @@ namespace PredictionAdapter
                     plane.UI_Norm_dir = item.Value.NormalDirValue;
                     plane.ACE_Norm_Dir = item.Value.ACENormalDirValue;
                     plane.IsAudience = item.Value.Type == (int)PlaneType.Audience ? (item.Value.ListeningHeightType.Equals("Seated") ? 1 : 2) : 0;
-                    plane.IsArchitectural = item.Value.Type == (int)PlaneType.Architecture ? 1 : 0;
+                    plane.IsArchitectural = item.Value.Type == (int)PlaneType.Architectural ? 1 : 0;
                     plane.IsMapped = item.Value.IsMapped;
                     plane.IsVirtual = item.Value.Type == (int)PlaneType.Virtual ? 1 : 0;
                     var PlaneTriangualated_values = item.Value.TriangulatedValues.Split(',');
@@ -172,7 +172,7 @@ namespace PredictionAdapter
                 }
                 planeBasedOnType.Add(PlaneType.Audience, allPlanes.Where((x) => x.IsAudience != 0));
                 // The architectural set holds only planes that are both architectural and mapped.
-                planeBasedOnType.Add(PlaneType.Architecture, allPlanes.Where((x) => x.IsArchitectural != 0 && x.IsMapped != 0));
+                planeBasedOnType.Add(PlaneType.Architectural, allPlanes.Where((x) => x.IsArchitectural != 0 && x.IsMapped != 0));
                 planeBasedOnType.Add(PlaneType.Virtual, allPlanes.Where((x) => x.IsVirtual != 0));
             }
             catch(Exception ex)

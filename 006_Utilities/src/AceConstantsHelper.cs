@@ -1,5 +1,3 @@
-using static Utilities.AceConstants;
-
 namespace Utilities
 {
     public static class AceConstantsHelper
@@ -13,15 +11,15 @@ namespace Utilities
             switch (directSPLTrigger)
             {
                 case DirectSPLTrigger.DelaySpread:
-                    operationType = Operation.DelaySpread;
+                    operationType = ACEConstants.OPERATION_DELAYSPREAD;
                     break;
                 case DirectSPLTrigger.MeldavelMapping:
-                    operationType = Operation.Meldavel2dMapping;
+                    operationType = ACEConstants.OPERATION_MELDAVEL2DMAPPING;
                     break;
                 case DirectSPLTrigger.DirectSpl:
                 // Any unlisted trigger falls back to the direct SPL operation.
                 default:
-                    operationType = Operation.DirectSPL;
+                    operationType = ACEConstants.OPERATION_DIRECTSPL;
                     break;
             }
             return operationType;

@@ -78,6 +78,7 @@ namespace Utilities
 
     public enum ImportUnits
     {
+        UNKNOWN = -1,
         Inches,
         Feet,
         Yards,

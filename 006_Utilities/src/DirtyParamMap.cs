@@ -17,7 +17,7 @@ namespace Utilities
         private static ConcurrentDictionary<string, DateTime> ChangedGroupIds;
 
         private static DateTime LastDbUpdateTime;
-        private static Timer SweepTimer;
+        private static System.Timers.Timer SweepTimer;
 
         public static event EventHandler UpdateDB;
 
@@ -27,7 +27,7 @@ namespace Utilities
             ChangedGroupIds = new ConcurrentDictionary<string, DateTime>();
 
             LastDbUpdateTime = DateTime.Now;//initialize to something
-            SweepTimer = new Timer(500);
+            SweepTimer = new System.Timers.Timer(500);
             SweepTimer.Elapsed += SweepTimer_Elapsed;
             SweepTimer.AutoReset = true;
             SweepTimer.Enabled = false;

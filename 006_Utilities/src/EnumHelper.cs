@@ -7,7 +7,7 @@ namespace Utilities
 {
     public static class EnumHelper
     {
-        public static string GetEnumDescription<T>(T value) where T : Enum
+        public static string GetEnumDescription<T>(this T value) where T : Enum
         {
             DescriptionAttribute[]? attributes = (DescriptionAttribute[]?)value.GetType().GetField(value.ToString())!.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
@@ -28,7 +28,7 @@ namespace Utilities
             return result;
         }
 
-        public static T GetValueFromDescription<T>(string description) where T : Enum
+        public static T GetValueFromDescription<T>(this string description) where T : Enum
         {
             foreach (FieldInfo field in typeof(T).GetFields())
             {

@@ -5,7 +5,7 @@ namespace Utilities
 {
     public static class HelperMethods
     {
-        public static string PadNumbers(string input) => Regex.Replace(input, "[0-9]+", match => match.Value.PadLeft(10, '0'));
+        public static string PadNumbers(this string input) => Regex.Replace(input, "[0-9]+", match => match.Value.PadLeft(10, '0'));
 
         public static string BytesToString(long byteCount)
         {

@@ -2,7 +2,7 @@ using System;
 
 public static class MathHelper
 {   
-    public const int PRECISION_OF_DECIMAL_DIGITS = 3;
+    public const int PRECISION_OF_DECIMAL_DIGITS = 4;
     public static float Round(float input, int precision = 3)
     {
         // Math.Round defaults to banker's rounding, so 0.0025 at precision 3 gives 0.002, not
@@ -76,6 +76,27 @@ public static class MathHelper
     public static bool IsNotWithin(this float valueToCompare, float value1, float value2)
     {
         return !InBetween(valueToCompare, value1, value2);
+    }
+
+    public static float Deg2Rad(float inputInDegrees, int precisionDigits = PRECISION_OF_DECIMAL_DIGITS)
+    {
+        return inputInDegrees * DEG_TO_RAD;
+    }
+
+    public static float Rad2Deg(float inputInRads, int precisionDigits = PRECISION_OF_DECIMAL_DIGITS)
+    {
+        return Round(inputInRads / DEG_TO_RAD, precisionDigits);
+    }
+
+    public static bool GetSuspensionNumberFromString(string suspensionLabel, out int suspensionNumber)
+    {
+        if (Int64.TryParse(suspensionLabel.Substring(suspensionLabel.IndexOf('S') + 1).Trim(), out long value))
+        {
+            suspensionNumber = (int)value;
+            return true;
+        }
+        suspensionNumber = -1;
+        return false;
     }
 
     /// <summary>

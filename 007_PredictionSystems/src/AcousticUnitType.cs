@@ -27,6 +27,7 @@ namespace PredictionSystems
         /// Matches the caster option shown on UnitTypeProductIdModel.IsCasterSupported.
         /// </summary>
         [Description("CasterSubwoofer")]
-        CasterSubwoofer
+        CasterSubwoofer,
+        Speaker, CenterSpeaker, Mechanical, PassiveSpeaker, PoweredSpeakerPMAdjSub, RearIndividual, Control, IdenticalLoudspeaker, QSub
     }
 }

@@ -17,6 +17,7 @@ namespace PredictionSystems
         ArrayFrameOrientation,
         BottomFrameType,
         PullBack,
-        PullBackLoad
+        PullBackLoad,
+        ArrayFrameType, ExtensionBarChain, ExtensionBarType, GroundStackType, PickPoint, SuspensionMode, SuspensionPoint
     }
 }

@@ -26,6 +26,7 @@ namespace PredictionSystems
         [Description("Dual - Side by Side")]
         DualPoint_SideBySide,
         [Description("Quad")]
-        QuadPoint
+        QuadPoint,
+        DoubleClamp, AuxPoleUpTilt, AuxPoleWithDownTilt, BarWithBumpers, BarWithMotors, ConductorCrateHanging, CrateHanging, Custom, Front, PickPoint, SinglePointLow, SoldierMountHighAdjust, SurfaceMountBackHangHighAdjust, TopFrontOnly, TopOnly, air, compression, freeHanging, noAF
     }
 }

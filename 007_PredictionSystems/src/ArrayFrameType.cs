@@ -56,6 +56,9 @@ namespace PredictionSystems
         BP,
 
         [Description("DF")]
-        DF
+        DF,
+        [Description("48 degree spread End Fire")]
+        EndFire48Degrees,
+        BusAnchor, NoExtensions, Single, Standard, Travel
     }
 }

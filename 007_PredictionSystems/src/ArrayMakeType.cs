@@ -16,6 +16,7 @@ namespace PredictionSystems
         Standalone,
 
         [Description("Mixed Array")]
-        MixedArray
+        MixedArray,
+        US
     }
 }

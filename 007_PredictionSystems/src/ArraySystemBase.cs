@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Utilities;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 
 namespace PredictionSystems
 {
@@ -76,12 +76,12 @@ namespace PredictionSystems
         }
         /// <summary>
         /// Maps the configuration text to an ArrayType by comparing it with enum descriptions.
-        /// Unmatched text gives None.
+        /// Unmatched text gives Unknown.
         /// </summary>
         public ArrayType GetArrayType()
         {
-            ArrayType arrayType = ArrayType.None;
-            // A null ArrayConfiguration throws at the first Equals; it is logged and None is
+            ArrayType arrayType = ArrayType.Unknown;
+            // A null ArrayConfiguration throws at the first Equals; it is logged and Unknown is
             // returned.
             try
             {
@@ -99,8 +99,8 @@ namespace PredictionSystems
                 }
                 else if (ArrayConfiguration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray)))
                 {
-                    // The distributed-subwoofer configuration maps to DistributedArray.
-                    arrayType = ArrayType.DistributedArray;
+                    // The distributed-subwoofer configuration maps to DistributedSubwooferArray.
+                    arrayType = ArrayType.DistributedSubwooferArray;
                 }
                 else if (ArrayConfiguration.Equals(EnumHelper.GetEnumDescription(Configuration.PointSource)))
                 {
@@ -108,7 +108,7 @@ namespace PredictionSystems
                 }
                 else
                 {
-                    arrayType = ArrayType.None;
+                    arrayType = ArrayType.Unknown;
                 }
             }
             catch (Exception e)
@@ -132,11 +132,11 @@ namespace PredictionSystems
         }
 
         /// <summary>
-        /// Defaults to the description text of CGMode.None, not an empty string.
+        /// Defaults to the description text of CGMode.Unknown, not an empty string.
         /// </summary>
         public virtual string GetDefaultCircuitGroup()
         {
-            return EnumHelper.GetEnumDescription(CGMode.None);
+            return EnumHelper.GetEnumDescription(CGMode.Unknown);
         }
 
         public virtual string GetSpeakerPresetID(string presetValue)

@@ -22,6 +22,7 @@ namespace PredictionSystems
         [Description("Distributed Subwoofer Array")]
         DistributedSubwooferArray,
         [Description("Point-Source Array")]
-        PointSource
+        PointSource,
+        ArcDelay, ArcInterferenceBreaker, Array, DistributedPointLoudSpeakers, Double, Dual_Front_Back, F15WithSubs, Full, HorizontalY, Normal, S60, S60C, S60L, S70, SINGLE, SpatialDemux, SpeakerFW, VenueSynthesisDsp, VerticalX
     }
 }

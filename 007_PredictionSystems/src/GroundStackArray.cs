@@ -3,6 +3,7 @@ using Newtonsoft.Json.Converters;
 using PredictionSystems.Models;
 using System.Collections.Generic;
 using System.Linq;
+using Utilities;
 
 namespace PredictionSystems
 {
@@ -53,7 +54,7 @@ namespace PredictionSystems
     /// <summary>
     /// Method to get the name of the primary acoustic unit
     /// </summary>
-    public string GetPrimaryAcousticUnitName() => AcousticUnits[PredictionSystems.EnumHelper.GetEnumDescription(AcousticUnitType.PrimarySpeaker)].AcousticUnitName;
+    public string GetPrimaryAcousticUnitName() => AcousticUnits[EnumHelper.GetEnumDescription(AcousticUnitType.PrimarySpeaker)].AcousticUnitName;
 
 
     /// <summary>

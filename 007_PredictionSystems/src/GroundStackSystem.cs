@@ -66,7 +66,7 @@ namespace PredictionSystems
     public override IList<string> GetDefaultSpeakerPresets()
     {
       var defaultArray = GetDefaultGroundStackArray();
-      return defaultArray.AcousticUnits[PredictionSystems.EnumHelper.GetEnumDescription(AcousticUnitType.PrimarySpeaker)].Presets.Values.ToList();
+      return defaultArray.AcousticUnits[EnumHelper.GetEnumDescription(AcousticUnitType.PrimarySpeaker)].Presets.Values.ToList();
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using PredictionSystems.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Utilities;
 
 namespace PredictionSystems
 {

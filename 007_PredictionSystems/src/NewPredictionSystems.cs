@@ -5,6 +5,7 @@ using CommonSgfEnums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using PredictionSystems.Models;
+using Utilities;
 
 namespace PredictionSystems
 {

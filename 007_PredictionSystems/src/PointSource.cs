@@ -3,6 +3,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using PredictionSystems.Models;
+using Utilities;
 
 namespace PredictionSystems
 {

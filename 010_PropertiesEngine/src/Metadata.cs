@@ -136,6 +136,15 @@ public class Metadata : ICloneable
     [JsonProperty("navigationSelection", NullValueHandling = NullValueHandling.Ignore)]
     public bool NavigationSelection { get; set; }
 
+    [JsonProperty("sameGroupIds", NullValueHandling = NullValueHandling.Ignore)]
+    public string[] SameGroupIds { get; set; }
+
+    [JsonProperty("mappableIds", NullValueHandling = NullValueHandling.Ignore)]
+    public string[] MappableIds { get; set; }
+
+    [JsonProperty("selectable")]
+    public bool Selectable { get; set; }
+
     /// <summary>
     /// Copies every member one by one; a member added to the class must be added here or the clone
     /// drops it.
@@ -184,6 +193,9 @@ public class Metadata : ICloneable
         cloned.ActionableValues = this.ActionableValues != null ? (ActionableValues)this.ActionableValues.Clone() : null;
         cloned.IconClass = this.IconClass;
         cloned.NavigationSelection = this.NavigationSelection;
+        cloned.SameGroupIds = this.SameGroupIds;
+        cloned.MappableIds = this.MappableIds;
+        cloned.Selectable = this.Selectable;
         return cloned;
     }
 }

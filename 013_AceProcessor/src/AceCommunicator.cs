@@ -364,11 +364,11 @@ namespace AceProcessor
             var requestData = GetDataWrappedWithHeader(header, data);
             aceDataStructure.Data = requestData;
 
-            // A queued request is sent only while it is not curbed and is marked Processing first,
+            // A queued request is sent only while it is not curbed and is marked SentToEngine first,
             // so the response handler sees its state.
             if (RequestQueue.IsAnItemInTheQueue(aceDataStructure.RequestID) && RequestQueue.IsNotACurbedRequest(aceDataStructure.RequestID))
             {
-                RequestQueue.SetState(aceDataStructure.RequestID, ProcessingState.Processing);
+                RequestQueue.SetState(aceDataStructure.RequestID, ProcessingState.SentToEngine);
                 SendRequest(aceDataStructure, callback);
             }
             else if (!RequestQueue.IsAnItemInTheQueue(aceDataStructure.RequestID))

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PredictionDTO.ImportCloudPoint;
 
 namespace Infrastructure
 {
@@ -36,6 +35,11 @@ namespace Infrastructure
         /// This property stored the ACE response status.
         /// </summary>
         public AceStatus Status { get; set; }
+
+        /// <summary>
+        /// Plane ids of the request (keys) and the ids they were sent under.
+        /// </summary>
+        public Dictionary<string, string> TempPlaneIdsMapping { get; set; } = new();
         #endregion
     }
 }

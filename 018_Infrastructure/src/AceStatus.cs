@@ -29,6 +29,21 @@ public enum AceStatus
         /// <summary>
         /// Gets the value of cancel the prediction engine operation.
         /// </summary>
-        CANCEL = 4
+        CANCEL = 4,
+
+        /// <summary>
+        /// Gets the value of a result with some planes left out; the status message lists them after ';'.
+        /// </summary>
+        PARTIAL_SUCCESS = 5,
+
+        /// <summary>
+        /// Gets the value of a process error; the status message lists the failed plane ids after ';'.
+        /// </summary>
+        PROCESS_ERROR = 6,
+
+        /// <summary>
+        /// Gets the value of nothing left to report.
+        /// </summary>
+        IDLE = 7
     }
 }

@@ -1,5 +1,4 @@
 using PredictionDTO.GCFThreeJS;
-using PredictionDTO.ImportCloudPoint;
 using PredictionDTO.Venue;
 using System.Collections.Generic;
 

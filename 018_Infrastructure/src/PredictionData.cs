@@ -112,7 +112,7 @@ namespace Infrastructure
         /// <summary>
         /// Interface theme. It defaults to dark.
         /// </summary>
-        public Theme DisplayTheme { get; set; } = Theme.DARK;
+        public Theme DisplayTheme { get; set; } = Theme.Dark;
 
         /// <summary>
         /// Serialized as lowercase "version". It defaults to the same base version as the tour

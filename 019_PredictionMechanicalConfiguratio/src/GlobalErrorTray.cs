@@ -30,7 +30,7 @@ namespace PredictionMechanicalConfiguration
         public List<ErrorDetails> GetErrorDetailsForDisplay(MeasuringUnitType appMeasuringUnitType)
         {
             List<ErrorDetails> errorDetails = new List<ErrorDetails>();
-            var isConversionNeeded = appMeasuringUnitType != MeasuringUnitType.Meter;
+            var isConversionNeeded = appMeasuringUnitType != MeasuringUnitType.METRIC;
             // Non-object entries in the array are skipped.
             foreach (var error in RiggingErrorsJson.Children().OfType<JObject>())
             {
@@ -63,7 +63,7 @@ namespace PredictionMechanicalConfiguration
                 }
 
                 errorDetails.Add(new ErrorDetails((ErrorLevel_t)error.Value<int>(ERROR_LEVEL), errorMessage,
-                    ErrorInScreen_t.mechanical));
+                    ErrorInScreen_t.MECHANICAL));
             }
 
             return errorDetails;
@@ -197,7 +197,7 @@ namespace PredictionMechanicalConfiguration
                     ErrorHeader = planeError.Key,
                     ErrorDetails = new List<ErrorDetails>
                     {
-                        new(ErrorLevel_t.error, planeIds, ErrorInScreen_t.plane)
+                        new(ErrorLevel_t.ERROR, planeIds, ErrorInScreen_t.VENUE)
                     }
                 };
                 globalErrorsDTO.Add(globalErr);

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PredictionDTO.Mechanics.GLLExportFile;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Mechanics;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.RequestsDTO;
 using PredictionSystems;
 using Utilities;
-using static PredictionDTO.Mechanics.SuspensionPropertyData;
-using static Utilities.FileUtility;
 using static Utilities.StatusCheck;
 
 namespace PredictionMechanicalConfiguration

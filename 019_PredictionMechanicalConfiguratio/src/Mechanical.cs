@@ -20,7 +20,7 @@ using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.AppData;
 using VenueSynthesisDataAccess.Interfaces.Venue;
-using EnumHelper = PredictionSystems.EnumHelper;
+using EnumHelper = Utilities.EnumHelper;
 using static Utilities.StatusCheck;
 
 namespace PredictionMechanicalConfiguration {
@@ -221,7 +221,7 @@ namespace PredictionMechanicalConfiguration {
         private string GetDefaultPullBackFrame(string arrayId, string configuration) {
             if (_predictionAcousticsAPIs.GetDefaultSuspendedArray(arrayId, configuration) is { } suspendedArray) {
                 var defaultFrame = suspendedArray.GetDefaultArrayFrame();
-                return suspendedArray.GetArrayFramePropertyDefault(defaultFrame, ArrayFrameOptionType.Pullback);
+                return suspendedArray.GetArrayFramePropertyDefault(defaultFrame, ArrayFrameOptionType.PullBack);
             }
 
             return string.Empty;
@@ -313,7 +313,7 @@ namespace PredictionMechanicalConfiguration {
             MechanicalData mechanicalData = new MechanicalData();
             // Compares against the enum description, unlike GetMechanicalData, which asks the
             // acoustics API.
-            if (systemGrpDTO.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubWoofer))) {
+            if (systemGrpDTO.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray))) {
                 distributedSubwooferArrayOutput = JsonConvert.DeserializeObject<List<ArrayOutputModel>>(jsonArrayRendering);
                 arrayOutput = distributedSubwooferArrayOutput.First();
             } else {
@@ -369,7 +369,7 @@ namespace PredictionMechanicalConfiguration {
         private List<UnitRelativeResponseDTO> GetUnitsRelative(List<UnitOutputModel> units, List<UnitInArray> unitsInArray, string loudSpeakerSystemId) {
             List<UnitRelativeResponseDTO> unitsRelative = new List<UnitRelativeResponseDTO>();
             for (int i = 0; i < unitsInArray.Count; i++) {
-                if (unitsInArray[i].unitType == UnitType.System || unitsInArray[i].unitType == UnitType.Subwoofer) {
+                if (unitsInArray[i].unitType == UnitType.Acoustic || unitsInArray[i].unitType == UnitType.Mechanical) {
                     unitsRelative.Add(new UnitRelativeResponseDTO {
                         UnitRelativePosX = units[i].Position.X,
                         UnitRelativePosY = units[i].Position.Y,
@@ -417,7 +417,7 @@ namespace PredictionMechanicalConfiguration {
                     preset = presetValue;
                 }
 
-                if (unitInArray[i].unitType == UnitType.System || unitInArray[i].unitType == UnitType.Subwoofer) {
+                if (unitInArray[i].unitType == UnitType.Acoustic || unitInArray[i].unitType == UnitType.Mechanical) {
                     unitsRelative.Add(new UnitRelativeResponseDTO {
                         UnitRelativePosX = unitDetails.Position.X,
                         UnitRelativePosY = unitDetails.Position.Y,
@@ -465,7 +465,7 @@ namespace PredictionMechanicalConfiguration {
             bool isAddSystemGroup = false) {
             preset = string.Empty;
 
-            if (unitsInArray[index].unitType == UnitType.System) {
+            if (unitsInArray[index].unitType == UnitType.Acoustic) {
                 if (isAddSystemGroup) {
                     GetDefaultPreset(unitsInArray, configuration, index, out preset);
                 } else {
@@ -511,10 +511,10 @@ namespace PredictionMechanicalConfiguration {
             int hasPullback = Convert.ToInt32(defaultArrayMechanicalProperties.HasPullBack);
             string hardWareName = defaultArrayMechanicalProperties.DefaultHardwareID;
             ArrayType type = defaultArrayMechanicalProperties.DefaultArrayType;
-            var suspendedSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedSystem);
-            var groundStackedSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.GroundStackedSystem);
-            var suspendedSubwooferSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferSystem);
-            var pointSourceSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.PointSourceSystem);
+            var suspendedSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedArray);
+            var groundStackedSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.GroundStackArray);
+            var suspendedSubwooferSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferArray);
+            var pointSourceSystemConfiguration = EnumHelper.GetEnumDescription(Configuration.PointSource);
 
             return configuration switch {
                 var config when config == suspendedSystemConfiguration
@@ -571,7 +571,7 @@ namespace PredictionMechanicalConfiguration {
             unitsInArray.Add(new UnitInArray() {
                 ProductId = string.IsNullOrEmpty(defaultArrayMechanicalProperties.DefaultHardwareID) ? "NO_FRAME" : defaultArrayMechanicalProperties.DefaultHardwareID,
                 AngleLabel = 0,
-                unitType = UnitType.Subwoofer,
+                unitType = UnitType.Mechanical,
                 Config = GetConfigForArrayFrame(defaultArrayMechanicalProperties),
                 SuspensionPoints = GetSuspensionPointsForArrayFrame(defaultArrayMechanicalProperties.ArrayFrameSuspensionType),
                 FrameBarCount = defaultArrayMechanicalProperties.FrameBarCount,
@@ -582,7 +582,7 @@ namespace PredictionMechanicalConfiguration {
                 unitsInArray.Add(new UnitInArray() {
                     ProductId = arrayId,
                     AngleLabel = angle,
-                    unitType = UnitType.System
+                    unitType = UnitType.Acoustic
                 });
             }
 
@@ -612,7 +612,7 @@ namespace PredictionMechanicalConfiguration {
             unitsInArray.Add(new UnitInArray() {
                 ProductId = hardwareName,
                 AngleLabel = frameAngleLabel,
-                unitType = UnitType.Subwoofer,
+                unitType = UnitType.Mechanical,
                 Config = GetConfigForArrayFrame(defaultArrayMechanicalProperties),
                 SuspensionPoints = GetSuspensionPointsForArrayFrame(defaultArrayMechanicalProperties.ArrayFrameSuspensionType),
                 FrameBarCount = defaultArrayMechanicalProperties.FrameBarCount,
@@ -623,7 +623,7 @@ namespace PredictionMechanicalConfiguration {
                 unitsInArray.Add(new UnitInArray() {
                     ProductId = arrayId,
                     AngleLabel = angle,
-                    unitType = UnitType.System
+                    unitType = UnitType.Acoustic
                 });
             }
 
@@ -650,14 +650,14 @@ namespace PredictionMechanicalConfiguration {
                 unitsInArray.Add(new UnitInArray() {
                     ProductId = arrayId,
                     AngleLabel = angle,
-                    unitType = UnitType.System
+                    unitType = UnitType.Acoustic
                 });
             }
 
             unitsInArray.Add(new UnitInArray() {
                 ProductId = hardwareName,
                 AngleLabel = GetDefaultAngleZeroForGS(hardwareName),
-                unitType = UnitType.Subwoofer,
+                unitType = UnitType.Mechanical,
                 ParentProductId = arrayId,
                 Config = GetConfigForArrayFrame(defaultArrayMechanicalProperties),
                 FrameBarCount = defaultArrayMechanicalProperties.FrameBarCount,
@@ -689,7 +689,7 @@ namespace PredictionMechanicalConfiguration {
             unitsInArray.Add(new UnitInArray() {
                 ProductId = hardwareName,
                 AngleLabel = frameAngleLabel,
-                unitType = UnitType.Subwoofer,
+                unitType = UnitType.Mechanical,
                 Config = GetConfigForArrayFrame(defaultArrayMechanicalProperties),
                 SuspensionPoints = GetSuspensionPointsForArrayFrame(defaultArrayMechanicalProperties.ArrayFrameSuspensionType),
                 FrameBarCount = defaultArrayMechanicalProperties.FrameBarCount,
@@ -700,7 +700,7 @@ namespace PredictionMechanicalConfiguration {
                 unitsInArray.Add(new UnitInArray() {
                     ProductId = arrayId,
                     AngleLabel = angle,
-                    unitType = UnitType.System
+                    unitType = UnitType.Acoustic
                 });
             }
 
@@ -986,7 +986,7 @@ namespace PredictionMechanicalConfiguration {
                 unitsInArray.Add(new UnitInArray() {
                     ProductId = systemId,
                     AngleLabel = 0,
-                    unitType = UnitType.System
+                    unitType = UnitType.Acoustic
                 });
             }
 
@@ -996,7 +996,7 @@ namespace PredictionMechanicalConfiguration {
                     ArrayId = mechanicalArrayId,
                     ArrayType = 4,
                     HAngle = 0,
-                    SubWooferOrientation = SubWooferOrientation.LeftEar,
+                    SubWooferOrientation = SubWooferOrientation.Column,
                     UnitsInArray = unitsInArray,
                 });
             }
@@ -1195,7 +1195,7 @@ namespace PredictionMechanicalConfiguration {
             IList<UnitsRelativeAcoustics> unitsRelativeMechanical = _mechanicsDataAccess.GetUnitsRelativeMechanical(uniqueMechanicalId);
 
             //accounted only for subs post processing of takeoffnodes which is not done for the others, hence removing speakers for clarity
-            arrayInputs.UnitsInArray.RemoveAll(x => x.unitType != UnitType.System && x.unitType != UnitType.Subwoofer);
+            arrayInputs.UnitsInArray.RemoveAll(x => x.unitType != UnitType.Acoustic && x.unitType != UnitType.Mechanical);
             var anglesForSplay = CalculateSplay(out Status status, autoSplayMarker, isSuspended, arrayInputs, planes2d,
                                                 unitsRelativeAcoustic, unitsRelativeMechanical, arrayAcousticUnits, overshootAngle,
                                                 out var angleLabelForRigging, out var extBarPosition);
@@ -1231,7 +1231,7 @@ namespace PredictionMechanicalConfiguration {
             // every write.
             if (!status.Equals(Status.Success))
                 return null;
-            return autoSplay.CalculateSplay(overshootAngle, ref angleLabelForRigging, ref extBarPosition);
+            return autoSplay.CalculateSplay(overshootAngle, out angleLabelForRigging, out extBarPosition);
         }
 
         /// <summary>
@@ -1326,10 +1326,10 @@ namespace PredictionMechanicalConfiguration {
             var subwooferProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer)).Select(x => x.ProductId);
             if (isSuspendedSystem) {
                 var indexOfSuspensionPoint = arrayInputs.UnitsInArray.FirstOrDefault(x =>
-                                                                        x.unitType != UnitType.Subwoofer && !subwooferProductIds.Contains(x.ProductId));
+                                                                        x.unitType != UnitType.Mechanical && !subwooferProductIds.Contains(x.ProductId));
                 arrayInputs.IndexOfFirstNonSubWoofer = arrayInputs.UnitsInArray.IndexOf(indexOfSuspensionPoint);
             } else {
-                var firstNonSubwoofer = arrayInputs.UnitsInArray.LastOrDefault(x => x.unitType != UnitType.Subwoofer && !subwooferProductIds.Contains(x.ProductId));
+                var firstNonSubwoofer = arrayInputs.UnitsInArray.LastOrDefault(x => x.unitType != UnitType.Mechanical && !subwooferProductIds.Contains(x.ProductId));
                 arrayInputs.IndexOfFirstNonSubWoofer = arrayInputs.UnitsInArray.IndexOf(firstNonSubwoofer);
             }
         }
@@ -1345,14 +1345,14 @@ namespace PredictionMechanicalConfiguration {
                                                         .Select(x => x.ProductId);
             if (isSuspendedSystem) {
                 var indexOfSuspensionPoint = arrayInputs.UnitsInArray.FirstOrDefault(x =>
-                                                                                     x.unitType != UnitType.Subwoofer && !subwooferProductIds.Contains(x.ProductId));
+                                                                                     x.unitType != UnitType.Mechanical && !subwooferProductIds.Contains(x.ProductId));
                 // Suspended arrays use the topmost such unit, or 1 when none is found, which is
                 // the slot after the frame.
                 arrayInputs.IndexOfFirstNonSubWoofer = indexOfSuspensionPoint == null ? 1 : arrayInputs.UnitsInArray.IndexOf(indexOfSuspensionPoint);
             } else {
                 // Ground stacks are built bottom-up with the frame last, so the last qualifying
                 // unit is used. When none is found, IndexOf gives -1.
-                var firstNonSubwoofer = arrayInputs.UnitsInArray.LastOrDefault(x => x.unitType != UnitType.Subwoofer &&
+                var firstNonSubwoofer = arrayInputs.UnitsInArray.LastOrDefault(x => x.unitType != UnitType.Mechanical &&
                                                                                 !subwooferProductIds.Contains(x.ProductId));
                 arrayInputs.IndexOfFirstNonSubWoofer = arrayInputs.UnitsInArray.IndexOf(firstNonSubwoofer);
             }
@@ -1487,7 +1487,7 @@ namespace PredictionMechanicalConfiguration {
                 var systemGroup = _loudspeakersDataAccess.GetSystemGroupWithSystemGroupIdOrLoudspeakerId(arrayDataDtos?.FirstOrDefault().GeneratedLoudSpeakerId);
                 var configuration = systemGroup.Configuration;
                 var isSuspendedSystem = _predictionAcousticsAPIs.IsSuspendedSystem(configuration);
-                var suspendedSubwooferConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferSystem);
+                var suspendedSubwooferConfiguration = EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferArray);
                 var isDistributedSubwooferSystem = _predictionAcousticsAPIs.IsDistributedSubwooferSystem(configuration);
                 foreach (var arrayDataDto in arrayDataDtos) {
                     if (isDistributedSubwooferSystem) {
@@ -1501,7 +1501,7 @@ namespace PredictionMechanicalConfiguration {
                                                             true, arrayFrameOptionsDTO);
                     // Only System units count as cabinets, so frames and supporting units are not
                     // counted.
-                    var existingCabinets = arrayInputs.UnitsInArray.Count(x => x.unitType.Equals(UnitType.System));
+                    var existingCabinets = arrayInputs.UnitsInArray.Count(x => x.unitType.Equals(UnitType.Acoustic));
                     var suspensionPointsToBeRemoved = HandleCabinetsBasedOnConfiguration(arrayDataDto.UniqueMechanicalId, isSuspendedSystem, newNoOfCabinets,
                                                                 arrayInputs, existingCabinets);
                     //Validate all presets of cabinets before updating cabinets data as this deletes presets
@@ -1567,7 +1567,7 @@ namespace PredictionMechanicalConfiguration {
 
         private void HandleAngleCompensation(string systemId, string configuration, ArrayFrameOptionsDTO arrayFrameOptionsDTO, ArrayInputs arrayInputs) {
             if (arrayInputs.HasPullBack == 1 && IsCompressionMode(arrayFrameOptionsDTO) && _predictionAcousticsAPIs.IsAngleCompensationRequired(systemId, configuration)) {
-                List<UnitInArray> unitsInArray = arrayInputs.UnitsInArray.Where(x => x.unitType.Equals(UnitType.System)).ToList();
+                List<UnitInArray> unitsInArray = arrayInputs.UnitsInArray.Where(x => x.unitType.Equals(UnitType.Acoustic)).ToList();
                 for (int i = 1; i < unitsInArray.Count; i++) {
                     UnitInArray unit = unitsInArray[i];
                     if (unit.ProductId.Equals(systemId)) {
@@ -1603,10 +1603,10 @@ namespace PredictionMechanicalConfiguration {
         private bool IsValidArray(string arrayId, string configuration, ArrayInputs arrayInputs) {
             bool isValid = true;
             var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(arrayId, configuration);
-            var primarySpeakerProductId = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary))?.ProductId;
+            var primarySpeakerProductId = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker))?.ProductId;
             var arrayContainsPrimarySpeaker = arrayInputs.UnitsInArray.Any(x => x.ProductId.Equals(primarySpeakerProductId));
             if (!arrayContainsPrimarySpeaker) {
-                var identicalPrimaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimary));
+                var identicalPrimaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
                 if (identicalPrimaryUnit != null) {
                     var arrayContainsIdenticalPrimarySpeaker = arrayInputs.UnitsInArray.Any(x => x.ProductId.Equals(identicalPrimaryUnit.ProductId));
                     if (!arrayContainsIdenticalPrimarySpeaker) {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Utilities;
-using static Common.Constants.UIConstants;
+using EnumHelper = Utilities.EnumHelper;
 using PredictionSystems;
 
 namespace PredictionMechanicalConfiguration

@@ -367,8 +367,8 @@ namespace VenueSynthesisDataAccess.Acoustics
             var mechanicalUnits = new List<MechanicalUnitModel>();
 
             //Get current array accessories - all accessories and remve empty parent rows.
-            if (configuration.Equals(Configuration.SuspendedHybridArray.GetEnumDescription()) ||
-                configuration.Equals(Configuration.SuspendedPointSource.GetEnumDescription()))
+            if (configuration.Equals(Configuration.SuspendedArray.GetEnumDescription()) ||
+                configuration.Equals(Configuration.SuspendedSubwooferArray.GetEnumDescription()))
             {
                 var mechanicalUnitInputToME = _loudspeakerDataAccess.GetMechanicalUnitInputToME(UniqueMechanicalId);
                 mechanicalUnitsToME = mechanicalUnitInputToME.Where(x => !string.IsNullOrEmpty(x.ParentProductId)).ToList();

@@ -40,7 +40,7 @@ namespace VenueSynthesisDataAccess.Acoustics
                 {
                     var systemGroupModel = _loudspeakersDataAccess.GetSystemGroup(id);
                     // Only groups whose IsHidden is not Visible are added.
-                    if (systemGroupModel.IsHidden != ButtonState.Visible)
+                    if (systemGroupModel.IsHidden != ButtonState.Off)
                     {
                         _data.AllSystemGroups.Add(systemGroupModel);
                     }

@@ -308,7 +308,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         {
             this._venueData.TreeViewItemsRepository[parentGroupId] = [];
         }
-        var node = this._venueData.TreeViewItemsRepository[parentGroupId].AddLast(new TreeViewItem(tagId, TagCategory.Group));
+        var node = this._venueData.TreeViewItemsRepository[parentGroupId].AddLast(new TreeViewItem(tagId, TagCategory.FOLDER));
         if (node != null)
         {
             // Each group gets its own child list. An existing list is kept, so adding a group that
@@ -357,7 +357,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         // place.
         foreach (var viewItem in this._venueData.TreeViewItemsRepository[tagId])
         {
-            if (viewItem.ItemType == TagCategory.Group)
+            if (viewItem.ItemType == TagCategory.FOLDER)
             {
                 this.RemoveNestedTag(viewItem.ItemId);
             }
@@ -981,7 +981,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                 }
 
                 //venue drawing
-                if (plane.Type == (int)PlaneType.VenueDrawing && _venueData.GeometryData.VenueDrawings.TryGetValue(plane.VenueDrawingId, out var venueDrawing))
+                if (plane.Type == (int)PlaneType.Image && _venueData.GeometryData.VenueDrawings.TryGetValue(plane.VenueDrawingId, out var venueDrawing))
                 {
                     result.VenueDrawings[venueDrawing.VenueDrawingId] = venueDrawing;
                 }
@@ -1047,7 +1047,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     private static ThreeJsPlaneData GetUpdatedPlaneDataClone(KeyValuePair<string, TranformPlane> planeFromFe, ThreeJsPlaneData planeInRepo, Transform transform)
     {
         var plane = (ThreeJsPlaneData)planeInRepo.Clone();
-        if (transform == Transform.Translation)
+        if (transform == Transform.Move)
         {
             // For a translation, the returned clone has its normal direction reset to 0. The
             // stored plane is not changed.
@@ -1146,7 +1146,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         foreach (var planeId in planeIds)
         {
             if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane)
-                && plane.Type != (int)PlaneType.VenueDrawing)
+                && plane.Type != (int)PlaneType.Image)
             {
                 planes.Add(plane);
             }
@@ -1179,7 +1179,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
               if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane))
               {
                   // A type of 0 or less, and image planes, are never retyped.
-                  if (planeType > 0 && plane.Type != (int)PlaneType.VenueDrawing)
+                  if (planeType > 0 && plane.Type != (int)PlaneType.Image)
                   {
                       // Choosing a real type clears IsMapped. Choosing Unmapped keeps the current
                       // mapped flag.
@@ -1225,7 +1225,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
 
     public bool HasImage(List<ThreeJsPlaneData> planes)
     {
-        return planes.Any(x => x.Type == (int)PlaneType.VenueDrawing);
+        return planes.Any(x => x.Type == (int)PlaneType.Image);
     }
 
     public bool IsIntermediateState(List<string> planeIds)
@@ -1514,7 +1514,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         // Architectural means IsMapped == 1, whatever the plane type.
         return _venueData.GeometryData.PlaneDataCollection.FirstOrDefault(x =>
         (includeAudience && x.Value.Type == (int)PlaneType.Audience && !x.Value.IsHidden) ||
-        (includeVirtual && x.Value.Type == (int)PlaneType.VirtualBarrier && !x.Value.IsHidden) ||
+        (includeVirtual && x.Value.Type == (int)PlaneType.Virtual && !x.Value.IsHidden) ||
         (includeArchitectural && x.Value.IsMapped == 1 && !x.Value.IsHidden)).Value != null;
     }
 
@@ -1540,7 +1540,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         _ = Parallel.ForEach(planeIds, planeId =>
         {
-            if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane) && plane.Type != (int)PlaneType.VenueDrawing)
+            if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane) && plane.Type != (int)PlaneType.Image)
             {
                 UpdateIncludeInMapping(propertyValue, plane);
             }
@@ -1557,8 +1557,8 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         _ = Parallel.ForEach(planeIds, planeId =>
         {
             if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane)
-                && plane.Type != (int)PlaneType.VenueDrawing
-                && plane.Type != (int)PlaneType.VenueDrawing)
+                && plane.Type != (int)PlaneType.Image
+                && plane.Type != (int)PlaneType.Image)
             {
                 UpdateIsSolid(propertyValue, plane);
             }
@@ -1576,7 +1576,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         _ = Parallel.ForEach(planeIds, planeId =>
         {
-            if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane) && plane.Type != (int)PlaneType.VenueDrawing)
+            if (_venueData.GeometryData.PlaneDataCollection.TryGetValue(planeId, out var plane) && plane.Type != (int)PlaneType.Image)
             {
                 UpdateListeningHeight(propertyValue, plane);
             }
@@ -2520,7 +2520,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
 
     public Dictionary<string, string> GetAvailableTags()
     {
-        return _venueData.GeometryData.Tags.AsEnumerable().Where(x => !string.IsNullOrEmpty(x.Value.TagCategory) && x.Value.TagCategory != TagCategory.Unmapped.ToString()).OrderBy(x => HelperMethods.PadNumbers(x.Key)).Select(x => new KeyValuePair<string, string>(x.Key, x.Value.Name)).ToDictionary(x => x.Key, x => x.Value);
+        return _venueData.GeometryData.Tags.AsEnumerable().Where(x => !string.IsNullOrEmpty(x.Value.TagCategory) && x.Value.TagCategory != TagCategory.UNTAGGED.ToString()).OrderBy(x => HelperMethods.PadNumbers(x.Key)).Select(x => new KeyValuePair<string, string>(x.Key, x.Value.Name)).ToDictionary(x => x.Key, x => x.Value);
     }
 
     public bool IsTagAvailable(string tagId)
@@ -2649,7 +2649,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         _ = this._venueData.GeometryData.Tags.TryGetValue(tagId, out var tag);
         if (tag != null)
         {
-            tag.IsHidden = isHidden ? ButtonState.ON : ButtonState.OFF;
+            tag.IsHidden = isHidden ? ButtonState.On : ButtonState.Off;
             if (isHidden)
             {
                 tag.IsSolo = false;
@@ -2668,7 +2668,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             _ = this._venueData.GeometryData.Tags.TryGetValue(childTagId, out var childTag);
             if (childTag != null)
             {
-                childTag.IsHidden = isHidden ? ButtonState.ON : ButtonState.OFF;
+                childTag.IsHidden = isHidden ? ButtonState.On : ButtonState.Off;
                 if (isHidden)
                 {
                     childTag.IsSolo = false;
@@ -2901,7 +2901,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                             //If any of the childs have different hide state, then hide state will be indeterminate
                             if (child.Value.IsHidden != isHidden)
                             {
-                                isHidden = ButtonState.IndeterminateState;
+                                isHidden = ButtonState.Mixed;
                                 break;
                             }
                         }
@@ -2910,7 +2910,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                     //Update the parent tag hide state
                     response.TagsHidden[tagId] = isHidden;
                     // Anything not fully visible cannot stay soloed.
-                    if (isHidden != ButtonState.OFF)
+                    if (isHidden != ButtonState.Off)
                     {
                         tag.IsSolo = false;
                     }
@@ -2926,7 +2926,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             this.ResetSoloStateAndUpdateTheResponse(response, valueToResetSolo);
             foreach (var objectId in hideObjectsRequest.SelectedIds)
             {
-                response.ObjectsHidden[objectId] = hideObjectsRequest.Value ? ButtonState.ON : ButtonState.OFF;
+                response.ObjectsHidden[objectId] = hideObjectsRequest.Value ? ButtonState.On : ButtonState.Off;
             }
         }
         var hideTagRequest = tagsObjectsHideStateEventArgs.HideTagRequest;
@@ -2934,7 +2934,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         {
             var valueToResetSolo = hideTagRequest.IsHidden;
             this.ResetSoloStateAndUpdateTheResponse(response, valueToResetSolo);
-            var hideValue = hideTagRequest.IsHidden ? ButtonState.ON : ButtonState.OFF;
+            var hideValue = hideTagRequest.IsHidden ? ButtonState.On : ButtonState.Off;
             foreach (var tagData in hideTagRequest.TagData)
             {
                 var tagId = tagData.Id;
@@ -2964,7 +2964,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             {
                 var tagId = tagToHide.Key;
                 var shouldHide = tagToHide.Value;
-                var hideValue = shouldHide ? ButtonState.ON : ButtonState.OFF;
+                var hideValue = shouldHide ? ButtonState.On : ButtonState.Off;
                 response.TagsHidden[tagId] = hideValue;
                 if (shouldHide)
                 {
@@ -3016,7 +3016,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         foreach (var parentTagId in parentIds)
         {
             var childTags = this._venueData.GeometryData.Tags.Where(x => x.Value.ParentTagID == parentTagId);
-            ButtonState isHidden = ButtonState.OFF;
+            ButtonState isHidden = ButtonState.Off;
             if (childTags != null)
             {
                 // childTags is never null. First throws when the parent has no children listed.
@@ -3027,7 +3027,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                     //All child tags must have same hide state to update the parent tag hide state
                     if (child.Value.IsHidden != isHidden)
                     {
-                        isHidden = ButtonState.IndeterminateState;
+                        isHidden = ButtonState.Mixed;
                         break;
                     }
                 }
@@ -3036,7 +3036,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             parentTag.IsHidden = isHidden;
             //Update the parent tag hide state
             response.TagsHidden[parentTagId] = isHidden;
-            if (isHidden != ButtonState.OFF)
+            if (isHidden != ButtonState.Off)
             {
                 parentTag.IsSolo = false;
                 response.TagsSolo[parentTagId] = false;
@@ -3093,7 +3093,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             tag.IsSolo = value;
             if (value)
             {
-                tag.IsHidden = ButtonState.OFF;
+                tag.IsHidden = ButtonState.Off;
             }
         }
     }
@@ -3152,7 +3152,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                     }
                 }
             }
-            var hideState = isIndeterminate ? ButtonState.IndeterminateState : isHidden ? ButtonState.ON : ButtonState.OFF;
+            var hideState = isIndeterminate ? ButtonState.Mixed : isHidden ? ButtonState.On : ButtonState.Off;
             tagsAndObjectsHideShowResponse.ObjectsHidden[objectId] = hideState;
             // An object id is assumed to be a special object id, so its hide state is written back
             // there.
@@ -3182,7 +3182,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
             this.GetParentTagIdsRecursively(soloTagId, parentIds);
             // Any tag reported visible outside the solo set, its descendants and its ancestors
             // cancels the solo.
-            var visibleTagIdValues = tagsAndObjectsHideShowResponse.TagsHidden.Where(x => x.Value != ButtonState.ON);
+            var visibleTagIdValues = tagsAndObjectsHideShowResponse.TagsHidden.Where(x => x.Value != ButtonState.On);
             if (!soloTagChildrenIds.Any())
             {
                 var visibleTagIds = new HashSet<string> { soloTagId };
@@ -3225,7 +3225,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         this._venueData.GeometryData.Tags.TryGetValue(tagId, out var tag);
         tag.IsHidden = hideState;
         tagsAndObjectsHideShowResponse.TagsHidden[tagId] = hideState;
-        if (hideState != ButtonState.OFF)
+        if (hideState != ButtonState.Off)
         {
             tag.IsSolo = false;
             tagsAndObjectsHideShowResponse.TagsSolo[tagId] = false;
@@ -3275,7 +3275,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                 }
             }
         }
-        var hideState = isIndeterminate ? ButtonState.IndeterminateState : isHidden ? ButtonState.ON : ButtonState.OFF;
+        var hideState = isIndeterminate ? ButtonState.Mixed : isHidden ? ButtonState.On : ButtonState.Off;
         return hideState;
     }
 

@@ -5,7 +5,6 @@ using PredictionPDFExport.Models;
 using System.IO;
 using System.Resources;
 using System.Text;
-using static PredictionPDFExport.Constants.GeneralConst;
 
 namespace PredictionPDFExport.Generators
 {
@@ -156,7 +155,7 @@ namespace PredictionPDFExport.Generators
                 };
                 // Width and height are scaled like the other helpers. The text is not inset,
                 // unlike DrawTextRectLeft.
-                formatter.DrawString(text, font, brush, new XRect((rect.X * _scale) + TopMX, (rect.Y * _scale) + TopMY, (rect.Width * _scale), (rect.Height * _scale)), XStringFormats.TopLeft);
+                formatter.DrawString(text, font, brush, new XRect((rect.X * _scale) + TopMX, (rect.Y * _scale) + TopMY, (rect.Width * _scale), (rect.Height * _scale)));
             }
         }
 

@@ -6,9 +6,6 @@ using PredictionSystems;
 using System;
 using System.Linq;
 using System.IO;
-using static PredictionPDFExport.Constants.GeneralConst;
-using static PredictionPDFExport.Constants.ArrayConst;
-using static PredictionPDFExport.Constants.DistributedSubwooferPDFConst;
 
 namespace PredictionPDFExport.Generators
 {

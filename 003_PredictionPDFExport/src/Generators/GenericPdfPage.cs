@@ -257,8 +257,8 @@ namespace PredictionPDFExport.Generators
                 DrawTextRect(_genericPDF.NotificationsLabel.Item1, font12Point5, _genericPDF.RectNotificationsLabel, DarkOrangeBrush);
                 // Error messages are formatted in imperial or metric units to match the provider's
                 // unit setting.
-                var errorDetails = arrayErrors.GetErrorDetailsForDisplay(_genericProvider.IsImperial() == true ? Infrastructure.MeasuringUnitType.Imperial :
-                      Infrastructure.MeasuringUnitType.Metric);
+                var errorDetails = arrayErrors.GetErrorDetailsForDisplay(_genericProvider.IsImperial() == true ? Infrastructure.MeasuringUnitType.IMPERIAL :
+                      Infrastructure.MeasuringUnitType.METRIC);
                 StringBuilder stringBuilder = new StringBuilder();
                 foreach (var error in errorDetails)
                 {

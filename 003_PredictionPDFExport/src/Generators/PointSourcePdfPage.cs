@@ -1,6 +1,5 @@
 using Infrastructure;
 using PdfSharpCore.Drawing;
-using PredictionDTO.AccessoriesSystem;
 using PredictionPDFExport.Interfaces;
 using PredictionPDFExport.Models;
 using Utilities;

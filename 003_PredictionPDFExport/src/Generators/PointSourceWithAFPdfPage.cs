@@ -151,7 +151,7 @@ namespace PredictionPDFExport.Generators
                     DrawTextRect(_pointSourcePDF.NotificationsLabel.Item1, font12Point5, _pointSourcePDF.RectNotificationsLabel, DarkOrangeBrush);
 
                     // Messages are formatted in the project's unit system, imperial or metric.
-                    var errorMessages = errorObj.GetErrorDetailsForDisplay(_genericProvider.IsImperial() ? MeasuringUnitType.imperial : MeasuringUnitType.metric);
+                    var errorMessages = errorObj.GetErrorDetailsForDisplay(_genericProvider.IsImperial() ? MeasuringUnitType.IMPERIAL : MeasuringUnitType.METRIC);
                     StringBuilder sb = new StringBuilder();
                     foreach (var error in errorMessages)
                     {

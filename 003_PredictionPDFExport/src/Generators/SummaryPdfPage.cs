@@ -62,7 +62,7 @@ namespace PredictionPDFExport.Generators
 
                 for (var i = 0; i < systemGroups.Count; i++)
                 {
-                    var brush = XBrushes.White;
+                    XBrush brush = XBrushes.White;
                     // Row i starts right under the header: header Y + header height + i *
                     // RowHeight. With Y=200, height 20, RowHeight 18, row 2 starts at 256.
                     var ypos = (int)_summaryPDF.SystemGroupHeaderRect.Y + (int)_summaryPDF.SystemGroupHeaderRect.Height + (i * _summaryPDF.RowHeight);

@@ -72,7 +72,7 @@ namespace PredictionPDFExport.Generators
                 // the bottom of the page.
                 for (var j = 0; j < arrays.Count; j++)
                 {
-                    var brush = XBrushes.White;
+                    XBrush brush = XBrushes.White;
                     // Rows start just below the orange header and step down by ArrayRowHeight; for
                     // example, a header at Y 200 with height 20 and a row height of 18 puts row 2
                     // at 200 + 20 + 36 = 256.

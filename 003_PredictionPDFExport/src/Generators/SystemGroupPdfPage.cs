@@ -52,7 +52,7 @@ namespace PredictionPDFExport.Generators
 
                 for (var j = 0; j < systemGroups.Count; j++)
                 {
-                    var brush = XBrushes.White;
+                    XBrush brush = XBrushes.White;
                     // Each row sits RowHeight below the previous one, starting under the header;
                     // 32 rows must fit above the footer.
                     int y = (int)_systemGroupPDF.SystemGroupHeaderRect.Y + (int)_systemGroupPDF.SystemGroupHeaderRect.Height + (j * _systemGroupPDF.RowHeight);

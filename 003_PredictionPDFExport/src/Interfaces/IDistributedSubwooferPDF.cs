@@ -9,23 +9,23 @@ namespace PredictionPDFExport.Interfaces
     /// </summary>
     interface IDistributedSubwooferPDF:ITemplate
     {
-        (string, XPoint) SystemGroupNameLabel { get; }
+        (string Name, XPoint Point) SystemGroupNameLabel { get; }
 
         XPoint SystemGroupNameValuePoint { get; }
 
-        (String, XPoint) SubArrayStat { get; }
+        (String Name, XPoint Point) SubArrayStat { get; }
 
-       (String, XPoint) NoOfPosition { get; }
+       (String Name, XPoint Point) NoOfPosition { get; }
 
-       (String, XPoint) BoxesPerPosition { get; }
+       (String Name, XPoint Point) BoxesPerPosition { get; }
 
-       (string, XPoint) PositionOrientation { get; }
+       (string Name, XPoint Point) PositionOrientation { get; }
 
-       (String, XPoint) ArrayLength { get; }
+       (String Name, XPoint Point) ArrayLength { get; }
 
-       (String, XPoint) Spacing { get; }
+       (String Name, XPoint Point) Spacing { get; }
 
-        (string, XPoint) SpacingMethod { get; }
+        (string Name, XPoint Point) SpacingMethod { get; }
 
         XRect RectNoOfPosition { get; }
 
@@ -44,31 +44,31 @@ namespace PredictionPDFExport.Interfaces
         /// </summary>
         XRect PnlArrayMELDAVELViewBounds { get; }
 
-        (String, XPoint) PositionsLabel { get; }
+        (String Name, XPoint Point) PositionsLabel { get; }
 
-        (String, XPoint) PositionLabel { get; }
+        (String Name, XPoint Point) PositionLabel { get; }
 
         XRect PositionRect { get; }
 
         XRect HeaderOrangeRect { get; }
 
-        (String, XPoint) HashLabel { get; }
+        (String Name, XPoint Point) HashLabel { get; }
 
-        (String, XPoint) NameLabel { get; }
+        (String Name, XPoint Point) NameLabel { get; }
 
-        (String, XPoint) TypeLabel { get; }
+        (String Name, XPoint Point) TypeLabel { get; }
 
-        (String, XPoint) OrientationLabel { get; }
+        (String Name, XPoint Point) OrientationLabel { get; }
 
-        (String, XPoint) HorizontalLabel { get; }
+        (String Name, XPoint Point) HorizontalLabel { get; }
 
-        (String, XPoint) XLabel { get; }
+        (String Name, XPoint Point) XLabel { get; }
 
-        (String, XPoint) YLabel { get; }
+        (String Name, XPoint Point) YLabel { get; }
 
-        (String, XPoint) ZTopLabel { get; }
+        (String Name, XPoint Point) ZTopLabel { get; }
 
-        (String, XPoint) ZBottomLabel { get; }
+        (String Name, XPoint Point) ZBottomLabel { get; }
 
         /// <summary>
         /// This is the vertical step between consecutive table rows.

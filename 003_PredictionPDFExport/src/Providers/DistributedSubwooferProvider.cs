@@ -92,7 +92,7 @@ namespace PredictionPDFExport.Providers
             }
             else
             {
-                return EnumHelper.GetEnumDescription(SubWooferOrientation.multiple);
+                return EnumHelper.GetEnumDescription(SubWooferOrientation.Multiple);
             }
         }
 

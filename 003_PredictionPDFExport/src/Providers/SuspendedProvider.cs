@@ -122,8 +122,8 @@ namespace PredictionPDFExport.Providers
             var suspensionPointType = (ArrayFrameSuspensionType)_pdfGeneratorDataAccess.GetSuspensionPointType();
             // Only DualFront and Quad set this; every other suspension type, dual-back included,
             // gives false.
-            isDualFrontBackOrQuad = (suspensionPointType == ArrayFrameSuspensionType.DualFront) ||
-                (suspensionPointType == ArrayFrameSuspensionType.Quad);
+            isDualFrontBackOrQuad = (suspensionPointType == ArrayFrameSuspensionType.DualPoint_FrontBack) ||
+                (suspensionPointType == ArrayFrameSuspensionType.QuadPoint);
             return isDualFrontBackOrQuad;
         }
 

@@ -1,6 +1,6 @@
 using PdfSharpCore.Drawing;
 using PredictionPDFExport.Interfaces;
-using PredictionSystems.Shared.Constants;
+using PredictionPDFExport.Constants;
 
 namespace PredictionPDFExport.Template
 {

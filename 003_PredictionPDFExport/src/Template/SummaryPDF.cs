@@ -4,7 +4,7 @@ using PdfSharpCore.Drawing;
 namespace PredictionPDFExport.Template
 {
     using Interfaces;
-    using PredictionSystems.Shared.Constants;
+    using PredictionPDFExport.Constants;
 
     /// <summary>
     /// Layout of the summary page: title block, project name and date, description box, and the

@@ -1,5 +1,5 @@
 using PredictionPDFExport.Interfaces;
-using PredictionSystems.Shared.Constants;
+using PredictionPDFExport.Constants;
 
 namespace PredictionPDFExport.Template
 {

@@ -1,7 +1,7 @@
 using System;
 using PdfSharpCore.Drawing;
 using PredictionPDFExport.Interfaces;
-using PredictionSystems.Shared.Constants;
+using PredictionPDFExport.Constants;
 
 namespace PredictionPDFExport.Template
 {

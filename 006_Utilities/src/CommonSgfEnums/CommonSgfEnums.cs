@@ -238,6 +238,7 @@ public enum CGMode
     ThreeBox,
     [Description("Custom")]
     Custom,
+    FourOhm,
     NumOfEnums
 }
 
@@ -248,7 +249,8 @@ public enum ModeType
     [Description("Tension")]
     Tension,
     [Description("Compression")]
-    Compression
+    Compression,
+    VerticalMode
 }
 
 public enum HornOrientation

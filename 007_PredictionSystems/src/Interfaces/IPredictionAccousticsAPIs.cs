@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using PredictionSystems.Models;
-using Utilities.Enums;
-using Utilities.Models;
-using static Utilities.Enums.CommonSgfEnums;
+using CommonSgfEnums;
 
 namespace PredictionSystems.Interfaces
 {

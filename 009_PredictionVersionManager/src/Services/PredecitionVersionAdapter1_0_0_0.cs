@@ -58,9 +58,9 @@ namespace PredictionVersionManager.Services
                     Configuration = systemGroup.Configuration,
                     NoOfLoudSpeakers = systemGroup.NoOfLoudSpeakers,
                     NoOfCabinets = systemGroup.NoOfCabinets,
-                    IsMute = systemGroup.IsMute ? ButtonState.OnState : ButtonState.OffState,
+                    IsMute = systemGroup.IsMute ? ButtonState.On : ButtonState.Off,
                     IsSolo = systemGroup.IsSolo,
-                    IsHidden = systemGroup.IsHidden ? ButtonState.OnState : ButtonState.OffState,
+                    IsHidden = systemGroup.IsHidden ? ButtonState.On : ButtonState.Off,
                     LimitIndication = systemGroup.LimitIndication,
                     AxisAlignment = systemGroup.AxisAlignment,
                     SymmetryState = systemGroup.SymmetryState,
@@ -93,7 +93,7 @@ namespace PredictionVersionManager.Services
             var systemGroupId = system.SystemGroupId;
             // The configuration is stored as the enum's description string, so the check compares
             // against that exact text.
-            bool isMeldavel = system.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DigitalSteeredArray));
+            bool isMeldavel = system.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
 
             foreach (var t in loudSpeakerDTO)
             {
@@ -222,8 +222,8 @@ namespace PredictionVersionManager.Services
             // mechanical id.
             version1SPM.SystemGroups.ForEach(sg =>
             {
-                var isMeldavel = sg.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DigitalSteeredArray));
-                var isDisco = sg.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedPointLoudSpeakers));
+                var isMeldavel = sg.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
+                var isDisco = sg.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedPointLoudSpeakers));
                 if (isMeldavel)
                 {
                     var arrayIds = new List<string>();
@@ -265,7 +265,7 @@ namespace PredictionVersionManager.Services
                         var arrayInput = arrayInputsToME.First(t => t.ArrayId == Convert.ToUInt32(arrayId.Split("_").LastOrDefault())).UnitsInArray;
                         // Units that are not loudspeakers are left out, so they never take part in
                         // the pairing.
-                        var sortedUnitsInArraybyPosition = arrayInput.Where(x => x.unitType.Equals(UnitType.Loudspeaker)).OrderBy(x => x.Position).ToList();
+                        var sortedUnitsInArraybyPosition = arrayInput.Where(x => x.unitType.Equals(UnitType.Acoustic)).OrderBy(x => x.Position).ToList();
                         for (int i = 0; i < versionAcousticUnitCG.Count; i++)
                         {
                             var cg = versionAcousticUnitCG[i];
@@ -297,7 +297,7 @@ namespace PredictionVersionManager.Services
                         var versionAcousticUnitCG = version1SPM.AcousticUnitCircuitGroupModel.First(t => t.SystemGroupArrayId == firstArrayInSystemGroup.GeneratedLoudSpeakerId);
                         // Only the first loudspeaker unit is used, because each distributed entry
                         // gets exactly one circuit group model.
-                        var unitInArray = arrayInput.UnitsInArray.FirstOrDefault(x => x.unitType.Equals(UnitType.Loudspeaker));
+                        var unitInArray = arrayInput.UnitsInArray.FirstOrDefault(x => x.unitType.Equals(UnitType.Acoustic));
                         acousticUnitCGModel.Add(GetNewCgModel(versionAcousticUnitCG, unitInArray, uniqueMechanicalId));
                     }
                 }
@@ -325,7 +325,7 @@ namespace PredictionVersionManager.Services
                     arrayInputsToME.Add(arrayInputToME);
 
                     var versionAcousticUnitCG = version1SPM.AcousticUnitCircuitGroupModel.Where(t => t.SystemGroupArrayId.Equals(firstArray.GeneratedLoudSpeakerId)).AsEnumerable().OrderBy(t => HelperMethods.PadNumbers(t.AcousticUnitId)).ToList();
-                    var sortedUnitsInArraybyPosition = arrayInputToME.UnitsInArray.Where(x => x.unitType.Equals(UnitType.Loudspeaker)).OrderBy(x => x.Position).ToList();
+                    var sortedUnitsInArraybyPosition = arrayInputToME.UnitsInArray.Where(x => x.unitType.Equals(UnitType.Acoustic)).OrderBy(x => x.Position).ToList();
                     for (int i = 0; i < versionAcousticUnitCG.Count; i++)
                     {
                         // This is the same index pairing as for steered arrays: circuit groups in

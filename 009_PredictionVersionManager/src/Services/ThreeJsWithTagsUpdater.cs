@@ -107,7 +107,7 @@ namespace PredictionVersionManager.Services
                 var tag_0_planes = tag_0.TreeViewItems.Where(x => x.ItemId.StartsWith("p_"));
                 foreach (var item in tag_0_planes)
                 {
-                    item.ItemType = TagCategory.TreeItemPlane;
+                    item.ItemType = TagCategory.Plane;
                     threeJs.Tags["t_1"].TreeViewItems.AddLast(item);
                 }
                 foreach (var item in tag_0_planes)
@@ -224,7 +224,7 @@ namespace PredictionVersionManager.Services
             // The new id is one above the highest existing tag number, with keys sorted after
             // PadNumbers so that "t_10" sorts above "t_9". For example, with "t_0", "t_1" and
             // "t_7" present, the new tag is "t_8".
-            int maxTagNumber = Convert.ToInt32(tags.OrderByDescending(x => x.Key.PadNumbers())
+            int maxTagNumber = Convert.ToInt32(tags.OrderByDescending(x => HelperMethods.PadNumbers(x.Key))
             .FirstOrDefault().Key.Split('_')[1]);
             // When a folder carries the file's name, the new tag drops the extension, so
             // "Hall.dxf" gives "Untagged_Hall".
@@ -239,7 +239,7 @@ namespace PredictionVersionManager.Services
                 ParentTagID = tagId,
                 Name = "Untagged_" + name,
                 Color = TagColorPicker.GetNextColor(),
-                TagCategory = TagCategory.TagTag.ToString()
+                TagCategory = TagCategory.TAG.ToString()
             };
             tags[tag.Id] = tag;
             // The folder's plane items move to the new tag, and the folder keeps only a link to
@@ -249,7 +249,7 @@ namespace PredictionVersionManager.Services
             {
                 tags[tagId].TreeViewItems.Remove(item);
             }
-            tags[tagId].TreeViewItems.AddLast(new TreeViewItem(tag.Id, TagCategory.TagTag));
+            tags[tagId].TreeViewItems.AddLast(new TreeViewItem(tag.Id, TagCategory.TAG));
             return tag.Id;
         }
 
@@ -320,7 +320,7 @@ namespace PredictionVersionManager.Services
                 ParentTagID = "t_0",
                 Name = "Untagged",
                 Color = TagColorPicker.GetUntaggedColor(),
-                TagCategory = TagCategory.TagUntagged.ToString(),
+                TagCategory = TagCategory.UNTAGGED.ToString(),
                 TreeViewItems = GetTreeViewItemsUntagged(planeDataCollection)
             };
             tags["t_1"] = untagTag;
@@ -347,7 +347,7 @@ namespace PredictionVersionManager.Services
             }
             // This expects the old data to have the root group "g_0"; without it the indexer
             // throws KeyNotFoundException.
-            tags["t_0"].TreeViewItems.AddFirst(new TreeViewItem("t_1", TagCategory.TagUntagged));
+            tags["t_0"].TreeViewItems.AddFirst(new TreeViewItem("t_1", TagCategory.UNTAGGED));
 
             foreach (var tag in tags)
             {
@@ -370,7 +370,7 @@ namespace PredictionVersionManager.Services
         {
             // The root and Untagged tags are never treated as folders, even if their category says
             // so.
-            return tag.Id != "t_0" && tag.Id != "t_1" && tag.TagCategory.Equals(TagCategory.TagFolder.ToString());
+            return tag.Id != "t_0" && tag.Id != "t_1" && tag.TagCategory.Equals(TagCategory.FOLDER.ToString());
         }
 
         private static string ConvertGroupIdToTagId(string groupId)
@@ -393,14 +393,14 @@ namespace PredictionVersionManager.Services
                 IsLocked = group.IsLocked,
                 IsSOTag = group.IsSOGroup,
                 ParentTagID = string.IsNullOrEmpty(group.ParentGroupID) ? string.Empty : ConvertGroupIdToTagId(group.ParentGroupID),
-                Name = tagCategory == TagCategory.TagFolder.ToString()
+                Name = tagCategory == TagCategory.FOLDER.ToString()
                     ? group.Name.Replace("Group ", "Folder ")
                     : group.Name.Replace("Group ", "Tag "),
                 TreeViewItems = group.TreeViewItems,
                 TagType = group.GroupType,
                 Color = string.IsNullOrEmpty(tagCategory)
                     ? string.Empty
-                    : tagCategory.Equals(TagCategory.TagFolder.ToString()) ? string.Empty : TagColorPicker.GetNextColor(),
+                    : tagCategory.Equals(TagCategory.FOLDER.ToString()) ? string.Empty : TagColorPicker.GetNextColor(),
                 TagCategory = tagCategory
             };
         }
@@ -412,9 +412,9 @@ namespace PredictionVersionManager.Services
             if (!string.IsNullOrEmpty(group.ParentGroupID))
             {
                 if (!values.Any(x => x.ParentGroupID != null && x.ParentGroupID.Equals(group.Id)))
-                    return TagCategory.TagTag.ToString();
+                    return TagCategory.TAG.ToString();
                 else
-                    return TagCategory.TagFolder.ToString();
+                    return TagCategory.FOLDER.ToString();
             }
             return string.Empty;
         }
@@ -428,7 +428,7 @@ namespace PredictionVersionManager.Services
             {
                 if (item.ItemId.StartsWith("p_"))
                 {
-                    item.ItemType = TagCategory.TreeItemPlane;
+                    item.ItemType = TagCategory.Plane;
                 }
                 else
                 {
@@ -462,7 +462,7 @@ namespace PredictionVersionManager.Services
             var treeViewItemsForUntagged = new LinkedList<TreeViewItem>();
             foreach (var item in planeDataCollection.Where(x => x.Value.TagId.Equals("t_1")))
             {
-                treeViewItemsForUntagged.AddLast(new TreeViewItem(item.Key, TagCategory.TreeItemPlane));
+                treeViewItemsForUntagged.AddLast(new TreeViewItem(item.Key, TagCategory.Plane));
             }
             return treeViewItemsForUntagged;
         }

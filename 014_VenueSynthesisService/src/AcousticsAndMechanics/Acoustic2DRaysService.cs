@@ -157,7 +157,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             // The id of the preceding unit is returned even when it is not a mechanics unit;
             // callers use it only when the result is true.
             mechUnitId = acousticUnits[indexOfCurrentUnit - 1].AcousticUnitId;
-            return acousticUnits[indexOfCurrentUnit - 1].UnitType.Equals(ObjectType.MechanicsObjectType);
+            return acousticUnits[indexOfCurrentUnit - 1].UnitType.Equals((int)UnitType.Mechanical);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private static bool HasBasePlateBelowIt(List<AcousticUnitModel>  mechUnits, int indexOfCurrentUnit)
         {
             // The caller must ensure index + 1 is in range; ElementAt throws otherwise.
-            return mechUnits.ElementAt(indexOfCurrentUnit + 1).UnitType.Equals(ObjectType.MechanicsObjectType);
+            return mechUnits.ElementAt(indexOfCurrentUnit + 1).UnitType.Equals((int)UnitType.Mechanical);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using Infrastructure;
 using PredictionSystems;
 using Utilities;
-using VenueSynthesisDataAccess.Interface;
 using VenueSynthesisService.Interfaces;
 using PredictionSystems.Interfaces;
 using PredictionDTO.AcousticsDTO;

@@ -159,7 +159,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
 			// Spacing is only meaningful for the SPECIFY_SPACING layout. For other methods, the
 			// copied spacing is ignored.
-			if (layoutMethod == Method.SPECIFY_SPACING)
+			if (layoutMethod == Method.Spaced)
 			{
 				_loudSpeakerPositionPropertyService.UpdateProperty(systemGroupId,
 				new KeyValuePair<string, string>("spacingProperty", Convert.ToString(unitConversionRequired ? groupArrayPositions.Spacing.ConvertMetersToFeet() : groupArrayPositions.Spacing)), out var param3);
@@ -242,7 +242,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
 			// This stays ERROR unless the angles were validated and the mechanical data update
 			// ran.
-			var reorderStatus = Utilities.StatusCheck.Status.ERROR;
+			var reorderStatus = Utilities.StatusCheck.Status.Failure;
 			if (canPaste)
 			{
 				var uniqueMechanicalId = _mechanicsService.GetUniqueMechanicalId(loudspeakerId);
@@ -520,7 +520,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 			{
 				return false;
 			}
-			return prevArrAcUnit.AcousticUnitType.Equals(PredictionSystems.AcousticUnitType.SUBWOOFER);
+			return prevArrAcUnit.AcousticUnitType.Equals(PredictionSystems.AcousticUnitType.Subwoofer);
 		}
 
 		/// <summary>

@@ -104,7 +104,7 @@ public class CircuitGroupService : ICircuitGroupService
         var cgMode = _loudspeakersDataAccess.GetCircuitGroupOptionFromDB(uniqueMechanicalId, productId);
         // In IndividualSpeakers mode, presets and circuit group are left as stored. Every other
         // mode regroups them for this product.
-        if (cgMode != CommonSgfEnums.CGMode.IndividualSpeakers)
+        if (cgMode != CommonSgfEnums.CGMode.Custom)
         {
             _loudspeakersDataAccess.UpdateCircuitGroupingInPresetsAndCircuitGroup(uniqueMechanicalId, productId);
         }

@@ -18,9 +18,7 @@ using System.Threading.Tasks;
 using Utilities;
 using VenueSynthesisDataAccess.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
-using VenueSynthesisDataAccess.Interfaces.Mechanical;
 using VenueSynthesisService.Interfaces;
-using static CommonSgfEnums.CommonEnums.CommonEnums;
 using DtoConverter = VenueSynthesisDataAccess.Acoustics.DtoConverter;
 
 namespace VenueSynthesisService.AcousticsAndMechanics
@@ -227,9 +225,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 if (ParameterValues.TryGetValue(valueForSet, out var dataValue) && dataValue.BumpValue((int)bumpValue, paramInfo._step, paramInfo._min, paramInfo._max))
                 {
                     ParameterValues.AddOrUpdate(valueForSet, dataValue, (key, value) => dataValue);
-                    SetMasterResetParam(_MasterReset.UserInitiated);
+                    SetMasterResetParam(_MasterReset.INTERNAL_ENABLE);
                     DirtyParamMap.AddParamForDbUpdate(GetCurrentSystemGroupId(),
-                        paramInfo._paramLevel == _ParamLevel.Circuit ? GetCurrentCircuitName() : GetCurrentSystemGroupId(),
+                        paramInfo._paramLevel == _ParamLevel.CIRCUIT ? GetCurrentCircuitName() : GetCurrentSystemGroupId(),
                         valueForSet);
                     retVal = true;
                 }
@@ -317,7 +315,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         case EQFilterType.LowPassFilter:
                             await PublishParam(ampedParamKey.Replace("p_type", "p_slope"));
                             break;
-                        case EQFilterType.ParametricFilter:
+                        case EQFilterType.PEQ:
                             var changedParamKey2 = ampedParamKey.Replace("p_type", "p_bandwidth");
                             await PublishParam(changedParamKey2);
                             await TriggerRecalculateDependentParams(changedParamKey2, ampedParamKey);
@@ -369,8 +367,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 float valueForDependentParam = 0;
                 if (GetDependentValue(triggeredBy, parentParamValue, dependentParamKey, dependentFrequecy, ref valueForDependentParam))
                 {
-                    var status = SetValue(valueMapKeyForDependent, _FormatControl.db, valueForDependentParam, enhancedInfo._min, enhancedInfo._max);
-                    if (status != _SetStatus.Unchanged)
+                    var status = SetValue(valueMapKeyForDependent, _FormatControl.NUMBER, valueForDependentParam, enhancedInfo._min, enhancedInfo._max);
+                    if (status != _SetStatus.NO_CHANGE)
                     {
                         await PublishParam(dependentParamKey);
                         await TriggerRecalculateDependentParams(dependentParamKey, triggeredBy);
@@ -462,7 +460,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                             {
                                 // Only system-level and circuit-level defaults are copied into the
                                 // filter. Global parameters are skipped.
-                                if (paramInfo._paramLevel == _ParamLevel.System || paramInfo._paramLevel == _ParamLevel.Circuit)
+                                if (paramInfo._paramLevel == _ParamLevel.ARRAY || paramInfo._paramLevel == _ParamLevel.CIRCUIT)
                                 {
                                     UpdateFilter(paramKey, paramInfo._defaultParamValue, ref filter);
                                 }
@@ -504,7 +502,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 var randomParamKey = "p_enable";
                 var sampleItemKeyOfadvanceFilter = currentArrayInfo.SystemGroupId + "/" +
-                    (paramsFromLibrary[randomParamKey]._paramLevel == _ParamLevel.Circuit ? currentArrayInfo.CircuitInfo.CircuitGroups[RandomNumberGenerator.GetInt32(currentArrayInfo.CircuitInfo.CircuitGroups.Count)].CircuitName + "/" : "") +
+                    (paramsFromLibrary[randomParamKey]._paramLevel == _ParamLevel.CIRCUIT ? currentArrayInfo.CircuitInfo.CircuitGroups[RandomNumberGenerator.GetInt32(currentArrayInfo.CircuitInfo.CircuitGroups.Count)].CircuitName + "/" : "") +
                     currentArrayInfo.AmpType + "/" +
                     randomParamFromAmp + "/" +
                     randomParamKey;
@@ -547,7 +545,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         // Global values have no array prefix and get their defaults on every load.
                         // System values are keyed "array/amp/filter/param", and circuit values are
                         // keyed "array/circuit/amp/filter/param".
-                        if (paramInfo._paramLevel == _ParamLevel.Global)
+                        if (paramInfo._paramLevel == _ParamLevel.ABOVE_ALL)
                         {
                             data = GetTypeDependentCasData(paramInfo._defaultParamValue, ampParamFilterWithFilterName, paramInfo._formatControl);
                             ParameterValues.AddOrUpdate(ampParamFilterWithFilterName, data, (key, value) => data);
@@ -555,14 +553,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         else
                         {
                             var parentKey = linkedArrayId + "/";
-                            if (paramInfo._paramLevel == _ParamLevel.System)
+                            if (paramInfo._paramLevel == _ParamLevel.ARRAY)
                             {
                                 data = GetCasData(ampType.Key, paramKey, consolidatedFilterList[ampType.Key],
                                         paramInfo._formatControl, paramInfo._defaultParamValue);
                                 var id = parentKey + ampParamFilterWithFilterName;
                                 ParameterValues.AddOrUpdate(id, data, (key, value) => data);
                             }
-                            else if (paramInfo._paramLevel == _ParamLevel.Circuit)
+                            else if (paramInfo._paramLevel == _ParamLevel.CIRCUIT)
                             {
                                 foreach (var circitGroup in currentArrayInfo.CircuitInfo.CircuitGroups)
                                 {
@@ -662,7 +660,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         {
                             if (ParametersByAmp.TryGetValue(ampWithFilterName + "/" + paramKey, out var paramInfo))
                             {
-                                if (paramInfo._paramLevel == _ParamLevel.System)
+                                if (paramInfo._paramLevel == _ParamLevel.ARRAY)
                                 {
                                     string parentKeyInValueMap = filterBaseItemKey + "/" + ampWithFilterName + "/";
                                     if (!consolidatedFilterList.ContainsKey(filterType))
@@ -684,7 +682,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                                                                 paramInfo._defaultParamValue, ref filterForUpdate);
                                     }
                                 }
-                                else if (paramInfo._paramLevel == _ParamLevel.Circuit)
+                                else if (paramInfo._paramLevel == _ParamLevel.CIRCUIT)
                                 {
                                     for (int i = 0; i < galneLixFilters.CircuitGroup.Count; i++)
                                     {
@@ -897,14 +895,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             else if (paramKey.Equals("p_q"))
             {
-                if (galnelixFilter.Type == (int)EQFilterType.ParametricFilter)
+                if (galnelixFilter.Type == (int)EQFilterType.PEQ)
                 {
                     galnelixFilter.QOrSlope = Convert.ToSingle(paramValue);
                 }
             }
             else if (paramKey.Equals("p_bandwidth"))
             {
-                if (galnelixFilter.Type == (int)EQFilterType.ParametricFilter)
+                if (galnelixFilter.Type == (int)EQFilterType.PEQ)
                     galnelixFilter.BandWidth = Convert.ToDouble(paramValue);
             }
         }
@@ -968,14 +966,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             else if (dataKey.Equals("p_q"))
             {
-                if (filterBaseItem.Type == (int)EQFilterType.ParametricFilter)
+                if (filterBaseItem.Type == (int)EQFilterType.PEQ)
                 {
                     data = filterBaseItem.QOrSlope;
                 }
             }
             else if (dataKey.Equals("p_bandwidth"))
             {
-                if (filterBaseItem.Type == (int)EQFilterType.ParametricFilter)
+                if (filterBaseItem.Type == (int)EQFilterType.PEQ)
                     data = filterBaseItem.BandWidth;
             }
             return data;
@@ -1023,7 +1021,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             UpdateParameterValuesFromDB(currentArrayInfo);
 
             // Sends any pending changes before continuing.
-            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.System);
+            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.APP_SWEEP);
             return true;
         }
 
@@ -1056,12 +1054,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         {
             switch (resetStatus)
             {
-                case _MasterReset.FactoryReset:
+                case _MasterReset.DISABLED:
                     SetAndPublish(GetMasterResetIdInfo(), resetStatus);
                     break;
-                case _MasterReset.UserInitiated:
+                case _MasterReset.INTERNAL_ENABLE:
                     if (GetParameterInfo("system_group/master_reset", out var paramEnhInfo)
-                       && _SetStatus.Updated == SetValue("system_group/master_reset", paramEnhInfo._formatControl, (short)resetStatus, 0, 1))
+                       && _SetStatus.UPDATED == SetValue("system_group/master_reset", paramEnhInfo._formatControl, (short)resetStatus, 0, 1))
                     {
                         PublishParam("system_group/master_reset", paramEnhInfo, new MasterResetData(resetStatus, paramEnhInfo._formatControl));
                     }
@@ -1184,7 +1182,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private void SetAndPublish(IdInfo idInfo, object valueToSet)
         {
             if (GetParamKeyForValueMap(idInfo, out var valueKeyForParam, out var paramInfo)
-                    && SetValue(valueKeyForParam, _FormatControl.db, valueToSet, paramInfo._min, paramInfo._max) != _SetStatus.Unchanged
+                    && SetValue(valueKeyForParam, _FormatControl.NUMBER, valueToSet, paramInfo._min, paramInfo._max) != _SetStatus.NO_CHANGE
                     && ParameterValues.TryGetValue(valueKeyForParam, out var data))
             {
                 PublishParam(GetParamKey(idInfo), paramInfo, data);
@@ -1297,7 +1295,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         /// </summary>
         private void Galnelix_Closed()
         {
-            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.GALNELIX);
+            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.APP_SWEEP_ON_CLOSE);
             ClearSubscriptions();
             ParameterValues.Clear();
         }
@@ -1317,14 +1315,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     SetParameterValue(param.Key, param.Value._defaultParamValue, param.Value._formatControl, true);
                     await PublishParam(param.Key);
                     await TriggerRecalculateDependentParams(param.Key);
-                    if (param.Value._paramLevel == _ParamLevel.Circuit)
+                    if (param.Value._paramLevel == _ParamLevel.CIRCUIT)
                     {
                         SetParamValueForNonCurrentCircuits(param.Key, param.Value._defaultParamValue, param.Value);
                     }
                 }
             }
-            SetMasterResetParam(_MasterReset.FactoryReset);
-            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.System);
+            SetMasterResetParam(_MasterReset.DISABLED);
+            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.APP_SWEEP);
             return true;
         }
 
@@ -1338,7 +1336,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 }
             }
             DirtyParamMap.AddParamForDbUpdate(GetCurrentSystemGroupId(), GetCurrentSystemGroupId(), "system_group/master_bypass");
-            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.System);
+            DirtyParamMap.UpdateDBWithChangedParams(_SweepType.APP_SWEEP);
             return true;
         }
 
@@ -1407,7 +1405,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             if (paramKey.Equals("system_group/master_reset"))
             {
                 // The reset runs only when the stored value equals ResetRequested.
-                if (GetMasterResetParamValue() == _MasterReset.ResetRequested)
+                if (GetMasterResetParamValue() == _MasterReset.RESET_FROM_FE)
                 {
                     PerformMasterReset();
                 }
@@ -1418,15 +1416,15 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             else
             {
-                var paramLevel = _ParamLevel.Invalid;
+                var paramLevel = _ParamLevel.UNKNOWN;
                 if (paramKey.Equals("system_group/circuit_id"))
                 {
-                    paramLevel = _ParamLevel.Circuit;
-                    DirtyParamMap.UpdateDBWithChangedParams(_SweepType.System);
+                    paramLevel = _ParamLevel.CIRCUIT;
+                    DirtyParamMap.UpdateDBWithChangedParams(_SweepType.APP_SWEEP);
                 }
                 else if (paramKey.Equals("system_group/array_id"))
                 {
-                    paramLevel = _ParamLevel.System;
+                    paramLevel = _ParamLevel.ARRAY;
                 }
 
                 RepublishParams(paramLevel);
@@ -1441,12 +1439,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private static string GetParamKey(string ampedParam, in LACPanelParameterEnhancedInfo paramInfo)
         {
             string key = string.Empty;
-            if (paramInfo._paramLevel != _ParamLevel.Invalid
+            if (paramInfo._paramLevel != _ParamLevel.UNKNOWN
                 && paramInfo._parentClassName != "system_group"
-                && paramInfo._paramLevel != _ParamLevel.Global)
+                && paramInfo._paramLevel != _ParamLevel.ABOVE_ALL)
             {
                 key = key + GetCurrentSystemGroupId() + "/";
-                if (paramInfo._paramLevel == _ParamLevel.Circuit)
+                if (paramInfo._paramLevel == _ParamLevel.CIRCUIT)
                 {
                     key = key + GetCurrentCircuitName() + "/";
                 }
@@ -1482,7 +1480,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private bool AdjustValueToFollowStepSizeMultiple(string ampedParam, CASData valueFromCac, LACPanelParameterEnhancedInfo paramInfo, out CASData adjustedValueToSet)
         {
             var data = valueFromCac.GetValue();
-            if (valueFromCac.GetValue(_FormatControl.db, ref data, min: paramInfo._min, max: paramInfo._max))
+            if (valueFromCac.GetValue(_FormatControl.NUMBER, ref data, min: paramInfo._min, max: paramInfo._max))
             {
                 var value = Convert.ToSingle(data);
                 if (MathHelper.IsWithin(value, (float)paramInfo._min, (float)paramInfo._max))
@@ -1496,13 +1494,13 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 {
                     value = (float)MathHelper.Clamp(paramInfo._min, value, paramInfo._max);
                 }
-                if (paramInfo._formatControl == _FormatControl.sine_wave_type)
+                if (paramInfo._formatControl == _FormatControl.INTEGER)
                 {
-                    adjustedValueToSet = new CASData((int)value, _FormatControl.sine_wave_type);
+                    adjustedValueToSet = new CASData((int)value, _FormatControl.INTEGER);
                 }
                 else
                 {
-                    adjustedValueToSet = new CASData(value, _FormatControl.db);
+                    adjustedValueToSet = new CASData(value, _FormatControl.NUMBER);
                 }
                 return true;
             }
@@ -1531,7 +1529,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 // because it is driven by other values.
                 if (paramInfo.IsWritable()) //Some values may be write disabled, but only subscribable, e.g. p_enable when masterBypass is on
                 {
-                    Utilities._SetStatus isValueSet = _SetStatus.Unhandled;
+                    Utilities._SetStatus isValueSet = _SetStatus.FAILED;
                     var paramKey = GetParamKey(ampedParam, in paramInfo);
                     if (paramInfo._isRestricted)
                     {
@@ -1549,7 +1547,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     {
                         isValueSet = SetValue(paramKey, incomingFormat, paramValue, paramInfo._min, paramInfo._max, paramInfo._class);
                     }
-                    if (isValueSet == _SetStatus.Updated)
+                    if (isValueSet == _SetStatus.UPDATED)
                     {
                         // A change to a system_group parameter raises SystemVariablesChanged.
                         // Other changes mark master_reset as UserInitiated, unless this is an
@@ -1563,10 +1561,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         {
                             if (!internalSet)
                             {
-                                SetMasterResetParam(_MasterReset.UserInitiated);
+                                SetMasterResetParam(_MasterReset.INTERNAL_ENABLE);
                             }
                             DirtyParamMap.AddParamForDbUpdate(GetCurrentSystemGroupId(),
-                                paramInfo._paramLevel == _ParamLevel.Circuit ? GetCurrentCircuitName() : GetCurrentSystemGroupId(),
+                                paramInfo._paramLevel == _ParamLevel.CIRCUIT ? GetCurrentCircuitName() : GetCurrentSystemGroupId(),
                                 paramKey);
                         }
                     }
@@ -1584,11 +1582,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         /// </summary>
         private _SetStatus SetValue(string paramKeyForValue, _FormatControl incomingFormat, object value, double min = 0, double max = 1, string? _class = null)
         {
-            _SetStatus retVal = _SetStatus.Unchanged;
+            _SetStatus retVal = _SetStatus.NO_CHANGE;
             if (ParameterValues.TryGetValue(paramKeyForValue, out var dataValue))
             {
                 retVal = dataValue.SetValue(incomingFormat, value, min, max, _class);
-                if (retVal == _SetStatus.Updated)
+                if (retVal == _SetStatus.UPDATED)
                 {
                     ParameterValues.AddOrUpdate(paramKeyForValue, dataValue, (key, a) => dataValue);
                 }
@@ -1678,7 +1676,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 {
                     foreach (JToken paramProp in paramArray.Children())
                     {
-                        _FormatControl formatControl = _FormatControl.Invalid;
+                        _FormatControl formatControl = _FormatControl.UNKNOWN;
                         if (((JObject)paramProp).TryGetValue("control_format", out var token))
                         {
                             formatControl = (_FormatControl)token.Value<int>();
@@ -1688,7 +1686,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         {
                             defaultValue = token.ToObject(typeof(object));
                         }
-                        _ParamLevel paramLevel = _ParamLevel.Invalid;
+                        _ParamLevel paramLevel = _ParamLevel.UNKNOWN;
                         if (((JObject)paramProp).TryGetValue("param_level", out token))
                         {
                             paramLevel = (_ParamLevel)token.Value<int>();

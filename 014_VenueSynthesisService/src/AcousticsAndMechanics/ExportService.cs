@@ -5,7 +5,6 @@ using PredictionDTO.SGF;
 using PredictionDTO.Ucf;
 using PredictionDTO.ArrayTemplate;
 using PredictionSystems;
-using PredictionSystems.DRADETIA;
 using PredictionSystems.Interfaces;
 using System.Text;
 using PredictionPDFExport;
@@ -16,12 +15,9 @@ using VenueSynthesisDataAccess.Interfaces.AppData;
 using VenueSynthesisDataAccess.Interfaces.Venue;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.AcousticsDTO;
-using CommonSgfEnums = PredictionDTO.Ucf.SGFEnums;
 using Utilities;
 using PredictionMechanicalConfiguration;
 using PredictionSnapshots;
-using PredictionQRCode.Helpers;
-using PredictionDTO.Acoustics.PDFReport;
 
 namespace VenueSynthesisService.AcousticsAndMechanics
 {
@@ -230,7 +226,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
 
             // Special use case for FRS_5_18 where PresetType should be FRS_5_18 in SGF
-            if (arrayType.Equals(CommonSgfEnums.ArrayType.Subarray))
+            if (arrayType.Equals(CommonSgfEnums.ArrayType.SuspendedSubwooferArray))
             {
                 presetType = CommonSgfEnums.PresetType.FRS_5_18.ToString();
 
@@ -626,7 +622,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                                                                                     && x.Value.LoudSpeakerSystemId != "VTX_F15");
             foreach (var systemGroup in systemGroupsList)
             {
-                var shouldExportFlag = isAllSystemsGroup ? systemGroup.Value.IsHidden != ButtonState.HIDDEN : true;                            //it will export only visible systemGroups when 'ExportAllGroups' is false.
+                var shouldExportFlag = isAllSystemsGroup ? systemGroup.Value.IsHidden != ButtonState.On : true;                            //it will export only visible systemGroups when 'ExportAllGroups' is false.
 
                 // A group is skipped only when its system id failed in the GLL export with this
                 // same configuration. The same system with another configuration is still written.

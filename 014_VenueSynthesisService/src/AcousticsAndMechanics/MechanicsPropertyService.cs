@@ -10,7 +10,7 @@ using PredictionDTO.ArrayTemplate;
 using PredictionSystems;
 using PredictionDTO;
 using static PredictionSystems.ArrayFrame;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 using static Utilities.StatusCheck;
 using PredictionDTO.FEResponse;
 using System.Linq;
@@ -45,7 +45,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         }
         public Status UpdatePropertyTransaction(string assetId, KeyValuePair<string, string> property)
         {
-            Status status = Status.Failed;
+            Status status = Status.Failure;
             try
             {
                 string uniqueMechanicalId = _mechanicsService.GetUniqueMechanicalId(assetId);
@@ -370,13 +370,13 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private void GetFrameOptions(Dictionary<string, string> propertyUpdate, Dictionary<string, string> propertyUpdateMEConfig, SuspendedArray suspendedArray, ArrayFrameSuspensionType suspensionPoint, string arrayFrameType, out string arrayFrameId, out bool hasPullBack, out int? frameBarCount)
         {
             ArrayFrame arrayFrame = suspendedArray.GetArrayFrame(suspensionPoint, arrayFrameType);
-            string extBarLocation = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.ExtBarLocation);
+            string extBarLocation = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.ExtensionBarLocation);
             propertyUpdateMEConfig.Add("extensionBarLocation", extBarLocation);
-            string extBarPosition = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.ExtBarPosition);
+            string extBarPosition = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.ExtensionBarPosition);
             propertyUpdateMEConfig.Add("extensionBarPosition", extBarPosition);
-            string pullBackFrame = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.PullbackFrame);
+            string pullBackFrame = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.BottomFrameType);
             propertyUpdate.Add("pullBackFrame", pullBackFrame);
-            string frameOrientation = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.FrameOrientation);
+            string frameOrientation = suspendedArray.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.ArrayFrameOrientation);
             propertyUpdateMEConfig.Add("frameOrientation", frameOrientation);
             arrayFrameId = arrayFrame.ArrayFrameID;
             propertyUpdateMEConfig.Add("extBarCount", arrayFrame.ExtBarCount.ToString());
@@ -387,7 +387,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private void GetFrameOptionsForPointSource(Dictionary<string, string> propertyUpdate, PointSource pointSource, ArrayFrameSuspensionType suspensionPoint, string arrayFrameType, out string arrayFrameId, out bool hasPullBack, out int? frameBarCount)
         {
             ArrayFrame arrayFrame = pointSource.GetArrayFrame(suspensionPoint, arrayFrameType);
-            string pullBackFrame = pointSource.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.PullbackFrame);
+            string pullBackFrame = pointSource.GetArrayFramePropertyDefault(arrayFrame, ArrayFrameOptionType.BottomFrameType);
             propertyUpdate.Add("pullBackFrame", pullBackFrame);
             arrayFrameId = arrayFrame.ArrayFrameID;
             hasPullBack = pointSource.HasBottomFrame(arrayFrame);
@@ -406,7 +406,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 Orientation extBarOrientation = value == "Reversed"
                     ? Orientation.Reversed
-                    : Orientation.Standard;
+                    : Orientation.Normal;
                 propertyUpdateMEConfig.Add("extensionBarLocation", extBarOrientation.ToString());
             }
         }
@@ -439,12 +439,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             ArrayFrame? arrayFrame = suspendedArray.GetArrayFrame(arrayFrameOptionsDTO.SuspensionPoints, arrayFrameOptionsDTO.ArrayFrameType);
             if (arrayFrame != null)
             {
-                List<string> extensionBarPositions = suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ExtBarPosition);
+                List<string> extensionBarPositions = suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ExtensionBarPosition);
                 propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ArrayFrameType), suspendedArray.GetArrayFramesName(arrayFrameOptionsDTO.SuspensionPoints));
-                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ExtBarLocation), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ExtBarLocation));
-                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ExtBarPosition), extensionBarPositions);
-                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.PullbackFrame), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.PullbackFrame));
-                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.FrameOrientation), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.FrameOrientation));
+                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ExtensionBarLocation), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ExtensionBarLocation));
+                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ExtensionBarPosition), extensionBarPositions);
+                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.BottomFrameType), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.BottomFrameType));
+                propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.ArrayFrameOrientation), suspendedArray.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ArrayFrameOrientation));
                 propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.SuspensionMode), _predictionAcousticsAPIs.GetSuspensionModeType(systemGroup.LoudSpeakerSystemId, configuration));
                 propertyOptions.Add(Utilities.EnumHelper.GetEnumDescription(ArrayFrameOptionType.SuspensionPoint), _predictionAcousticsAPIs.GetSuspensionPoints((suspendedArray.ArraySuspensions)));
                 // Pick points are offered only for top-only suspensions (TopFrontOnly and
@@ -525,8 +525,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             if (arrayFrame != null)
             {
                 propertyOptions.Add("arrayFrameType", pointSource.GetArrayFramesName(frameOptionsDTO.SuspensionPoints));
-                propertyOptions.Add("pullBackFrame", pointSource.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.PullbackFrame));
-                propertyOptions.Add("frameOrientation", pointSource.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.FrameOrientation));
+                propertyOptions.Add("pullBackFrame", pointSource.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.BottomFrameType));
+                propertyOptions.Add("frameOrientation", pointSource.GetArrayFramePropertyOptions(arrayFrame, ArrayFrameOptionType.ArrayFrameOrientation));
                 propertyOptions.Add("suspensionPoint", _predictionAcousticsAPIs.GetSuspensionPoints((pointSource.ArraySuspensions)));
                 bool hasPickPoint = (frameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.TopFrontOnly || frameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.TopOnly);
                 if (hasPickPoint)
@@ -547,9 +547,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             BasePlate? basePlate = _mechanicsService.GetBasePlate(uniqueMechanicalId, systemGroup.Configuration, systemGroup.LoudSpeakerSystemId, groundStackArray, mechanicalUnitConfig);
             if (basePlate != null)
             {
-                propertyOptions.Add("extensionBarLocation", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.ExtBarLocation));
-                propertyOptions.Add("extensionBarPosition", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.ExtBarPosition));
-                propertyOptions.Add("frameOrientation", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.FrameOrientation));
+                propertyOptions.Add("extensionBarLocation", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.ExtensionBarLocation));
+                propertyOptions.Add("extensionBarPosition", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.ExtensionBarPosition));
+                propertyOptions.Add("frameOrientation", groundStackArray.GetArrayFramePropertyOptions(basePlate, ArrayFrameOptionType.ArrayFrameOrientation));
             }
             return propertyOptions;
         }

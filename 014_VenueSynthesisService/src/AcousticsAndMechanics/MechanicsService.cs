@@ -161,7 +161,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             int position = -1;
             if (!string.IsNullOrEmpty(arrayId))
             {
-                List<ArrayAcousticUnit> arrayAcousticUnits = _predictionAccousticsAPIs.GetAllAcousticUnitsOfArray(arrayId, PredictionSystems.EnumHelper.GetEnumDescription(Configuration.Ground_Stack));
+                List<ArrayAcousticUnit> arrayAcousticUnits = _predictionAccousticsAPIs.GetAllAcousticUnitsOfArray(arrayId, Utilities.EnumHelper.GetEnumDescription(Configuration.GroundStackArray));
                 // SingleOrDefault throws if the array defines more than one identical primary
                 // speaker.
                 var identicalPrimarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
@@ -614,7 +614,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 arrayPanelInfo.Config = configuration;
                 arrayPanelInfo.Configuration = Utilities.EnumHelper.GetValueFromDescription<Configuration>(configuration);
 
-                if (_predictionAccousticsAPIs.IsSuspendedSystem(configuration) || configuration.Equals(Utilities.EnumHelper.GetEnumDescription(Configuration.Ground_Stack)))
+                if (_predictionAccousticsAPIs.IsSuspendedSystem(configuration) || configuration.Equals(Utilities.EnumHelper.GetEnumDescription(Configuration.GroundStackArray)))
                 {
                     arrayPanelInfo.PanelInfo = GetPanelInfoOfSuspendedOrGroundStackArray(arrayIdDetails.UniqueMechanicalId, configuration);
                 }
@@ -633,7 +633,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
         public Status UpdateSuspensionPointsTransaction(string systemGroupArrayId, List<int?> suspensionPoints)
         {
-            Status result = UNKNOWN;
+            Status result = Status.Failure;
             try
             {
                 string uniqueMechanicalId = GetUniqueMechanicalId(systemGroupArrayId);
@@ -649,7 +649,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 Status incomingStatus = FetchAndUpdateMEData(linkedSystemGroupArrayIds, systemGroupArrayId, uniqueMechanicalId, new KeyValuePair<string, string>());
                 if (IsSuccess(incomingStatus))
                 {
-                    result = SUCCESS;
+                    result = Status.Success;
                 }
             }
             catch (Exception ex)
@@ -768,8 +768,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             arrayFrameOptions.CableWeight = 0;
             arrayFrameOptions.SuspensionPoints = pointSource.DefaultSuspensionType;
             arrayFrameOptions.ArrayFrameType = pointSource.GetDefaultArrayFrameName(pointSource.DefaultSuspensionType);
-            arrayFrameOptions.PullbackFrame = pointSource.GetArrayFramePropertyDefault(pointSource.GetDefaultArrayFrame(), ArrayFrameOptionType.PullbackFrame);
-            string pullback = pointSource.GetArrayFramePropertyDefault(pointSource.GetDefaultArrayFrame(), ArrayFrameOptionType.Pullback);
+            arrayFrameOptions.PullbackFrame = pointSource.GetArrayFramePropertyDefault(pointSource.GetDefaultArrayFrame(), ArrayFrameOptionType.BottomFrameType);
+            string pullback = pointSource.GetArrayFramePropertyDefault(pointSource.GetDefaultArrayFrame(), ArrayFrameOptionType.PullBack);
             arrayFrameOptions.Pullback = !string.IsNullOrEmpty(pullback) && Convert.ToBoolean(pullback);
             ArrayFrame? arrayFrame = pointSource.GetDefaultArrayFrame();
             arrayFrameOptions.IsRC500Compatible = arrayFrame is not null && arrayFrame.RC500Compatible;
@@ -793,8 +793,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             arrayFrameOptions.MakeType = (int)suspendedArray.ArrayMake;
             arrayFrameOptions.SuspensionPoints = suspendedArray.DefaultSuspensionType;
             arrayFrameOptions.ArrayFrameType = suspendedArray.GetDefaultArrayFrameName(suspendedArray.DefaultSuspensionType);
-            arrayFrameOptions.PullbackFrame = suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.PullbackFrame);
-            string pullback = suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.Pullback);
+            arrayFrameOptions.PullbackFrame = suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.BottomFrameType);
+            string pullback = suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.PullBack);
             arrayFrameOptions.Pullback = !string.IsNullOrEmpty(pullback) && Convert.ToBoolean(pullback);
             arrayFrameOptions.IsRC500Compatible = suspendedArray.GetDefaultArrayFrame().RC500Compatible;
             return arrayFrameOptions;
@@ -828,7 +828,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
             foreach (var keyValuePair in backendResponse)
             {
-                uniqueTypes.Add(PredictionSystems.EnumHelper.GetEnumDescription(keyValuePair.Key), keyValuePair.Value);
+                uniqueTypes.Add(Utilities.EnumHelper.GetEnumDescription(keyValuePair.Key), keyValuePair.Value);
             }
             return uniqueTypes;
         }
@@ -851,7 +851,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 string extensionBarLocation = groundStackArray.GetArrayFramePropertyDefault(selectedBasePlate, ArrayFrameOptionType.ExtensionBarLocation);
                 string extensionBarPosition = groundStackArray.GetArrayFramePropertyDefault(selectedBasePlate, ArrayFrameOptionType.ExtensionBarPosition);
-                string frameOrientation = groundStackArray.GetArrayFramePropertyDefault(selectedBasePlate, ArrayFrameOptionType.FrameOrientation);
+                string frameOrientation = groundStackArray.GetArrayFramePropertyDefault(selectedBasePlate, ArrayFrameOptionType.ArrayFrameOrientation);
                 int extensionBarCount = selectedBasePlate.ExtBarCount;
 
                 propertyToBeUpdated.Add("extensionBarLocation", extensionBarLocation);
@@ -901,7 +901,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 var selectedIdenticalSpeaker = groundStackArray.AcousticUnits.FirstOrDefault(x => x.Value.IsCasterSupported && x.Value.CasterSubwoofer.AcousticUnitName.Equals(speakerName));
                 if (selectedIdenticalSpeaker.Key is not null)
                 {
-                    speakerName = groundStackArray.AcousticUnits.FirstOrDefault(x => x.Value.AcousticUnitType.Equals(AcousticUnitType.HeroSpeaker)).Value.AcousticUnitName;
+                    speakerName = groundStackArray.AcousticUnits.FirstOrDefault(x => x.Value.AcousticUnitType.Equals(AcousticUnitType.Subwoofer)).Value.AcousticUnitName;
                 }
 
                 List<BasePlate> basePlates = groundStackArray.GetBasePlates(speakerName);
@@ -990,7 +990,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
         public Status FetchAndUpdateMEData(IEnumerable<string> linkedSystemGroupArrayIds, string systemGroupArrayId, string uniqueMechanicalId, KeyValuePair<string, string> property, bool anglesUpdated = false, bool isAddArray = false)
         {
-            Status result = SUCCESS;
+            Status result = Status.Success;
             SystemGroupDTO systemGroup = _loudspeakersDataAccess.GetSystemGroupWithSystemGroupIdOrLoudspeakerId(systemGroupArrayId);
             string configuration = systemGroup.Configuration;
             bool isMeldavel = _predictionAccousticsAPIs.IsDistributedSubwooferSystem(configuration);
@@ -1022,14 +1022,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             else
             {
-                result = FETCH_FAILURE;
+                result = Status.Failure;
             }
             return result;
         }
 
         public Status FetchAndUpdateMEData(IEnumerable<string> linkedSystemGroupArrayIds, string loudSpeakerId, string uniqueMechanicalId, KeyValuePair<string, string> property, string arrayId, string configuration, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            Status result = SUCCESS;
+            Status result = Status.Success;
 
             bool isMeldavel = _predictionAccousticsAPIs.IsDistributedSubwooferSystem(configuration);
             bool isGroundStack = _predictionAccousticsAPIs.IsGroundStackArray(configuration);
@@ -1058,7 +1058,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             else
             {
-                result = FETCH_FAILURE;
+                result = Status.Failure;
             }
             return result;
         }
@@ -1223,11 +1223,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             arrayFrameProperties.Add("suspensionPoint", suspendedArray.DefaultSuspensionType.ToString());
             arrayFrameProperties.Add("suspensionMode", suspendedArray.ArrayMode.ToString());
             arrayFrameProperties.Add("arrayFrameType", suspendedArray.GetDefaultArrayFrameName(suspendedArray.DefaultSuspensionType));
-            arrayFrameProperties.Add("pullBackFrame", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.PullbackFrame));
+            arrayFrameProperties.Add("pullBackFrame", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.BottomFrameType));
 
             mechanicalUnitProperties.Add("extensionBarLocation", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.ExtensionBarLocation));
             mechanicalUnitProperties.Add("extensionBarPosition", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.ExtensionBarPosition));
-            mechanicalUnitProperties.Add("frameOrientation", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.FrameOrientation));
+            mechanicalUnitProperties.Add("frameOrientation", suspendedArray.GetArrayFramePropertyDefault(suspendedArray.GetDefaultArrayFrame(), ArrayFrameOptionType.ArrayFrameOrientation));
             mechanicalUnitProperties.Add("extBarCount", Convert.ToString(suspendedArray.GetDefaultArrayFrame().ExtBarCount));
 
             string arrayFrameId = suspendedArray.GetDefaultArrayFrame().ArrayFrameID;
@@ -1366,7 +1366,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
         public void CopyViewPointsForNewArray(string generatedLoudSpeakerId, string linkedSystemGroupArrayId, int configuration)
         {
-            if (configuration.Equals((int)Configuration.MELDAVEL_Array))
+            if (configuration.Equals((int)Configuration.DistributedSubwooferArray))
             {
                 Common.MELDAVEL.ViewPoints.CloneViewPointsFromArrayId(generatedLoudSpeakerId, linkedSystemGroupArrayId);
             }
@@ -1384,7 +1384,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
                 // The minimum pullback load is reported only in pullback mode, and is -1
                 // otherwise.
-                otherDetails.MinPullBackLoad = suspensionMode.Equals(CommonSgfEnums.ModeType.Pullback) ? otherDetails.MinPullBackLoad : -1;
+                otherDetails.MinPullBackLoad = suspensionMode.Equals(CommonSgfEnums.ModeType.Compression) ? otherDetails.MinPullBackLoad : -1;
                 return new(systemGroupArrayId, otherDetails, "prediction.geometry.otherdetails", "SUCCESS", "");
             }
             return null;

@@ -4,7 +4,7 @@ using PredictionDTO.ArrayTemplate;
 using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics2D;
 using VenueSynthesisService.Interfaces;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 using System.Linq;
 using System.Reflection;
 using static Infrastructure.AcousticStateSettings;

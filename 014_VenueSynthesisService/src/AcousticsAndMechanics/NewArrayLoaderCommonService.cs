@@ -301,8 +301,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             List<ArrayAcousticUnit> arrayAcousticUnits, List<AcousticUnitMuteSoloStateModel> cabinetStates)
         {
             var isSubwoofer = false;
-            if (configuration == PredictionSystems.EnumHelper.GetEnumDescription(Configuration.Subwoofer) ||
-                configuration == PredictionSystems.EnumHelper.GetEnumDescription(Configuration.SubwooferSoundField))
+            if (configuration == Utilities.EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferArray) ||
+                configuration == Utilities.EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray))
             {
                 isSubwoofer = true;
             }
@@ -353,7 +353,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         /// </summary>
         private AmplificationMode GetAmpMode(string arrayId, string uniqueMechanicalId)
         {
-            AmplificationMode amplificationMode = AmplificationMode.Standard;
+            AmplificationMode amplificationMode = AmplificationMode.Unknown;
             // Reads all entries for the mechanical id again on every call; GetCGMode repeats the
             // same read.
             var allPresetsAndCircuitGroups = _arrayLoaderDataAccess.GetPresetAndCircuitGroupUsingUniqueMechId(uniqueMechanicalId);
@@ -376,7 +376,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         /// </summary>
         private CGMode GetCGMode(string arrayId, string uniqueMechanicalId)
         {
-            CGMode cGMode = CGMode.Default;
+            CGMode cGMode = CGMode.Unknown;
             var allPresetsAndCircuitGroups = _arrayLoaderDataAccess.GetPresetAndCircuitGroupUsingUniqueMechId(uniqueMechanicalId);
             var presetsAndCircuitGroup = allPresetsAndCircuitGroups.FirstOrDefault(x => x.ProductId.Equals(arrayId));
 

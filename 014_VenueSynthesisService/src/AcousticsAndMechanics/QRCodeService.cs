@@ -63,10 +63,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 			// source has its own, and every other configuration uses the suspended/GS builder.
 			switch (configuration)
 			{
-				case Configuration.DOM:
+				case Configuration.DistributedSubwooferArray:
 					qrCodeBuilder = new MeldavelQRCodeBuilder();
 					break;
-				case Configuration.POINTSOURCE:
+				case Configuration.PointSource:
 					qrCodeBuilder = new PointSourceQRCodeBuilder();
 					break;
 				default: qrCodeBuilder = new SuspendedAndGSQRCodeBuilder(); break;

@@ -149,7 +149,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 				case DirectSPLTrigger.DelaySpread:
 					splSettingsDto = _delaySpreadSplSettings.GetDelaySpreadSettings();
 					break;
-				case DirectSPLTrigger.MeldavelMap:
+				case DirectSPLTrigger.MeldavelMapping:
 					splSettingsDto = _meldavelMappingDataAccess.GetMeldavelMappingSettings();
 					break;
 			}

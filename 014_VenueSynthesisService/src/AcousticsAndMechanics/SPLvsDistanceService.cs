@@ -38,7 +38,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
 			// Frequencies are collected only for the individual type; for a range the list stays
 			// empty and splodFrequencies stays null.
-			if (splvsDistanceSettingsDTO.FrequencyType.Equals((int)SplodFrequencyType.Induvidual))
+			if (splvsDistanceSettingsDTO.FrequencyType.Equals((int)SPLvsDistanceFrequencyType.InduvidualFrequency))
 			{
 				splodFrequencies = new List<SplodFrequency>();
 				foreach (var frequency in splvsDistanceSettingsDTO.Frequencies)
@@ -89,7 +89,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 				splvsDistanceSettingsDTO.SystemGroupArrayId = systemGroupArrayId;
 
 				if (splvsDistanceSettingsDTO.FrequencyType.Equals(
-						(int)SplodFrequencyType.FrequencyRange))
+						(int)SPLvsDistanceFrequencyType.FrequencyRange))
 				{
 					_splodDataAccess.SetFrequencyRangeSettings(splvsDistanceSettingsDTO);
 				}
@@ -117,7 +117,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 		public SPLvsDistanceSettingsDTO GetDefaultFrequenciesData()
 		{
 			var splvsDistanceSettingsDTO = new SPLvsDistanceSettingsDTO();
-			splvsDistanceSettingsDTO.FrequencyType = (int)SplodFrequencyType.FrequencyRange;
+			splvsDistanceSettingsDTO.FrequencyType = (int)SPLvsDistanceFrequencyType.FrequencyRange;
 			// The default range is 1000 to 12500 Hz, matching the lowest and highest of the four
 			// preset frequencies, of which only 1000 and 4000 start enabled.
 			splvsDistanceSettingsDTO.MinFrequency = 1000;

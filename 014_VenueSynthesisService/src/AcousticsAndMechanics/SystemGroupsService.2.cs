@@ -7,14 +7,12 @@ using Common;
 using Common.MELDAVEL;
 using Common.Mechanics;
 using PredictionAdapter;
-using PredictionAdapter.Models;
 using PredictionDTO;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Meldavel;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using static PredictionAdapter.Constants;
 
 namespace VenueSynthesisService.AcousticsAndMechanics
 {
@@ -229,7 +227,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             if (!UpdateViewPointsIfAvailable(systemGroupDto.LoudSpeakerDTO)) return null;
 
             // Check if the symmetry axis is along the X-axis
-            var isYAxisAligned = systemGroupDto.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.XAxis));
+            var isYAxisAligned = systemGroupDto.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.XAxis));
 
             // Update end-point coordinates based on axis alignment
             UpdateEndPositions(systemGroupDto.LoudSpeakerDTO, isYAxisAligned);

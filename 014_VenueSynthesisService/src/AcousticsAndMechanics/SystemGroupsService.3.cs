@@ -6,16 +6,8 @@ using Common.Mechanics;
 using Newtonsoft.Json;
 using PredictionAdapter;
 using PredictionDTO.ArrayTemplate;
-using PredictionDTO.Responses;
-using PredictionSouNetNGSolver.Dtos;
-using PredictionSouNetNGSolver.Dtos.Predictor;
-using PredictionSouNetNGSolver.Dtos.Simulator;
-using PredictionUtilities;
 using Utilities;
-using VenueSynthesisService.Data;
-using VenueSynthesisService.Data.Enums;
 using VenueSynthesisService.Interfaces;
-using VenueSynthesisService.Utils;
 using BorderType = PredictionDTO.Meldavel.BorderType;
 using ViewPointInfoModel = PredictionDTO.Meldavel.ViewPointInfoModel;
 
@@ -91,7 +83,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                             systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition
                                 .LoudSpeakerBottomPosZ)
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
                 // This is the matching guide for loudspeaker i + 1. It uses MinPoint2 and
                 // MaxPoint2 and ends at the second Y midpoint, so each guide stays level with its
@@ -118,7 +110,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                             systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition
                                 .LoudSpeakerBottomPosZ)
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
             }
         }
@@ -194,7 +186,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                             systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition
                                 .LoudSpeakerBottomPosZ)
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
                 // This is the same drop line for loudspeaker i + 1.
                 systemGroupDto.ViewPoints.Top.Add(new ViewPointInfoModel
@@ -220,7 +212,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                             systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout
                                 .LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ)
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
             }
         }
@@ -276,7 +268,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                         Y = topOffset,
                         Z = systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.ZVal
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
                 // The leader for loudspeaker i + 1 starts at TopPosY plus the Y of its minimum-X
                 // point. Its Z is taken from loudspeaker i, the same as the other line in this
@@ -297,7 +289,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                         Y = topOffset,
                         Z = systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.ZVal
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
             }
         }
@@ -399,7 +391,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                                 .LoudSpeakerZeroGroupRotationPosition.TopPosY,
                             Z = topOffset
                         },
-                        Type = BorderType.Hidden.ToString()
+                        Type = BorderType.NONE.ToString()
                     });
                 }
             }
@@ -426,7 +418,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                             Y = (float)systemGroupDto.LoudSpeakerDTO.Last().LoudSpeakerLayout.LoudSpeakerZeroGroupRotationPosition.TopPosY,
                             Z = topOffset
                         },
-                        Type = BorderType.Hidden.ToString()
+                        Type = BorderType.NONE.ToString()
                     });
                 } 
             }
@@ -480,7 +472,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                         Y = (float)firstPosition.LoudSpeakerLayout.LoudSpeakerZeroGroupRotationPosition.BottomPosY,
                         Z = belowOffset
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
                 systemGroupDto.ViewPoints.Front.Add(new ViewPointInfoModel
                 {
@@ -496,7 +488,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
                         Y = (float)lastPosition.LoudSpeakerLayout.LoudSpeakerZeroGroupRotationPosition.BottomPosY,
                         Z = belowOffset
                     },
-                    Type = BorderType.Hidden.ToString()
+                    Type = BorderType.NONE.ToString()
                 });
             }
         }

@@ -193,7 +193,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = (minMaxModel.MinY1 + minMaxModel.MaxY2) / 2,
                         Z = defaultValue,
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
 
                 // This is the matching dotted leader for speaker i + 1, so each end of the arrow
@@ -212,7 +212,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = (minMaxModel.MinY1 + minMaxModel.MaxY2) / 2,
                         Z = defaultValue,
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
             }
         }
@@ -267,7 +267,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = (float)systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosY,
                         Z = (float)(systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ - systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ),
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
 
                 systemGroupDto.ViewPoints.Top.Add(new ViewPointInfoModel
@@ -284,7 +284,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = (float)systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosY,
                         Z = (float)(systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ - systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ),
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
             }
         }
@@ -342,7 +342,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = maxY1,
                         Z = (float)(systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ - systemGroupDto.LoudSpeakerDTO[i].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ),
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
 
                 // The leader starts at the absolute X of speaker i + 1's min-Y point and runs out
@@ -361,7 +361,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         Y = minY2,
                         Z = (float)(systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ - systemGroupDto.LoudSpeakerDTO[i + 1].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ),
                     },
-                    Type = BorderType.DottedLine.ToString(),
+                    Type = BorderType.DOTTED.ToString(),
                 });
             }
         }

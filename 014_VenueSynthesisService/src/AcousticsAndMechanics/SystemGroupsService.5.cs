@@ -5,13 +5,10 @@ using PredictionAdapter;
 using Common;
 using Common.MELDAVEL;
 using Common.Mechanics;
-using Common.Mechanics.Sizing;
 using VenueSynthesisDataAccess.Acoustics;
-using VenueSynthesisDataAccess.Client;
 using VenueSynthesisDataAccess.Interfaces;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using Infrastructure.Interfaces;
-using Infrastructure.Utilities;
 using Newtonsoft.Json;
 using PredictionPDFExport;
 using PredictionDTO;
@@ -21,30 +18,11 @@ using PredictionDTO.Meldavel;
 using PredictionSystems;
 using PredictionSystems.Interfaces;
 using PredictionSnapshots;
-using PredictionDTO.Xmls;
 using Utilities;
-using VenueSynthesisService.AcousticsAndMechanics.BusinessLogics;
-using VenueSynthesisService.Alignment.ME;
-using VenueSynthesisService.Client;
 using VenueSynthesisService.Interfaces;
-using VenueSynthesisService.Loading;
-using VenueSynthesisService.LogicServices;
-using VenueSynthesisService.Mechanics.BusinessLogics;
-using VenueSynthesisService.Mechanics.Helpers;
-using VenueSynthesisService.Mechanics.LogicServices;
-using VenueSynthesisService.Utilities.Constants;
-using VenueSynthesisService.Ws;
-using VenueSynthesisService.FlyingRigImport;
-using VenueSynthesisDataAccess.Adapter;
-using VenueSynthesisDataAccess.Acoustics.BusinessLogics;
 using PredictionDTO.Mechanics;
 using PredictionDTO.Ucf;
-using Utilities.Constants;
 using VenueSynthesisService.Models;
-using Common.WebSocketCommunication;
-using static VenueSynthesisService.Utilities.Constants.ServicesConstants;
-using PredictionAdapter.EdeNetworkDrivers.FlyingRig.Helpers;
-using PredictionAdapter.SnapShotPlayer.ArraySnapshot.Helper;
 
 namespace VenueSynthesisService.AcousticsAndMechanics
 {
@@ -355,7 +333,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 foreach (var unitRelative in mechanicalData.Value.UnitsRelativeDTO)
                 {
-                    if (unitRelative.UnitType == (int)MechanicalComponent.AcousticUnit)
+                    if (unitRelative.UnitType == (int)UnitType.Acoustic)
                     {
                         // Keeps only the segment after the first '_' in UnitRelativeId. For
                         // example, "ur_7_x" becomes "acousticunit_7". An id with no '_' throws
@@ -407,7 +385,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         {
             // Symmetry is off only for exactly one array. An empty group gets symmetry on.
             systemGroupDto.SymmetryState = systemGroupDto.LoudSpeakerDTO.Count != 1;
-            systemGroupDto.AxisAlignment = SystemGroupConstants.SymmetryAxis.X.GetEnumDescription();
+            systemGroupDto.AxisAlignment = SystemGroupConstants.SymmetryAxis.XAxis.GetEnumDescription();
         }
 
         private void AddDefaultSpacing(SystemGroupDTO systemGroupDto, bool isMeldavel)
@@ -460,7 +438,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 lineArrayDto.Offset = 0.0;
                 // Distributed subwoofers default to portrait and boundary "Below". All other
                 // systems default to landscape with no attachment.
-                lineArrayDto.Orientation = isDistributedSubwoofer ? CommonSgfEnums.SubWooferOrientation.Portrait : CommonSgfEnums.SubWooferOrientation.Landscape;
+                lineArrayDto.Orientation = isDistributedSubwoofer ? CommonSgfEnums.SubWooferOrientation.Column : CommonSgfEnums.SubWooferOrientation.Row;
                 lineArrayDto.NoOfCabinets = systemGroupDto.NoOfCabinets;
                 lineArrayDto.IsAutoSplayDisabled = isAutoSplayDisabled;
                 lineArrayDto.UniqueMechanicalId = PredictionSystemGroupBusinessLogic.GetUniqueMechanicalDataId(systemGroupDto.SystemGroupId, lineArrayDto.LoudSpeakerAiming.LoudSpeakerRollAngle, lineArrayDto.GeneratedLoudSpeakerId, isDistributedSubwoofer);

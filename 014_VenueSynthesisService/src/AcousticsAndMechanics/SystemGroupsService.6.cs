@@ -1,7 +1,6 @@
 using CommonSgfEnums;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
-using PredictionDTO.Coverage;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Ucf;
 using Infrastructure.Interfaces;
@@ -43,7 +42,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 // Check if any array is unmuted (mute state != enabled)
                 foreach (var array in groupArrays)
                 {
-                    if (array != null && array.LoudSpeakerProperties.IsMute != ButtonState.Enabled)
+                    if (array != null && array.LoudSpeakerProperties.IsMute != ButtonState.On)
                     {
                         return true; // Found an unmuted array in another group
                     }
@@ -250,7 +249,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     AssignNextAvailableGroupId(systemGroupDTO, systemGroupDTO.SystemGroupName + " Copy");
                     AddColor(systemGroupDTO);
 
-                    systemGroupDTO.IsMute = ButtonState.Disabled;
+                    systemGroupDTO.IsMute = ButtonState.Off;
                     systemGroupDTO.IsSolo = false;
                     systemGroupDTO.Guid = Guid.NewGuid().ToString();
                     bool isMeldavelSystem = _predictionAcousticsAPIs.IsDistributedSubwooferSystem(systemGroupDTO.Configuration);

@@ -7,8 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using static CommonSgfEnums;
-using static PredictionDTO.GCFThreeJS;
+using CommonSgfEnums;
+using PredictionDTO.GCFThreeJS;
 
 namespace VenueSynthesisService.AcousticsAndMechanics
 {
@@ -28,11 +28,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             if (planes.Any())
             {
                 if (includeAudience)
-                    visibilePlanes.AddRange(planes[PredictionConstants.PlaneType.AudiencePlane]);
+                    visibilePlanes.AddRange(planes[PredictionConstants.PlaneType.Audience]);
                 if (includeArchitectural)
-                    visibilePlanes.AddRange(planes[ PredictionConstants.PlaneType.ArchitecturalPlane]);
+                    visibilePlanes.AddRange(planes[ PredictionConstants.PlaneType.Architectural]);
                 if(includeVirtual)   
-                visibilePlanes.AddRange(planes[PredictionConstants.PlaneType.VirtualPlane]);
+                visibilePlanes.AddRange(planes[PredictionConstants.PlaneType.Virtual]);
             }
             return visibilePlanes;
         }
@@ -95,7 +95,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             // Units of the subwoofer's product read their preset and grouping settings from the
             // loudspeaker entry; see the lookup below.
             var subwooofer = acousticArrayData.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
-            var originalSubwoofer = acousticArrayData.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Loudspeaker));
+            var originalSubwoofer = acousticArrayData.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
             Dictionary<string, CGModel> sameGroupIds = [];
             int cgIndex = 1;
             List<CircuitGrouping> circuitGrouping = [];
@@ -249,7 +249,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             // the live records are being renumbered.
             var originalcg = _loudspeakersDataAccess.GetCircuitGroupInfo(uniqueMechanicalId).OrderBy(x=>Utilities.HelperMethods.PadNumbers(x.AcousticUnitId)).ToList();
             List<AcousticUnitCircuitGroupModel> cgClone = _cabinetSectionCommonService.GetCloneOfCircuitGroupInfos(originalcg);
-            string unclearCGName = EnumHelper.GetEnumDescription(CGMode.Unclear);
+            string unclearCGName = EnumHelper.GetEnumDescription(CGMode.Custom);
             int circutLabel = 1;
 
             for (int i = 0; i < orderedProductIdBasedOnposition.Count; i++)

@@ -576,7 +576,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 AssignNextAvailableGroupId(systemGroup, string.Empty);
                 AddColor(systemGroup);
 
-                systemGroup.IsMute = ButtonState.NotSet;
+                systemGroup.IsMute = ButtonState.Off;
                 systemGroup.IsSolo = false;
 
                 systemGroup.Guid = Guid.NewGuid().ToString();

@@ -8,16 +8,12 @@ using VenueSynthesisService.Interfaces;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.Mechanics;
 using VenueSynthesisDataAccess.Interfaces.Venue;
-using VenueSynthesisDataAccess.Models.Venue;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Property;
 using Infrastructure;
-using VenueSynthesisDataAccess.Models;
 using PredictionSystems.Models;
-using Utilities.Extensions;
 using  VenueSynthesisDataAccess.Interfaces.Acoustics;
 using Infrastructure.Interfaces;
-using PredictionSystems.Exceptions;
 using PredictionDTO.Ucf;
 using GCFSPL.Interfaces;
 using PredictionSystems;
@@ -402,8 +398,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 var symmetryAxis = _loudspeakersDataAccess.GetAxisAlignment(systemGroupArrayIds.FirstOrDefault());
                 // The stored axis text is compared with the description of
-                // SymmetryAxis.Horizontal, so both must use the same spelling.
-                var isHorizontalSymmetricAxis = symmetryAxis.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.Horizontal));
+                // SymmetryAxis.XAxis, so both must use the same spelling.
+                var isHorizontalSymmetricAxis = symmetryAxis.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis));
 
                 UpdateEndPositions(loudSpeakerDTOs, isHorizontalSymmetricAxis);
             }
@@ -564,7 +560,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             catch (Exception ex)
             {
-                status = StatusCheck.Status.Failed;
+                status = StatusCheck.Status.Failure;
                 PredictionLogger.Error(ex, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
             }
 
@@ -598,7 +594,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         /// </summary>
         public StatusCheck.Status CopyFirstPosition(string assetId, out LoudSpeakerPropertyUpdateOutParam outParam)
         {
-            var status = StatusCheck.Status.Failed;
+            var status = StatusCheck.Status.Failure;
             // An empty value is passed; the property key alone selects the copy action.
             var keyValuePair = new KeyValuePair<string, string>("copyFirstPosition", string.Empty);
             _subWooferPropertyService.UpdateProperty(assetId, keyValuePair,

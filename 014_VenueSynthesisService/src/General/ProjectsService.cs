@@ -3,14 +3,10 @@ using Infrastructure;
 using Infrastructure.Interfaces;
 using ImageMagick;
 using Newtonsoft.Json;
-using PredictionAdapter.Plots2D;
-using PredictionAdapter.Utility;
 using PredictionDTO;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
-using PredictionDTO.Enums;
 using PredictionDTO.FEResponse;
-using PredictionDTO.GCF;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.Groups;
 using PredictionDTO.Interfaces;
@@ -21,18 +17,11 @@ using PredictionDTO.Settings;
 using PredictionDTO.SpecialObject;
 using PredictionDTO.Ucf;
 using PredictionDTO.Venue;
-using PredictionPDFExport.Export;
-using PredictionMechanicalConfiguration.DomainObjects;
 using PredictionPDFExport.Models;
-using PredictionPDFExport.Models.Acoustics;
-using PredictionPDFExport.Utilities;
 using PredictionQRCode;
-using PredictionSnapshots.Provider.Interfaces;
-using PredictionSnapshots.Provider.SubClasses;
 using PredictionSystems;
 using PredictionSystems.Interfaces;
 using PredictionSystems.Models;
-using PredictionSystems.Provider.Interfaces;
 using PredictionVersionManager;
 using System;
 using System.Collections.Concurrent;
@@ -49,7 +38,7 @@ using VenueSynthesisDataAccess.Interfaces.AppData;
 using VenueSynthesisDataAccess.Interfaces.Venue;
 using VenueSynthesisService.Interfaces;
 using ArrayInputs = PredictionDTO.Mechanics.ArrayInputs;
-using ImpactPointType = PredictionDTO.Groups.ImpactPointType;
+using ProgressEventArgs = Infrastructure.ProgressEventArgs;
 
 namespace VenueSynthesisService.General
 {
@@ -355,7 +344,7 @@ namespace VenueSynthesisService.General
                 _delaySpreadDataAccess.ResetDelaySpreadSplSettings();
                 _meldavelMappingDataAccess.ResetMeldavelMappingSettings();
                 _splService.ResetSPLSettings();
-                _coverageService.SetImpactPointsOption(CoverageOption.ImpactPoint);
+                _coverageService.SetImpactPointsOption(CoverageOption.Absolute);
                 _splService.SetRayShadowing(true);
                 _undoRedoService.ClearUndoRedo(string.Empty);
                 _mechanicsService.ClearFrameDetailsME(null);
@@ -397,7 +386,7 @@ namespace VenueSynthesisService.General
             isVersionForward = false;
             if (Path.GetExtension(filePath).Equals(".vsyn"))
             {
-                saveProjectModel = new ProjectFileVersionService().ReadFile(filePath, ref isArrayOrderWrong);
+                saveProjectModel = new ProjectFileVersionService().ReadFile(filePath, out isArrayOrderWrong);
                 if (saveProjectModel != null && saveProjectModel.Version > new Version("6.2.0.0"))
                 {
                     isVersionForward = true;
@@ -718,7 +707,7 @@ namespace VenueSynthesisService.General
                 {
                     if (systemGroupIdToMuteState.TryGetValue(arrayDto.Id, out var loudSpeaker))
                     {
-                        var isMuted = loudSpeaker.LoudSpeakerProperties.IsMute == ButtonState.Mute;
+                        var isMuted = loudSpeaker.LoudSpeakerProperties.IsMute == ButtonState.On;
                         foreach (var unitRelative in arrayDto.AceInput.UnitsRelatives)
                         {
                             unitRelative.IsMute = isMuted;
@@ -1372,7 +1361,7 @@ namespace VenueSynthesisService.General
         {
             if (saveProjectModel != null && saveProjectModel.Version < new Version("4.8.0.0"))
             {
-                saveProjectModel.SPLSettings.CoverageOption = CoverageOption.ImpactPoint;
+                saveProjectModel.SPLSettings.CoverageOption = CoverageOption.Absolute;
                 saveProjectModel.WasModifiedByBackwardCompatibility = true;
             }
         }
@@ -1503,7 +1492,7 @@ namespace VenueSynthesisService.General
                                 UnitRelativeId = unitRelativeId,
                                 DisplayName = $"{modelName}{' '}{i}",
                                 LoudSpeakerId = loudSpeaker.GeneratedLoudSpeakerId,
-                                IsMute = loudSpeaker.LoudSpeakerProperties.IsMute == ButtonState.Mute,
+                                IsMute = loudSpeaker.LoudSpeakerProperties.IsMute == ButtonState.On,
                                 IsSolo = false,
                                 Color = color
                             };
@@ -1525,7 +1514,7 @@ namespace VenueSynthesisService.General
                 Dictionary<string, Tag> tags = saveProjectModel.ThreeJs.Tags;
                 foreach (var tag in tags)
                 {
-                    if (tag.Value.TagCategory == TagCategory.Group.ToString() && !foldersVisited.Contains(tag.Key))
+                    if (tag.Value.TagCategory == TagCategory.FOLDER.ToString() && !foldersVisited.Contains(tag.Key))
                     {
                         //Store all ancestors of a folder
                         HashSet<string> ancestors = new HashSet<string>();
@@ -1585,7 +1574,7 @@ namespace VenueSynthesisService.General
                 foreach (var systemGroup in saveProjectModel.SystemGroups)
                 {
                     bool isOldAxisAlignment = systemGroup.AxisAlignment.Equals(
-                        PredictionSystems.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.YAxis));
+                        Utilities.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.YAxis));
                     if (isOldAxisAlignment)
                     {
                         systemGroup.OrientationAngle = -90;
@@ -1593,7 +1582,7 @@ namespace VenueSynthesisService.General
                         {
                             loudSpeaker.LoudSpeakerAiming.LoudSpeakerHAngle -= systemGroup.OrientationAngle;
                         }
-                        systemGroup.AxisAlignment = PredictionSystems.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.XAxis);
+                        systemGroup.AxisAlignment = Utilities.EnumHelper.GetEnumDescription<SystemGroupConstants.SymmetryAxis>(SystemGroupConstants.SymmetryAxis.XAxis);
                         saveProjectModel.WasModifiedByBackwardCompatibility = true;
                     }
                 }
@@ -1612,7 +1601,7 @@ namespace VenueSynthesisService.General
             }
             else
             {
-                hiddenState = childHiddenStates.First().Key == ButtonState.Mute ? ButtonState.Mute : ButtonState.Unmute;
+                hiddenState = childHiddenStates.First().Key == ButtonState.On ? ButtonState.On : ButtonState.Off;
             }
             return hiddenState;
         }
@@ -1677,7 +1666,7 @@ namespace VenueSynthesisService.General
             {
                 foreach (var threeJsPlaneData in saveProjectModel.ThreeJs.PlaneDataCollection.Values)
                 {
-                    if (threeJsPlaneData.Type.Equals((int)ImpactPointType.AudienceImpactPoint) && threeJsPlaneData.ListeningHeightType.Equals(SEATING))
+                    if (threeJsPlaneData.Type.Equals((int)PredictionConstants.PlaneType.Audience) && threeJsPlaneData.ListeningHeightType.Equals(SEATING))
                     {
                         threeJsPlaneData.ListeningHeightType = "Seated";
                         saveProjectModel.WasModifiedByBackwardCompatibility = true;
@@ -1777,7 +1766,7 @@ namespace VenueSynthesisService.General
                         UpdateECCAndGroupNumberAndTotalGroups(qrCodes);
 
                         var strEncryptedProjectData =
-                            Hasher.EncryptStringData(strJsonString, ref encryptVersion);
+                            Hasher.EncryptStringData(strJsonString, out encryptVersion);
                         var createdDateUTC = DateTime.UtcNow.ToString(FILESAVEDATEFORMAT);
                         var modifiedDateUTC = createdDateUTC;
 
@@ -1816,7 +1805,7 @@ namespace VenueSynthesisService.General
                         File.WriteAllText(saveProjectDTO.FilePath, strFileData);
                         string scaledImage = GetScaledImage(saveProjectDTO.FilePath, saveProjectDTO.ImageData);
                         _userprojects.AddProject(saveProjectDTO.FilePath, saveProjectDTO.VenueName, scaledImage,
-                            projectDetails.Comments, saveProjectModel.AccessedDateUTC, isExampleProject, isLocal: true);
+                            projectDetails.Comments, saveProjectModel.AccessedDateUTC, isExampleProject, isImageScaled: true);
                     }
                     else
                     {

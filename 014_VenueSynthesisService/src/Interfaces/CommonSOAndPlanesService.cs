@@ -1,7 +1,6 @@
 using PredictionDTO.GCFThreeJS;
 using System.Collections.Concurrent;
 using System.ComponentModel.DataAnnotations;
-using VenueSynthesisDataAccess.DTOs;
 using VenueSynthesisDataAccess.Interfaces.Venue;
 
 namespace VenueSynthesisService.Interfaces

@@ -1,7 +1,7 @@
 using PredictionDTO.FEResponse;
 using PredictionDTO.Property;
 using System.Collections.Generic;
-using Utilities.StatusCheck;
+using static Utilities.StatusCheck;
 
 namespace VenueSynthesisService.Interfaces
 {

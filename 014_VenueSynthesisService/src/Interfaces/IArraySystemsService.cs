@@ -10,7 +10,7 @@ using PredictionSystems.Models;
 using System;
 using System.Collections.Generic;
 using Utilities;
-using Utilities.StatusCheck;
+using static Utilities.StatusCheck;
 using MPS = PredictionSystems.Models;
 
 namespace VenueSynthesisService.Interfaces

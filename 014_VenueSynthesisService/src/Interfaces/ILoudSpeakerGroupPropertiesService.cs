@@ -1,7 +1,7 @@
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.Property;
-using Utilities.StatusCheck;
+using static Utilities.StatusCheck;
 using CommonSgfEnums;
 
 namespace VenueSynthesisService.Interfaces;

@@ -2,7 +2,7 @@ using PredictionDTO.Mechanics;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Property;
 using PredictionSystems;
-using Utilities.StatusCheck;
+using static Utilities.StatusCheck;
 using CommonSgfEnums;
 
 namespace VenueSynthesisService.Interfaces;

@@ -1,5 +1,4 @@
 using PredictionDTO.AcousticsDTO;
-using PredictionDTO.AudAreasModel;
 using PredictionDTO.Ucf;
 
 namespace VenueSynthesisService.Interfaces

@@ -1,5 +1,4 @@
 using PredictionDTO.GCFThreeJS;
-using PredictionDTO.Geometry;
 using System.Collections.Generic;
 using VenueSynthesisDataAccess.Interfaces.Venue;
 using Utilities;

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Reflection;
 using PredictionDTO.FEResponse;
-using PredictionDTO.Geometry;
 using PredictionDTO.GCFThreeJS;
 using VenueSynthesisDataAccess.Interfaces.Venue;
 using Utilities;

@@ -240,7 +240,7 @@ public class SpecialObjectService : ISpecialObjectService
     /// </summary>
     public Utilities.StatusCheck.Status UpdateSpecialObjectAndPlanesTransaction(ThreeJs venueData, string requestId, out List<string> planeIdsDeleted)
     {
-        Utilities.StatusCheck.Status status = Utilities.StatusCheck.Status.Failed;
+        Utilities.StatusCheck.Status status = Utilities.StatusCheck.Status.Failure;
         planeIdsDeleted = null;
 
         if (RequestQueue.IsNotACurbedRequest(requestId))
@@ -838,7 +838,7 @@ public class SpecialObjectService : ISpecialObjectService
 
     public void ResetSocMode()
     {
-        SetSocMode(SocMode.None);
+        SetSocMode(SocMode.Unknown);
     }
 
     public void RenameSoc(RenameRequestModel model)
@@ -968,7 +968,7 @@ public class SpecialObjectService : ISpecialObjectService
         List<string> allSOCPlaneIds = new();
         foreach (var id in lockHideModel.SelectedIds)
         {
-            var socHideState = lockHideModel.Value ? ButtonState.Yes : ButtonState.No;
+            var socHideState = lockHideModel.Value ? ButtonState.On : ButtonState.Off;
             _soDataAccess.HideSoc(id, socHideState);
             var socPlaneIds = _soDataAccess.GetSocPlaneIds(id).ToList();
             _geometryService.HidePlanes(socPlaneIds, lockHideModel.Value);
@@ -1102,8 +1102,8 @@ public class SpecialObjectService : ISpecialObjectService
                         Name = socName,
                         ParentTagID = "t_0",
                         Color = TagColorPicker.GetNextColor(),
-                        TagCategory = TagCategory.SpecialObject.ToString(),
-                        IsHidden = ButtonState.No
+                        TagCategory = TagCategory.SpecialGeometry.ToString(),
+                        IsHidden = ButtonState.Off
                     };
                     _soDataAccess.AddTag(newTag);
 

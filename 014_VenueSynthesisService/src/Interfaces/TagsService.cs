@@ -77,7 +77,7 @@ public class TagsService : ITagsService
             ParentTagID = string.IsNullOrEmpty(createTagRequest.ParentId) ? "t_0" : createTagRequest.ParentId,
             Color = color,
             TagCategory = createTagRequest.TagCategory,
-            IsHidden = ButtonState.Unchecked
+            IsHidden = ButtonState.Off
         };
 
         newTag = tag;
@@ -396,7 +396,7 @@ public class TagsService : ITagsService
                 {
                     if (childTag.TagCategory == TagCategory.TAG.ToString())
                     {
-                        soloTagParameters.TagIdsToHide.Add(childTagId, childTag.IsHidden == ButtonState.Checked);
+                        soloTagParameters.TagIdsToHide.Add(childTagId, childTag.IsHidden == ButtonState.On);
                     }
                 }
             }
@@ -496,9 +496,9 @@ public class TagsService : ITagsService
             // and has no single value to set.
             foreach (var tagIdIsHideParameters in _preSoloHideStateOfTags)
             {
-                if (tagIdIsHideParameters.Value != ButtonState.Partial)
+                if (tagIdIsHideParameters.Value != ButtonState.Mixed)
                 {
-                    var isHide = tagIdIsHideParameters.Value == ButtonState.Checked;
+                    var isHide = tagIdIsHideParameters.Value == ButtonState.On;
                     tagIdsToHide[tagIdIsHideParameters.Key] = isHide;
                 }
             }

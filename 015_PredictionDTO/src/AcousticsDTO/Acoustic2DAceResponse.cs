@@ -23,7 +23,7 @@ public class Acoustic2DAceResponse
     /// change the wire format.
     /// </summary>
     [JsonProperty("onaxis_imp_p")]
-    public List<ImpactPoints2D> ImpactPoints2D { get; set; }
+    public List<OnAxisImpactPoint> ImpactPoints2D { get; set; }
 }
 
 /// <summary>

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 
 namespace PredictionDTO.AcousticsDTO
 {

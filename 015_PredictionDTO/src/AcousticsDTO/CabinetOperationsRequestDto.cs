@@ -10,4 +10,11 @@ namespace PredictionDTO.AcousticsDTO
         public CabinetOperationType OperationType { get; set; }
         public bool State { get; set; }
     }
+
+    public class CabinetOperationsResponse
+    {
+        public string LoudSpeakerId { get; set; }
+        public Dictionary<string, bool> CabinetsMuteState { get; set; } = new Dictionary<string, bool>();
+        public Dictionary<string, bool> CabinetsSoloState { get; set; } = new Dictionary<string, bool>();
+    }
 }

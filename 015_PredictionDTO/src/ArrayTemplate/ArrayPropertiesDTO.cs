@@ -1,7 +1,6 @@
 using Common.Mechanics;
 using Newtonsoft.Json;
 using PredictionDTO.CAS;
-using PredictionUtilities;
 using System.Collections.Generic;
 using Utilities;
 

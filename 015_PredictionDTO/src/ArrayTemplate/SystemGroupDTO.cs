@@ -33,7 +33,7 @@ namespace PredictionDTO.ArrayTemplate
         public double LoudSpeakerSpacing { get; set; }
         public string Method { get; set; }
         public bool AllowMixedProductTypes { get; set; }
-        public SubWooferOrientation Orientation { get; set; } = SubWooferOrientation.Front;
+        public SubWooferOrientation Orientation { get; set; } = SubWooferOrientation.Column;
         public int CoverageAngle { get; set; }
         public List<LoudSpeakerDTO> LoudSpeakerDTO { get; set; } = [];
         public ViewPointModel ViewPoints { get; set; }

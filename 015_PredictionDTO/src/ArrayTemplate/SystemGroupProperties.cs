@@ -3,7 +3,7 @@ using PredictionSystems.Models;
 using System;
 using System.Collections.Generic;
 using Point = Common.Mechanics.Point3DModel;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 using System.Text.Json.Serialization;
 using Utilities;
 namespace PredictionDTO.ArrayTemplate

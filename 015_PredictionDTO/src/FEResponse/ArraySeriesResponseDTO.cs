@@ -18,3 +18,10 @@ public class ArraySeriesResponseDTO : FEResponseDTO
     [JsonProperty("data")] 
     public ArraySeriesDTO Data { get; set; }
 }
+
+/// <summary>
+/// The product library file (series by name), passed to the front end as read.
+/// </summary>
+public class ArraySeriesDTO : Dictionary<string, object>
+{
+}

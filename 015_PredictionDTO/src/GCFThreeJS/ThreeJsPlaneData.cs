@@ -5,7 +5,7 @@ using JsonIgnoreAttribute = System.Text.Json.Serialization.JsonIgnoreAttribute;
 using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Utilities.VenueEnums;
+using static Utilities.VenueEnums;
 
 namespace PredictionDTO.GCFThreeJS;
 
@@ -65,6 +65,12 @@ public class ThreeJsPlaneData : ICloneable
     public string TagId { get; set; }
     [JsonProperty("isHidden")]
     public bool IsHidden { get; set; } = false;
+    [JsonProperty("isLocked")]
+    public bool IsLocked { get; set; }
+    [JsonProperty("name")]
+    public string Name { get; set; }
+    [JsonProperty("proj2D")]
+    public int Projection2D { get; set; }
     [JsonProperty("hAngle")]
     public double HAngle { get; set; }
     [JsonProperty("vAngle")]

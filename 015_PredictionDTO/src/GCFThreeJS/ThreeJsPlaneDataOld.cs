@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Utilities.VenueEnums;
+using static Utilities.VenueEnums;
 
 namespace PredictionDTO.GCFThreeJS;
 
@@ -39,6 +39,8 @@ public class ThreeJsPlaneDataOld : ICloneable
     public string GroupId { get; set; }
     [JsonProperty("isHidden")]
     public bool IsHidden { get; set; } = false;
+    [JsonProperty("isLocked")]
+    public bool IsLocked { get; set; }
     [JsonProperty("hAngle")]
     public double HAngle { get; set; }
     [JsonProperty("vAngle")]

@@ -28,6 +28,8 @@ namespace PredictionDTO.Groups
         public ButtonState IsHidden { get; set; }
         [JsonProperty("isCollapsed")]
         public bool IsCollapsed { get; set; }
+        [JsonProperty("isLocked")]
+        public bool IsLocked { get; set; }
         [JsonProperty("tagCategory")]
         public string TagCategory { get; set; }
         [JsonProperty("color")]

@@ -38,9 +38,9 @@ public class UnitInArrayForEaseGll
     {
         get
         {
-            // None is read back as null, so the Ignore setting omits the suspension_points_mode
-            // key instead of writing None.
-            if (arrayFrameSuspensionType == ArrayFrameSuspensionType.None) return null;
+            // Unknown is read back as null, so the Ignore setting omits the suspension_points_mode
+            // key instead of writing Unknown.
+            if (arrayFrameSuspensionType == ArrayFrameSuspensionType.Unknown) return null;
             return arrayFrameSuspensionType;
         }
         set

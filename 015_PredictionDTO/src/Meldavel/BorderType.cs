@@ -12,7 +12,8 @@ namespace PredictionDTO.Meldavel
         SOLID,
         DASHED,
         DOTTED,
-        DASHED_DOTTED
+        DASHED_DOTTED,
+        Distance, LowFrequency, Offset, TopRightArrow
     }
 
 

@@ -1,4 +1,3 @@
-using Common.Extensions;
 using Newtonsoft.Json;
 using System;
 using Utilities;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PredictionDTO.Enums;
 using System;
 using System.Collections.Generic;
 

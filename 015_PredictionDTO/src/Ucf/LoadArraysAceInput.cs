@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PredictionDTO.Enums;
 
 namespace PredictionDTO.Ucf
 {

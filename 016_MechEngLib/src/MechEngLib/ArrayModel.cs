@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Utilities;
 using System.Numerics;
-using static MechEngLib.CommonSgfEnums;
+using CommonSgfEnums;
 using System.Linq;
 using static MechEngLib.MEConstants;
 
@@ -28,6 +28,7 @@ namespace MechEngLib
         public ModeType suspendedModeType = ModeType.Tension;
 
         public bool PullBack; //knows if there is a pullback mech in the hangable array or not
+        public bool PullUp;
 
         public float CableWeight;
 

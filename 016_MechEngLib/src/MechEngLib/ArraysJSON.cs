@@ -52,7 +52,7 @@ namespace MechEngLib
         /// </summary>
         public enum PLANECOLOR { BLACK = 1, GREY}
 
-        public PLANECOLOR Color;
+        public MechEngLib.PLANECOLOR Color;
         public string LayerName;
         public int LayerHandle;
 

@@ -126,8 +126,8 @@ public class CalcSplay
 
     // Recompute the geometry before reading acoustic centres, because the centres depend on the
     // current angles in the model.
-    mechEngine.SetUserInput(ref arrayModel, calcStructure: false);
-    mechEngine.GeometricCalcs(arrayModel, calcStructure: false);
+    mechEngine.SetUserInput(ref arrayModel, bV20: false);
+    mechEngine.GeometricCalcs(arrayModel, forPrintPDF: false);
 
     float minAngle = 100f;
     int planeCount = 0;
@@ -215,8 +215,8 @@ public class CalcSplay
     arrayModel.First.AngleLabel = ArrayAngle;
     arrayModel.First.config = config;
 
-    mechEngine.SetUserInput(ref arrayModel, calcStructure: false);
-    mechEngine.GeometricCalcs(arrayModel, calcStructure: false);
+    mechEngine.SetUserInput(ref arrayModel, bV20: false);
+    mechEngine.GeometricCalcs(arrayModel, forPrintPDF: false);
     for (int i = firstBox; i < NumberOfBoxes; i++)
     {
       Objects[i].CenterPnt = mechEngine.GetAcousticCenter(i);
@@ -256,8 +256,8 @@ public class CalcSplay
     arrayModel.First.AngleLabel = ArrayAngle;
     arrayModel.First.config = config;
 
-    mechEngine.SetUserInput(ref arrayModel, calcStructure: false);
-    mechEngine.GeometricCalcs(arrayModel, calcStructure: false);
+    mechEngine.SetUserInput(ref arrayModel, bV20: false);
+    mechEngine.GeometricCalcs(arrayModel, forPrintPDF: false);
     for (int i = firstBox; i < NumberOfBoxes; i++)
     {
       Objects[i].CenterPnt = mechEngine.GetAcousticCenter(i);
@@ -817,13 +817,13 @@ public class CalcSplay
 
       if (arrayModel[box].ProductId != "VTX_V20" && arrayModel[box].ProductId != "VTX_V20_DF")
       {
-        mechEngine.SetUserInput(ref arrayModel, calcStructure: false);
+        mechEngine.SetUserInput(ref arrayModel, bV20: false);
       }
 
       // The geometry is recomputed after every box, because the acoustic centres of all lower
       // boxes move when this splay changes.
-      mechEngine.SetUserInput(ref arrayModel, calcStructure: false);
-      mechEngine.GeometricCalcs(arrayModel, calcStructure: false);
+      mechEngine.SetUserInput(ref arrayModel, bV20: false);
+      mechEngine.GeometricCalcs(arrayModel, forPrintPDF: false);
       for (int i = 0; i < NumberOfBoxes; i++)
       {
         if (ProductStore.IsAcousticalUnit(arrayModel[i]))

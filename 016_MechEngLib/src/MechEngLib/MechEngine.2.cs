@@ -202,7 +202,7 @@ namespace MechEngLib
             // whether the extension bar is mounted bottom-rear.
             if (arrayModel[0].ProductId == "VTX_V20_AF")
             {
-                if (extensionBarOrientation == _Orientation.ORIENTATION_BOTTOM_REAR)
+                if (extensionBarOrientation == _Orientation.REAR)
                 {
                     if ((nPP == 10 && offset > 0f) || (nPP == 11 && offset < 0f))
                     {
@@ -222,7 +222,7 @@ namespace MechEngLib
             }
             else if (arrayModel[0].ProductId == "VTX_V25_AF")
             {
-                if (extensionBarOrientation == _Orientation.ORIENTATION_BOTTOM_REAR)
+                if (extensionBarOrientation == _Orientation.REAR)
                 {
                     if ((nPP == 8 && offset > 0f) || (nPP == 9 && offset < 0f))
                     {

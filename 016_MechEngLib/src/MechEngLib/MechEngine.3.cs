@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Utilities;
-using AHAProductUtilsLib;
 using Newtonsoft.Json;
 
 
@@ -325,7 +324,7 @@ namespace MechEngLib
                 // from the back.
                 if (arrayModel.PullBack && indexOfMEUnitInArray == arrayModel.IndexOfLast)
                 {
-                    lOrientation = (int)_Orientation.BACK;
+                    lOrientation = (int)_Orientation.REAR;
                 }
 
                 // Need to Change orientation to BACK because we have selected the orientation to be FRONT
@@ -333,7 +332,7 @@ namespace MechEngLib
                 if ((arrayModel.First.numBar ?? 0) == 2)
                 {
                     if (indexOfMEUnitInArray == 0)
-                        lOrientation = (int)_Orientation.BACK;
+                        lOrientation = (int)_Orientation.REAR;
                 }
 
             }
@@ -535,7 +534,7 @@ namespace MechEngLib
                     string LabelText = Utilities.TextHelper.IsNullOrEmpty(data.label_text) ? singleUnit.id : data.label_text;
                     // GetCOGData may adjust cog.X and reports how many marker points this label
                     // needs.
-                    switch (MEUtility.GetCOGData(LabelText, ref cog.X, singleUnit.COGRotationIndependent))
+                    switch (MEUtility.GetCOGData(LabelText, ref cog, singleUnit.COGRotationIndependent))
                     {
                         // We do not have enough points to find the orange cicles..
                         case LabelData_Type.LEFT_END_POINTS_COORDINATE:
@@ -740,7 +739,7 @@ namespace MechEngLib
 
                     // A front-oriented unit that follows another unit is always output as
                     // back-facing.
-                    arrayModel.output[i].Orientation = (int)_Orientation.BACK;
+                    arrayModel.output[i].Orientation = (int)_Orientation.REAR;
                 }
                 else if (ProductStore.GetUnitOrientation(arrayModel.unitsInArray[indexOfPreviousItem]) == _Orientation.FRONT &&
                     ProductStore.IsAcousticalUnit(arrayModel.unitsInArray[indexOfPreviousItem]))

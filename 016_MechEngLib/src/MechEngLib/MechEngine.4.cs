@@ -54,7 +54,7 @@ public partial class MechEngine
         bool forChecking = false;
 
         if (ProductStore.IsLabelTrue(arrayModel[arrayModel.IndexOfFirstNonSubWoofer], "ANGLE_OFFSET"))
-            Utilities.MathHelper.Deg2Rad(ProductStore.GetAngleOffsetV20(arrayModel[arrayModel.IndexOfFirstNonSubWoofer].ProductId));
+            MathHelper.Deg2Rad(ProductStore.GetAngleOffsetV20(arrayModel[arrayModel.IndexOfFirstNonSubWoofer].ProductId));
 
         for (int i = 0; i < arrayModel.NumberOfObjects; i++)
         {
@@ -412,7 +412,7 @@ public partial class MechEngine
                         }
                         else   //default side will be -38 degree and PB hanging line direction will be rotate in reverse
                         {
-                            geoData[i].A = geoData[i].B + new SizeF(PointRotate(GetPBPoint(arrayModel.Last), Utilities.MathHelper.Deg2Rad(-38)));
+                            geoData[i].A = geoData[i].B + new SizeF(PointRotate(GetPBPoint(arrayModel.Last), MathHelper.Deg2Rad(-38)));
                             // Example: an angle of -45 becomes -(-45 + 38) = 7.
                             arrayModel.Last.AngleAbsolute = -(arrayModel.Last.AngleAbsolute + 38); // front -38 + pullback enabled( 38) = 0
                         }

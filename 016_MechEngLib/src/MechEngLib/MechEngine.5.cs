@@ -2,17 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using DORVOLIO_1;
-using DORVOLIO_1.Calibration;
-using DORVOLIO_1.Helper;
-using DORVOLIO_1.Core_Business_Logic;
-using DORVOLIO_1.Utilities;
 using Newtonsoft.Json;
-using UnitProduct;
-using static DORVOLIO_1.Core_Business_Logic.AngleLabelHelper;
-using static DORVOLIO_1.Core_Business_Logic.FrontBackPointsHelper;
-using static DORVOLIO_1.Core_Business_Logic.ProductStore;
-using static DORVOLIO_1.Utilities.ProductHelper;
 
 
 namespace MechEngLib

@@ -79,7 +79,7 @@ namespace MechEngLib
                     // A suspension-bar unit has pullback points only in the bottom position and
                     // throws otherwise. Units that are not IPullBack return the default (0,0)
                     // point.
-                    if (ProductStore.GetFramePosition(unit) != MEEnums._Position.BOTTOM)
+                    if (ProductStore.GetFramePosition(unit) != _Position.BOTTOM)
                     {
                         throw new ArgumentException("Pullback Points are not available when SB is not in the Bottom");
                     }
@@ -259,10 +259,10 @@ namespace MechEngLib
                             if (arrayDict.TryGetValue(id, out arrayModel))
                             {
                                 //Validate User Inputs
-                                SetUserInput(ref arrayModel, suppressMessage: true);
+                                SetUserInput(ref arrayModel, bV20: true);
 
                                 //perform calculation
-                                Calculate(arrayModel, isLightWeight: false);
+                                Calculate(arrayModel, forPrintPDF: false);
                                 if (dxfData.Data.IncludeSuspensionPoints && arrayModel.IsFlown && ProductStore.GetEnumTypeFromClassType(productStore[arrayModel.First].GetType()) == _UnitType.MECHANICAL_FRAME)
                                 {
                                     LabeledPointForOutput[] cableSuspensionLabeledPoints = getSuspensionPointsForFrameRendering(arrayModel.First);
@@ -382,10 +382,10 @@ namespace MechEngLib
                         if (arrayDict.TryGetValue(id, out arrayModel))
                         {
                             //Validate User Inputs
-                            SetUserInput(ref arrayModel, suppressMessage: true);
+                            SetUserInput(ref arrayModel, bV20: true);
 
                             //perform calculation
-                            Calculate(arrayModel, isLightWeight: false);
+                            Calculate(arrayModel, forPrintPDF: false);
 
                             if (dxfData.Data.IncludeSuspensionPoints && arrayModel.IsFlown && ProductStore.GetEnumTypeFromClassType(productStore[arrayModel.First].GetType()) == _UnitType.MECHANICAL_FRAME)
                             {
@@ -581,7 +581,7 @@ namespace MechEngLib
                 return (int)(ProductStore.GetValueFor(arrayModel[unitIndex], "MAX_BOX"));
             }
         }
-        public MEEnums._UnitType GetUnitType(UnitModel unit)
+        public _UnitType GetUnitType(UnitModel unit)
         {
             return ProductStore.GetEnumTypeFromClassType(productStore[unit].GetType());
         }

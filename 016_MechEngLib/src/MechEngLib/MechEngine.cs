@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Newtonsoft.Json;
-using MechEngLib.Utilities;
+using Utilities;
 
 namespace MechEngLib
 {
@@ -65,7 +65,7 @@ namespace MechEngLib
             // The UI data is cleared before loading, so the string returned holds only this
             // input's products.
             productStore.ClearPMDForUI();
-            productFactory.GetProducts(in jsonInput, in productStore);
+            productFactory.GetProducts(jsonInput, productStore);
             pmdForCaller = productStore.GetPMDForUI();
         }
 
@@ -80,7 +80,7 @@ namespace MechEngLib
                 string jsonInput = Hasher.GetDecryptedFileContent(Path.Combine(path, eachfile), 1);
                 ProductFactory productFactory = new ProductFactory();
                 productStore.ClearPMDForUI();
-                productFactory.GetProducts(in jsonInput, in productStore);
+                productFactory.GetProducts(jsonInput, productStore);
                 string pmd = productStore.GetPMDForUI();
                 pmds.Add(pmd);
             }
@@ -312,7 +312,7 @@ namespace MechEngLib
                     // first unit. It stops at the first unit that should show in the frame view,
                     // so at most that unit, its extra object and its bar are listed.
                     for (int i = arrayModel.IndexOfFirstNonSubWoofer - arrayModel.TraverseOneBox(0);
-                            Utilities.MathHelper.IsWithin(i, arrayModel.IndexOfFirst, arrayModel.IndexOfFirstNonSubWoofer);
+                            MathHelper.IsWithin(i, arrayModel.IndexOfFirst, arrayModel.IndexOfFirstNonSubWoofer);
                             i -= arrayModel.TraverseOneBox(0))
                     {
                         ref var unit = ref arrayModel.unitsInArray[i];
@@ -453,7 +453,7 @@ namespace MechEngLib
 
             // Both ends of the enum are sentinels. Only values strictly between UNKNOWN and MAX
             // are set up, and nothing else in the array is touched on failure.
-            if (arrayMdl.arrayType <= ArrayModel._ArrayType.UNKNOWN || arrayMdl.arrayType >= ArrayModel._ArrayType.MAX)
+            if (arrayMdl.arrayType <= CommonSgfEnums.ArrayType.Unknown || arrayMdl.arrayType >= CommonSgfEnums.ArrayType.NumOfEnums)
             {
                 arrayMdl.ErrorMessage = "Unknown Array/Cluster type";
                 return false; // Return Early. Do not set up the array

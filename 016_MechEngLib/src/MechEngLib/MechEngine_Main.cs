@@ -14,7 +14,7 @@ public partial class MechEngine
     /// forPrintPDF set, a flown array returns right after its first geometry pass, so the load,
     /// safety-factor and rendering data are not rebuilt.
     /// </summary>
-    private bool Calculate(ArrayModel arrayModel, bool forPrintPDF)
+    private bool Calculate(ArrayModel arrayModel, bool forPrintPDF = false)
     {
         string sfMsg = string.Empty;
         SelectedPointsForOutput addedRiggingPoints = null;
@@ -29,7 +29,7 @@ public partial class MechEngine
 
         if (arrayModel.IsPointSource == true)
         {
-            float angle = arrayModel[0].RollAngle;
+            var angle = arrayModel[0].RollAngle;
             handlePointSourceArray(ref arrayModel);
         }
         else

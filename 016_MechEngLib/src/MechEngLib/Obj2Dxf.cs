@@ -3,7 +3,6 @@ using DORVOLIO;
 using System.IO;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MechEng;
 using Utilities;
 
 namespace MechEngLib

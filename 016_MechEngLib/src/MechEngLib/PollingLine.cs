@@ -16,7 +16,7 @@ namespace MechEngLib
 	/// <summary>
 	/// REAR is 0, so an unset orientation reads as rear.
 	/// </summary>
-	public enum _Orientation { REAR = 0, FRONT };
+	public enum _Orientation { NOT_DEFINED = -1, REAR = 0, FRONT };
 
 	/// <summary>
 	/// DUAL_POINT_FRONT_BACK = default mode (e.g. LA Ext Bar) = SPF config

@@ -51,6 +51,15 @@ namespace MechEngLib
         }
 
         /// <summary>
+        /// Per configuration, "suspensionPoints" holds one entry for each index of "i": a point
+        /// object or an array of them.
+        /// </summary>
+        private void CaptureSuspensionPoints(JToken jsonToken, int index, out SuspensionPoint[] suspensionPoints)
+        {
+            CaptureSuspensionPoints(jsonToken[index], out suspensionPoints);
+        }
+
+        /// <summary>
         /// An object yields exactly one point, and an array yields one point per element in JSON
         /// order. Both need LIMIT, X and Y on each entry.
         /// </summary>

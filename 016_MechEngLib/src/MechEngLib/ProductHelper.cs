@@ -1,4 +1,3 @@
-using MechEngLib.Utilities;
 using System.Drawing;
 
 namespace MechEngLib

@@ -31,6 +31,24 @@ namespace MechEngLib
             inducePMDIfUnavailable();
         }
 
+        public const string PRODUCTID_VTX_A12_AF = "VTX_A12_AF";
+        public const string PRODUCTID_VTX_A12_MKII_AF = "VTX_A12_AF_MkII";
+        public const string PRODUCTID_VTX_A12W_AF = "VTX_A12W_AF";
+        public const string PRODUCTID_VTX_A12W_MKII_AF = "VTX_A12W_AF_MkII";
+        public const string PRODUCTID_VTX_A10_AF = "VTX_A10_AF";
+        public const string PRODUCTID_VTX_A10T_AF = "VTX_A10T_AF";
+        public const string PRODUCTID_VTX_A10T_MKII_AF = "VTX_A10T_AF_MkII";
+        public const string PRODUCTID_VTX_A8_AF = "VTX_A8_AF";
+        public const string PRODUCTID_VTX_A7_AF = "VTX_A7_AF";
+        public const string PRODUCTID_VTX_A6_AF = "VTX_A6_AF";
+        public const string PRODUCTID_VTX_A5_AF = "VTX_A5_AF";
+        public const string PRODUCTID_VTX_A3_AF = "VTX_A3_AF";
+        public const string PRODUCTID_VTX_V20_AF = "VTX_V20_AF";
+        public const string PRODUCTID_VTX_V25_AF = "VTX_V25_AF";
+        public const string PRODUCTID_VX_4889_MF_AF = "VX_4889_MF_AF";
+        public const string PRODUCTID_VTX_F40H = "VTX_F40H";
+        public const string PRODUCTID_VTX_F121H = "VTX_F121H";
+
         private const string KEY_DELIMITER = ";";
         private const string NO_CONFIG_SCENARIO = "-1";
 
@@ -244,6 +262,22 @@ namespace MechEngLib
                 }
             }
             return found;
+        }
+
+        /// <summary>
+        /// Spectrus products (misc flag SPECTRUS) carry no drawn labels.
+        /// </summary>
+        public static bool IsSpectrus(UnitModel unit)
+        {
+            return IsLabelTrue(unit, "SPECTRUS");
+        }
+
+        /// <summary>
+        /// A product flagged SHADOW_HORZ in its misc data keeps its label shadow horizontal.
+        /// </summary>
+        public _ConfigProperties GetConfigProperty(string productId)
+        {
+            return new _ConfigProperties { shadowSpecial = IsLabelTrue(productId, "SHADOW_HORZ") ? "HORZ" : null };
         }
 
         public static bool IsBasePlate(UnitModel unit)

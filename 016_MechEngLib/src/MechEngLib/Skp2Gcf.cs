@@ -1,5 +1,6 @@
 using System;
 using MechEngLib;
+using Utilities;
 
 namespace MechEngLib
 {
@@ -97,7 +98,7 @@ namespace MechEngLib
                     return false;
                 }
 
-                if (!FreadSKP.LoadSKP(ScaleUnits, bLines, ref error))
+                if (!FreadSKP.GetVenueFromSKP(ScaleUnits, _groupPlanes, _groupLines, bLines, bTagForLines, ref gcf, ref error))
                 {
                     FreadSKP?.Dispose();
                     FreadSKP = null;

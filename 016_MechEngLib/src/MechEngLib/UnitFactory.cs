@@ -1,5 +1,4 @@
 using Utilities;
-using static Utilities.Constants;
 
 namespace MechEngLib
 {

@@ -3,7 +3,6 @@ using PredictionDTO.Settings;
 using System;
 using System.Collections.Generic;
 using Utilities;
-using Utilities.Helpers;
 
 namespace Infrastructure.Interfaces
 {

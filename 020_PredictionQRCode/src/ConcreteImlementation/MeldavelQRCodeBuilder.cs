@@ -6,8 +6,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.QRCode;
-using ArrayTemplateSystemType=PredictionDTO.ArrayTemplate.SystemType;
-using QrPanelType = PredictionDTO.QRCode.PanelType;
 using Utilities;
 using PredictionQRCode.Interfaces;
 using PredictionQRCode.Models;

@@ -4,8 +4,6 @@ using PredictionDTO.QRCode;
 using PredictionQRCode.Interfaces;
 using PredictionQRCode.Models;
 using PredictionSystems;
-using PredictionSystems.UnitSystem;
-using PredictionSystems.Execute.HardwareConfig.Group;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Utilities;

@@ -8,6 +8,7 @@ using PredictionSystems;
 using Utilities;
 using VenueSynthesisData;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
+using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 
@@ -42,7 +43,7 @@ public class ArrayLoaderDataAccess(
         foreach (var systemGroup in systemGroups)
         {
             // Only hidden groups are skipped. Every other ButtonState counts as visible.
-            if (systemGroup.Value.IsHidden != ButtonState.Hide)
+            if (systemGroup.Value.IsHidden != ButtonState.On)
             {
                 var ids = _loudspeakersDataAccess.GetLoudspeakerIdsInSystemGroup(systemGroup.Key).OrderBy(x => HelperMethods.PadNumbers(x)).ToList();
                 arrayIds.Add(systemGroup.Key, ids);
@@ -64,8 +65,8 @@ public class ArrayLoaderDataAccess(
         // Visible groups are kept only if they are not in the Group configuration and their system
         // id is neither of the two excluded literals. The value recorded for each is its symmetry
         // state.
-        var validVisibleSystemGroups = systemGroups.Where(x => x.Value.IsHidden != ButtonState.Hide
-            && x.Value.Configuration != EnumHelper.GetEnumDescription(Configuration.Group)
+        var validVisibleSystemGroups = systemGroups.Where(x => x.Value.IsHidden != ButtonState.On
+            && x.Value.Configuration != EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray)
             && x.Value.LoudSpeakerSystemId != "VTX_F12" && x.Value.LoudSpeakerSystemId != "VTX_F15");
 
         foreach (var validVisibleSystemGroup in validVisibleSystemGroups)
@@ -85,7 +86,7 @@ public class ArrayLoaderDataAccess(
         var systemGroups = _loudspeakersDataAccess.GetSystemGroups().OrderBy(x => HelperMethods.PadNumbers(x.Key));
         foreach (var systemGroup in systemGroups)
         {
-            if (systemGroup.Value.IsHidden != ButtonState.Hide)
+            if (systemGroup.Value.IsHidden != ButtonState.On)
             {
                 var ids = _loudspeakersDataAccess.GetLoudspeakerIdsInSystemGroup(systemGroup.Key).OrderBy(x => HelperMethods.PadNumbers(x)).ToList();
                 // The ids from all groups are flattened into one list, in group order and then id

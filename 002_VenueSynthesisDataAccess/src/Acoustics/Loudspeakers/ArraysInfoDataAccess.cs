@@ -10,6 +10,7 @@ using PredictionSystems.Interfaces;
 using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.AppData;
+using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 public class ArraysInfoDataAccess : IArraysInfoDataAccess
@@ -200,7 +201,7 @@ public class ArraysInfoDataAccess : IArraysInfoDataAccess
     {
         var horizontalPattern = _data.SystemGroupArrays.HornOrientation;
 
-        if (horizontalPattern is HornOrientation.None)
+        if (horizontalPattern is HornOrientation.Unknown)
             return string.Empty;
 
         return Convert.ToString(horizontalPattern);
@@ -212,7 +213,7 @@ public class ArraysInfoDataAccess : IArraysInfoDataAccess
         // is "Yes" when the self-powered unit's product is also in the array, otherwise "No". If
         // no product supports casters, the result is an empty string.
         var arrayAcousticUnitList = _predictionAcousticsAPI.GetAllAcousticUnitsOfArray(_data.SystemGroup.LoudSpeakerSystemId, _data.SystemGroup.Configuration);
-        var selfPowerMechanical = arrayAcousticUnitList.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SelfPower));
+        var selfPowerMechanical = arrayAcousticUnitList.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer));
         var casterSupportedSpeakersIn8100 = arrayAcousticUnitList.Where(x => x.IsCasterSupported).Select(x => x.ProductId).ToList();
 
         var inArrayExistsInCasterSupportedList = _data.AcousticUnits.Exists(x => casterSupportedSpeakersIn8100.Contains(x.ProductId));
@@ -390,7 +391,7 @@ public class ArraysInfoDataAccess : IArraysInfoDataAccess
         var groupId = Execute(data => data.SystemGroup.SystemGroupId);
         var arrays = _loudspeakerDataAccess.GetArraysInGroup(groupId).OrderBy(x => HelperMethods.PadNumbers(x.GeneratedLoudSpeakerId));
 
-        float result;
+        double result;
 
         // With center-to-center spacing, only the outer halves of the end arrays are added to the
         // spacing total. Otherwise the full width of every array in the group is summed.

@@ -107,7 +107,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 systemGroupDTO = this._loudspeakersDataAccess.GetSystemGroupForLoudSpeaker(assetId);
             }
 
-            return  systemGroupDTO.Configuration.Equals(GetEnumDescription(Configuration.MELDAVEL));
+            return  systemGroupDTO.Configuration.Equals(GetEnumDescription(Configuration.DistributedSubwooferArray));
         }
 
         public SubWooferOrientation GetMeldavelOrientation(string uniqueMechId)

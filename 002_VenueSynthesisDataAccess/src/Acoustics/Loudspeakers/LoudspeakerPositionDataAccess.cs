@@ -7,7 +7,6 @@ using Common;
 using VenueSynthesisData;
 using PredictionDTO.Ucf;
 using PredictionDTO.AcousticsDTO;
-using PredictionDTO.Arrays;
 using PredictionSystems.Interfaces;
 using Utilities;
 using static Utilities.SystemGroupConstants;
@@ -15,6 +14,7 @@ using PredictionDTO.Mechanics;
 using CommonSgfEnums;
 using PredictionDTO;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
+using EnumHelper = Utilities.EnumHelper;
 
 
 
@@ -249,7 +249,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			// A flipped source copied outside the duplicate flow is mirrored. The orientation of
 			// unit i goes to unit count-1-i. Example: with 3 units, 0 goes to 2, 1 stays at 1, and
 			// 2 goes to 0.
-			if (orientation.Equals(SubWooferOrientation.Flipped) && !isDuplicateFlow)
+			if (orientation.Equals(SubWooferOrientation.Reversed) && !isDuplicateFlow)
 			{
 				var i = 0;
 				var j = inputs.Count - 1;
@@ -408,7 +408,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 				unit.UniqueMechanicalId = uniqueMechIdToPaste;
 				// When mirroring, only PosY, Orientation, IsRear, HAngle, Gain and Delay come from
 				// the mirrored unit. Every other field, including Id, stays with unit i.
-				if (orientation.Equals(SubWooferOrientation.Flipped) && !isDuplicateFlow)
+				if (orientation.Equals(SubWooferOrientation.Reversed) && !isDuplicateFlow)
 				{
 					unit.PosY = unitsRelatives[j].PosY;
 					unit.Orientation = unitsRelatives[j].Orientation;
@@ -603,7 +603,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
 			// A flipped horn swaps which pair applies. Rolled uses the plain values, and unrolled
 			// uses the values for a roll of 90 degrees.
-			if(orientation == HornOrientation.Flipped)
+			if(orientation == HornOrientation.Rotated)
 			{
 				offAxisAngle = isRorated ? offAxisValues.OffAxisAngle : offAxisValues.OffAxisAngleWhenRolledObs90Deg;
 				offAxisVAngle = isRorated ? offAxisValues.OffAxisVAngle : offAxisValues.OffAxisVAngleWhenRolledObs90Deg;
@@ -637,7 +637,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 		{
 			// For the X axis the result is -(h+90)-90, which equals -h-180. Otherwise it is -h.
 			// Example: h = 30 gives -210 for the X axis and -30 otherwise.
-			double hAngle = (axisAlignment.Equals(EnumHelper.GetEnumDescription(SymmetryAxis.X_Axis))) 
+			double hAngle = (axisAlignment.Equals(EnumHelper.GetEnumDescription(SymmetryAxis.XAxis))) 
 						? -(firstHalfSystemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle + 90) - 90 
 						: -firstHalfSystemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle;
 			return hAngle;
@@ -645,7 +645,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
 		public void UpdateHAngleOnAxisAlignmentChange(string propertyValue, LoudSpeakerDTO systemGroupArray)
 		{
-			if (propertyValue.Equals(EnumHelper.GetEnumDescription(SymmetryAxis.X_Axis)))
+			if (propertyValue.Equals(EnumHelper.GetEnumDescription(SymmetryAxis.XAxis)))
 			{
 				// The X axis turns the aim by -90 and any other value by +90.
 				// ArrayInfoCalc.ComputeAngle then normalises the result before it is stored.
@@ -685,7 +685,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 				{
 					loudSpeakerDto.Orientation = orientation;
 					// Flipped sets the roll to 90. Any other orientation resets it to 0.
-					bool flag = orientation == SubWooferOrientation.Flipped;
+					bool flag = orientation == SubWooferOrientation.Reversed;
 					loudSpeakerDto.LoudSpeakerAiming.LoudSpeakerRollAngle = flag ? 90 : 0;
 					var loudSpeaker = _loudspeakersDataAccess.GetArrayDefinition(loudspeakerId);
 					if (loudSpeaker != null)

@@ -5,7 +5,6 @@ using System.Collections.Concurrent;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using Utilities;
 using VenueSynthesisData;
-using VenueSynthesisDataAccess.Interfaces.Acoustics.ArrayTemplate;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {

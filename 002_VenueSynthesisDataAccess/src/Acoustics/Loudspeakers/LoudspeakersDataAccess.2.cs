@@ -221,7 +221,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             // Forward Orientation - Point to Center of Array
             // Backward Orientation - Point to Center of Array, represented as 'C'. 
-            orientation = meldavelUnitsRelativeParams.PositionOrientation == SubWooferOrientation.Reverse ? "R" : "C";
+            orientation = meldavelUnitsRelativeParams.PositionOrientation == SubWooferOrientation.Reversed ? "R" : "C";
 
             // There are 3 factors that will determine the X Coordinate. e.g. 1 of 3, 1 of 13 etc.
             // These three factors has to be represented in this fashion: 
@@ -532,7 +532,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             {
                 if (mechanicalError.TryGetValue(uniqueMechanicalId, out var mechanicalTuple) && mechanicalData.TryGetValue(uniqueMechanicalId, out var mechanicalDataDto))
                 {
-                    var isSuspendedArray = mechanicalTuple.Item1.SuspensionPoints == PredictionSystems.ArrayFrameSuspensionType.SUSPENDED;
+                    var isSuspendedArray = mechanicalTuple.Item1.SuspensionPoints == PredictionSystems.ArrayFrameSuspensionType.SinglePoint;
                     var isRc500Compatible = mechanicalTuple.Item1.IsRC500Compatible;
 
                     // The weight check runs only for suspended, RC500-compatible arrays that have
@@ -672,7 +672,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
         {
             // This runs in sequence. Each array's own mute flag is set before its cabinets are
             // updated.
-            var buttonState = state ? ButtonState.True : ButtonState.False;
+            var buttonState = state ? ButtonState.On : ButtonState.Off;
             foreach (var systemGroupArrayId in systemGroupArrayIds)
             {
                 MuteUnmuteSystemGroupArray(systemGroupArrayId, buttonState);

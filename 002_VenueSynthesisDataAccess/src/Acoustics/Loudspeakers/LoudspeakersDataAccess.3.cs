@@ -45,7 +45,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         List<string> affectedArrayIDs = GetAffectedArrayIDs(systemGroupIDs, systemGroupArrayIDs);
         List<string> affectedGroupIDs = GetAffectedGroupIDs(systemGroupIDs, systemGroupArrayIDs);
 
-        if (operationType == SystemGroupOperationType.MUTE_UNMUTE)
+        if (operationType == SystemGroupOperationType.Mute)
         {
             // Take a snapshot before changing anything. The response then reports only the groups
             // and arrays whose state really changed, not everything that was touched.
@@ -69,7 +69,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
             ClearSoloOnArrays(soloResponse);
         }
 
-        if (operationType == SystemGroupOperationType.SHOW_HIDE)
+        if (operationType == SystemGroupOperationType.Hide)
         {
             Dictionary<string, ButtonState> originalHideStateGroupIDs = GetHideStateOfSystemGroups(affectedGroupIDs);
             Dictionary<string, int> originalHideStateArrayIDs = GetHideStateOfSystemGroupArrays(affectedArrayIDs);
@@ -103,7 +103,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         List<CabinetOperationsResponse> cabinetOperationsResponses = [];
         soloResponse = new SoloResponse();
 
-        if (operationType == CabinetOperationType.MUTE)
+        if (operationType == CabinetOperationType.Mute)
         {
             CabinetOperationsResponse cabinetOperationsResponse = new()
             {
@@ -115,7 +115,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
             UpdateCabinetResponseDtoForMuteOperation(loudSpeakerId, muteAffectedAcousticUnitIds, cabinetOperationsResponses, state);
             UpdateSoloResponseOnCabinetMute(loudSpeakerId, soloResponse);
         }
-        else if (operationType == CabinetOperationType.SOLO)
+        else if (operationType == CabinetOperationType.Solo)
         {
             // Here the FE doesn't expect any change in response apart from this current cabinet solo. So don't send any
             // mute/solo updation about the other cabinets on the current array in UI mode. 
@@ -186,10 +186,10 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
                     List<string> cabinetsNotIncluded = [];
                     List<string> cabinetsSoloNotIncluded = [];
 
-                    if (loudSpeakerDTO.LoudSpeakerProperties.IsMute != ButtonState.ACTIVE)
+                    if (loudSpeakerDTO.LoudSpeakerProperties.IsMute != ButtonState.On)
                     {
-                        loudSpeakerDTO.LoudSpeakerProperties.IsMute = ButtonState.ACTIVE;
-                        soloResponse.ArrayMuteState[loudSpeakerDTO.GeneratedLoudSpeakerId] = ButtonState.ACTIVE;
+                        loudSpeakerDTO.LoudSpeakerProperties.IsMute = ButtonState.On;
+                        soloResponse.ArrayMuteState[loudSpeakerDTO.GeneratedLoudSpeakerId] = ButtonState.On;
                     }
 
                     if (loudSpeakerDTO.LoudSpeakerProperties.IsSolo == true)
@@ -447,7 +447,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         SystemGroupDTO systemGroupDTO = GetSystemGroup(systemGroupId);
         // A MIXED array makes the group MIXED directly, since the group cannot be all-active or
         // all-inactive while one array is mixed.
-        if (arrayMuteState == ButtonState.MIXED)
+        if (arrayMuteState == ButtonState.Mixed)
         {
             // Clear solo and update group mute accordingly
             if (loudSpeakerDTO.LoudSpeakerProperties.IsSolo == true)
@@ -462,14 +462,14 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
                 soloResponse.GroupSoloState[systemGroupId] = false;
             }
 
-            if (systemGroupDTO.IsMute != ButtonState.MIXED)
+            if (systemGroupDTO.IsMute != ButtonState.Mixed)
             {
-                systemGroupDTO.IsMute = ButtonState.MIXED;
-                soloResponse.GroupMuteState[systemGroupId] = ButtonState.MIXED;
+                systemGroupDTO.IsMute = ButtonState.Mixed;
+                soloResponse.GroupMuteState[systemGroupId] = ButtonState.Mixed;
             }
             return;
         }
-        else if (arrayMuteState == ButtonState.ACTIVE)
+        else if (arrayMuteState == ButtonState.On)
         {
             // Clear solo and update group mute accordingly
             if (loudSpeakerDTO.LoudSpeakerProperties.IsSolo == true)
@@ -491,7 +491,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
             }
             return;
         }
-        else if (arrayMuteState == ButtonState.INACTIVE)
+        else if (arrayMuteState == ButtonState.Off)
         {
             List<LoudSpeakerDTO> loudSpeakerDTOs = GetArraysInGroup(systemGroupId);
             // If there is a soloed array  in the system group, clear solo on that array
@@ -529,19 +529,19 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         // An array with no cabinets counts as INACTIVE, not ACTIVE.
         if (cabinetCount == 0)
         {
-            arrayMuteState = ButtonState.INACTIVE;
+            arrayMuteState = ButtonState.Off;
         }
         else if (mutedCount == cabinetCount)
         {
-            arrayMuteState = ButtonState.ACTIVE;
+            arrayMuteState = ButtonState.On;
         }
         else if (mutedCount == 0)
         {
-            arrayMuteState = ButtonState.INACTIVE;
+            arrayMuteState = ButtonState.Off;
         }
         else
         {
-            arrayMuteState = ButtonState.MIXED;
+            arrayMuteState = ButtonState.Mixed;
         }
 
         return arrayMuteState;
@@ -554,15 +554,15 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
     {
         List<LoudSpeakerDTO> arraysInGroup = GetArraysInGroup(systemGroupId);
         // For a group with no arrays, All is true on the empty list, so the result is ACTIVE.
-        if (arraysInGroup.All(a => a.LoudSpeakerProperties.IsMute == ButtonState.ACTIVE))
+        if (arraysInGroup.All(a => a.LoudSpeakerProperties.IsMute == ButtonState.On))
         {
-            return ButtonState.ACTIVE;
+            return ButtonState.On;
         }
-        else if (arraysInGroup.All(a => a.LoudSpeakerProperties.IsMute == ButtonState.INACTIVE))
+        else if (arraysInGroup.All(a => a.LoudSpeakerProperties.IsMute == ButtonState.Off))
         {
-            return ButtonState.INACTIVE;
+            return ButtonState.Off;
         }
-        return ButtonState.MIXED;
+        return ButtonState.Mixed;
     }
     #endregion
 

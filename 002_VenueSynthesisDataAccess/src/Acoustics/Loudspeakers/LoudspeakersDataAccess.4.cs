@@ -6,10 +6,7 @@ using PredictionDTO.ArrayTemplate;
 using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisData;
-using VenueSynthesisDataAccess.DataMapping;
 using System.Collections.Concurrent;
-using Tortador.Get.Prediction.Common.Utility;
-using VenueSynthesisDataAccess.Interfaces.Prediction;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {
@@ -193,7 +190,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
                 ShowHideSystemGroups(systemGroupsWithAllHide, ButtonState.On);
                 ShowHideSystemGroups(systemGroupsWithAllUnHide, ButtonState.Off);
-                ShowHideSystemGroups(systemGroupsWithMixHide, ButtonState.MixMuteOrSolo);
+                ShowHideSystemGroups(systemGroupsWithMixHide, ButtonState.Mixed);
             }
         }
 
@@ -239,7 +236,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
                 MuteUnmuteSystemGroups(systemGroupsWithAllMute, ButtonState.On);
                 MuteUnmuteSystemGroups(systemGroupsWithAllUnMute, ButtonState.Off);
-                MuteUnmuteSystemGroups(systemGroupsWithMixMute, ButtonState.MixMuteOrSolo);
+                MuteUnmuteSystemGroups(systemGroupsWithMixMute, ButtonState.Mixed);
             }
         }
 
@@ -347,7 +344,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 result.ArraysState.Add(systemGroupArrayId, state);
             }
 
-            if (operationType == SystemGroupOperationType.MuteOrUnMute)
+            if (operationType == SystemGroupOperationType.Mute)
             {
                 foreach (var id in systemGroupArrayIdsForDTO)
                 {
@@ -715,7 +712,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             // arrays is marked mixed, because its other arrays are muted afterwards in
             // UnSoloAndMuteArrays. For example, a group of 3 arrays ends with 1 unmuted and 2
             // muted.
-            var muteState = systemGroup.LoudSpeakerDTO.Count == 1 ? ButtonState.Off : ButtonState.MixMuteOrSolo;
+            var muteState = systemGroup.LoudSpeakerDTO.Count == 1 ? ButtonState.Off : ButtonState.Mixed;
             systemGroup.IsMute = muteState;
             soloResponse.GroupMuteState.Add(systemGroupId, muteState);
         }

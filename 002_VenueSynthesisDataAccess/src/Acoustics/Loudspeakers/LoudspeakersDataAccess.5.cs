@@ -537,7 +537,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 Id = systemGroupId,
                 Name = systemGroup.SystemGroupName,
                 Color = systemGroup.Color,
-                Symmetry = symmetry ? Symmetry.Symmetrical : Symmetry.Asymmetrical,
+                Symmetry = symmetry ? Symmetry.InsideOut : Symmetry.Off,
                 MixTypes = mixType,
                 ProductType = productType,
                 NoOfContainers = systemGroup.NoOfLoudSpeakers,
@@ -566,15 +566,15 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             // MixNotApplicable.
             if (!isMeldavel)
             {
-                return MixTypes.MixNotApplicable;
+                return MixTypes.Unknown;
             }
 
             if (!allowMixTypes)
             {
-                return MixTypes.MixNotAllowed;
+                return MixTypes.NotAllowed;
             }
 
-            return MixTypes.MixAllowed;
+            return MixTypes.Allowed;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using CommonSgfEnums;
 using PredictionAdapter;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
-using PredictionDTO.InputHandlerDTO;
 using PredictionDTO.Mechanics;
 using PredictionDTO.Ucf;
 using PredictionSystems;
@@ -136,7 +135,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         {
             var systemGroup = systemGroups[systemGroupProductId];
             // Any state other than ON counts as visible.
-            if (systemGroup.IsHidden != ButtonState.ON)
+            if (systemGroup.IsHidden != ButtonState.On)
             {
                 var generatedLoudspeakerId = systemGroup.LoudSpeakerDTO[0].GeneratedLoudSpeakerId;
                 rayIds.Add(generatedLoudspeakerId);
@@ -149,7 +148,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
     public HornOrientation GetHornOrientation(string systemGroupArrayId)
     {
         // This default applies only when no loudspeaker is found for the id.
-        var hornOrientation = HornOrientation.VERTICAL; //Default value
+        var hornOrientation = HornOrientation.Normal; //Default value
         var loudSpeaker = GetLoudspeaker(systemGroupArrayId);
         if (loudSpeaker != null)
         {
@@ -169,7 +168,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         var systemGroupDictionary = new Dictionary<string, bool>();
         var systemGroupDictionaryFilteredKeys =
             GetSystemGroups().Where(x =>
-                x.Value.Configuration != Configuration.SUB_NEARFIELD.GetEnumDescription()
+                x.Value.Configuration != Configuration.DistributedSubwooferArray.GetEnumDescription()
                 && x.Value.LoudSpeakerSystemId != "VTX_F12"
                 && x.Value.LoudSpeakerSystemId != "VTX_F15");
         foreach (var systemGroup in systemGroupDictionaryFilteredKeys)
@@ -183,7 +182,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
     public bool IsAnySystemGroupVisible()
     {
         var systemGroupDictionaryValues = GetSystemGroups();
-        return systemGroupDictionaryValues.Any(x => x.Value.IsHidden != ButtonState.ON);
+        return systemGroupDictionaryValues.Any(x => x.Value.IsHidden != ButtonState.On);
     }
 
     public ArrayType GetArrayType(string uniqueMechanicalId)
@@ -362,8 +361,8 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
             var loudSpeaker = GetLoudspeaker(arrayId);
             var systemGroup = GetSystemGroup(loudSpeaker.SystemGroupId);
 
-            if (systemGroup.Configuration == Configuration.SUB_STACKED.GetEnumDescription()
-                || systemGroup.Configuration == Configuration.SUB_NEARFIELD.GetEnumDescription())
+            if (systemGroup.Configuration == Configuration.SuspendedSubwooferArray.GetEnumDescription()
+                || systemGroup.Configuration == Configuration.DistributedSubwooferArray.GetEnumDescription())
             {
                 subwooferArrayIds.Add(arrayId);
             }

@@ -4,12 +4,12 @@ using PredictionDTO.ArrayTemplate;
 using VenueSynthesisData;
 using PredictionDTO.Mechanics;
 using Utilities;
-using Emitters.ArrayManager;
 using PredictionDTO.AcousticsDTO;
 using PredictionSystems;
 using PredictionSystems.Models;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
+using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {
@@ -358,7 +358,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             var systemGroup = GetSystemGroupForLoudSpeaker(loudspeakerId);
             var configuration = systemGroup.Configuration;
             var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(systemGroup.LoudSpeakerSystemId, configuration);
-            var identicalSpeakereUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondaryIdentical));
+            var identicalSpeakereUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalSecondarySpeaker));
             // Takes the text after the first underscore of the identical unit's product id as the
             // speaker type to match. An id with no underscore throws IndexOutOfRangeException, and
             // a missing SecondaryIdentical unit throws NullReferenceException before that.
@@ -377,7 +377,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             var systemGroup = GetSystemGroupForLoudSpeaker(loudspeakerId);
             var configuration = systemGroup.Configuration;
             var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(systemGroup.LoudSpeakerSystemId, configuration);
-            var primarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+            var primarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
             var primarySpeaker = _predictionAcousticsAPIs.GetAcousticUnitName(systemGroup.LoudSpeakerSystemId, configuration, primarySpeakerUnit.ProductId);
             var presetsAndCircuitGroups = GetPresetsAndCircuitGroupsUsingUniqueMechId(uniqueMechanicalId);
             var presetAndCgSpeaker = presetsAndCircuitGroups.FirstOrDefault(x => x.SpeakerType.Equals(primarySpeaker));
@@ -385,7 +385,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             // gets the same grouping so the two stay matched.
             presetAndCgSpeaker.CircuitGrouping = propertyValue;
 
-            var identicalSpeakereUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondaryIdentical));
+            var identicalSpeakereUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalSecondarySpeaker));
             if (identicalSpeakereUnit != null)
             {
                 var identicalSpeakerName = _predictionAcousticsAPIs.GetAcousticUnitName(systemGroup.LoudSpeakerSystemId, configuration, identicalSpeakereUnit.ProductId);

@@ -1,10 +1,5 @@
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.AcousticsDTO;
-using PredictionDTO.BeamSteerModel;
-using PredictionDTO.CBR;
-using PredictionDTO.Implementation;
-using PredictionDTO.OutputData;
-using PredictionDTO.ReferenceDataModel;
 using PredictionDTO.Ucf;
 using PredictionSystems.Models;
 using PredictionSystems;
@@ -13,13 +8,11 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Utilities;
-using VenueSynthesisData.Abstraction.Acoustics;
-using VenueSynthesisData.Contracts.Acoustics.Loudspeakers;
 using VenueSynthesisDataAccess.Acoustics.Loudspeakers;
-using VenueSynthesisDataAccess.Interfaces.Acoustics.LoudspeakerManagementEngine;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.Acoustics2D;
-using static CommonSgfEnums;
+using CommonSgfEnums;
+using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {
@@ -182,7 +175,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             if (info is not null)
             {
-                info.CircuitGrouping = EnumHelper.GetEnumDescription(CGMode.Speaker);
+                info.CircuitGrouping = EnumHelper.GetEnumDescription(CGMode.Custom);
             }
         }
 

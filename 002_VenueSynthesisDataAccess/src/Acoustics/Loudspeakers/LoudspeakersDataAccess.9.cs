@@ -1,8 +1,6 @@
-using Common.Constants;
 using PredictionAdapter;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
-using PredictionDTO.Enums;
 using PredictionDTO.Mechanics;
 using PredictionSystems;
 using PredictionSystems.Interfaces;
@@ -11,13 +9,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Utilities;
-using VenueSynthesisData.Modules;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisData;
-using VenueSynthesisData.Modules.Acoustics;
 using IO = System.IO;
-using HelperMethods = PredictionSystems.HelperMethods;
-using Sgf.PredictionLogger;
 using PredictionDTO.Ucf;
 using CommonSgfEnums;
 using System.Collections.Concurrent;
@@ -206,7 +200,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 // either dictionary is skipped silently.
                 if (frameOptionsAndDetails.TryGetValue(uniqueMechId, out var data) && arrayDataInfo.MechanicalData.TryGetValue(uniqueMechId, out var mechData))
                 {
-                    bool isPointSuspension = data.Item1.SuspensionPoints == ArrayFrameSuspensionType.PointSuspension;
+                    bool isPointSuspension = data.Item1.SuspensionPoints == ArrayFrameSuspensionType.SinglePoint;
                     bool isRC500Compatible = data.Item1.IsRC500Compatible;
 
                     if (isPointSuspension && isRC500Compatible && data.Item2 != null && mechData.OtherDetails != null)
@@ -402,7 +396,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
         public void UpdatePresetsData(string uniqueMechanicalId, string arrayId, string configuration, string systemGroupArrayId, List<PresetAndCircuitGroupingModel> speakerPresetsAndCG)
         {
-            Dictionary<string, List<PresetsAndCircuitGroup>> presetsAndCircuitGroups = GetPresetsAndCircuitGroups();
+            var presetsAndCircuitGroups = GetPresetsAndCircuitGroups();
             List<PresetsAndCircuitGroup> preAndCirGroups;
             // If the frame has no preset entry, nothing is changed.
             if (presetsAndCircuitGroups.TryGetValue(uniqueMechanicalId, out preAndCirGroups))

@@ -9,16 +9,14 @@ using Infrastructure;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Mechanics;
-using PredictionDTO.PointSourceTemplate;
 using PredictionSystems;
-using PredictionSystems.CustomArrays.Interfaces;
 using PredictionSystems.Interfaces;
 using VenueSynthesisData;
-using VenueSynthesisDataAccess.Extension;
 using VenueSynthesisDataAccess.Interfaces;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.Acoustics2D;
 using PredictionAdapter;
+using EnumHelper = Utilities.EnumHelper;
 #endregion
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
@@ -385,7 +383,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             {
                 // Takes the first unit of type Flying. Its vertical angle becomes the group angle
                 // only for bar-suspended frames.
-                var frameData = mechanicalData.UnitsRelativeDTO.FirstOrDefault(x => x.UnitType.Equals(UnitType.Flying));
+                var frameData = mechanicalData.UnitsRelativeDTO.FirstOrDefault(x => x.UnitType.Equals((int)UnitType.Mechanical));
                 var suspensionType = GetDefaultSuspensionType(systemGroupDto.Configuration, systemGroupDto.LoudSpeakerSystemId);
                 bool isSuspended = suspensionType is ArrayFrameSuspensionType.BarWithBumpers or ArrayFrameSuspensionType.BarWithMotors;
                 if (isSuspended)
@@ -415,7 +413,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 PointSource pointSource = _predictionAcousticsAPIs.GetPointSourceSystem(loudSpeakerSystemId);
                 return pointSource.DefaultSuspensionType;
             }
-            return ArrayFrameSuspensionType.None;
+            return ArrayFrameSuspensionType.Unknown;
         }
 
         private static void UpdateArrayStatistics(string uniqueMechanicalId, OtherDetails otherDetails)

@@ -9,7 +9,7 @@ using PredictionDTO.Settings;
 using PredictionSystems;
 using PredictionSystems.Interfaces;
 using System.Linq;
-using static CommonSgfEnums;
+using CommonSgfEnums;
 using Utilities;
 using PredictionAdapter;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
@@ -327,7 +327,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             foreach (var unit in arrayInputs.UnitsInArray)
             {
-                if (unit.unitType.Equals(UnitType.Others))
+                if (unit.unitType.Equals(UnitType.Mechanical))
                 {
                     _loudspeakersDataAccess.AddMechanicalUnitInputToME(ConvertToMechanicalUnitInputToMEDBModel(unit, uniqueMechanicalId, $"mechunit_{mIndex}", positionIndex, isOpenProject));
 
@@ -337,7 +337,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     }
                     mIndex++;
                 }
-                else if (unit.unitType.Equals(UnitType.Cabinet))
+                else if (unit.unitType.Equals(UnitType.Acoustic))
                 {
                     var unitId = $"acousticunit_{aIndex}";
                     _loudspeakersDataAccess.AddAcousticUnitInputToME(ConvertToAcousticUnitsInputToMEDBModel(unit, uniqueMechanicalId, unitId, positionIndex, isOpenProject));
@@ -372,7 +372,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             int mIndex = 1, aIndex = 1, positionIndex = 1;
             foreach (var unit in arrayInputs.UnitsInArray)
             {
-                if (unit.unitType.Equals(UnitType.Others))
+                if (unit.unitType.Equals(UnitType.Mechanical))
                 {
                     _loudspeakersDataAccess.AddMechanicalUnitInputToME(ConvertToMechanicalUnitInputToMEDBModel(unit, uniqueMechanicalId, $"mechunit_{mIndex}", positionIndex, isOpenProject));
 
@@ -382,7 +382,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     }
                     mIndex++;
                 }
-                else if (unit.unitType.Equals(UnitType.Cabinet))
+                else if (unit.unitType.Equals(UnitType.Acoustic))
                 {
                     _loudspeakersDataAccess.AddAcousticUnitInputToME(ConvertToAcousticUnitsInputToMEDBModel(unit, uniqueMechanicalId, $"acousticunit_{aIndex}", positionIndex, isOpenProject));
                     aIndex++;
@@ -811,7 +811,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             int circuitIdIndex = _loudspeakersDataAccess.GetCircuitGroupInfo(uniqueMechanicalId).OrderBy(x => x.CircuitId).Last().CircuitId;
             foreach (var unit in arrayInputs.UnitsInArray)
             {
-                if (unit.unitType.Equals(UnitType.Cabinet))
+                if (unit.unitType.Equals(UnitType.Acoustic))
                 {
                     var unitId = $"acousticunit_{aIndex}";
                     var acousticUnitInputToMeRecord = _loudspeakersDataAccess.GetAcousticUnitInputToME(uniqueMechanicalId, unitId);
@@ -918,7 +918,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             int aIndex = 1, mIndex = 1, positionIndex = 1, circuitIndex = 1;
             foreach (var unit in arrayInputs.UnitsInArray)
             {
-                if (unit.unitType.Equals(UnitType.Others))
+                if (unit.unitType.Equals(UnitType.Mechanical))
                 {
                     _loudspeakersDataAccess.AddMechanicalUnitInputToME(ConvertToMechanicalUnitInputToMEDBModel(unit, uniqueMechanicalId, $"mechunit_{mIndex}", positionIndex, false));
 
@@ -928,7 +928,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     }
                     mIndex++;
                 }
-                else if (unit.unitType.Equals(UnitType.Cabinet))
+                else if (unit.unitType.Equals(UnitType.Acoustic))
                 {
                     // This compares the index in the full unit list, which counts mechanical units
                     // too. Cabinets below that index keep the running circuitIndex, counting up
@@ -985,7 +985,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             int aIndex = 1, mIndex = 1, positionIndex = 1;
             foreach (var unit in arrayInputs.UnitsInArray)
             {
-                if (unit.unitType.Equals(UnitType.Others))
+                if (unit.unitType.Equals(UnitType.Mechanical))
                 {
                     _loudspeakersDataAccess.AddMechanicalUnitInputToME(ConvertToMechanicalUnitInputToMEDBModel(unit, uniqueMechanicalId, $"mechunit_{mIndex}", positionIndex, false));
 
@@ -995,7 +995,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     }
                     mIndex++;
                 }
-                else if (unit.unitType.Equals(UnitType.Cabinet))
+                else if (unit.unitType.Equals(UnitType.Acoustic))
                 {
                     // After removing N cabinets, the cabinet now at position p takes the circuit
                     // that was at position p + N. Example: with 2 removed, new position 1 reuses
@@ -1086,7 +1086,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 var unit = new UnitInArray
                 {
                     ProductId = productId,
-                    unitType = UnitType.Others,
+                    unitType = UnitType.Mechanical,
                     AngleLabel = 0
                 };
 
@@ -1152,8 +1152,8 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             // Only rigging units with a parent are updatable in suspended arrays. In point source
             // arrays, all rigging units are updatable. Any other configuration returns none.
-            if (configuration.Equals(Configuration.SuspendedPrimary.GetEnumDescription()) ||
-                configuration.Equals(Configuration.SuspendedSecondary.GetEnumDescription()))
+            if (configuration.Equals(Configuration.SuspendedArray.GetEnumDescription()) ||
+                configuration.Equals(Configuration.SuspendedSubwooferArray.GetEnumDescription()))
             {
                 var mechanicalUnits = _loudspeakersDataAccess.GetMechanicalUnitInputToME(UniqueMechanicalId);
                 mechUnitApplicationModels = mechanicalUnits.Where(x => !string.IsNullOrEmpty(x.ParentProductId)).ToList();
@@ -1241,7 +1241,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             ArrayAcousticUnit identicalPrimarySpeaker = units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             if (identicalPrimarySpeaker != null)
             {
-                ArrayAcousticUnit primaryAcousticUnit = units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+                ArrayAcousticUnit primaryAcousticUnit = units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
                 var mechanicalUnits = _loudspeakersDataAccess.GetMechanicalUnitInputToME(uniqueMechanicalId);
                 // When there is an identical primary speaker, its rigging is found through the
                 // Primary unit's product id.

@@ -241,7 +241,7 @@ public interface ILoudspeakersDataAccess
     /// <summary>
     /// Returns two strings that identify the soloed cabinet.
     /// </summary>
-    public (string,string) GetSoloedCabinetInfo();
+    public (string speakerId, string cabinetId) GetSoloedCabinetInfo();
     public ButtonState GetGroupMuteStateFromArrays(string systemGroupId);
     public CommonSgfEnums.HornOrientation GetHornOrientation(string systemGroupArrayId);
     public void SetIsOffAxisEnabled(string systemGroupArrayId,bool isOffAxisEnabled);

@@ -6,10 +6,7 @@ using PredictionDTO.SpecialObject;
 using PredictionDTO.Tags;
 using PredictionDTO.Venue;
 using System.Collections.Generic;
-using VenueSynthesisDataAccess.VenueData;
 using Infrastructure;
-using static Utilities.Constants.VenueConstants;
-using static Utilities.Constants.GlobalConstants;
 using System.Collections;
 using Utilities;
 

@@ -7,7 +7,6 @@ using PredictionSystems.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VenueSynthesisService.AcousticsAndMechanics.Loudspeaker;
 using VenueSynthesisService.Interfaces;
 
 namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties

@@ -198,7 +198,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 {
                     var valueOne = propertyValue.Split('/')[0];
                     var valueTwo = propertyValue.Split('/')[1];
-                    _loudSpeakerDataAccess.UpdatePresetsBasedOnUnitType(uniqueMechanicalId, systemGroup, arrayAcousticUnits, valueOne, AcousticUnitType.Primary);
+                    _loudSpeakerDataAccess.UpdatePresetsBasedOnUnitType(uniqueMechanicalId, systemGroup, arrayAcousticUnits, valueOne, AcousticUnitType.PrimarySpeaker);
                     _loudSpeakerDataAccess.UpdatePresetsBasedOnUnitType(uniqueMechanicalId, systemGroup, arrayAcousticUnits, valueTwo, AcousticUnitType.QSub);
                 }
 
@@ -212,7 +212,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
                     // If any primary unit supports casters, the preset is shared with the caster
                     // subwoofer instead of being mirrored to an identical speaker.
-                    if (acousticalUnits.Exists(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary) && x.IsCasterSupported))
+                    if (acousticalUnits.Exists(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker) && x.IsCasterSupported))
                     {
                         UpdatePresetForCasterSubwooferAndPrimarySpeaker(systemGroup, acousticalUnits, uniqueMechanicalId, propertyValue);
                     }
@@ -237,14 +237,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         // preset for the other unit type. Primary changes update QSub, and any
                         // other type updates Primary.
                         int index = presetOrCircuitGroupModel.PossiblePresets.IndexOf(propertyValue);
-                        if (presetOrCircuitGroupModel.AcousticUnitType == AcousticUnitType.Primary)
+                        if (presetOrCircuitGroupModel.AcousticUnitType == AcousticUnitType.PrimarySpeaker)
                         {
                             _loudSpeakerDataAccess.UpdatePresetForIdenticalSpeaker(uniqueMechanicalId, systemGroup, arrayAcousticUnits, presetAndCircuitGroupModelList, index, AcousticUnitType.QSub);
                         }
 
                         else
                         {
-                            _loudSpeakerDataAccess.UpdatePresetForIdenticalSpeaker(uniqueMechanicalId, systemGroup, arrayAcousticUnits, presetAndCircuitGroupModelList, index, AcousticUnitType.Primary);
+                            _loudSpeakerDataAccess.UpdatePresetForIdenticalSpeaker(uniqueMechanicalId, systemGroup, arrayAcousticUnits, presetAndCircuitGroupModelList, index, AcousticUnitType.PrimarySpeaker);
                         }
                     }
                 }
@@ -257,7 +257,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // configuration.
             string configurationName = EnumHelper.GetEnumDescription(Configuration.HorizontalY);
             List<PresetsAndCircuitGroup> presetAndCircuitGroupDTOList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
-            var primary = acousticalUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+            var primary = acousticalUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
             var speakerName = _predictionAcousticsAPIs.GetAcousticUnitName(systemGroup.LoudSpeakerSystemId, configurationName, primary.ProductId);
             var primarySpeaker = presetAndCircuitGroupDTOList.FirstOrDefault(x => x.SpeakerType.Equals(speakerName));
             // This preset id is written to both the primary unit and the caster subwoofer.
@@ -279,7 +279,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
         private void UpdateSecondarySpeakerPreset(string uniqueMechanicalId, string value, SystemGroupDTO systemGroup, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var secondarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             List<PresetsAndCircuitGroup> presetAndCircuitGroupDTOList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
             PresetsAndCircuitGroup secondarySpeaker = presetAndCircuitGroupDTOList.FirstOrDefault(x => x.SpeakerType.Equals(secondarySpeakerUnit.AcousticUnitName));
 
@@ -368,7 +368,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// </summary>
         private void UpdatePrimarySpeakerAmplificationMode(string uniqueMechanicalId, string propertyValue, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var primary = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+            var primary = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
             List<PresetsAndCircuitGroup> presetAndCircuitGroupDTOList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
             var primarySpeaker = presetAndCircuitGroupDTOList.First(x => x.SpeakerType.Equals(primary.AcousticUnitName));
             // The value is stored as given, with no check against the unit's allowed modes.
@@ -378,7 +378,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
         private void UpdateSecondarySpeakerAmplificationMode(string uniqueMechanicalId, string value, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var secondaryUnit = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondaryUnit = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             List<PresetsAndCircuitGroup> presetAndCircuitGroupDTOList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
             var secondarySpeaker = presetAndCircuitGroupDTOList.First(x => x.SpeakerType.Equals(secondaryUnit.AcousticUnitName));
             secondarySpeaker.AmplificationMode = value;
@@ -405,7 +405,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// </summary>
         private void UpdateSecondarySpeakerCircuitGrouping(string uniqueMechanicalId, string value, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             List<PresetsAndCircuitGroup> presetAndCircuitGroupDTOList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
             var secondarySpk = presetAndCircuitGroupDTOList.First(x => x.SpeakerType.Equals(secondarySpeaker.AcousticUnitName));
             secondarySpk.CircuitGrouping = value;

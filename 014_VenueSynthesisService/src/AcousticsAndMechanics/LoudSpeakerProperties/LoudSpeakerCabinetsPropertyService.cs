@@ -161,7 +161,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             SubWooferOrientation meldavelOrientation = _arraySystemsService.GetMeldavelOrientation(systemGroupArrayId);
             // Multi-array groups and whip-driven MELDAVEL set the delay on every unit in the array.
             // Only a single array that is not whip-driven gets a per-unit delay.
-            if (systemArrayIds.Count > 1|| meldavelOrientation.Equals(SubWooferOrientation.WhipDriven))
+            if (systemArrayIds.Count > 1|| meldavelOrientation.Equals(SubWooferOrientation.Column))
             {
                 UpdateCabinetDelayInDBAndLocalDto(systemGroupArrayId, propertyDoubleValue);
             }
@@ -215,7 +215,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             SubWooferOrientation meldavelOrientation = _arraySystemsService.GetMeldavelOrientation(systemGroupArrayId);
             // Uses the same all-units versus single-unit rule as the delay handler, so the two
             // handlers should be changed together.
-            if (systemArrayIds.Count > 1 || meldavelOrientation.Equals(SubWooferOrientation.WhipDriven))
+            if (systemArrayIds.Count > 1 || meldavelOrientation.Equals(SubWooferOrientation.Column))
             {
                 UpdateCabinetGainInDBAndLocalDto(systemGroupArrayId, meldavelGainValue);
             }
@@ -260,7 +260,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
             // The subwoofer check must come before the suspended check, because the subwoofer
             // configuration has its own path regardless of what IsSuspendedSystem returns for it.
-            if (configuration.Equals(EnumHelper.GetEnumDescription(Configuration.Subwoofer)))
+            if (configuration.Equals(EnumHelper.GetEnumDescription(Configuration.SuspendedSubwooferArray)))
             {
                 arrayIds = _sclUpdate.HandleSpeakerTypeChangesForSuspendedSubwoofer(unitId, property.Value,
                      systemGroupArrayId, uniqueMechanicalId!, configuration);

@@ -157,7 +157,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // CorrectionSubwoofers unit, and removing one picks the caster-capable unit that is
             // not a CorrectionSubwoofers. If no such unit exists, the null-forgiving access
             // throws.
-            string subwooferProductId = isRearCasterAdded ? units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers))!.ProductId : units.FirstOrDefault(x => x.IsCasterSupported && !x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers))!.ProductId;
+            string subwooferProductId = isRearCasterAdded ? units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer))!.ProductId : units.FirstOrDefault(x => x.IsCasterSupported && !x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer))!.ProductId;
 
             // Units having caster support
             List<string>? productIdsWithOutSubwoofer = units.Where(x => x.IsCasterSupported).Select(x => x.ProductId).ToList();
@@ -226,8 +226,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 {
                     // The search here runs over `units` as already pruned, so it finds the plain
                     // unit of the pair picked above.
-                    ArrayAcousticUnit subwooferUnit = units.FirstOrDefault(x => !x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers) && x.IsCasterSupported)!;
-                    ArrayAcousticUnit rsubUnit = units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers))!;
+                    ArrayAcousticUnit subwooferUnit = units.FirstOrDefault(x => !x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer) && x.IsCasterSupported)!;
+                    ArrayAcousticUnit rsubUnit = units.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer))!;
                     PresetAndCircuitGroupingModel presetAndCircuitGroupingModel = presetCircuitGrouping.FirstOrDefault(x => x.ProductId.Equals(subwooferUnit.ProductId))!;
                     PresetsAndCircuitGroup presetsAndCircuitGroup = new PresetsAndCircuitGroup()
                     {
@@ -263,11 +263,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) && x.ProductId != availableSubwooferId);
                     // Plain and caster variants pair through the "_RC" suffix. For example, plain
                     // "SUB" keeps only the correction unit "SUB_RC".
-                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers) && x.ProductId != availableSubwooferId + "_RC");
+                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer) && x.ProductId != availableSubwooferId + "_RC");
                 }
                 else
                 {
-                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers) && x.ProductId != availableSubwooferId);
+                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer) && x.ProductId != availableSubwooferId);
                     // This drops the last three characters ("_RC") to get the plain partner. For
                     // example, "SUB_RC" keeps only the Subwoofer "SUB". An id shorter than the
                     // suffix would throw here.
@@ -311,7 +311,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             // Same as GetAvailableSubwoofer, but over CorrectionSubwoofers units. It returns an
             // empty string when none is in use.
-            List<ArrayAcousticUnit>? subwooferRearCastorUnits = units.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.CorrectionSubwoofers)).ToList();
+            List<ArrayAcousticUnit>? subwooferRearCastorUnits = units.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).ToList();
             string availableSubwoofer = string.Empty;
             foreach (ArrayAcousticUnit? sub in subwooferRearCastorUnits)
             {
@@ -657,7 +657,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             // New arrays start unmuted. The group is therefore Unchecked only if all existing
             // arrays are unmuted, and otherwise Mixed.
-            systemGroup.IsMute = IsAllArraysInGroupUnMuted(systemGroupArrays) ? ButtonState.UnChecked : ButtonState.Mixed;
+            systemGroup.IsMute = IsAllArraysInGroupUnMuted(systemGroupArrays) ? ButtonState.Off : ButtonState.Mixed;
             if (!systemGroup.IsSolo)
             {
                 // Reset the solo state of the array when the group is not solo
@@ -693,7 +693,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 circuitGroupInfoToAdd = _loudSpeakerGeneralDataAccess.GetCircuitGroupInfo(uniqueMechanicalId);
             }
 
-            bool isXAxisAlignment = systemGroup.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.X));
+            bool isXAxisAlignment = systemGroup.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis));
             bool isDspSupported = _loudSpeakerRule.IsDspSupported(systemGroup.Configuration.GetValueFromDescription<Configuration>());
             AmplificationType amplifier = lastAddedArrayForCloning.Amplifier.GetValueFromDescription<AmplificationType>();
             bool isSpreadMethod = systemGroup.SpacingMethod.Equals("Edge to Edge");
@@ -857,8 +857,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
             // A new array is hidden only when the whole group is fully hidden, so the Mixed state
             // shows it.
-            newArrayData.LoudSpeakerProperties.IsHidden = systemGroup.IsHidden == ButtonState.Checked;
-            newArrayData.LoudSpeakerProperties.IsMute = ButtonState.UnChecked;
+            newArrayData.LoudSpeakerProperties.IsHidden = systemGroup.IsHidden == ButtonState.On;
+            newArrayData.LoudSpeakerProperties.IsMute = ButtonState.Off;
             if (newArrayData.CabinetsMuteSoloStates != null)
             {
                 // Cloned cabinet states are cleared of mute and solo and re-pointed at the new
@@ -938,14 +938,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// <returns>The <see cref="ButtonState"/></returns>
         private ButtonState GetMuteStateOfGroup(IEnumerable<LoudSpeakerDTO> systemGroupArrays)
         {
-            ButtonState groupMuteState = ButtonState.UnChecked;
+            ButtonState groupMuteState = ButtonState.Off;
             if (IsArraysInGroupHaveMixedMuteState(systemGroupArrays))
             {
                 groupMuteState = ButtonState.Mixed;
             }
             else if (IsAllArraysInGroupMuted(systemGroupArrays))
             {
-                groupMuteState = ButtonState.Checked;
+                groupMuteState = ButtonState.On;
             }
 
             return groupMuteState;
@@ -970,7 +970,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// <returns>The <see cref="bool"/></returns>
         private bool IsAllArraysInGroupMuted(IEnumerable<LoudSpeakerDTO> systemGroupArrays)
         {
-            return systemGroupArrays.All(systemGroupArray => systemGroupArray.LoudSpeakerProperties.IsMute == ButtonState.Checked);
+            return systemGroupArrays.All(systemGroupArray => systemGroupArray.LoudSpeakerProperties.IsMute == ButtonState.On);
         }
 
         /// <summary>
@@ -980,7 +980,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// <returns>The <see cref="bool"/></returns>
         private bool IsAllArraysInGroupUnMuted(IEnumerable<LoudSpeakerDTO> systemGroupArrays)
         {
-            return systemGroupArrays.All(systemGroupArray => systemGroupArray.LoudSpeakerProperties.IsMute == ButtonState.UnChecked);
+            return systemGroupArrays.All(systemGroupArray => systemGroupArray.LoudSpeakerProperties.IsMute == ButtonState.Off);
         }
 
         /// <summary>
@@ -990,14 +990,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// <returns>The <see cref="ButtonState"/></returns>
         private ButtonState GetHideStateOfGroupOnDeletingArrays(IEnumerable<LoudSpeakerDTO> systemGroupArraysNotDeleted)
         {
-            ButtonState groupHideState = ButtonState.UnChecked;
+            ButtonState groupHideState = ButtonState.Off;
             if (IsArraysInGroupHaveMixedHideState(systemGroupArraysNotDeleted))
             {
                 groupHideState = ButtonState.Mixed;
             }
             else if (IsAllArraysInGroupHidden(systemGroupArraysNotDeleted))
             {
-                groupHideState = ButtonState.Checked;
+                groupHideState = ButtonState.On;
             }
 
             return groupHideState;

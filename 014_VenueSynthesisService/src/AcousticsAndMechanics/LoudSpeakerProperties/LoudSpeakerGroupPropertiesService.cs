@@ -1,7 +1,6 @@
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Property;
-using PredictionDTO.SpeakerGroupProperties;
 using PredictionSystems.Interfaces;
 using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
@@ -57,7 +56,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 // orientation; an empty or null list, or mixed orientations, yields None. For
                 // example, orientations {2, 2, 2} give 2, while {2, 3} give None.
                 systemGroupPropertiesModel.Orientation = loudSpeakersData == null || loudSpeakersData.Select(x => (int)x.Orientation).Distinct().Count() != 1
-                    ? CommonSgfEnums.SubWooferOrientation.None
+                    ? CommonSgfEnums.SubWooferOrientation.Unknown
                     : loudSpeakersData[0].Orientation;
             }
 

@@ -198,7 +198,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             bool useTopPosition = _loudSpeakerRule.UseTopPosition(EnumHelper.GetValueFromDescription<Configuration>(systemGroup.Configuration));
             // Only the switch to Auto re-lays the arrays. Switching to Manual keeps the current
             // positions and just reports every array in the group.
-            if (propertyValue.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.Method.Auto)))
+            if (propertyValue.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.Method.Auto)))
             {
                 HandleOrientationPreProcessing(systemGroup, out int orientationAngle, out bool isOrientationUpdateRequired);
                 List<string> impactedSystemGroupArrayIds;
@@ -248,7 +248,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private void HandleSymmetryStateChange(string systemGroupId, string propertyValue, List<string> impactedSystemGroupArrayIds)
         {
             // Any value other than the On description turns symmetry off.
-            bool symmetryState = propertyValue.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SystemGroupSymmetryState.On)) ? true : false;
+            bool symmetryState = propertyValue.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SystemGroupSymmetryState.InsideOut)) ? true : false;
             SystemGroupDTO systemGroup = _loudspeakersDataAccess.GetSystemGroup(systemGroupId);
             systemGroup.SymmetryState = symmetryState;
             // Turning symmetry off only clears the flag. Turning it on copies the primary arrays
@@ -622,7 +622,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             SystemGroupDTO systemGroup = _loudspeakersDataAccess.GetSystemGroup(systemGroupId);
             double newPosZValue = _appSettingsService.UnitConversionRequired() ? Convert.ToDouble(propertyValue).ConvertFeetToMeters() : Convert.ToDouble(propertyValue);
-            string configuration = PredictionSystems.EnumHelper.GetEnumDescription(EnumHelper.GetValueFromDescription<Configuration>(systemGroup.Configuration));
+            string configuration = Utilities.EnumHelper.GetEnumDescription(EnumHelper.GetValueFromDescription<Configuration>(systemGroup.Configuration));
             bool useTopPosition = _loudSpeakerRule.UseTopPosition(EnumHelper.GetValueFromDescription<Configuration>(configuration));
             bool useBottomZPos = _appSettingsService.GetShowZBottomForArrays() && !isPasteArrayPositionsCall;
             // A Manual group that is not inside-out moves only the edited array. Otherwise Z is
@@ -814,7 +814,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private List<string> HandleGroupOrientationChange(string systemGroupId, string propertyValue)
         {
             // Any value other than Center is treated as EdgeConstant.
-            CommonSgfEnums.SubWooferOrientation newOrientation = propertyValue.Equals(PredictionSystems.EnumHelper.GetEnumDescription(CommonSgfEnums.SubWooferOrientation.Center)) ? CommonSgfEnums.SubWooferOrientation.Center : CommonSgfEnums.SubWooferOrientation.EdgeConstant;
+            CommonSgfEnums.SubWooferOrientation newOrientation = propertyValue.Equals(Utilities.EnumHelper.GetEnumDescription(CommonSgfEnums.SubWooferOrientation.Column)) ? CommonSgfEnums.SubWooferOrientation.Column : CommonSgfEnums.SubWooferOrientation.Row;
             List<string> speakerIds = _loudspeakersDataAccess.GetLoudspeakerIdsInSystemGroup(systemGroupId);
             _loudSpeakerPositionDataAccess.UpdateSpeakerOrientation(speakerIds, newOrientation);
             // Only first-half arrays act as sources, so each linked pair is copied once, from the
@@ -836,7 +836,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         /// </summary>
         private List<string> HandleSpeakerOrientationChange(string systemGroupArrayId, string propertyValue)
         {
-            CommonSgfEnums.SubWooferOrientation newOrientation = propertyValue.Equals(PredictionSystems.EnumHelper.GetEnumDescription(CommonSgfEnums.SubWooferOrientation.Center)) ? CommonSgfEnums.SubWooferOrientation.Center : CommonSgfEnums.SubWooferOrientation.EdgeConstant;
+            CommonSgfEnums.SubWooferOrientation newOrientation = propertyValue.Equals(Utilities.EnumHelper.GetEnumDescription(CommonSgfEnums.SubWooferOrientation.Column)) ? CommonSgfEnums.SubWooferOrientation.Column : CommonSgfEnums.SubWooferOrientation.Row;
             List<string> systemGroupArrayIds = _loudSpeakerRule.GetLinkedArrayIdsBasedOnSymmetry(systemGroupArrayId);
             _loudSpeakerPositionDataAccess.UpdateSpeakerOrientation(systemGroupArrayIds, newOrientation);
             var otherArrayId = systemGroupArrayIds.Except(new List<string> { systemGroupArrayId }).FirstOrDefault();
@@ -852,7 +852,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             string primaryArrayMechId = _mechanicsService.GetUniqueMechanicalId(systemGroupArrayId);
             string linkedArrayMechId = _mechanicsService.GetUniqueMechanicalId(linkedArrayId);
             // Center copies orientation and gain as they are. EdgeConstant copies them mirrored.
-            if (orientation.Equals(CommonSgfEnums.SubWooferOrientation.Center))
+            if (orientation.Equals(CommonSgfEnums.SubWooferOrientation.Column))
             {
                 CopyOrientationAndGainOfSubwoofers(primaryArrayMechId, linkedArrayMechId);
             }
@@ -1296,7 +1296,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // Z is captured before any move, so the reference height is preserved.
             double posZOfFirstArray = useTopPosition && !useBottomZPos ? systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ : systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ;
             GetStartingPointData(systemGroupArrays, out bool hasEvenNumberOfArrays, out int firstLeftSideArrayIndexFromCentre, out double posOfFirstArray, systemGroup.LoudSpeakerSpacing);
-            if (systemGroup.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.X)))
+            if (systemGroup.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis)))
             {
                 HandleManualToAutoPosXChange(systemGroupArrays, hasEvenNumberOfArrays, firstLeftSideArrayIndexFromCentre, posOfFirstArray, systemGroup.LoudSpeakerSpacing, useTopPosition);
                 if (isSymmetryOnScenario)
@@ -1444,7 +1444,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             SystemGroupDTO systemGroup = _loudspeakersDataAccess.GetSystemGroup(systemGroupId);
             if (systemGroup.SymmetryState)
             {
-                if (systemGroup.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.X)))
+                if (systemGroup.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis)))
                 {
                     PlaceSystemGroupAtGroupPosX(systemGroup, useTopPosition, 0);
                 }
@@ -1604,7 +1604,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             // Ordered by id with padded numbers, so "a_10" sorts after "a_9".
             var systemGroupArrays = systemGroup.LoudSpeakerDTO.OrderBy(x => HelperMethods.PadNumbers(x.GeneratedLoudSpeakerId)).ToList();
-            if (systemGroup.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.X)))
+            if (systemGroup.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis)))
             {
                 ApplyOriginalGroupCenterPosX(systemGroup, useTopPosition);
                 UpdatePositionYAndZSymmetrically(systemGroup.SystemGroupId, systemGroupArrays, useTopPosition);
@@ -1684,7 +1684,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         public List<string> HandleSymmetryOnAndLayoutManual(SystemGroupDTO systemGroup, bool useTopPosition)
         {
             var systemGroupArrays = systemGroup.LoudSpeakerDTO.OrderBy(x => HelperMethods.PadNumbers(x.GeneratedLoudSpeakerId)).ToList();
-            if (systemGroup.AxisAlignment.Equals(PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.X)))
+            if (systemGroup.AxisAlignment.Equals(Utilities.EnumHelper.GetEnumDescription(SystemGroupConstants.SymmetryAxis.XAxis)))
             {
                 UpdatePositionXSymmetrically(systemGroup.SystemGroupId, systemGroupArrays, useTopPosition);
                 UpdatePositionYAndZSymmetrically(systemGroup.SystemGroupId, systemGroupArrays, useTopPosition);

@@ -49,7 +49,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // Stays null when no processor matches the key or when the processor throws, so
             // callers must check the returned status before using it.
             loudSpeakerPropertyUpdateOutParam = null;
-            var propertyUpdateStatus = Status.FAILED;
+            var propertyUpdateStatus = Status.Failure;
 
             try
             {
@@ -75,7 +75,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         {
                             HandleCircuitGroupingChange(systemGroupArrayId, uniqueMechanicalId, property.Key);
                         }
-                        propertyUpdateStatus = Status.SUCCESS;
+                        propertyUpdateStatus = Status.Success;
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             }
             else
             {
-                var status = Status.FAILED;
+                var status = Status.Failure;
                 // Impacted arrays are grouped by unique mechanical id, so each mechanical layout
                 // is fetched once for all arrays that share it.
                 var uniqueMechIdArrayIdsPairs = _mechanicsService.GetUniqueMechIdArrayIdsPairs(impactedSystemGroupArrayIds);
@@ -122,7 +122,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         UpdateCabinetDisplayNamesAfterMESuccess(impactedSystemGroupArrayIds, property);
                     }
 
-                    propertyUpdateStatus = Status.SUCCESS;
+                    propertyUpdateStatus = Status.Success;
                 }
             }
             return propertyUpdateStatus;
@@ -138,11 +138,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             Status status;
             if (!_mechanicsService.HandleCabinetCountUpdate(systemGroupArrayId, impactedSystemGroupArrayIds, propertyValue))
             {
-                status = Status.FAILED;
+                status = Status.Failure;
             }
             else
             {
-                status = Status.SUCCESS;
+                status = Status.Success;
             }
             return status;
         }
@@ -203,10 +203,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             {
                 case "PrimarySpeakerCircuitGrouping":
                     {
-                        var primaryUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PRIMARY));
+                        var primaryUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
                         selectedProductIds.Add(primaryUnit.ProductId);
 
-                        var leftRightSpeakerInfo = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PRIMARY_WITH_DONT_ADD));
+                        var leftRightSpeakerInfo = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
 
                         // If a Primary Speaker is only added , then bring identical Primary Unit which is at Left Right Speaker Type
                         if (leftRightSpeakerInfo != null)
@@ -215,13 +215,13 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     }
                 case "SecondarySpeakerCircuitGrouping":
                     {
-                        var secondaryUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SECONDARY));
+                        var secondaryUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
                         selectedProductIds.Add(secondaryUnit.ProductId);
                         break;
                     }
                 case "SubwooferCircuitGrouping":
                     {
-                        var subwooferUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SUBWOOFER));
+                        var subwooferUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
                         selectedProductIds.Add(subwooferUnit.ProductId);
                         break;
                     }
@@ -318,7 +318,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             {
                 // SingleOrDefault assumes there is at most one identical primary unit in the
                 // array.
-                var identicalPrimarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PRIMARY_WITH_DONT_ADD));
+                var identicalPrimarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
                 foreach (var mechanicalModel in mechanicalUnits)
                 {
                     List<int> indexes = new List<int>();

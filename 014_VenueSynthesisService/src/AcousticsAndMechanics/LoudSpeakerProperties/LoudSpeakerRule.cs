@@ -88,7 +88,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             // A forward-oriented MELDAVEL has no mirrored counterpart, so the unit id is returned
             // unchanged.
-            if (_loudSpeakerGenericData.GetMeldavelOrientation(uniqueMechanicalId).Equals(SubWooferOrientation.forward))
+            if (_loudSpeakerGenericData.GetMeldavelOrientation(uniqueMechanicalId).Equals(SubWooferOrientation.Column))
             {
                 return unitId;
             }
@@ -100,7 +100,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
         public string GetSymmetricalUnitRelativeForMeldavel(string uniqueMechanicalId, string unitId)
         {
-            if (_loudSpeakerGenericData.GetMeldavelOrientation(uniqueMechanicalId).Equals(SubWooferOrientation.forward))
+            if (_loudSpeakerGenericData.GetMeldavelOrientation(uniqueMechanicalId).Equals(SubWooferOrientation.Column))
             {
                 return unitId;
             }
@@ -258,7 +258,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 IsDelayResetRequired = true,
                 IsLoadArrayRequired = false,
                 IsMEDataRequired = false,
-                Acoustic2DData = Acoustic2DData.None,
+                Acoustic2DData = Acoustic2DData.NoRedraw,
                 PropertyKey = string.Empty,
                 UserActionNameForUndoRedo = string.Empty,
                 EventType = "prediction.geometry.systemgroupchanged",
@@ -297,7 +297,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     loudSpeakerPropertyUpdateOutParam.IsMEDataRequired = true;
                 }
                 loudSpeakerPropertyUpdateOutParam.IsSystemGroupChanged = false;
-                loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                 // For "a_" keys the array id is the text before the first comma. Otherwise the
                 // asset itself is taken as the array.
                 string arrayId = property.Key.StartsWith("a_") ? property.Key.Split(",")[0] : assetId;
@@ -381,7 +381,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         // Only switching to Inside changes the geometry. Any other state keeps the
                         // geometry and skips SPL, the delay reset and the event, so only the undo
                         // label is recorded.
-                        if (symmetryState == PredictionSystems.EnumHelper.GetEnumDescription(SystemGroupSymmetryState.Inside))
+                        if (symmetryState == Utilities.EnumHelper.GetEnumDescription(SystemGroupSymmetryState.InsideOut))
                         {
                             loudSpeakerPropertyUpdateOutParam.IsMEDataRequired = _loudSpeakerGenericData.IsMeldavel(assetId);
                             loudSpeakerPropertyUpdateOutParam.ViewPointsChanged = true;
@@ -401,7 +401,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         var method = property.Value;
                         // Switching to Auto repositions the arrays. Switching away from it leaves
                         // the positions where they are, so nothing is recomputed.
-                        if (method == PredictionSystems.EnumHelper.GetEnumDescription(Method.Auto))
+                        if (method == Utilities.EnumHelper.GetEnumDescription(Method.Auto))
                         {
                             loudSpeakerPropertyUpdateOutParam.ViewPointsChanged = true;
                             loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.SoundField;
@@ -441,7 +441,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     case "groupPositionZ":
                         // A height change affects every 2D result, unlike the horizontal moves,
                         // which affect only the sound field.
-                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                         loudSpeakerPropertyUpdateOutParam.UserActionNameForUndoRedo = _loudSpeakerGenericData.GetSystemGroupNameFromId(assetId) + " Group position Z changed: " + property.Value.ToString();
                         loudSpeakerPropertyUpdateOutParam.partialViewUpdateDTO = new PartialViewUpdateDTO()
                         {
@@ -465,7 +465,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         };
                         break;
                     case "vAngle":
-                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                         loudSpeakerPropertyUpdateOutParam.UserActionNameForUndoRedo = _loudSpeakerGenericData.GetNameFromId(arrayId) + " V Angle changed: " + property.Value.ToString();
                         loudSpeakerPropertyUpdateOutParam.IsSystemGroupChanged = false;
                         loudSpeakerPropertyUpdateOutParam.IsMEDataRequired = true;
@@ -477,7 +477,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         break;
                     // A pick point change is flagged to the partial view like a V angle change.
                     case "PickPoint":
-                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                         loudSpeakerPropertyUpdateOutParam.UserActionNameForUndoRedo = _loudSpeakerGenericData.GetNameFromId(arrayId) + " Pick point changed: " + property.Value.ToString();
                         loudSpeakerPropertyUpdateOutParam.IsSystemGroupChanged = false;
                         loudSpeakerPropertyUpdateOutParam.IsMEDataRequired = true;
@@ -536,7 +536,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         break;
                     case "posZ":
                         loudSpeakerPropertyUpdateOutParam.ViewPointsChanged = true;
-                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                         loudSpeakerPropertyUpdateOutParam.UserActionNameForUndoRedo = _loudSpeakerGenericData.GetNameFromId(arrayId) + " Position Z changed: " + property.Value.ToString();
                         loudSpeakerPropertyUpdateOutParam.IsSystemGroupChanged = false;
                         loudSpeakerPropertyUpdateOutParam.EventType = "prediction.geometry.systemgrouparraychanged";
@@ -590,7 +590,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     case "totalCabinetsGroupLevel":
                         loudSpeakerPropertyUpdateOutParam.UserActionNameForUndoRedo = _loudSpeakerGenericData.GetNameFromId(arrayId) + " Cabinet count changed: " + property.Value.ToString();
                         loudSpeakerPropertyUpdateOutParam.IsMEDataRequired = true;
-                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.All;
+                        loudSpeakerPropertyUpdateOutParam.Acoustic2DData = Acoustic2DData.DrawAll;
                         loudSpeakerPropertyUpdateOutParam.IsSystemGroupChanged = false;
                         loudSpeakerPropertyUpdateOutParam.EventType = "prediction.geometry.systemgrouparraychanged";
                         loudSpeakerPropertyUpdateOutParam.ViewPointsChanged = true;

@@ -86,7 +86,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                         if (secondUnitUsingSkip != null && secondUnitUsingSkip.ProductId.Equals(secondarySpeakerId))
                         {
                             // First throws if the array has no primary speaker entry.
-                            var acousticUnitType = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker)).ProductId;
+                            var acousticUnitType = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker)).ProductId;
                             _mechanicalConfigurationService.UpdateCabinetSpeakerType(secondUnitUsingSkip.AcousticUnitId, acousticUnitType, possibleAngles, uniqueMechanicalId);
                         }
                     }
@@ -156,11 +156,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 var arrayAcousticUnit = arrayAcousticUnits.FirstOrDefault(x => x.ProductId.Equals(productId));
                 // An identical subwoofer copies the stored preset, circuit group and amplification
                 // mode of the array's subwoofer. If none is stored, these fields are null.
-                if (arrayAcousticUnit?.AcousticUnitType.Equals(AcousticUnitType.identical_subwoofer) == true)
+                if (arrayAcousticUnit?.AcousticUnitType.Equals(AcousticUnitType.IdenticalSubwoofer) == true)
                 {
                     // An identical subwoofer follows the preset and circuit group of the subwoofer
                     var subwoofer = arrayAcousticUnits
-                        .FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.subwoofer));
+                        .FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
                     var groupPresetAndCircuit = previousPresetsAndCircuitGroups.FirstOrDefault(x => 
                         x.ProductId.Equals(subwoofer?.ProductId));
                     presetAndCircuitGroupingModel = new PresetAndCircuitGroupingModel
@@ -210,22 +210,22 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private void HandleBelowSpeakersForSuspended(string acousticUnitId, IList<double> possibleAngles, string speakerArrayId, List<ArrayAcousticUnit> arrayAcousticUnits, List<AcousticUnitModel> acousticUnits, string uniqueMechanicalId, bool wasSubwoofer)
         {
             var unit = arrayAcousticUnits.FirstOrDefault(x => x.ProductId.Equals(speakerArrayId));
-            var primarySpeakerOnFilter = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker));
-            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker));
+            var primarySpeakerOnFilter = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
+            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             // Identical-primary handling runs only when the array defines both primary and
             // identical primary speakers and the new type is not a subwoofer. An identical
             // subwoofer still takes this branch.
-            if(unit != null && unit.AcousticUnitType != AcousticUnitType.subwoofer && primarySpeakerOnFilter != null && identicalPrimarySpeaker != null)
+            if(unit != null && unit.AcousticUnitType != AcousticUnitType.Subwoofer && primarySpeakerOnFilter != null && identicalPrimarySpeaker != null)
             {
                 HandleIdenticalPrimarySpeakerUpdateForSuspended(uniqueMechanicalId, acousticUnitId, speakerArrayId, acousticUnits, possibleAngles, arrayAcousticUnits);
                 RemoveSubwoofersBelowIdenticalPrimarySpeakerForSuspended(acousticUnitId, possibleAngles, speakerArrayId, arrayAcousticUnits, acousticUnits, uniqueMechanicalId, wasSubwoofer);
             }
-            else if(unit?.AcousticUnitType.Equals(AcousticUnitType.primary_speaker) == true)
+            else if(unit?.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker) == true)
             {
                 RemoveSubwoofersBelowSpeakersForSuspended(acousticUnitId, possibleAngles, speakerArrayId, arrayAcousticUnits, acousticUnits,
                     uniqueMechanicalId);
             }
-            else if (unit?.AcousticUnitType.Equals(AcousticUnitType.secondary_speaker) == true)
+            else if (unit?.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker) == true)
             {
                 var updatedUnitsToShipping = acousticUnits.SkipWhile(x => !x.AcousticUnitId.Equals(acousticUnitId));
                 updatedUnitsToShipping = updatedUnitsToShipping.Any() ? updatedUnitsToShipping.Skip(1) : updatedUnitsToShipping;
@@ -262,7 +262,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             var updatedUnitsToShipping = acousticUnits.SkipWhile(x => !x.AcousticUnitId.Equals(acousticUnitId));
             updatedUnitsToShipping = updatedUnitsToShipping.Any() ? updatedUnitsToShipping.Skip(1) : updatedUnitsToShipping;
             var subwooferProductIds = arrayAcousticUnits
-                .Where(x => x.AcousticUnitType == AcousticUnitType.subwoofer || x.AcousticUnitType == AcousticUnitType.identical_subwoofer)
+                .Where(x => x.AcousticUnitType == AcousticUnitType.Subwoofer || x.AcousticUnitType == AcousticUnitType.IdenticalSubwoofer)
                 .Select(x => x.ProductId).ToHashSet();
             foreach (var unitModel in updatedUnitsToShipping)
             {
@@ -287,7 +287,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             var updatedUnitsToShipping = acousticUnits.SkipWhile(x => !x.AcousticUnitId.Equals(acousticUnitId));
             updatedUnitsToShipping = updatedUnitsToShipping.Any() ? updatedUnitsToShipping.Skip(1) : updatedUnitsToShipping;
             var subwooferProductIds = arrayAcousticUnits
-                .Where(x => x.AcousticUnitType == AcousticUnitType.subwoofer || x.AcousticUnitType == AcousticUnitType.identical_subwoofer)
+                .Where(x => x.AcousticUnitType == AcousticUnitType.Subwoofer || x.AcousticUnitType == AcousticUnitType.IdenticalSubwoofer)
                 .Select(x => x.ProductId).ToHashSet();
             var isSubwoofer = false;
             foreach (var unitModel in updatedUnitsToShipping)
@@ -338,7 +338,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private static bool IsSubwooferProduct(string productId, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
             var acousticUnit = arrayAcousticUnits.FirstOrDefault(x => x.ProductId.Equals(productId));
-            return acousticUnit?.AcousticUnitType.Equals(AcousticUnitType.subwoofer) == true;
+            return acousticUnit?.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) == true;
         }
 
         private void HandlePresetsData(string uniqueMechanicalId, string systemGroupArrayId, List<ArrayAcousticUnit> arrayAcousticUnits)
@@ -352,7 +352,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         
         private void HandleMechanicalUnitsAdditionForSuspended(string uniqueMechanicalId, List<ArrayAcousticUnit> arrayAcousticUnits, string systemGroupArrayId)
         {
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.secondary_speaker));
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             if (secondarySpeaker != null)
             {
                 var acousticUnits = _mechanicalConfigurationService.GetAcousticUnits(uniqueMechanicalId);
@@ -400,8 +400,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         public bool IsTopBox(AcousticUnitModel mechanicalUnitModel, List<AcousticUnitModel> acousticUnits, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
             // First throws if the array has no primary speaker.
-            var primarySpeakerUnit = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker));
-            var identicalPrimarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker));
+            var primarySpeakerUnit = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
+            var identicalPrimarySpeakerUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             var topBoxProductIds = new HashSet<string> {primarySpeakerUnit.ProductId};
             if (identicalPrimarySpeakerUnit != null)
             {
@@ -416,8 +416,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             var systemGroup = _acousticsDataAccess.GetSystemGroupWithSystemGroupIdOrLoudspeakerId(systemGroupArrayId);
             var presetsAndCircuitGroupingModel = _predictionAcousticsAPIs.GetPresetsAndCircuitGroupForAllUnits(systemGroup.LoudSpeakerSystemId, systemGroup.Configuration, false);
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.secondary_speaker));
-            var subwooferProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.subwoofer))?.Select(y => y.ProductId).ToList();
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
+            var subwooferProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer))?.Select(y => y.ProductId).ToList();
             var presetAndCircuitGroupingList = _arraySystemsService.GetPresetAndCircuitGroupDTOUsingUniqueMechId(uniqueMechanicalId);
             foreach (var item in presetsAndCircuitGroupingModel)
             {
@@ -439,7 +439,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private static string GetSecondarySpeakerId(List<ArrayAcousticUnit> arrayAcousticUnits)
         {
             var secondarySpeakerId = string.Empty;
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.secondary_speaker));
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             if (secondarySpeaker != null)
             {
                 // Returns an empty string, not null, when there is no secondary speaker. Callers
@@ -576,7 +576,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             var acousticUnits = _mechanicalConfigurationService.GetAcousticUnits(uniqueMechanicalId);
             // First throws if the array defines no subwoofer. Without a subwoofer cabinet, the
             // baseplate parent falls back to the primary speaker, which must then exist.
-            var subwoofer = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.subwoofer));
+            var subwoofer = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
             var subwooferUnit = acousticUnits.FirstOrDefault(x => x.ProductId.Equals(subwoofer.ProductId));
 
             if (subwooferUnit != null)
@@ -585,7 +585,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             }
             else
             {
-                var primarySpeaker = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker));
+                var primarySpeaker = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
                 var primarySpeakerUnit = acousticUnits.First(x => x.ProductId.Equals(primarySpeaker.ProductId));
                 _mechanicalConfigurationService.UpdateMechanicalUnitParent(uniqueMechanicalId, primarySpeakerUnit.ProductId);
             }
@@ -597,8 +597,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             var arrayId = _arraySystemsService.GetArrayIdUsingSystemGroupArrayId(systemGroupArrayId);
             // SingleOrDefault throws if the array lists more than one primary or identical primary
             // entry.
-            var primarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker));
-            var identicalPrimarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker));
+            var primarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
+            var identicalPrimarySpeaker = arrayAcousticUnits.SingleOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             var acousticUnits = _mechanicalConfigurationService.GetAcousticUnits(uniqueMechanicalId);
             var mechUnits = _mechanicalConfigurationService.GetMechanicalUnits(uniqueMechanicalId);
             var primaryMechUnit = mechUnits.First(x => x.ParentProductId.Equals(arrayId));
@@ -681,8 +681,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private void HandleMechanicalUnitsAdditionForGS(string uniqueMechanicalId, List<ArrayAcousticUnit> arrayAcousticUnits, string systemGroupArrayId)
         {
             var acousticUnits = _mechanicalConfigurationService.GetAllUnits(uniqueMechanicalId, systemGroupArrayId);
-            var subwoofers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.subwoofer) 
-                                                             || x.AcousticUnitType.Equals(AcousticUnitType.identical_subwoofer)).ToList();
+            var subwoofers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) 
+                                                             || x.AcousticUnitType.Equals(AcousticUnitType.IdenticalSubwoofer)).ToList();
             foreach (var subwoofer in subwoofers)
             {
                 var acousticUnit = acousticUnits.FirstOrDefault(x => x.ProductId.Equals(subwoofer.ProductId));
@@ -738,7 +738,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // then default the last cab to frontfire
             if (index == acousticUnits.Count - 3)
             {
-                var subwooferProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.subwoofer)).Select(x => x.ProductId).ToHashSet();
+                var subwooferProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer)).Select(x => x.ProductId).ToHashSet();
                 if (subwooferProductIds.Contains(acousticUnits[index + 1].ProductId) && subwooferProductIds.Contains(acousticUnits[index + 2].ProductId))
                 {
                     // Orientation 0 is the rear-facing value set for " - REAR" selections, and 1
@@ -752,13 +752,13 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private void HandleAboveSpeakersForGroundStacked(string acousticUnitId, IList<double> possibleAngles, string speakerArrayId, List<ArrayAcousticUnit> arrayAcousticUnits,
             List<AcousticUnitModel> acousticUnits, string uniqueMechanicalId)
         {
-            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker));
-            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker));
+            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
+            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             var unit = arrayAcousticUnits.FirstOrDefault(x => x.ProductId.Equals(speakerArrayId));
-            if (unit != null && primarySpeaker != null && identicalPrimarySpeaker != null && unit.AcousticUnitType != AcousticUnitType.subwoofer)
+            if (unit != null && primarySpeaker != null && identicalPrimarySpeaker != null && unit.AcousticUnitType != AcousticUnitType.Subwoofer)
             {
-                var primarySpeakerProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.primary_speaker)
-                                                                        || x.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker)).ToList();
+                var primarySpeakerProductIds = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker)
+                                                                        || x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker)).ToList();
                 var belowPrimarySpeaker = primarySpeakerProductIds.FirstOrDefault(x => x.ProductId.Equals(unit.ProductId));
                 if (belowPrimarySpeaker != null)
                 {
@@ -772,8 +772,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 var isNewSubCabinetAvailable = CheckIfAnotherSubwooferAvailable(arrayAcousticUnits, acousticUnits, unit);
                 // A subwoofer change moves the units above only when another subwoofer cabinet is
                 // still present. primarySpeaker must be non-null here, or this throws.
-                if ((unit?.AcousticUnitType.Equals(AcousticUnitType.primary_speaker) == true ||
-                     unit?.AcousticUnitType.Equals(AcousticUnitType.identical_primary_speaker) == true)
+                if ((unit?.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker) == true ||
+                     unit?.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker) == true)
                     || isNewSubCabinetAvailable)
                 {
                     RemoveSubwoofersAboveSpeakerForGS(acousticUnitId, arrayAcousticUnits, acousticUnits, uniqueMechanicalId, primarySpeaker.ProductId);
@@ -786,10 +786,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             var isNewSubCabinetAvailable = false;
             // unit is null when the new product is not in the array, and this line then throws.
-            if (unit.AcousticUnitType.Equals(AcousticUnitType.subwoofer))
+            if (unit.AcousticUnitType.Equals(AcousticUnitType.Subwoofer))
             {
                 var subwoofers = arrayAcousticUnits.Where(x => 
-                    x.AcousticUnitType.Equals(AcousticUnitType.subwoofer)
+                    x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer)
                     && !x.ProductId.Equals(unit.ProductId));
                 if (subwoofers.Any())
                 {
@@ -825,7 +825,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             var updatedAcousticUnits = acousticUnits.TakeWhile(x => !x.AcousticUnitId.Equals(acousticUnitId));
             var angles = _arraySystemsService.GetPossibleAnglesForSpeaker(primarySpeakerProductId);
             var subwooferProductIds = arrayAcousticUnits
-                .Where(x => x.AcousticUnitType == AcousticUnitType.subwoofer || x.AcousticUnitType == AcousticUnitType.identical_subwoofer)
+                .Where(x => x.AcousticUnitType == AcousticUnitType.Subwoofer || x.AcousticUnitType == AcousticUnitType.IdenticalSubwoofer)
                 .Select(x => x.ProductId).ToHashSet();
             // Walks upward from the changed unit. Each subwoofer becomes the primary speaker type
             // with the primary's angles, and the first non-subwoofer stops the walk.

@@ -1,0 +1,6 @@
+namespace PredictionSnapshots;
+
+public static class Constants
+{
+    public const string STR_EMPTY = "";
+}
