@@ -85,7 +85,7 @@ namespace PredictionAdapter
 
         }
 
-        public static AcousticUnitModel ConvertToAcousticUnitModel(AcousticUnitsInputToME unit,
+        public static AcousticUnitModel ConvertToAcousticUnitModel(this AcousticUnitsInputToME unit,
             AcousticUnitCircuitGroupModel cgInfo)
         {
             return new AcousticUnitModel
@@ -103,7 +103,7 @@ namespace PredictionAdapter
             };
         }
 
-        public static MechanicalUnitModel ConvertToMechanicalUnitModel(MechanicalUnitsInputToME unit)
+        public static MechanicalUnitModel ConvertToMechanicalUnitModel(this MechanicalUnitsInputToME unit)
         {
             return new MechanicalUnitModel
             {
@@ -158,7 +158,7 @@ namespace PredictionAdapter
         /// 1-based Position. For example, with acoustic units A, B and a mechanical unit at
         /// Position 2, the list becomes A, M, B.
         /// </summary>
-        public static MechanicalData ConvertToMechanicalDataDTO(List<UnitsRelativeAcoustics> systemGroupArraysUnitRelatives,
+        public static MechanicalData ConvertToMechanicalDataDTO(this List<UnitsRelativeAcoustics> systemGroupArraysUnitRelatives,
          List<UnitsRelativeMechanical> unitsRelativeMechanical, OtherDetails arrayStatistics,
          List<MechanicalUnitOutput> frameUnits, int? frontPoint, int? rearPoint,CommonSgfEnums.ModeType modeType)
         {
@@ -178,11 +178,11 @@ namespace PredictionAdapter
                     arraysUnitRelatives.Insert(urMechanical.Position - 1, ConvertToUnitRelativeResponseDTO(urMechanical));
                 }
             }
-            // MinPullBackLoad is kept only in GCF mode and set to -1 in every other mode. Note
+            // MinPullBackLoad is kept only in compression mode and set to -1 in every other mode. Note
             // that this mutates the passed-in statistics object.
             if (arrayStatistics != null)
             {
-                arrayStatistics.MinPullBackLoad = modeType.Equals(CommonSgfEnums.ModeType.GCF) ? arrayStatistics.MinPullBackLoad : -1f;
+                arrayStatistics.MinPullBackLoad = modeType.Equals(CommonSgfEnums.ModeType.Compression) ? arrayStatistics.MinPullBackLoad : -1f;
             }
             var UnitsRelativeDTO = arraysUnitRelatives;
              
@@ -196,7 +196,7 @@ namespace PredictionAdapter
             };
 
         }
-        public static UnitRelativeResponseDTO ConvertToUnitRelativeResponseDTO(UnitsRelativeMechanical unitRelative)
+        public static UnitRelativeResponseDTO ConvertToUnitRelativeResponseDTO(this UnitsRelativeMechanical unitRelative)
         {
             var arraysUnitRelative = new UnitRelativeResponseDTO
             {
@@ -226,7 +226,7 @@ namespace PredictionAdapter
         /// unitIndex 3. A missing underscore throws IndexOutOfRangeException, and non-numeric text
         /// throws FormatException.
         /// </summary>
-        public static UnitRelativeResponseDTO ConvertToUnitRelativeResponseDTO(UnitsRelativeAcoustics arraysUnitRelative)
+        public static UnitRelativeResponseDTO ConvertToUnitRelativeResponseDTO(this UnitsRelativeAcoustics arraysUnitRelative)
         {
             int unitIndex = Convert.ToInt32(arraysUnitRelative.Id.Split('_')[1]);
             var unitRelativeResponse = new UnitRelativeResponseDTO

@@ -9,6 +9,11 @@ namespace Utilities
 			return meters / 0.3048;
 		}
 
+		public static double ConvertMetersToFeet(this float meters)
+		{
+			return meters / 0.3048;
+		}
+
 		public static double ConvertFeetToMeters(this double feet)
 		{
 			return feet * 0.3048;

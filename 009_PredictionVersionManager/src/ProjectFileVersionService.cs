@@ -51,11 +51,11 @@ namespace PredictionVersionManager
                     isArrayOrderWrong = true;
                     foreach (var systemGroup in saveProjectModel.SystemGroups)
                     {
-                        // Only groups with two or more loudspeakers get the horizontal method;
+                        // Only groups with two or more loudspeakers get the automatic method;
                         // single-speaker groups keep their saved method.
                         if (systemGroup.LoudSpeakerDTO.Count > 1)
                         {
-                            systemGroup.Method = PredictionSystems.EnumHelper.GetEnumDescription(Utilities.SystemGroupConstants.Method.Horizontal);
+                            systemGroup.Method = EnumHelper.GetEnumDescription(Utilities.SystemGroupConstants.Method.Auto);
                         }
                     }
                 }

@@ -502,9 +502,9 @@ namespace AceProcessor
                     if (RequestQueue.IsAnItemInTheQueue(responseId))
                     {
                         RequestQueue.GetCurrentAction(responseId, out var state);
-                        // Completed, canceled or curbed requests are not delivered, but the queue
+                        // Already processed, dropped or curbed requests are not delivered, but the queue
                         // is still advanced so later items keep flowing.
-                        if (state != ProcessingState.Completed && state != ProcessingState.Canceled && RequestQueue.IsNotACurbedRequest(responseId))
+                        if (state != ProcessingState.DequeuedByQueueWatcher && state != ProcessingState.DropIt && RequestQueue.IsNotACurbedRequest(responseId))
                         {
                             callback(aceDataStructure);
                         }

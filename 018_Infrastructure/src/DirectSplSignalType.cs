@@ -3,7 +3,7 @@ namespace Infrastructure
     public enum DirectSplSignalType
     {
         /// <summary>
-        /// Numbering starts at 1. The later members follow on as 2 through 9.
+        /// Numbering starts at 1. The later members follow on as 2 through 10.
         /// </summary>
         Sine = 1,
         OneByThreeOctave,
@@ -13,6 +13,7 @@ namespace Infrastructure
         PinkNoise,
         PinkNoiseIEC60268,
         MaleSpeechIEC,
-        FemaleSpeechIEC
+        FemaleSpeechIEC,
+        WhiteNoise
     }
 }

@@ -99,7 +99,7 @@ public class AutoSplay : CalcSplay
                 var planeData = _venueDataAccess.GetPlaneDetails(plane.Id);
                 mePlane.IsStandingHt = planeData.ListeningHeightType.Equals("Standing");
 
-                mePlane.PlaneType = PlaneTypeEnum.Plane;
+                mePlane.PlaneType = PlaneTypeEnum.Listening;
                 planes.Add(mePlane);
             }
         }

@@ -699,7 +699,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         {
             if (planeIds.Contains(planeData.Key))
             {
-                planeData.Value.Type = (int)PlaneType.Unmapped;
+                planeData.Value.Type = (int)PlaneType.Architectural;
                 planeData.Value.IsMapped = 0;
                 planeData.Value.IsDegenarate = 1;
                 planeData.Value.ListeningHeightType = string.Empty;
@@ -1183,7 +1183,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
                   {
                       // Choosing a real type clears IsMapped. Choosing Unmapped keeps the current
                       // mapped flag.
-                      if (planeType != (int)PlaneType.Unmapped)
+                      if (planeType != (int)PlaneType.Architectural)
                       {
                           plane.IsMapped = 0;
                       }
@@ -1300,7 +1300,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         var planesData = _venueData.GeometryData.PlaneDataCollection.Values.ToList();
         // Hidden planes and unmapped planes not included in mapping are left out of the snapshot.
-        planesData.RemoveAll(x => x.IsHidden || (x.Type == (int)PlaneType.Unmapped && !(Convert.ToBoolean(x.IsMapped))));
+        planesData.RemoveAll(x => x.IsHidden || (x.Type == (int)PlaneType.Architectural && !(Convert.ToBoolean(x.IsMapped))));
         var threeJs = new ThreeJsForAcosuticGcfSnapshot();
         threeJs.Vertices = _venueData.GeometryData.Vertices;
         foreach (var plane in planesData)
@@ -1533,7 +1533,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         plane.IsMapped = Convert.ToInt32(Convert.ToBoolean(propertyValue));
         // Toggling mapping always resets the type to Unmapped.
-        plane.Type = (int)PlaneType.Unmapped;
+        plane.Type = (int)PlaneType.Architectural;
     }
 
     private void UpdateIncludeInMapping(string propertyValue, List<string> planeIds)

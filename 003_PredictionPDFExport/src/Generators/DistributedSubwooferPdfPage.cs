@@ -3,6 +3,7 @@ using PredictionPDFExport.Constants;
 using PredictionPDFExport.Interfaces;
 using PredictionPDFExport.Models;
 using PredictionSystems;
+using Utilities;
 using System;
 using System.Linq;
 using System.IO;

@@ -2,6 +2,7 @@ using PdfSharpCore.Drawing;
 using PredictionPDFExport.Interfaces;
 using PredictionPDFExport.Models;
 using PredictionSystems;
+using Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using PredictionDTO.ArrayTemplate;
 using PredictionPDFExport.Interfaces;
 using PredictionPDFExport.Models;
 using PredictionSystems;
+using Utilities;
 using System;
 using System.Text;
 

@@ -5,6 +5,7 @@ using PredictionDTO.ArrayTemplate;
 using PredictionPDFExport.Interfaces;
 using PredictionPDFExport.Models;
 using PredictionSystems;
+using Utilities;
 
 namespace PredictionPDFExport.Generators
 {

@@ -5,6 +5,7 @@ using Infrastructure;
 using PredictionDTO.ArrayTemplate;
 using PredictionPDFExport.Interfaces;
 using PredictionSystems;
+using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 
 namespace PredictionPDFExport.Providers

@@ -2,6 +2,7 @@ using PredictionDTO.FEResponse;
 using PredictionDTO.Mechanics;
 using PredictionPDFExport.Interfaces;
 using PredictionSystems;
+using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 
 namespace PredictionPDFExport.Providers

@@ -1,5 +1,6 @@
 using PredictionDTO.FEResponse;
 using PredictionSystems;
+using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 
 namespace PredictionPDFExport.Providers

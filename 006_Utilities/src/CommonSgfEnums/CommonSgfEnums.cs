@@ -133,6 +133,9 @@ public enum SpeakerType
     VTX_B35,
     [Description("B35G")]
     VTX_B35G,
+    Array,
+    Main2W_219,
+    Main2W_319,
 }
 
 public enum PresetType
@@ -173,7 +176,17 @@ public enum PresetType
     [Description("Small Array")]
     SMALLARRAY,
     [Description("Array")]
-    ARRAY
+    ARRAY,
+    SW_5_18,
+    FRS_5_18,
+    FRS_5_18_MON,
+    SW_5_18_CBT,
+    SW_1X_115HP,
+    SW_2X_115HP,
+    SW_3X_115HP,
+    SW_1X_115,
+    SW_2X_115,
+    SW_3X_115
 }
 
 public enum Symmetry
@@ -308,6 +321,8 @@ public enum EQFilterType
     PEQ,
     [Description("ASC I-TECH")]
     ASC_I_TECH,
+    HighPassFilter,
+    LowPassFilter,
     /// <summary>
     /// Unlike the other NumOfEnums members, this one has a description, so lists built from
     /// descriptions will show it unless it is filtered out.
@@ -362,5 +377,8 @@ public enum Crossover
     [Description("Fullrange")] 
     C2W_BA,
     [Description("3W120")]
-    C3W120
+    C3W120,
+    FOH_80,
+    SYN_60,
+    SYN_80
 }

@@ -93,7 +93,7 @@ namespace PredictionVersionManager.Services
             var systemGroupId = system.SystemGroupId;
             // The configuration is stored as the enum's description string, so the check compares
             // against that exact text.
-            bool isMeldavel = system.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
+            bool isMeldavel = system.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
 
             foreach (var t in loudSpeakerDTO)
             {
@@ -222,8 +222,8 @@ namespace PredictionVersionManager.Services
             // mechanical id.
             version1SPM.SystemGroups.ForEach(sg =>
             {
-                var isMeldavel = sg.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
-                var isDisco = sg.Configuration.Equals(PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedPointLoudSpeakers));
+                var isMeldavel = sg.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray));
+                var isDisco = sg.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedPointLoudSpeakers));
                 if (isMeldavel)
                 {
                     var arrayIds = new List<string>();

@@ -117,6 +117,6 @@ namespace PredictionVersionManager.Version1_0_0_0
         /// <summary>
         /// Gets or sets orientation.
         /// </summary>
-        public SubWooferOrientation Orientation { get; set; } = SubWooferOrientation.Wide;
+        public SubWooferOrientation Orientation { get; set; } = SubWooferOrientation.Column;
     }
 }

@@ -82,7 +82,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 			var systemName = _arraySystemsService.GetConfiguration(loudspeakerId);
 			// The configuration decides whether the array's top or its reference position is
 			// copied. PasteArrayPositions writes the values back as they are.
-			bool useTopPosition = _loudSpeakerRule.UseTopPosition(GetValueFromDescription<Configuration>(systemName));
+			bool useTopPosition = _loudSpeakerRule.UseTopPosition(systemName.GetValueFromDescription<Configuration>());
 			var arrayPositions = _loudspeakerOperationsDataAccess.GetArrayPositions(loudspeakerId, useTopPosition);
 			_acousticOperationsClipboard.SetArrayPositionsToClipboard(arrayPositions);
 			return EnabledPasteArrayPositionsState();
@@ -98,7 +98,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 			var baseGroupArrayId = _loudSpeakerRule.GetFirstArrayIdInSystemGroup(systemGroupId);
 			var systemName = _arraySystemsService.GetConfiguration(baseGroupArrayId);
 			// The position convention for a whole group is taken from its first array.
-			bool useTopPosition = _loudSpeakerRule.UseTopPosition(GetValueFromDescription<Configuration>(systemName));
+			bool useTopPosition = _loudSpeakerRule.UseTopPosition(systemName.GetValueFromDescription<Configuration>());
 			var groupPositions = _loudspeakerOperationsDataAccess.GetGroupPositions(systemGroupId, useTopPosition);
 			_acousticOperationsClipboard.SetGroupPositionsToClipboard(groupPositions);
 			return EnabledPasteGroupPositionsState();

@@ -41,9 +41,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             defaultOffAxisVAngle = 0;
             var arrayId = _loudspeakersDataAccess.GetArrayIdUsingSystemGroupArrayId(aceArrayDto.Id);
             var arrayOffAxisAngles = _predictionAcousticsAPIs.GetArrayOffAxisAngles(arrayId);
-            // An ObenSeitlich horn orientation selects the angle pair stored for the
+            // A Rotated horn orientation selects the angle pair stored for the
             // rolled-by-90-degrees case; every other orientation uses the plain pair.
-            if (aceArrayDto.AceInput.HornOrientation == CommonSgfEnums.HornOrientation.ObenSeitlich)
+            if (aceArrayDto.AceInput.HornOrientation == CommonSgfEnums.HornOrientation.Rotated)
             {
                 offAxisAngle = arrayOffAxisAngles.OffAxisAngleWhenRolledObs90Deg;
                 defaultOffAxisVAngle = arrayOffAxisAngles.OffAxisVAngleWhenRolledObs90Deg;
@@ -65,7 +65,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             double offAxisAngle = 0;
             defaultOffAxisVAngle = 0;
             var arrayOffAxisAngles = _predictionAcousticsAPIs.GetArrayOffAxisAngles(productId);
-            if (hornOrientation == CommonSgfEnums.HornOrientation.ObenSeitlich)
+            if (hornOrientation == CommonSgfEnums.HornOrientation.Rotated)
             {
                 offAxisAngle = arrayOffAxisAngles.OffAxisAngleWhenRolledObs90Deg;
                 defaultOffAxisVAngle = arrayOffAxisAngles.OffAxisVAngleWhenRolledObs90Deg;

@@ -123,7 +123,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 {
                     info.CabinetPosition = (cabinetCount--).ToString();
                     string speakerName = _predictionAccousticsAPIs.GetAcousticUnitName(arrayId, configuration, acousticUnit.ProductId);
-                    info.SpeakerType = (acousticUnit.Orientation.Equals((int)ArrayOrientation.Rear)) ? speakerName + " - REAR" : speakerName;
+                    info.SpeakerType = (acousticUnit.Orientation.Equals((int)Orientation.Rear)) ? speakerName + " - REAR" : speakerName;
 
                     // The unit index is taken from the part after the first underscore of the
                     // acoustic unit id, and is used to find the unit-relative with id
@@ -200,7 +200,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     // IndexOf returns -1 when no unit has the parent product, and Insert(-1) then
                     // throws. The suspension unit goes before its parent speaker.
                     int position = acousticUnits.IndexOf(acousticUnits.FirstOrDefault(x => x.ProductId.Equals(parentId)));
-                    acousticUnits.Insert(position, new AcousticUnitModel() { AcousticUnitId = unit.MechanicalUnitId, AngleLabel = unit.AngleLabel, ProductId = unit.ProductId, UnitType = unit.UnitType, Orientation = (int)ArrayOrientation.Front });
+                    acousticUnits.Insert(position, new AcousticUnitModel() { AcousticUnitId = unit.MechanicalUnitId, AngleLabel = unit.AngleLabel, ProductId = unit.ProductId, UnitType = unit.UnitType, Orientation = (int)Orientation.Front });
                 }
             }
             else
@@ -227,7 +227,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     }
                     // positions.Max() throws on an empty list when neither the parent nor an
                     // identical primary speaker is present among the units.
-                    acousticUnits.Insert(positions.Max() + 1, new AcousticUnitModel() { AcousticUnitId = unit.MechanicalUnitId, AngleLabel = unit.AngleLabel, ProductId = unit.ProductId, UnitType = unit.UnitType, Orientation = (int)ArrayOrientation.Front });
+                    acousticUnits.Insert(positions.Max() + 1, new AcousticUnitModel() { AcousticUnitId = unit.MechanicalUnitId, AngleLabel = unit.AngleLabel, ProductId = unit.ProductId, UnitType = unit.UnitType, Orientation = (int)Orientation.Front });
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 {
                     info.CabinetPosition = (position++).ToString();
                     string speakerName = _predictionAccousticsAPIs.GetAcousticUnitName(arrayId, configuration, acousticUnit.ProductId);
-                    info.SpeakerType = (acousticUnit.Orientation.Equals((int)ArrayOrientation.Rear)) ? speakerName + " - REAR" : speakerName;
+                    info.SpeakerType = (acousticUnit.Orientation.Equals((int)Orientation.Rear)) ? speakerName + " - REAR" : speakerName;
 
                     int unitIdIndex = Convert.ToInt32(acousticUnit.AcousticUnitId.Split('_')[1]);
                     string unitRelativeId = $"uRel_{unitIdIndex}";
@@ -647,7 +647,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
                 IEnumerable<string> linkedSystemGroupArrayIds = _arraySystemsService.Value.GetAllSameGroupArrayIds(systemGroupArrayId);
                 Status incomingStatus = FetchAndUpdateMEData(linkedSystemGroupArrayIds, systemGroupArrayId, uniqueMechanicalId, new KeyValuePair<string, string>());
-                if (IsSuccess(incomingStatus))
+                if (incomingStatus.IsSuccess())
                 {
                     result = Status.Success;
                 }
@@ -1162,7 +1162,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
             string uniqueMechanicalId = GetUniqueMechanicalId(systemGroupArrayId);
             ArrayFrameOptionsDTO arrayFrameOptions = _mechanicsDataAccess.GetArrayFrameOptions(uniqueMechanicalId);
-            bool hasA6A8MfFrameSpecialCase = _mechanical.HasA6A8MfFrameSpecialCase(arrayFrameOptions.ArrayFrameType, arrayFrameOptions.SuspensionPoints, isSuspended: true);
+            bool hasA6A8MfFrameSpecialCase = _mechanical.HasA6A8MfFrameSpecialCase(arrayFrameOptions.ArrayFrameType, arrayFrameOptions.SuspensionPoints, isSuspendedSystem: true);
 
             if (ArrayFrameSuspensionType.Custom == arrayFrameOptions.SuspensionPoints || hasA6A8MfFrameSpecialCase)
             {

@@ -124,7 +124,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 if (hasSingleArrayInRowOrientation)
                 {
                     //No need to fetch array properties from ACE, just cabinet details used from LocalArrayDTOCollection
-                    meldavelCabinetRelativePositions = _meldavelMappingDataAccess.GetMeldavelCabinetsPositions(arrayIds[0], ref relativeAcoustics);
+                    meldavelCabinetRelativePositions = _meldavelMappingDataAccess.GetMeldavelCabinetsPositions(arrayIds[0], out relativeAcoustics);
                 }
                 else
                 {

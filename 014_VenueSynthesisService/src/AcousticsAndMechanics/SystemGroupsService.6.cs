@@ -487,7 +487,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             {
                 // If the call throws, all three results may be left null. Callers must handle a
                 // null response and null out parameters.
-                systemGroupOperationResponse = _loudspeakersDataAccess.SystemGroupOperation(systemGroupOperationsRequestDTO, ref soloResponse, out cabinetOperationsResponses);
+                systemGroupOperationResponse = _loudspeakersDataAccess.SystemGroupOperation(systemGroupOperationsRequestDTO, out soloResponse, out cabinetOperationsResponses);
 
             }
             catch (Exception exception)

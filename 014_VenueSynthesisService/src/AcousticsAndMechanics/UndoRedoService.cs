@@ -127,9 +127,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 if (undoRedoData.PageType == "1")
                 {
                     VenueUndoRedoData venueData = new();
-                    // The store fills venueData and undoRedoStateDTO through ref; they are read
+                    // The store fills venueData and undoRedoStateDTO through out; they are read
                     // only when it reports success.
-                    bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, ref venueData, ref undoRedoStateDTO);
+                    bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, out venueData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
                         result = "SUCCESS";
@@ -148,7 +148,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 else if (undoRedoData.PageType == "2" || undoRedoData.PageType == "3")
                 {
                     AcousticUndoRedoData acousticData = new();
-                    bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, ref acousticData, ref undoRedoStateDTO);
+                    bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, out acousticData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
                         result = "SUCCESS";
@@ -180,7 +180,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 if (undoRedoData.PageType == "1")
                 {
                     VenueUndoRedoData venueData = new();
-                    bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, ref venueData, ref undoRedoStateDTO);
+                    bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, out venueData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
                         result = "SUCCESS";
@@ -194,7 +194,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 else if (undoRedoData.PageType == "2" || undoRedoData.PageType == "3")
                 {
                     AcousticUndoRedoData acousticData = new();
-                    bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, ref acousticData, ref undoRedoStateDTO);
+                    bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, out acousticData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
                         result = "SUCCESS";

@@ -3,6 +3,7 @@ using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Mechanics;
+using PredictionDTO.Property;
 using PredictionDTO.RequestsDTO;
 using PredictionDTO.SGF;
 using PredictionDTO.Ucf;
@@ -1009,7 +1010,7 @@ namespace VenueSynthesisService.Interfaces
         /// Return the info of the cabinet that is currently soloed.
         /// </summary>
         /// <returns>ArrayInfo and Cabinet uniqueId tuple. If there is no cabinet soloed, returns null string tuple.</returns>
-        (string ArrayId, string UnitRelativeId) GetSoloedCabinetInfo();
+        (string arrayId, string cabinetId) GetSoloedCabinetInfo();
 
         /// <summary>
         /// Update the solo state of the cabinet

@@ -91,7 +91,7 @@ public interface ILoudSpeakerGroupPropertiesService
     /// </summary>
     /// <param name="systemGroupArrayIds">systemGroupArrayIds.</param>
     /// <returns>cabinetResponse, arrayResponse and soloResponse.</returns>
-    (List<CabinetOperationsResponse> cabinetResponse, List<CabinetColorResponse> arrayResponse, SoloResponse soloResponse) UpdateCabinetStatesOnCircuitChange(List<string> systemGroupArrayIds);
+    (List<CabinetOperationsResponse> muteAndSoloResponses, List<CabinetColorResponse> colorResponses, SoloResponse arrayGroupMuteStateChanges) UpdateCabinetStatesOnCircuitChange(List<string> systemGroupArrayIds);
 
     /// <summary>
     /// To calculate array group mute state changes.

@@ -16,7 +16,7 @@ namespace VenueSynthesisService.Interfaces
         /// <summary>
         /// The flag tells the update whether every part must be rewritten or only a subset.
         /// </summary>
-        public void UpdateArraysDataTransaction(NewAceArraysDto arrayinfo, bool isFullUpdateRequired);
+        public void UpdateArraysDataTransaction(NewAceArraysDto arrayinfo, bool isFullUpdateRequired = false);
 
         /// <summary>
         /// Get system group limit indication

@@ -14,8 +14,8 @@ namespace VenueSynthesisService.Interfaces
         string GetNextPlaneIdForTriangle(ThreeJs threeJs, string eventName, int planeCount, int lastPlaneId);
 
         /// <summary>
-        /// Returns a set of strings. When the caller omits eventName, it is an empty string.
+        /// Returns a set of strings. When the caller omits planeOriginFlow, it is an empty string.
         /// </summary>
-        HashSet<string> UpdateWithACEOutputAndRemoveInvalidPlanes(ACEDataStructure aceDataStructure, ThreeJs threeJs, string eventName = "");
+        HashSet<string> UpdateWithACEOutputAndRemoveInvalidPlanes(ACEDataStructure aceDataStructure, ThreeJs threeJs, string planeOriginFlow = "");
     }
 }

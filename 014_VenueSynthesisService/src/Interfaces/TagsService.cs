@@ -470,7 +470,7 @@ public class TagsService : ITagsService
             _tagsData.SoloTag(tagId, isSolo);
 
             var tagIdsToHideOnSolo = _tagsData.GetTagIdsToHideOnSolo(tagId,
-                ref soloTagIdAndItsChildrenIds);
+                out soloTagIdAndItsChildrenIds);
 
             foreach (var id in tagIdsToHideOnSolo)
             {

@@ -208,7 +208,7 @@ namespace PredictionQRCode.ConcreteImlementation
                 {
                     foreach (object enumValue in Enum.GetValues(typeof(T)).Cast<T>())
                     {
-                        var description = PredictionSystems.EnumHelper.GetEnumDescription<T>((T)enumValue);
+                        var description = EnumHelper.GetEnumDescription<T>((T)enumValue);
 
                         if (string.Compare(description, value, true) == 0)
                         {

@@ -8,7 +8,6 @@ using PredictionSystems;
 using Utilities;
 using VenueSynthesisData;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
-using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 

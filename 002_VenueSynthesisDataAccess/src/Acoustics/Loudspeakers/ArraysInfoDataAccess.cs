@@ -10,7 +10,6 @@ using PredictionSystems.Interfaces;
 using Utilities;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.AppData;
-using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 public class ArraysInfoDataAccess : IArraysInfoDataAccess

@@ -3,7 +3,7 @@ using System.Linq;
 using PredictionDTO.ArrayTemplate;
 using CommonSgfEnums;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
-using static PredictionSystems.EnumHelper;
+using Utilities;
 using PredictionSystems;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
@@ -107,7 +107,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 systemGroupDTO = this._loudspeakersDataAccess.GetSystemGroupForLoudSpeaker(assetId);
             }
 
-            return  systemGroupDTO.Configuration.Equals(GetEnumDescription(Configuration.DistributedSubwooferArray));
+            return  systemGroupDTO.Configuration.Equals(Configuration.DistributedSubwooferArray.GetEnumDescription());
         }
 
         public SubWooferOrientation GetMeldavelOrientation(string uniqueMechId)

@@ -14,7 +14,6 @@ using PredictionDTO.Mechanics;
 using CommonSgfEnums;
 using PredictionDTO;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
-using EnumHelper = Utilities.EnumHelper;
 
 
 
@@ -249,7 +248,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			// A flipped source copied outside the duplicate flow is mirrored. The orientation of
 			// unit i goes to unit count-1-i. Example: with 3 units, 0 goes to 2, 1 stays at 1, and
 			// 2 goes to 0.
-			if (orientation.Equals(SubWooferOrientation.Reversed) && !isDuplicateFlow)
+			if (orientation.Equals(SubWooferOrientation.Row) && !isDuplicateFlow)
 			{
 				var i = 0;
 				var j = inputs.Count - 1;
@@ -408,7 +407,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 				unit.UniqueMechanicalId = uniqueMechIdToPaste;
 				// When mirroring, only PosY, Orientation, IsRear, HAngle, Gain and Delay come from
 				// the mirrored unit. Every other field, including Id, stays with unit i.
-				if (orientation.Equals(SubWooferOrientation.Reversed) && !isDuplicateFlow)
+				if (orientation.Equals(SubWooferOrientation.Row) && !isDuplicateFlow)
 				{
 					unit.PosY = unitsRelatives[j].PosY;
 					unit.Orientation = unitsRelatives[j].Orientation;
@@ -685,7 +684,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 				{
 					loudSpeakerDto.Orientation = orientation;
 					// Flipped sets the roll to 90. Any other orientation resets it to 0.
-					bool flag = orientation == SubWooferOrientation.Reversed;
+					bool flag = orientation == SubWooferOrientation.Row;
 					loudSpeakerDto.LoudSpeakerAiming.LoudSpeakerRollAngle = flag ? 90 : 0;
 					var loudSpeaker = _loudspeakersDataAccess.GetArrayDefinition(loudspeakerId);
 					if (loudSpeaker != null)

@@ -221,7 +221,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             // Forward Orientation - Point to Center of Array
             // Backward Orientation - Point to Center of Array, represented as 'C'. 
-            orientation = meldavelUnitsRelativeParams.PositionOrientation == SubWooferOrientation.Reversed ? "R" : "C";
+            orientation = meldavelUnitsRelativeParams.PositionOrientation == SubWooferOrientation.Row ? "R" : "C";
 
             // There are 3 factors that will determine the X Coordinate. e.g. 1 of 3, 1 of 13 etc.
             // These three factors has to be represented in this fashion: 

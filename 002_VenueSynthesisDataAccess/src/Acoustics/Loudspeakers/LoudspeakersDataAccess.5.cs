@@ -525,7 +525,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             // The stored configuration description is turned back into an ArrayType, then turned
             // back into a description again for the distributed-subwoofer check.
             ArrayType configurationType = Utilities.EnumHelper.GetValueFromDescription<ArrayType>(systemGroup.Configuration);
-            isMeldavel = _predictionAcousticsAPIs.IsDistributedSubwooferSystem(PredictionSystems.EnumHelper.GetEnumDescription(configurationType));
+            isMeldavel = _predictionAcousticsAPIs.IsDistributedSubwooferSystem(Utilities.EnumHelper.GetEnumDescription(configurationType));
 
             MixTypes mixType = GetMixTypes(isMeldavel, allowMixedProductTypes);
 

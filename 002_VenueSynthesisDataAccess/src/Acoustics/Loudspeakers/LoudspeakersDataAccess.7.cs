@@ -9,7 +9,6 @@ using PredictionSystems;
 using PredictionSystems.Models;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
-using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {

@@ -12,7 +12,6 @@ using VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.Acoustics2D;
 using CommonSgfEnums;
-using EnumHelper = Utilities.EnumHelper;
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 {

@@ -16,7 +16,6 @@ using VenueSynthesisDataAccess.Interfaces;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using VenueSynthesisDataAccess.Interfaces.Acoustics2D;
 using PredictionAdapter;
-using EnumHelper = Utilities.EnumHelper;
 #endregion
 
 namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers

@@ -7,6 +7,7 @@ using PredictionSystems.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Utilities;
 using VenueSynthesisService.Interfaces;
 
 namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties

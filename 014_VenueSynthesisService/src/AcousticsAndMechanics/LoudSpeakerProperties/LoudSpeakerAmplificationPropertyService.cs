@@ -8,6 +8,7 @@ using System.Linq;
 using VenueSynthesisDataAccess.Interfaces.Acoustics;
 using PredictionDTO.ArrayTemplate;
 using PredictionSystems.Models;
+using Utilities;
 using VenueSynthesisService.Interfaces;
 #endregion
 

@@ -2,6 +2,7 @@ using CommonSgfEnums;
 using PredictionDTO.Property;
 using PredictionSystems;
 using PredictionSystems.Interfaces;
+using Utilities;
 using VenueSynthesisService.Interfaces;
 
 namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
