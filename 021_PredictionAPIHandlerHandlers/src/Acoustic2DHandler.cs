@@ -101,7 +101,7 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
         // If no arrays were loaded or project settings are missing, and data is not None, nothing
         // is sent or fired.
         if (newArraysDto.Arrays.Count > 0 && projectSettingsACE != null &&
-            acoustic2DRequest.Acoustic2DData != Acoustic2DData.None)
+            acoustic2DRequest.Acoustic2DData != Acoustic2DData.NoRedraw)
         {
             // A cached result for this array skips the ACE round trip. It is sent to the front end
             // as SUCCESS directly.
@@ -118,7 +118,7 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
                 SendDataToAce(newArraysDto, projectSettingsACE, requestId);
             }
         }
-        else if (acoustic2DRequest.Acoustic2DData == Acoustic2DData.None)
+        else if (acoustic2DRequest.Acoustic2DData == Acoustic2DData.NoRedraw)
         {
             RefreshHeadroom(acoustic2DRequest.SystemGroupArrayId);
             Fire2dPlanesChangedEvent(acoustic2DRequest);

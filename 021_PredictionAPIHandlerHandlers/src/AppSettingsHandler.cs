@@ -8,14 +8,10 @@ using PredictionAdapter;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Settings;
 using PredictionSystems;
-using PredictionSystems.NotificationActionSystem;
 using Infrastructure;
 using Infrastructure.Interfaces;
 using Newtonsoft.Json;
 using PredictionDTO.AcousticsDTO;
-using PredictionDTO.ProductTour;
-using PredictionDTO.SituDTO.Responses;
-using PredictionSnapshots.Contracts;
 using Utilities;
 using VenueSynthesisService.Interfaces;
 

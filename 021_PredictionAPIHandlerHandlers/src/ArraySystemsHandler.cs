@@ -10,7 +10,6 @@ using PredictionDTO.Property;
 using PredictionDTO.RequestsDTO;
 using PredictionDTO.Ucf;
 using PredictionMechanicalConfiguration;
-using PredictionSnapshots.DistributedObjects;
 using PredictionSystems;
 using System;
 using System.Collections.Concurrent;
@@ -19,9 +18,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Utilities;
-using Utilities.CalculationParameters;
 using static Utilities.StatusCheck;
-using VenueSynthesisDataAccess.AirDatabase;
 using VenueSynthesisService.Interfaces;
 using Common;
 using Common.MELDAVEL;
@@ -166,7 +163,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // MELDAVEL arrays need the number of positions as well as cabinets, so they use a separate
             // lookup and return early.
-            if (array3DInfoRequestModel.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.Meldavel)))
+            if (array3DInfoRequestModel.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray)))
             {
                 var dataMeldavel = _arraySystemsService.GetMeldavelArray3DInfoTransaction(array3DInfoRequestModel.LoudSpeakerSystemId,
                     array3DInfoRequestModel.NoOfPositions, array3DInfoRequestModel.NoOfCabinets);
@@ -287,7 +284,7 @@ namespace PredictionAPIHandler.Handlers
             }
 
             // Any other operation type leaves the front-end key empty.
-            if (cabinetOperationType == CabinetOperationType.MuteUnmute)
+            if (cabinetOperationType == CabinetOperationType.Mute)
             {
                 feKey = "prediction.geometry.cabinetmute";
             }
@@ -497,7 +494,7 @@ namespace PredictionAPIHandler.Handlers
             // the group id.
             var userAction = $"Spacing updated {systemGroup.Value}";
             PostProcessingTransform(arrays.Select(x => x.GeneratedLoudSpeakerId).ToList(), 
-            Acoustic2DData.Both, userAction);
+            Acoustic2DData.DrawAll, userAction);
         }
 
         public void DeleteSystemGroupArrayRequest(List<string> systemGroupArrayIds)
@@ -668,7 +665,7 @@ namespace PredictionAPIHandler.Handlers
         public void AutoSplay(string systemGroupArrayId, float overshootAngle)
         {
             var sameGroupLoudSpeakerIds = _arraySystemsService.GetAllSameGroupArrayIds(systemGroupArrayId);
-            var result = Status.Failed;
+            var result = Status.Failure;
             
             if (_acoustic2DService.ArrayIdPlanes2dCollection.TryGetValue(systemGroupArrayId, out var acoustic2D2PlanesOfArray) && acoustic2D2PlanesOfArray.Planes2D != null)
             {
@@ -696,7 +693,7 @@ namespace PredictionAPIHandler.Handlers
                         mechanicalGuId, sameGroupLoudSpeakerIds,
                         overshootAngle
 )
-                    : Status.Failed;
+                    : Status.Failure;
             }
 
             PostProcessingAutoSplay(sameGroupLoudSpeakerIds, result, systemGroupArrayId);
@@ -745,7 +742,7 @@ namespace PredictionAPIHandler.Handlers
             var splArgs = new SPLEventArgs()
             {
                 SystemGroupArrayIds = arrayIds,
-                Acoustic2DData = Acoustic2DData.Both,
+                Acoustic2DData = Acoustic2DData.DrawAll,
                 UndoRedoActionName = actionName,
                 IsClearSpl = isClearSpl,
             };
@@ -766,14 +763,14 @@ namespace PredictionAPIHandler.Handlers
         {
             if (systemGroupOperationsResponse != null)
             {
-                var acoustic2DData = Acoustic2DData.None;
+                var acoustic2DData = Acoustic2DData.NoRedraw;
                 // Hiding a group clears its 2D data, so both views are recalculated; showing sends
                 // None.
-                if (systemGroupOperationsRequestDTO.OperationType == SystemGroupOperationType.HideShow)
+                if (systemGroupOperationsRequestDTO.OperationType == SystemGroupOperationType.Hide)
                 {
                     if (!systemGroupOperationsRequestDTO.State)
                     {
-                        acoustic2DData = Acoustic2DData.Both;
+                        acoustic2DData = Acoustic2DData.DrawAll;
                     }
                     _solrozoManager.SendExportPdfButtonStateToFE(_arraySystemsService.IsAnySystemGroupVisible());
                 }
@@ -781,7 +778,7 @@ namespace PredictionAPIHandler.Handlers
                 // Only mute changes the local DTO used for sound-level calculation; hide/show does
                 // not.
                 var updateLocalDto = systemGroupOperationsRequestDTO.OperationType ==
-                                     SystemGroupOperationType.MuteUnmute;
+                                     SystemGroupOperationType.Mute;
                 var splArgs = new SPLEventArgs()
                 {
                     Acoustic2DData = acoustic2DData,
@@ -802,7 +799,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 response = "FAILURE";
             }
-            if (operationType == SystemGroupOperationType.MuteUnmute)
+            if (operationType == SystemGroupOperationType.Mute)
             {
                 feKey = "prediction.geometry.systemgroupmute";
 
@@ -814,7 +811,7 @@ namespace PredictionAPIHandler.Handlers
                 }
             }
 
-            else if (operationType == SystemGroupOperationType.HideShow)
+            else if (operationType == SystemGroupOperationType.Hide)
             {
                 feKey = "prediction.geometry.systemgrouphide";
             }
@@ -831,7 +828,7 @@ namespace PredictionAPIHandler.Handlers
         private string GetUpdatedUserAction(SystemGroupOperationRequestDTO systemGroupOperationsRequestDTO)
         {
             var text = string.Empty;
-            if (systemGroupOperationsRequestDTO.OperationType == SystemGroupOperationType.MuteUnmute) 
+            if (systemGroupOperationsRequestDTO.OperationType == SystemGroupOperationType.Mute) 
             {
                 text = systemGroupOperationsRequestDTO.State ? "Mute" : "Unmute";
             }
@@ -857,7 +854,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 var splArgs = new SPLEventArgs()
                 {
-                    Acoustic2DData = Acoustic2DData.None,
+                    Acoustic2DData = Acoustic2DData.NoRedraw,
                     UndoRedoActionName = userActionName,
                     SystemGroupArrayIds = soloResponse.ArrayMuteState.Keys.ToList(),
                     UpdateLocalDto = true
@@ -874,7 +871,7 @@ namespace PredictionAPIHandler.Handlers
                 var loudSpeakerIds = new List<string>();
                 // Mute recalculates only the cabinet's own array; solo affects every array whose
                 // mute state changed.
-                if (cabinetOperationsRequestDto.OperationType == CabinetOperationType.MuteUnmute)
+                if (cabinetOperationsRequestDto.OperationType == CabinetOperationType.Mute)
                 {
                     loudSpeakerIds.Add(cabinetOperationsResponse[0].LoudSpeakerId);
                 }
@@ -888,7 +885,7 @@ namespace PredictionAPIHandler.Handlers
 
                 _predictionEvents.FireSPLChangedEvent(this, new SPLEventArgs()
                 {
-                    Acoustic2DData = Acoustic2DData.Both,
+                    Acoustic2DData = Acoustic2DData.DrawAll,
                     SystemGroupArrayIds = loudSpeakerIds,
                     UndoRedoActionName = updateUserActionName,
                     UpdateLocalDto = true
@@ -902,7 +899,7 @@ namespace PredictionAPIHandler.Handlers
             var circuitId = GetCircuitIdForCabinet(cabinetOperationsRequestDto.LoudSpeakerId, cabinetOperationsRequestDto.AcousticUnitId);
 
             var actionName = string.Empty;
-            if (cabinetOperationsRequestDto.OperationType == CabinetOperationType.MuteUnmute)
+            if (cabinetOperationsRequestDto.OperationType == CabinetOperationType.Mute)
             {
                 var muteOrUnmute = cabinetOperationsRequestDto.State ? "Mute" : "Unmute";
                 actionName = $"{muteOrUnmute} {arrayName} Circuit {circuitId}";
@@ -992,7 +989,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 // Only a change affecting both views removes the arrays' probes before
                 // recalculation.
-                if (acoustic2DData == Acoustic2DData.Both)
+                if (acoustic2DData == Acoustic2DData.DrawAll)
                 {
                     _probesService.RemoveAllProbesOnArrayTransaction(arrayIds, false);
                 }
@@ -1069,7 +1066,7 @@ namespace PredictionAPIHandler.Handlers
         public void CopyFirstPosition(string assetId)
         {
             var result = _arraySystemsService.CopyFirstPosition(assetId, out var propertyUpdateOutParam);
-            if (IsSuccess(result) && propertyUpdateOutParam != null)
+            if (result.IsSuccess() && propertyUpdateOutParam != null)
             {
                 UpdateViewPoints(assetId, propertyUpdateOutParam, out var systemGroupId);
                 _loudSpeakerGroupPropertiesService.UpdateArrayPositionsIfEdgeToEdgeSpacingSelected(systemGroupId,

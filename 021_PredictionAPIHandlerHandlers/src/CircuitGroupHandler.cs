@@ -63,7 +63,7 @@ namespace PredictionAPIHandler.Handlers
 
     private void FireSplChangedEvent(List<string> linkedArrayIds)
     {
-      SPLEventArgs splArgs = new() { Acoustic2DData = PredictionDTO.AcousticsDTO.Acoustic2DData.Both, SystemGroupArrayIds = linkedArrayIds, UpdateLocalDto = true };
+      SPLEventArgs splArgs = new() { Acoustic2DData = PredictionDTO.AcousticsDTO.Acoustic2DData.DrawAll, SystemGroupArrayIds = linkedArrayIds, UpdateLocalDto = true };
       _predictionEvents.FireSPLChangedEvent(this, splArgs);
     }
 

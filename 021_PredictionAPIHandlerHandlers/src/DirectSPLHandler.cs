@@ -89,9 +89,9 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
         // end is told a run is starting, and only then is the request queued.
         if (direcSPLSettingsDto.AutoCalculate || direcSPLSettingsDto.TriggerSPL)
         {
-            SendClearDirectSplSignalR(DirectSPLTrigger.DirectSPL);
-            SendInitiateSplSignalR(DirectSPLTrigger.DirectSPL);
-            TriggerDirectSPL(DirectSPLTrigger.DirectSPL, "Updated Direct SPL parameters", true);
+            SendClearDirectSplSignalR(DirectSPLTrigger.DirectSpl);
+            SendInitiateSplSignalR(DirectSPLTrigger.DirectSpl);
+            TriggerDirectSPL(DirectSPLTrigger.DirectSpl, "Updated Direct SPL parameters", true);
         }
         else
         {
@@ -103,7 +103,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
     public void ClearDirectSpl()
     {
-        SendClearDirectSplSignalR(DirectSPLTrigger.DirectSPL);
+        SendClearDirectSplSignalR(DirectSPLTrigger.DirectSpl);
     }
 
     public void ClearDelaySpread()
@@ -242,7 +242,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     private PlanesSPLOptionsDTO GetMapPlanes(DirectSPLTrigger directSPLTrigger)
     {
         PlanesSPLOptionsDTO planesSplOptionsDto;
-        if (directSPLTrigger == DirectSPLTrigger.Meldavel2dMapping)
+        if (directSPLTrigger == DirectSPLTrigger.MeldavelMapping)
         {
             planesSplOptionsDto = _meldavelMappingService.GetMapPlanes();
         }
@@ -269,13 +269,13 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
         switch (directSPLTrigger)
         {
-            case DirectSPLTrigger.DirectSPL:
+            case DirectSPLTrigger.DirectSpl:
                 signalRMethodName = "prediction.geometry.cleardirectspl";
                 break;
             case DirectSPLTrigger.DelaySpread:
                 signalRMethodName = "prediction.geometry.cleardelayspread";
                 break;
-            case DirectSPLTrigger.Meldavel2dMapping:
+            case DirectSPLTrigger.MeldavelMapping:
                 signalRMethodName = "prediction.geometry.cleardsw2dmapping";
                 break;
         }
@@ -304,7 +304,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
         var systemArrayIdsRequireReset = new List<string>();
         if (directSPLTrigger != DirectSPLTrigger.DelaySpread)
         {
-            var tabName = directSPLTrigger == DirectSPLTrigger.DirectSPL ? "directspl" : "dswmapping";
+            var tabName = directSPLTrigger == DirectSPLTrigger.DirectSpl ? "directspl" : "dswmapping";
             foreach (var systemGroupId in splArrayIds)
             {
                 if (_headroomService.IsResetHeadroomRequired(tabName, systemGroupId))
@@ -339,13 +339,13 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
             switch (directSPLTrigger)
             {
-                case DirectSPLTrigger.DirectSPL:
+                case DirectSPLTrigger.DirectSpl:
                     messageType = "prediction.geometry.initiatedirectspl";
                     break;
                 case DirectSPLTrigger.DelaySpread:
                     messageType = "prediction.geometry.initiatedelayspread";
                     break;
-                case DirectSPLTrigger.Meldavel2dMapping:
+                case DirectSPLTrigger.MeldavelMapping:
                     messageType = "prediction.geometry.initiatedsw2dmapping";
                     break;
             }
@@ -361,13 +361,13 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
         switch (directSPLTrigger)
         {
-            case DirectSPLTrigger.DirectSPL:
+            case DirectSPLTrigger.DirectSpl:
                 signalR = "prediction.geometry.directspldata";
                 break;
             case DirectSPLTrigger.DelaySpread:
                 signalR = "prediction.geometry.delayspreaddata";
                 break;
-            case DirectSPLTrigger.Meldavel2dMapping:
+            case DirectSPLTrigger.MeldavelMapping:
                 signalR = "prediction.geometry.meldavel2dmappingdata";
                 break;
         }
@@ -489,7 +489,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
         _predictionEvents.OnLoadArrayOutputReceived(this, loadArrayArrayEvent);
         // This mapping includes delayspread, unlike the tab names used in ResetHeadroomData.
-        var tabName = directSplRequest.DirectSPLTrigger == DirectSPLTrigger.DirectSPL ? "directspl" : directSplRequest.DirectSPLTrigger == DirectSPLTrigger.DelaySpread ? "delayspread" : "dswmapping";
+        var tabName = directSplRequest.DirectSPLTrigger == DirectSPLTrigger.DirectSpl ? "directspl" : directSplRequest.DirectSPLTrigger == DirectSPLTrigger.DelaySpread ? "delayspread" : "dswmapping";
         _headroomService.UpdateHeadroomData(tabName, newLoadArraysAceOutput);
     }
 
@@ -556,11 +556,11 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     {
         switch (directSPLTrigger)
         {
-            case DirectSPLTrigger.DirectSPL:
+            case DirectSPLTrigger.DirectSpl:
                 _directSPLService.SetIsDirectSplCleared(value);
                 break;
 
-            case DirectSPLTrigger.Meldavel2dMapping:
+            case DirectSPLTrigger.MeldavelMapping:
                 _meldavelMappingService.SetIsMeldavel2dMappingCleared(value);
                 break;
         }
@@ -574,7 +574,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     {
         List<string> systemGroupArrayIds = null;
 
-        if (directSPLTrigger == DirectSPLTrigger.Meldavel2dMapping)
+        if (directSPLTrigger == DirectSPLTrigger.MeldavelMapping)
         {
             systemGroupArrayIds = _arraySystemsService.GetLoudspeakerIdsInSystemGroup(AcousticStateSettings.ActiveMeldavelSystemGroupId).ToList();
         }

@@ -17,10 +17,8 @@ using PredictionDTO.FEResponse;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.Groups;
 using PredictionDTO.RequestsDTO;
-using PredictionDTO.VenueDTOs;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using VenueSynthesisService.Services;
 
 namespace PredictionAPIHandler.Handlers
 {
@@ -428,7 +426,7 @@ namespace PredictionAPIHandler.Handlers
         private void SendShowLoaderSignalR(bool value)
         {
             var loaderData = new ShowLoaderData() { ShowLoader = value };
-            var showLoaderDTO = new ShowLoaderStateDTO(loaderData, "prediction.geometry.showloader", ResponseStatus.SUCCESS.ToString(), "");
+            var showLoaderDTO = new ShowLoaderStateDTO(loaderData, "prediction.geometry.showloader", AceStatus.SUCCESS.ToString(), "");
             _manager.SendMessageAsync(showLoaderDTO);
         }
         private void SendNotificationSignalRToFE(string message, string status)

@@ -430,7 +430,7 @@ namespace PredictionAPIHandler.Handlers
                 {
                     // A partial success is still imported, and the service status and message are
                     // passed on in the import event.
-                    if (aceDataStructure?.Status == AceStatus.Success || aceDataStructure?.Status == AceStatus.Partial_Success)
+                    if (aceDataStructure?.Status == AceStatus.SUCCESS || aceDataStructure?.Status == AceStatus.PARTIAL_SUCCESS)
                     {
                         HandleImport(aceDataStructure, importRequestData);
                     }

@@ -98,7 +98,7 @@ namespace PredictionAPIHandler.Handlers
         private void SetMeldavelFlag(Configuration configuration)
         {
             // Any configuration other than Meldavel clears the flag.
-            _splHandler.SetIsMeldavelSelected(configuration == Configuration.Meldavel);
+            _splHandler.SetIsMeldavelSelected(configuration == Configuration.DistributedSubwooferArray);
         }
 
         /// <summary>

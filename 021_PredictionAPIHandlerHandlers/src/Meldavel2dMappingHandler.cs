@@ -62,9 +62,9 @@ public class Meldavel2dMappingHandler : IMeldavel2dMappingHandler
         // Same order as the other settings handlers: clear, start notice, then queue.
         if (meldavelMappingSettingsDto.AutoCalculate || meldavelMappingSettingsDto.TriggerSPL)
         {
-            _directSPLHandler.SendClearDirectSplSignalR(DirectSPLTrigger.Meldavel2dMapping);
-            _directSPLHandler.SendInitiateSplSignalR(DirectSPLTrigger.Meldavel2dMapping);
-            _directSPLHandler.TriggerDirectSPL(DirectSPLTrigger.Meldavel2dMapping, "Updated MELDAVEL Mapping parameters", true);
+            _directSPLHandler.SendClearDirectSplSignalR(DirectSPLTrigger.MeldavelMapping);
+            _directSPLHandler.SendInitiateSplSignalR(DirectSPLTrigger.MeldavelMapping);
+            _directSPLHandler.TriggerDirectSPL(DirectSPLTrigger.MeldavelMapping, "Updated MELDAVEL Mapping parameters", true);
         }
         else
         {
@@ -130,6 +130,6 @@ public class Meldavel2dMappingHandler : IMeldavel2dMappingHandler
 
     public void ClearMeldavelMapping()
     {
-        _directSPLHandler.SendClearDirectSplSignalR(DirectSPLTrigger.Meldavel2dMapping);
+        _directSPLHandler.SendClearDirectSplSignalR(DirectSPLTrigger.MeldavelMapping);
     }
 }

@@ -375,7 +375,7 @@ namespace PredictionAPIHandler.Handlers
                 if (ArraysCollection.TryRemove(_requestId, out var _loadArrayRequest) && aceDataStructure.OperationType.Equals("LoadNewArrays"))
                 {
                     var status = aceDataStructure.Status.ToString();
-                    if (aceDataStructure.Status == AceStatus.Success)
+                    if (aceDataStructure.Status == AceStatus.SUCCESS)
                     {
                         string? content = aceDataStructure?.Data;
                         var data = JsonConvert.DeserializeObject<PredictionDTO.Ucf.NewLoadArraysResponse>(content);

@@ -371,7 +371,7 @@ public class ProjectsHandler : IProjectsHandler
             bool isAnyArrayFrameHasMiddleBarOrPickPoint = false;
             foreach (var item in arrayFrames)
             {
-                if (item.SuspensionPoints == ArrayFrameSuspensionType.OnePoint
+                if (item.SuspensionPoints == ArrayFrameSuspensionType.SinglePoint
                     || item.SuspensionPoints == ArrayFrameSuspensionType.PickPoint)
                 {
                     isAnyArrayFrameHasMiddleBarOrPickPoint = true;

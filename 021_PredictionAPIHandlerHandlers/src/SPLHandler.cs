@@ -109,7 +109,7 @@ public class SPLHandler : ISPLHandler
     public void ShowDirectSplProgressBar()
     {
         var isShowProgessBar = false;
-        var directSplTrigger = DirectSPLTrigger.MELDAVEL;
+        var directSplTrigger = DirectSPLTrigger.MeldavelMapping;
 
         if (AcousticStateSettings.ActiveMode == "3D")
         {
@@ -120,8 +120,8 @@ public class SPLHandler : ISPLHandler
                 // level-versus-distance trigger.
                 directSplTrigger = AcousticStateSettings.ThreeDActiveTab ==
                                    "directspl"
-                    ? DirectSPLTrigger.DirectSPLTab
-                    : DirectSPLTrigger.SPLVSDISTTab;
+                    ? DirectSPLTrigger.DirectSpl
+                    : DirectSPLTrigger.DelaySpread;
             }
         }
         else if (_splPersistencyHandler.IsRecalculate2dSpl() && GetIsMeldavelSelected())
@@ -136,11 +136,11 @@ public class SPLHandler : ISPLHandler
             var autoCalculate = false;
             switch (directSplTrigger)
             {
-                case DirectSPLTrigger.DirectSPLTab: autoCalculate = _directSPLHandler.GetAutoCalculateForDirectSPL();
+                case DirectSPLTrigger.DirectSpl: autoCalculate = _directSPLHandler.GetAutoCalculateForDirectSPL();
                     break;
-                case DirectSPLTrigger.SPLVSDISTTab: autoCalculate = _directSPLHandler.GetAutoCalculateForDelaySpread();
+                case DirectSPLTrigger.DelaySpread: autoCalculate = _directSPLHandler.GetAutoCalculateForDelaySpread();
                     break;
-                case DirectSPLTrigger.MELDAVEL: autoCalculate = _meldavelMappingService.GetAutoCalculate();
+                case DirectSPLTrigger.MeldavelMapping: autoCalculate = _meldavelMappingService.GetAutoCalculate();
                     break;
             }
 
@@ -159,13 +159,13 @@ public class SPLHandler : ISPLHandler
                        AcousticStateSettings.Is3dMappingOn && AcousticStateSettings.ThreeDActiveTab != "coverage" ||
                        AcousticStateSettings.ActiveMode == "2D" && GetIsMeldavelSelected())
         {
-            var directSplTrigger = DirectSPLTrigger.MELDAVEL;
+            var directSplTrigger = DirectSPLTrigger.MeldavelMapping;
             if (AcousticStateSettings.ActiveMode == "3D")
             {
                 directSplTrigger = AcousticStateSettings.ThreeDActiveTab ==
                                    "directspl"
-                    ? DirectSPLTrigger.DirectSPLTab
-                    : DirectSPLTrigger.SPLVSDISTTab;
+                    ? DirectSPLTrigger.DirectSpl
+                    : DirectSPLTrigger.DelaySpread;
             }
 
             _directSPLHandler.SendClearDirectSplSignalR(directSplTrigger);

@@ -516,7 +516,7 @@ namespace PredictionAPIHandler.Handlers
             bool autoCalculateDirectSpl = _directSPLHandler.GetAutoCalculateForDirectSPL();
             if (autoCalculateDirectSpl)
             {
-                _directSPLHandler.TriggerDirectSPL(DirectSPLTrigger.DirectSPL, undoRedoActionName, false);
+                _directSPLHandler.TriggerDirectSPL(DirectSPLTrigger.DirectSpl, undoRedoActionName, false);
             }
             return autoCalculateDirectSpl;
         }

@@ -1,7 +1,6 @@
 using Infrastructure;
 using PredictionAdapter;
 using PredictionDTO.FEResponse;
-using PredictionDTO.Geometry;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.RequestsDTO;
 using PredictionDTO.SpecialObject;
@@ -20,7 +19,6 @@ using Infrastructure.Interfaces;
 using System.Reflection;
 using static Utilities.PredictionConstants;
 using PredictionSnapshots;
-using VenueSynthesisService.Services;
 using PredictionDTO.Venue;
 
 namespace PredictionAPIHandler.Handlers
@@ -84,7 +82,7 @@ namespace PredictionAPIHandler.Handlers
                     {
                         // Only Success and AceFailure carry plane data to apply. Any other status
                         // restores the stored state.
-                        if (AceStatus.Success == aceDataStructure?.Status || AceStatus.AceFailure == aceDataStructure?.Status)
+                        if (AceStatus.SUCCESS == aceDataStructure?.Status || AceStatus.FAILURE == aceDataStructure?.Status)
                         {
                             var venueData = requestData.ThreeJs;
                             var eventName = requestData.EventName;
@@ -160,7 +158,7 @@ namespace PredictionAPIHandler.Handlers
         /// </summary>
         private void UpdateDegenaratePlanesAndErrorTray(string errorMsg, ThreeJs venueData, AceStatus aceStatus)
         {
-            if (AceStatus.AceFailure == aceStatus)
+            if (AceStatus.FAILURE == aceStatus)
             {
                 var deletedPlaneIds = venueData.PlaneDataCollection
                     .Where(x => x.Value.IsDegenarate == 1)
@@ -219,7 +217,7 @@ namespace PredictionAPIHandler.Handlers
         /// </summary>
         private void HandleDegenerateResponse(ThreeJs venueData, AceStatus status, ref string statusMessageToFe, string[] statusMessageInfo, string eventName)
         {
-            if (AceStatus.AceFailure == status)
+            if (AceStatus.FAILURE == status)
             {
                 // Skip(1) drops the leading text message, so only plane ids remain.
                 var deletedPlaneIds = statusMessageInfo.Skip(1).ToList();
@@ -287,7 +285,7 @@ namespace PredictionAPIHandler.Handlers
                     // !IsAClipBoardOperartion is always false here: a plain create is not treated
                     // as a paste.
                     _specialObjectService.CreateSpecialObjectTransaction(venueData, !IsAClipBoardOperartion, null, null);
-                    SendDataToSignalR(venueData, GCFConstants.EVENT_CREATE_SPECIAL_OBJECTS, AceStatus.Success.ToString(), string.Empty, string.Empty);
+                    SendDataToSignalR(venueData, GCFConstants.EVENT_CREATE_SPECIAL_OBJECTS, AceStatus.SUCCESS.ToString(), string.Empty, string.Empty);
                     if (AppSettingsHelper.RunTimers)
                     {
                         _stopwatch.Stop();
@@ -989,7 +987,7 @@ namespace PredictionAPIHandler.Handlers
                 else
                 {
                     UpdateSoAndGetDeletedPlanes(venueData, requestQueueData._itemIdentifier, out var planeIdsDeleted);
-                    SendDataToSignalR(venueData, requestQueueData._eventName, AceStatus.Success.ToString(), string.Empty, requestQueueData._itemIdentifier);
+                    SendDataToSignalR(venueData, requestQueueData._eventName, AceStatus.SUCCESS.ToString(), string.Empty, requestQueueData._itemIdentifier);
                     _soCollection.TryRemove(requestQueueData._itemIdentifier, out _);
                     CaptureVenueSnapshot(requestQueueData._actionName);
                 }
@@ -1110,7 +1108,7 @@ namespace PredictionAPIHandler.Handlers
                 // validation reply is ignored even when queueing is off.
                 if (_soCollection.TryRemove(lastRequestId, out staleRequest) && AppSettingsHelper.UseQueueing)
                 {
-                    RequestQueue.SetState(lastRequestId, ProcessingState.Dropped);
+                    RequestQueue.SetState(lastRequestId, ProcessingState.DropIt);
                     actionName = UpdateActionNameOnSuccessfulRequestDrop(actionName);
                 }
             }
@@ -1328,7 +1326,7 @@ namespace PredictionAPIHandler.Handlers
                     // Here nothing is stored in _soCollection, so no entry is left behind to
                     // clear.
                     UpdateSoAndGetDeletedPlanes(venueData, requestId, out var planeIdsDeleted);
-                    SendDataToSignalR(venueData, eventName, AceStatus.Success.ToString(), string.Empty, requestId);
+                    SendDataToSignalR(venueData, eventName, AceStatus.SUCCESS.ToString(), string.Empty, requestId);
                     CaptureVenueSnapshot(actionName);
                 }
             }
@@ -1561,7 +1559,7 @@ namespace PredictionAPIHandler.Handlers
                     var deletedData = _specialObjectService.DeleteSOTransaction(dataToBeDeleted.Ids, out var planeIdsDeleted);
                     // Sent as a delete-planes event, so the hide state is refreshed for all
                     // remaining planes.
-                    SendDataToSignalR(deletedData, GCFConstants.EVENT_DELETE_PLANES, AceStatus.Success.ToString(), string.Empty, String.Empty);
+                    SendDataToSignalR(deletedData, GCFConstants.EVENT_DELETE_PLANES, AceStatus.SUCCESS.ToString(), string.Empty, String.Empty);
                     // The probe cleanup uses the plane ids the delete removed.
                     _probesService.RemoveAllProbesOnPlaneTransaction(planeIdsDeleted);
                     CaptureVenueSnapshot(GetActionNameForDeleteSoc(requestQueueData));
@@ -1652,7 +1650,7 @@ namespace PredictionAPIHandler.Handlers
                 var planeIds = _specialObjectService.ConvertSocToPlanes(soRequestData.SocIds, soRequestData.DeleteSoc);
 
                 var threeJs = _planesService.GetThreeJsDataFromDB(planeIds, false);
-                SendDataToSignalR(threeJs, GCFConstants.EVENT_UPDATE_PLANES, AceStatus.Success.ToString(), string.Empty, string.Empty);
+                SendDataToSignalR(threeJs, GCFConstants.EVENT_UPDATE_PLANES, AceStatus.SUCCESS.ToString(), string.Empty, string.Empty);
                 CaptureVenueSnapshot(actionName);
             }
             catch (Exception ex)

@@ -11,7 +11,6 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using static PredictionDTO.DTOEnums;
 
 namespace PredictionAPIHandler.Handlers
 {
@@ -123,13 +122,13 @@ namespace PredictionAPIHandler.Handlers
                 _newArrayLoaderHandler.LoadArray(dto, string.Empty, false);
                 // Any frequency type other than individual frequency is treated as frequency
                 // range.
-                if (frequencyType == (int)SplodFrequencyType.IndividualFrequency)
+                if (frequencyType == (int)SPLvsDistanceFrequencyType.InduvidualFrequency)
                 {
-                    _headroomService.ResetHeadroomData(ActiveSplPanel.SplodIndividualFrequecny, [systemGroupArrayId]);
+                    _headroomService.ResetHeadroomData(PredictionConstants.SplodIndividualFrequncy, [systemGroupArrayId]);
                 }
                 else
                 {
-                    _headroomService.ResetHeadroomData(ActiveSplPanel.SplodFrequencyRange, [systemGroupArrayId]);
+                    _headroomService.ResetHeadroomData(PredictionConstants.SplodFrequencyRange, [systemGroupArrayId]);
                 }
             }
         }
@@ -137,13 +136,13 @@ namespace PredictionAPIHandler.Handlers
         private bool IsResetLimitIndicationRequired(int frequencyType, string systemGroupArrayId)
         {
             bool resetRequired = false;
-            if (frequencyType == (int)SplodFrequencyType.IndividualFrequency)
+            if (frequencyType == (int)SPLvsDistanceFrequencyType.InduvidualFrequency)
             {
-                resetRequired = _headroomService.IsResetHeadroomRequired(ActiveSplPanel.SplodIndividualFrequecny, systemGroupArrayId);
+                resetRequired = _headroomService.IsResetHeadroomRequired(PredictionConstants.SplodIndividualFrequncy, systemGroupArrayId);
             }
             else
             {
-                resetRequired = _headroomService.IsResetHeadroomRequired(ActiveSplPanel.SplodFrequencyRange, systemGroupArrayId);
+                resetRequired = _headroomService.IsResetHeadroomRequired(PredictionConstants.SplodFrequencyRange, systemGroupArrayId);
             }
 
             return resetRequired;
@@ -163,7 +162,7 @@ namespace PredictionAPIHandler.Handlers
             // An empty list counts as "all frequencies deleted" only in individual-frequency mode.
             // In that case no engine request is made, and the limit indication is cleared further
             // down.
-            var areAllFrequenciesDeleted = splvsDistanceAceInput.FrequencyType == (double)SplodFrequencyType.IndividualFrequency
+            var areAllFrequenciesDeleted = splvsDistanceAceInput.FrequencyType == (double)SPLvsDistanceFrequencyType.InduvidualFrequency
                                                 && splvsDistanceAceInput.Frequencies.Count == 0;
             _acoustic2DService.ArrayIdPlanes2dCollection.TryGetValue(systemGroupArrayId, out Acoustic2DAceResponse? acoustic2DPlaneFromAces);
             var arraysDto = _newArrayLoaderService.GetArraysDataFromLocal(new List<string>() { systemGroupArrayId });
@@ -179,22 +178,22 @@ namespace PredictionAPIHandler.Handlers
                 // call.
                 if (acoustic2DPlaneFromAces?.Planes2D?.Count > 0)
                 {
-                    if (splvsDistanceAceInput.FrequencyType == (double)SplodFrequencyType.IndividualFrequency && _acoustics2DDataService.TryGetSPLODIndFrequencies(systemGroupArrayId, out SplOdResponseToFE splOdResponseToFE))
+                    if (splvsDistanceAceInput.FrequencyType == (double)SPLvsDistanceFrequencyType.InduvidualFrequency && _acoustics2DDataService.TryGetSPLODIndFrequencies(systemGroupArrayId, out SplOdResponseToFE splOdResponseToFE))
                     {
-                        SendSplodResposne(splOdResponseToFE, ResponseStatus.SUCCESS.ToString());
+                        SendSplodResposne(splOdResponseToFE, AceStatus.SUCCESS.ToString());
                         _predictionEvents.FireRefreshLimitIndication(this, new LimitIndicationEventArgs()
                         {
-                            ActiveSplPanel = ActiveSplPanel.SplodIndividualFrequecny,
+                            ActiveSplPanel = PredictionConstants.SplodIndividualFrequncy,
                             SystemGroupArrayIds = new List<string>() { systemGroupArrayId }
                         });
                         CreateSnapshot(userAction);
                     }
-                    else if (splvsDistanceAceInput.FrequencyType == (double)SplodFrequencyType.FrequencyRange && _acoustics2DDataService.TryGetSPLODFreqRangeData(systemGroupArrayId, out SplOdResponseToFE splOdFrequencyRangeResponse))
+                    else if (splvsDistanceAceInput.FrequencyType == (double)SPLvsDistanceFrequencyType.FrequencyRange && _acoustics2DDataService.TryGetSPLODFreqRangeData(systemGroupArrayId, out SplOdResponseToFE splOdFrequencyRangeResponse))
                     {
-                        SendSplodResposne(splOdFrequencyRangeResponse, ResponseStatus.SUCCESS.ToString());
+                        SendSplodResposne(splOdFrequencyRangeResponse, AceStatus.SUCCESS.ToString());
                         _predictionEvents.FireRefreshLimitIndication(this, new LimitIndicationEventArgs()
                         {
-                            ActiveSplPanel = ActiveSplPanel.SplodFrequencyRange,
+                            ActiveSplPanel = PredictionConstants.SplodFrequencyRange,
                             SystemGroupArrayIds = new List<string>() { systemGroupArrayId }
                         });
                         CreateSnapshot(userAction);
@@ -213,11 +212,11 @@ namespace PredictionAPIHandler.Handlers
 
             if (areAllFrequenciesDeleted)
             {
-                if (IsResetLimitIndicationRequired((int)SplodFrequencyType.IndividualFrequency,systemGroupArrayId))
+                if (IsResetLimitIndicationRequired((int)SPLvsDistanceFrequencyType.InduvidualFrequency,systemGroupArrayId))
                 {
                     var dto = _newArrayLoaderService.GetArraysDataFromLocal(new List<string>() { systemGroupArrayId });
                     _newArrayLoaderHandler.LoadArray(dto, string.Empty, false);
-                    _headroomService.ResetHeadroomData(ActiveSplPanel.SplodIndividualFrequecny, [systemGroupArrayId]);
+                    _headroomService.ResetHeadroomData(PredictionConstants.SplodIndividualFrequncy, [systemGroupArrayId]);
                 }
             }
 
@@ -246,7 +245,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 Arrays = arraysDto.Arrays,
                 ProjectData = projectSettingsACE,
-                Acoustic2DData = Acoustic2DData.None,
+                Acoustic2DData = Acoustic2DData.NoRedraw,
                 IsSplOdNeeded = true,
                 SPLvsDistanceAceInput = splvsDistanceAceInput,
                 Planes2D = acoustic2DAceResponse.Planes2D,
@@ -271,7 +270,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 if (aceDataStructure.OperationType.Equals("SPLoverDist"))
                 {
-                    var status = ResponseStatus.FAILURE.ToString();
+                    var status = AceStatus.FAILURE.ToString();
                     var message = string.Empty;
                     NewSplOdAceResponse? newSplOdAceResponse = null;
                     SplOdResponseToFE? splOdResponseToFE = null;
@@ -280,9 +279,9 @@ namespace PredictionAPIHandler.Handlers
                         // Status is compared by its string form. Any non-success status leaves
                         // newSplOdAceResponse null, so only post-processing fires and the cache
                         // and headroom stay as they were.
-                        if (aceDataStructure.Status.ToString().Equals(ResponseStatus.SUCCESS.ToString()))
+                        if (aceDataStructure.Status.ToString().Equals(AceStatus.SUCCESS.ToString()))
                         {
-                            status = ResponseStatus.SUCCESS.ToString();
+                            status = AceStatus.SUCCESS.ToString();
                             var data = aceDataStructure.Data;
                             newSplOdAceResponse = JsonConvert.DeserializeObject<NewSplOdAceResponse>(data);
                             splOdResponseToFE = new SplOdResponseToFE
@@ -304,7 +303,7 @@ namespace PredictionAPIHandler.Handlers
                     }
                     catch (Exception ex)
                     {
-                        status = ResponseStatus.FAILURE.ToString();
+                        status = AceStatus.FAILURE.ToString();
                         message = ex.Message;
                         PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
                     }
@@ -348,7 +347,7 @@ namespace PredictionAPIHandler.Handlers
 
         private void SendSplodResposne(SplOdResponseToFE splOdAceResponseToFE, string status)
         {
-            var response = new SplvsDistanceAceResponseDTO(splOdAceResponseToFE, EventName.SplvsDistanceEvents.SplVsDistanceGraph, status);
+            var response = new SplvsDistanceAceResponseDTO(splOdAceResponseToFE, PredictionConstants.SPLVSDISTANCEGRAPHEVENTTYPE, status);
             _solrozoManager.SendMessageAsync(response);
         }
 
@@ -370,11 +369,11 @@ namespace PredictionAPIHandler.Handlers
         {
             if (splodRequest.SplodFrequencies != null)
             {
-                _headroomService.UpdateHeadroomData(ActiveSplPanel.SplodIndividualFrequecny, [loadArraysOutput]);
+                _headroomService.UpdateHeadroomData(PredictionConstants.SplodIndividualFrequncy, [loadArraysOutput]);
             }
             else
             {
-                _headroomService.UpdateHeadroomData(ActiveSplPanel.SplodFrequencyRange, [loadArraysOutput]);
+                _headroomService.UpdateHeadroomData(PredictionConstants.SplodFrequencyRange, [loadArraysOutput]);
             }
         }
 
@@ -415,7 +414,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 foreach (var response in splvsDistanceAceResponses)
                 {
-                    if (response.Type == (double)SplodFrequencyType.IndividualFrequency)
+                    if (response.Type == (double)SPLvsDistanceFrequencyType.InduvidualFrequency)
                     {
                         // If splodRequests is null and an entry has the individual type, this
                         // throws; the caller catches that and reports failure.
@@ -432,7 +431,7 @@ namespace PredictionAPIHandler.Handlers
         public void GetSplvsDistanceSettingsRequest()
         {
             var splvsDistanceSettingsDTO = _splvsDistanceService.GetSplvsDistanceSettings();
-            var response = new SPLvsDistanceSettingsResponseDTO(splvsDistanceSettingsDTO, EventName.SplvsDistanceEvents.SplVsDistanceProperties, ResponseStatus.SUCCESS.ToString());
+            var response = new SPLvsDistanceSettingsResponseDTO(splvsDistanceSettingsDTO, PredictionConstants.SPLVSDISTANCEPROPERTIESEVENTTYPE, AceStatus.SUCCESS.ToString());
             _solrozoManager.SendMessageAsync(response);
         }
 
@@ -450,7 +449,7 @@ namespace PredictionAPIHandler.Handlers
                 splvsDistanceSettingsDTO.SystemGroupArrayId,
                 new SPLEventArgs()
                 {
-                    Acoustic2DData = Acoustic2DData.None,
+                    Acoustic2DData = Acoustic2DData.NoRedraw,
                     UndoRedoActionName = GetUserActionForSplodPropertyUpdate(splvsDistanceSettingsDTO.SystemGroupArrayId)
                 },
                 null,
@@ -463,7 +462,7 @@ namespace PredictionAPIHandler.Handlers
             // the cache for the new type is kept and may be served by the Notify step.
             if (frequencyType == splvsDistanceSettingsDTO.FrequencyType)
             {
-                if (frequencyType == (int)SplodFrequencyType.FrequencyRange)
+                if (frequencyType == (int)SPLvsDistanceFrequencyType.FrequencyRange)
                 {
                     _acoustics2DDataService.ClearSPLODFreqRangeData(splvsDistanceSettingsDTO.SystemGroupArrayId);
                 }

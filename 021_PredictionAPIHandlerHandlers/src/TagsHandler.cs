@@ -98,7 +98,7 @@ namespace PredictionAPIHandler.Handlers
                 if (!string.IsNullOrEmpty(tagRequest.ParentId))
                 {
                     string parentTagCategory = _tagService.GetTagCategoryByTagId(tagRequest.ParentId);
-                    isParentTagFolder = parentTagCategory == TagCategory.Folder.ToString();
+                    isParentTagFolder = parentTagCategory == TagCategory.FOLDER.ToString();
                 }
 
                 // Geometries are only attached when the service reports all tags attached and the
@@ -174,7 +174,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // Anything that is not exactly the Folder enum name, including null, is labelled "Tag:
             // ". The trailing space and colon are part of the label.
-            string category = tagCategory == TagCategory.Folder.ToString() ? "Folder: " : "Tag: ";
+            string category = tagCategory == TagCategory.FOLDER.ToString() ? "Folder: " : "Tag: ";
             return category;
         }
 
@@ -245,7 +245,7 @@ namespace PredictionAPIHandler.Handlers
                 if (groupByTagCategory.Count() == 1)
                 {
                     string tagCategory = groupByTagCategory.First().Key;
-                    if (tagCategory == TagCategory.Tag.ToString())
+                    if (tagCategory == TagCategory.TAG.ToString())
                     {
                         actionName = $"Rename Tags: {renameTagRequest.Name}";
                     }
@@ -342,7 +342,7 @@ namespace PredictionAPIHandler.Handlers
                 if (groupByTagCategory.Count() == 1)
                 {
                     string tagCategory = groupByTagCategory.First().Key;
-                    if (tagCategory == TagCategory.Tag.ToString())
+                    if (tagCategory == TagCategory.TAG.ToString())
                     {
                         actionName = $"{hideStatus}Tags";
                     }
@@ -467,7 +467,7 @@ namespace PredictionAPIHandler.Handlers
                 if (groupByTagCategory.Count() == 1)
                 {
                     string tagCategory = groupByTagCategory.First().Key;
-                    if (tagCategory == TagCategory.Tag.ToString())
+                    if (tagCategory == TagCategory.TAG.ToString())
                     {
                         actionName = $"Delete Multiple Tags";
                     }

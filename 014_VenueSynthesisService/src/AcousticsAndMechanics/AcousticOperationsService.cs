@@ -157,9 +157,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
 			var layoutMethod = _loudspeakersDataAccess.GetLayoutMethod(systemGroupId);
 
-			// Spacing is only meaningful for the SPECIFY_SPACING layout. For other methods, the
+			// Spacing is only meaningful for the Auto layout. For other methods, the
 			// copied spacing is ignored.
-			if (layoutMethod == Method.Spaced)
+			if (layoutMethod == Method.Auto)
 			{
 				_loudSpeakerPositionPropertyService.UpdateProperty(systemGroupId,
 				new KeyValuePair<string, string>("spacingProperty", Convert.ToString(unitConversionRequired ? groupArrayPositions.Spacing.ConvertMetersToFeet() : groupArrayPositions.Spacing)), out var param3);

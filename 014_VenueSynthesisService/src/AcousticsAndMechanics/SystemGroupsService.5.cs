@@ -375,10 +375,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
         private void AddDefaultLayoutMethod(SystemGroupDTO systemGroupDto)
         {
-            // A single array uses the Direction method, and several arrays use Orientation.
+            // A single array uses the Manual method, and several arrays use Auto.
             systemGroupDto.Method = systemGroupDto.LoudSpeakerDTO.Count == 1
-                ? SystemGroupConstants.Method.Direction.GetEnumDescription()
-                : SystemGroupConstants.Method.Orientation.GetEnumDescription();
+                ? SystemGroupConstants.Method.Manual.GetEnumDescription()
+                : SystemGroupConstants.Method.Auto.GetEnumDescription();
         }
 
         private void AddDefaultSymmetry(SystemGroupDTO systemGroupDto)

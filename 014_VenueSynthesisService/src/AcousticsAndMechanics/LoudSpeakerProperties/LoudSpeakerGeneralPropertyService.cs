@@ -534,7 +534,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             _loudSpeakerPositionPropertyService.CopyDataToSymmetricalArray(systemGroup, impactedSystemGroupArrayIds);
 
             List<string> symmetricalArraysPositionChanged;
-            if (systemGroup.Method == SystemGroupConstants.Method.CenterToEdgeCentralLoudSpeaker.GetEnumDescription())
+            if (systemGroup.Method == SystemGroupConstants.Method.Auto.GetEnumDescription())
             {
                 symmetricalArraysPositionChanged = _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPosition(systemGroup, useTopPosition);
             }
@@ -563,7 +563,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             _loudSpeakerPositionPropertyService.CopyDataToSymmetricalArray(systemGroup, impactedSystemGroupArrayIds);
 
             List<string> symmetricalArraysPositionChanged = new List<string>();
-            if (systemGroup.Method == SystemGroupConstants.Method.CenterToEdgeCentralLoudSpeaker.GetEnumDescription())
+            if (systemGroup.Method == SystemGroupConstants.Method.Auto.GetEnumDescription())
             {
                 _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPositionOnDeletion(systemGroup, useTopPosition);
             }
@@ -590,7 +590,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // Add or remove arrays using method 'Manual'
             HandleArrayCountChangeWithSymmetryOffManual(newArrayCount, isArrayAdded, systemGroupArrays, systemGroup, impactedSystemGroupArrayIds);
 
-            if (systemGroup.Method == SystemGroupConstants.Method.CenterToEdgeCentralLoudSpeaker.GetEnumDescription())
+            if (systemGroup.Method == SystemGroupConstants.Method.Auto.GetEnumDescription())
             {
                 List<string>? symmetricalArraysPositionChanged = _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPosition(systemGroup, useTopPosition);
                 impactedSystemGroupArrayIds.AddRange(symmetricalArraysPositionChanged);
@@ -614,7 +614,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private void HandleArrayDeletionWhenSymmetryOFF(List<string> systemGroupArrayIds, SystemGroupDTO systemGroup, List<string> impactedSystemGroupArrayIds, bool useTopPosition)
         {
             DeleteArraysData(systemGroup.SystemGroupId, systemGroupArrayIds);
-            if (systemGroup.Method == SystemGroupConstants.Method.CenterToEdgeCentralLoudSpeaker.GetEnumDescription())
+            if (systemGroup.Method == SystemGroupConstants.Method.Auto.GetEnumDescription())
             {
                 List<string> symmetricalArraysPositionChanged = _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPositionOnDeletion(systemGroup, useTopPosition);
                 impactedSystemGroupArrayIds.AddRange(symmetricalArraysPositionChanged);

@@ -163,10 +163,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         public void UpdateArrayPositionsIfEdgeToEdgeSpacingSelected(string assetId, string propertyKey)
         {
             var systemGroup = _arraySystemsService.GetSystemGroup(assetId);
-            // Spacing is recalculated only for groups using the Spaced method with "Edge to Edge"
+            // Spacing is recalculated only for groups using the Auto method with "Edge to Edge"
             // spacing, because a change to cabinet count, type or orientation changes array sizes
             // and so the gaps between their edges.
-            if (systemGroup.Method == EnumHelper.GetEnumDescription(SystemGroupConstants.Method.Spaced))
+            if (systemGroup.Method == EnumHelper.GetEnumDescription(SystemGroupConstants.Method.Auto))
             {
                 bool isSpacingRecalculationRequired = false;
 
