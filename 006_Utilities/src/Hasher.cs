@@ -12,7 +12,8 @@ namespace Utilities
         private const int CURRENT_ENCRYPTION_VERSION = 1;
         public static Dictionary<int, Tuple<string, string>> VersionToKeyIVMap = new Dictionary<int, Tuple<string, string>>()
         {
-            { 1, new Tuple<string, string>("<ENCRYPTION_KEY_BASE64>", "<ENCRYPTION_IV_BASE64>") },
+            // Development key and IV generated for this build; not the product's own key.
+            { 1, new Tuple<string, string>("tnl7kHsI5HrLNYXpYn9htm8OLeP3nVhi2uIwVYhIbdg=", "whbqU+v78FNBd85rNZl/7Q==") },
         };
 
         public static string GetCurrentEncryptionKey()

@@ -32,10 +32,10 @@ public class Property : ICloneable
     public object Value { get; set; }
 
     [JsonProperty("min")]
-    public double? Min { get; set; }
+    public double Min { get; set; }
 
     [JsonProperty("max")]
-    public double? Max { get; set; }
+    public double Max { get; set; }
 
     [JsonProperty("possibleValues")]
     public object[] PossibleValues { get; set; }

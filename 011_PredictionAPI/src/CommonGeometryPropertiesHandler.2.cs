@@ -1,6 +1,5 @@
 using System.Diagnostics.Contracts;
 using System.Reflection;
-using PredictionAPI.FEResponse;
 using Infrastructure;
 using Infrastructure.Interfaces;
 using PredictionAPIHandler.Handlers;

@@ -14,14 +14,11 @@ using Utilities;
 using System.Diagnostics;
 using Infrastructure.Interfaces;
 using PredictionAPIHandler.Handlers;
-using Infrastructure.Enums;
-using PredictionDTO.Common;
-using Infrastructure.Manager;
 using PredictionDTO.Tags;
 using PredictionDTO.Venue;
 using System.Drawing;
 using GCFSPL.Interfaces;
-using PredictionSnapshots.Events;
+using static Utilities.VenueEnums;
 
 namespace PredictionAPI
 {
@@ -35,15 +32,15 @@ namespace PredictionAPI
         protected IPlanesHandler _planesHandler;
         protected IPredictionEvents _predictionEvents;
         protected ISolrozoManager _solrozoManager;
-        protected readonly IProbesService _probesService;
+        protected IProbesService _probesService;
         protected readonly IAppSettingsService _appSettingService;
-        protected readonly ISpecialObjectService _specialObjectService;
+        protected ISpecialObjectService _specialObjectService;
         protected IAppSettingsHandler _appSettingsHandler;
         protected object lockObject;
         protected readonly ISignallingEvents _signallingEvents;
         protected readonly IGCFSnapshots _gcfSnapshots;
         protected readonly ISplPersistencyHandler _splPersistencyHandler;
-        private readonly ITagsService _tagsService;
+        protected ITagsService _tagsService;
 
 
         private readonly List<string> _listOfXYZ = new List<string>() { "X", "Y", "Z" };
@@ -346,7 +343,7 @@ namespace PredictionAPI
             // empty outputs.
             if (args.Count > 1)
             {
-                planeType = _geometryService.GetPlaneTypeInfo(args, ref listeningHeight, ref planesData);
+                planeType = _geometryService.GetPlaneTypeInfo(args, ref listeningHeight, out planesData);
             }
             else if (args.Count == 1)
             {
@@ -571,7 +568,7 @@ namespace PredictionAPI
 
         protected void SendHideLoaderToFE()
         {
-           HideLoaderStateDTO responseDTO = new HideLoaderStateDTO(hide:true, messageName: "prediction.geometry.hideloader", "SUCCESS");
+           HideLoaderStateDTO responseDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS");
            _solrozoManager.SendMessageAsync(responseDTO);
         }
 
@@ -756,7 +753,7 @@ namespace PredictionAPI
            }
            // Freeform geometry has no shape parameters or position, so those rows are removed.
            // Drawing planes always take the parameter path.
-           if (venueShape == (int)VenueShapes.FreeForm && !isImage)
+           if (venueShape == (int)VenueShapes.Shape && !isImage)
            {
                //Hide parameters rectangle/polygon parameters and position
                model.RemoveProperties(RemovableRectanglePolygonProperties);
@@ -777,7 +774,7 @@ namespace PredictionAPI
             GetPositionProperties(planeData, model, centroid, state, unitConversionRequired, isImage);
             // Triangles share the rectangle length and breadth rows. Any other non-freeform shape
             // is treated as a regular polygon.
-            if (venueShape == (int)VenueShapes.Rectangle || venueShape== (int) VenueShapes.Triangle)
+            if (venueShape == (int)VenueShapes.TopDownRectangle || venueShape== (int) VenueShapes.BottomUpRectangle)
             {
                 GetRectangleProperties(model, state, unitConversionRequired, vertexIds, venueShape);
                 model.RemoveProperties(RemovablePolygonProperties);
@@ -852,7 +849,7 @@ namespace PredictionAPI
             var vertex3 = _geometryService.GetVertexDetails(vertexIds[2]);
             var firstSide = GetDistanceBtnTwoPoints(vertex1, vertex2, unitConversionRequired);
             var secondSide = GetRectBreadth(vertex2, vertex3, unitConversionRequired);
-            bool isRectangle = venueShape == (int)VenueShapes.Rectangle;
+            bool isRectangle = venueShape == (int)VenueShapes.TopDownRectangle;
             //Update property value
             rectLength.Value = isRectangle ? firstSide.TruncateValue() : secondSide.TruncateValue();
             rectBreadth.Value = isRectangle ? secondSide.TruncateValue() : firstSide.TruncateValue();
@@ -943,7 +940,7 @@ namespace PredictionAPI
        private void GetCornerValues(PropertyModel model, bool isReadonly,IList<string> vertexIds, int venueShape)
        {
             //The corners are enabled only in freeform and for other shapes it will be shown only read only
-            if (venueShape != (int)VenueShapes.FreeForm)
+            if (venueShape != (int)VenueShapes.Shape)
             {
                 isReadonly = true;
             }

@@ -677,8 +677,8 @@ namespace PredictionAPIHandler.Handlers
                 var mechanicalGuId = _mechanicsService.GetUniqueMechanicalId(systemGroupArrayId);
                 ArrayFrameOptionsDTO arrayFrameOptionsData = _mechanicsService.GetArrayFrameOptions(mechanicalGuId);
                 var calculationParameters = _mechanical.GetArrayInputs(systemGroupArrayId,
-                    configuration, arrayGuid, mechanicalGuId, isStoreMELDAVEL: false, isArrayCloned: false, arrayFrameOptionsData, loadFromDataBaseAndStore: false,
-                    updateHangProperties: false);
+                    configuration, arrayGuid, mechanicalGuId, false, false, arrayFrameOptionsData, false,
+                    false);
                 
                 // Auto splay runs only when the array's 2D planes exist and at least one is an
                 // audience plane; otherwise the result stays Failed.

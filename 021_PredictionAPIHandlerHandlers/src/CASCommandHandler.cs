@@ -150,7 +150,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // The cast to JsonElement requires the value to have been deserialized with
             // System.Text.Json.
-            var isModified = await _cas.SetParameterValue(request.Data.idInfo, (JsonElement)request.Data.value, request.Data.format.GetFormatEnum(), SendMessageToCac);
+            var isModified = await _cas.SetParameterValue(request.Data.idInfo, (JsonElement)request.Data.value, InMemoryEnumDescriptor.GetFormatEnum(request.Data.format), SendMessageToCac);
             // An explicit set response is sent only for modified system_group parameters.
             if (isModified && request.Data.idInfo.Id.Equals("system_group"))
             {

@@ -122,7 +122,7 @@ namespace PredictionAPIHandler.Handlers
           var quickSPLData = new QuickSPLData
           {
             Arrays = aceArrays.Arrays,
-            Planes = _arraySystemsService.GetSplPlanes(isGetActivePlanes: true, includeProjectIsolatedPlane: false, isGetMemberPlanes: false),
+            Planes = _arraySystemsService.GetSplPlanes(true, false, false),
             ProjectData = _projectSettingsSnapshot.ProjectData
           };
           var requestId = Guid.NewGuid().ToString();

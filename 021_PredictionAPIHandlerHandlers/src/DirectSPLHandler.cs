@@ -232,7 +232,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
         }
 
         var directSPLResponseDto = new DirectSPLResponseDTO(null, GetSplResponseSignalR(request.DirectSPLTrigger), "FAILURE", message);
-        _ = _solrozoManager.SendMessageAsync(directSPLResponseDto);
+        _solrozoManager.SendMessageAsync(directSPLResponseDto);
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     private void StopProgressBar(DirectSPLTrigger directSPLTrigger)
     {
         var de = new DirectSPLResponseDTO(null, GetSplResponseSignalR(directSPLTrigger), "SUCCESS", string.Empty);
-        _ = _solrozoManager.SendMessageAsync(de);
+        _solrozoManager.SendMessageAsync(de);
     }
 
     /// <summary>
@@ -287,7 +287,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
         if (!string.IsNullOrEmpty(signalRMethodName))
         {
             var message = new FEResponseDTO(signalRMethodName, "SUCCESS", string.Empty);
-            _ = _solrozoManager.SendMessageAsync(message);
+            _solrozoManager.SendMessageAsync(message);
         }
 
         // This can block the caller until the array loader signals completion.
@@ -351,7 +351,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
             }
 
             var message = new FEResponseDTO(messageType, "SUCCESS", string.Empty);
-            _ = _solrozoManager.SendMessageAsync(message);
+            _solrozoManager.SendMessageAsync(message);
         }
     }
 
@@ -431,7 +431,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
                     var directSPLResponseDto = new DirectSPLResponseDTO(directSPLResponseToFe, GetSplResponseSignalR(firedSignalTrigger), status, aceDataStructure.StatusMessage);
 
-                    _ = _solrozoManager.SendMessageAsync(directSPLResponseDto);
+                    _solrozoManager.SendMessageAsync(directSPLResponseDto);
 
                     if (AppSettingsHelper.RunTimers)
                     {

@@ -758,10 +758,10 @@ namespace PredictionAPIHandler.Handlers
             switch (selectedUnitFromApp)
             {
                 case ProjectConstants.MetricUnit:
-                    selectedUnit = (int)PredictionUnits.Metre;
+                    selectedUnit = (int)ImportUnits.Meters;
                     break;
                 case ProjectConstants.FeetUnit:
-                    selectedUnit = (int)PredictionUnits.Foot;
+                    selectedUnit = (int)ImportUnits.Feet;
                     break;
             };
             return selectedUnit;

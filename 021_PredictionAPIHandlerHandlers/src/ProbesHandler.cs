@@ -186,7 +186,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 // The reset and the change event below come after the removal transaction, so they
                 // see the array with no probes.
-                _probesService.RemoveAllProbesOnArrayTransaction(new List<string> { systemGroupArrayId }, checkRemoveArrayClassification:true);
+                _probesService.RemoveAllProbesOnArrayTransaction(new List<string> { systemGroupArrayId }, isApiCall: true);
                 ResetLimitIndicationConditionaly(systemGroupArrayId);
                 _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs(GetUserActionForRemoveAllProbes(systemGroupArrayId)));
             }
@@ -272,9 +272,8 @@ namespace PredictionAPIHandler.Handlers
                     },
                     IsPanelSetting = isPanelSetting
                 };
-                // The returned task is discarded on purpose. Completion arrives via
-                // Notify(requestId) on this watcher.
-                _ = _loadArraysNotifier.NotifyWhenReady(requestId, new LoadArrayWatcher()
+                // Completion arrives via Notify(requestId) on this watcher.
+                _loadArraysNotifier.NotifyWhenReady(requestId, new LoadArrayWatcher()
                 {
                     Sender = this,
                     SystemGroupArrayIds = new List<string>() { probesDTO.SystemGroupArrayID }

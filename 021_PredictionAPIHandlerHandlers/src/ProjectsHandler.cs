@@ -173,7 +173,7 @@ public class ProjectsHandler : IProjectsHandler
 
     private void SendShowLoaderSignalR(ShowLoaderData showLoaderData)
     {
-        ShowLoaderStateDTO showLoaderDTO = new ShowLoaderStateDTO(showLoaderData, "prediction.geometry.showloader");
+        ShowLoaderStateDTO showLoaderDTO = new ShowLoaderStateDTO(showLoaderData, "prediction.geometry.showloader", "SUCCESS");
         _solrozoManager.SendMessageAsync(showLoaderDTO);
     }
 
@@ -211,7 +211,7 @@ public class ProjectsHandler : IProjectsHandler
     public string GetRecentProjectsRequest(int? count = 0, bool isDashBoard = true)
     {
         ProjectsCollectionDTO projectsCollectionDTO = _projectsService.GetProjects(count, isDashBoard);
-        RecentProjectsResponseDTO req = new RecentProjectsResponseDTO(projectsCollectionDTO, "prediction.geometry.recentprojects");
+        RecentProjectsResponseDTO req = new RecentProjectsResponseDTO(projectsCollectionDTO, "prediction.geometry.recentprojects", "SUCCESS");
 
         string response = JsonConvert.SerializeObject(req);
         return response;
@@ -249,7 +249,7 @@ public class ProjectsHandler : IProjectsHandler
                     FilePath = _projectFilePath
                 };
                 _appSettingsService.IsFileOpenMode = false;
-                NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("fileOpen", "prediction.geometry.navigatetovenue");
+                NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("fileOpen", "prediction.geometry.navigatetovenue", "SUCCESS");
                 _solrozoManager.SendMessageAsync(navDTO);
             }
             else
@@ -395,7 +395,7 @@ public class ProjectsHandler : IProjectsHandler
 
     private void SendSplSettings(SPLSettings splSettings)
     {
-        SplSettingsResponseDto splSettingsResponseDto = new SplSettingsResponseDto(splSettings, "prediction.geometry.splsettings");
+        SplSettingsResponseDto splSettingsResponseDto = new SplSettingsResponseDto(splSettings, "prediction.geometry.splsettings", "SUCCESS");
         _solrozoManager.SendMessageAsync(splSettingsResponseDto);
     }
 
@@ -563,7 +563,7 @@ public class ProjectsHandler : IProjectsHandler
             Acoustic2dLoaderApiResponseDto showLoaderApi = new Acoustic2dLoaderApiResponseDto(new Acoustic2dLoaderApi()
             {
                 ShowLoader = true
-            }, "prediction.geometry.acoustic2dloaderapi");
+            }, "prediction.geometry.acoustic2dloaderapi", "SUCCESS");
             _solrozoManager.SendMessageAsync(showLoaderApi);
         }
     }
@@ -625,13 +625,13 @@ public class ProjectsHandler : IProjectsHandler
         {
             Tags = _geometryService.GetTags()
         };
-        TagResponseDto tagResponseDto = new TagResponseDto(createTagOrFolderResponse, "prediction.geometry.createtagorfolder");
+        TagResponseDto tagResponseDto = new TagResponseDto(createTagOrFolderResponse, "prediction.geometry.createtagorfolder", "SUCCESS");
         _solrozoManager.SendMessageAsync(tagResponseDto);
     }
 
     private void SendProjectDetails(ProjectDetailsDto projectDetails)
     {
-        ProjectDetailsResponseDto projectDetailsResponse = new ProjectDetailsResponseDto(projectDetails, "prediction.geometry.projectdetails");
+        ProjectDetailsResponseDto projectDetailsResponse = new ProjectDetailsResponseDto(projectDetails, "prediction.geometry.projectdetails", "SUCCESS");
         _solrozoManager.SendMessageAsync(projectDetailsResponse);
     }
 
@@ -726,7 +726,7 @@ public class ProjectsHandler : IProjectsHandler
                 SortBy = _projectsService.GetProjectsSortBy()
             };
 
-            RecentProjectsResponseDTO recentProject = new RecentProjectsResponseDTO(projectsCollectionDTO, "prediction.geometry.updaterecentproject");
+            RecentProjectsResponseDTO recentProject = new RecentProjectsResponseDTO(projectsCollectionDTO, "prediction.geometry.updaterecentproject", "SUCCESS");
 
             _solrozoManager.SendMessageAsync(recentProject);
         }
@@ -779,12 +779,12 @@ public class ProjectsHandler : IProjectsHandler
         LinkedList<string> systemGroupIdList = _arraySystemsService.GetSystemGroupsIdLinkedList();
 
         SystemGroupResponseDTO systemGroupResponseDTO = new SystemGroupResponseDTO(systemGroupIdList,
-                                                                                   systemGroupNames, "prediction.geometry.getsystemgroup");
+                                                                                   systemGroupNames, "prediction.geometry.getsystemgroup", "SUCCESS");
         _solrozoManager.SendMessageAsync(systemGroupResponseDTO);
 
-        // Export PDF is enabled when any system group is not ENABLEALL. With no groups it stays
+        // Export PDF is enabled when any system group is not hidden (On). With no groups it stays
         // disabled.
-        _solrozoManager.SendExportPdfButtonStateToFE(systemGroupNames.Any(x => x.IsHidden != ButtonState.ENABLEALL));
+        _solrozoManager.SendExportPdfButtonStateToFE(systemGroupNames.Any(x => x.IsHidden != ButtonState.On));
     }
 
     private void OnSaveProgressChanged(object? sender, EventArgs eventArgs)
@@ -811,7 +811,7 @@ public class ProjectsHandler : IProjectsHandler
             var byteCount = Encoding.UTF8.GetByteCount(serializedData);
             // Integer division in bytes per MiB, so any payload under 1 MiB is logged as 0.
             PredictionLogger.Information($"Recent Projects ImageData size in MB: {byteCount / 1048576}");
-            ProjectsImageDataDto projectsImageDataDto = new ProjectsImageDataDto(allProjects, "prediction.geometry.projectsimagedata");
+            ProjectsImageDataDto projectsImageDataDto = new ProjectsImageDataDto(allProjects, "prediction.geometry.projectsimagedata", "SUCCESS");
             _solrozoManager.SendMessageAsync(projectsImageDataDto);
         }
         else
@@ -840,7 +840,7 @@ public class ProjectsHandler : IProjectsHandler
                 // Only scale the current chunk (not all projects at once)
                 _projectsService.ScaleAndUpdateProjectImage(chunk);
                 
-                ProjectsImageDataDto chunkDto = new ProjectsImageDataDto(chunk, "prediction.geometry.projectsimagedata");
+                ProjectsImageDataDto chunkDto = new ProjectsImageDataDto(chunk, "prediction.geometry.projectsimagedata", "SUCCESS");
                 
                 PredictionLogger.Information($"[Progressive Loading] Sending chunk {chunkNumber} with {chunk.Count} project(s)");
                 _solrozoManager.SendMessageAsync(chunkDto);
@@ -953,7 +953,7 @@ public class ProjectsHandler : IProjectsHandler
                     PredictionLogger.Error($"SetThemeInitialized timed out after {10000}ms in ReloadApplication");
                 }
 
-                NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("applicationReload", "prediction.geometry.navigatetovenue");
+                NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("applicationReload", "prediction.geometry.navigatetovenue", "SUCCESS");
                 _solrozoManager.SendMessageAsync(navDTO);
                 _solrozoManager.SendProgressToFE(40);
                 InitReloadApplication();
@@ -1019,7 +1019,7 @@ public class ProjectsHandler : IProjectsHandler
 
     public void BypassDashboardToVenueRequest()
     {
-        NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("bypassDashboardToVenue", "prediction.geometry.navigatetovenue");
+        NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("bypassDashboardToVenue", "prediction.geometry.navigatetovenue", "SUCCESS");
         _solrozoManager.SendMessageAsync(navDTO);
     }
 }

@@ -464,7 +464,7 @@ public class SPLHandler : ISPLHandler
                 var offAxis = JsonConvert.DeserializeObject<PredictionDTO.AcousticsDTO.OffAxisDto>(body);
                 // Probes are removed before the flag changes, so none remain tied to the old
                 // off-axis state.
-                _probesHandler.RemoveOffAxisProbes(offAxis.SystemGroupArrayId, isRemoveOffAxisEnabled: true);
+                _probesHandler.RemoveOffAxisProbes(offAxis.SystemGroupArrayId, refreshLimitIndication: true);
 
                 _arraySystemsService.SetIsOffAxisEnabledTransaction(offAxis.SystemGroupArrayId, offAxis.IsOffAxisEnabled);
 
@@ -519,7 +519,7 @@ public class SPLHandler : ISPLHandler
             try
             {
                 var offAxisData = JsonConvert.DeserializeObject<PredictionDTO.AcousticsDTO.OffAxisDto>(body);
-                _probesHandler.RemoveOffAxisProbes(offAxisData.SystemGroupArrayId, isRemoveOffAxisEnabled: false);
+                _probesHandler.RemoveOffAxisProbes(offAxisData.SystemGroupArrayId, refreshLimitIndication: false);
                 _arraySystemsService.SetOffAxisAngleTransaction(offAxisData.SystemGroupArrayId,
                     offAxisData.OffAxisAngle);
 

@@ -208,7 +208,7 @@ public class RequestQueueDataForVenue
     public string Axis { get; set; }
 
     public RequestQueueDataForVenue(object queueItem, string itemIdentifier,
-        string actionName, string eventName = "",
+        string actionName = "", string eventName = "",
         string actionModel = "", bool isRevalidate = false,
         bool isTransformWholeVenue = false, string axis = null)
     {

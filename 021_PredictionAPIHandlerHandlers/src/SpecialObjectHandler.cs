@@ -101,7 +101,7 @@ namespace PredictionAPIHandler.Handlers
                                 {
                                     // errorMsg is the first ';'-separated part of the reply
                                     // message, or null when the reply had no message.
-                                    SendDataFromDb(requestId, FAILURE, errorMsg, requestData);
+                                    SendDataFromDb(requestId, AceStatus.FAILURE.ToString(), errorMsg, requestData);
                                 }
                                 else if (RequestQueue.IsNotACurbedRequest(requestId))
                                 {
@@ -251,7 +251,7 @@ namespace PredictionAPIHandler.Handlers
                     #pragma warning restore CS8600
                     // A new GUID is used as the request id, so separate create requests are never
                     // merged.
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(venueData, requestId, string.Empty, string.Empty, string.Empty, isThreeJsRequest: false,false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(venueData, requestId, string.Empty, string.Empty, string.Empty, isRevalidate: false,false);
 
                     Action<object> action = CreateSpecialObjectRequest;
 
@@ -339,7 +339,7 @@ namespace PredictionAPIHandler.Handlers
                         // The request is stored before queueing, so the validation callback can
                         // find it under itemIdentifier.
                         UpdateSoCollection(actionName, venueData, itemIdentifier, eventName);
-                        var requestQueueData = new RequestQueueDataForVenue(venueData, itemIdentifier, actionName, GCFConstants.EVENT_UPDATE_SPECIAL_OBJECTS, string.Empty, isThreeJsRequest: false, false);
+                        var requestQueueData = new RequestQueueDataForVenue(venueData, itemIdentifier, actionName, GCFConstants.EVENT_UPDATE_SPECIAL_OBJECTS, string.Empty, isRevalidate: false, false);
                         Action<object> action = UpdateSpecialObjectRequest;
                         // Updates use the first category key, while the other requests here pass
                         // an empty category.
@@ -1039,7 +1039,7 @@ namespace PredictionAPIHandler.Handlers
                 #pragma warning disable CS8600
                 string requestId = Guid.NewGuid().ToString();
                 #pragma warning restore CS8600
-                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(addPointsData, requestId, actionName, string.Empty, string.Empty, isThreeJsRequest: false,false);
+                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(addPointsData, requestId, actionName, string.Empty, string.Empty, isRevalidate: false,false);
 
                 Action<object> action = AddPointRequest;
 
@@ -1207,7 +1207,7 @@ namespace PredictionAPIHandler.Handlers
                 #pragma warning disable CS8600
                 string requestId = Guid.NewGuid().ToString();
                 #pragma warning restore CS8600
-                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(venueData, requestId, actionName, string.Empty, string.Empty, isThreeJsRequest: false, false, axis);
+                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(venueData, requestId, actionName, string.Empty, string.Empty, isRevalidate: false, false, axis);
 
                 Action<object> action = CreateSoSymmetryRequest;
 
@@ -1357,7 +1357,7 @@ namespace PredictionAPIHandler.Handlers
                     #pragma warning disable CS8600
                     string requestId = Guid.NewGuid().ToString();
                     #pragma warning restore CS8600
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isThreeJsRequest: false, false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isRevalidate: false, false);
 
                     Action<object> action = RenameSocRequest;
 
@@ -1441,7 +1441,7 @@ namespace PredictionAPIHandler.Handlers
                     #pragma warning disable CS8600
                     string requestId = Guid.NewGuid().ToString();
                     #pragma warning restore CS8600
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isThreeJsRequest: false, false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isRevalidate: false, false);
 
                     Action<object> action = DuplicateRequest;
 
@@ -1534,7 +1534,7 @@ namespace PredictionAPIHandler.Handlers
                         actionName = _specialObjectService.GetSocName(deleteSoData.Ids[0]);
                     }
 
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(deleteSoData, requestId, actionName, string.Empty, string.Empty, isThreeJsRequest: false, false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(deleteSoData, requestId, actionName, string.Empty, string.Empty, isRevalidate: false, false);
 
                     Action<object> action = DeleteSpecialObjectRequest;
 
@@ -1598,7 +1598,7 @@ namespace PredictionAPIHandler.Handlers
                     #pragma warning disable CS8600
                     string requestId = Guid.NewGuid().ToString();
                     #pragma warning restore CS8600
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isThreeJsRequest: false, false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isRevalidate: false, false);
 
                     Action<object> action = ShowHideSocRequest;
 
@@ -1622,7 +1622,7 @@ namespace PredictionAPIHandler.Handlers
                     #pragma warning disable CS8600
                     string requestId = Guid.NewGuid().ToString();
                     #pragma warning restore CS8600
-                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isThreeJsRequest: false, false);
+                    RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(renameModel, requestId, string.Empty, string.Empty, string.Empty, isRevalidate: false, false);
 
                     Action<object> action = ConvertToPlanes;
 

@@ -106,14 +106,14 @@ namespace PredictionAPIHandler.Handlers
                 // the new tag.
                 if (allTagsAttached && !isParentTagFolder)
                 {
-                    UpdateTagResponse updateResp = _tagService.AssignSelectedGeometriesToNewTag(tagRequest, newTag.Id, ref successAttachingGeometries);
+                    UpdateTagResponse updateResp = _tagService.AssignSelectedGeometriesToNewTag(tagRequest, newTag.Id, out successAttachingGeometries);
 
                     // On a failed attach the front end receives a deletetag message instead of the
                     // create message, and the impacted plane, special geometry and block ids are
                     // gathered so the hide-state event can recalculate them.
                     if (!successAttachingGeometries)
                     {
-                        UpdateTagResponseDto updateTagResponseDto = new UpdateTagResponseDto(updateResp, "prediction.geometry.deletetag", Statuses.SUCCESS.ToString());
+                        UpdateTagResponseDto updateTagResponseDto = new UpdateTagResponseDto(updateResp, "prediction.geometry.deletetag", AceStatus.SUCCESS.ToString());
                         _solrozoManager.SendMessageAsync(updateTagResponseDto);
 
                         // Each impacted list may be null here and is checked before AddRange. The
@@ -138,7 +138,7 @@ namespace PredictionAPIHandler.Handlers
                 // both a create and a deletetag reply for one request.
                 if (successAttachingGeometries)
                 {
-                    TagResponseDto tagsResponse = new TagResponseDto(tagResponse, "prediction.geometry.createtagorfoldernew", Statuses.SUCCESS.ToString());
+                    TagResponseDto tagsResponse = new TagResponseDto(tagResponse, "prediction.geometry.createtagorfoldernew", AceStatus.SUCCESS.ToString());
                     _solrozoManager.SendMessageAsync(tagsResponse);
                 }
 
@@ -213,7 +213,7 @@ namespace PredictionAPIHandler.Handlers
 
                 // TagData must be non-null; every renamed id is echoed so the front end reloads
                 // each one.
-                PropertyReloadResponseDTO propertyReloadResponseDTO = new PropertyReloadResponseDTO(renameTagRequest.TagData.Select(x => x.Id).ToList(), "prediction.geometry.renametagorfolder", Statuses.SUCCESS.ToString());
+                PropertyReloadResponseDTO propertyReloadResponseDTO = new PropertyReloadResponseDTO(renameTagRequest.TagData.Select(x => x.Id).ToList(), "prediction.geometry.renametagorfolder", AceStatus.SUCCESS.ToString());
                 _solrozoManager.SendMessageAsync(propertyReloadResponseDTO);
 
                 _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(GetActionNameForRenameTag(renameTagRequest)));
@@ -317,7 +317,7 @@ namespace PredictionAPIHandler.Handlers
         /// </summary>
         private void HideLoader()
         {
-            HideLoaderStateDTO hideLoaderStateDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", Statuses.SUCCESS.ToString());
+            HideLoaderStateDTO hideLoaderStateDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", AceStatus.SUCCESS.ToString());
             _solrozoManager.SendMessageAsync(hideLoaderStateDTO);
         }
 
@@ -406,7 +406,7 @@ namespace PredictionAPIHandler.Handlers
 
                 UpdateTagResponse deleteTagResponse = _tagService.DeleteTagOrFolderTransaction(tagIds);
 
-                UpdateTagResponseDto updateTagResponseDto = new UpdateTagResponseDto(deleteTagResponse, "prediction.geometry.deletetag", Statuses.SUCCESS.ToString());
+                UpdateTagResponseDto updateTagResponseDto = new UpdateTagResponseDto(deleteTagResponse, "prediction.geometry.deletetag", AceStatus.SUCCESS.ToString());
                 _solrozoManager.SendMessageAsync(updateTagResponseDto);
 
                 List<string> geometryIds = new List<string>();
@@ -575,7 +575,7 @@ namespace PredictionAPIHandler.Handlers
                 {
                     // After a move the full tag list is resent as a refresh rather than a delta.
                     CreateTagOrFolderResponse createTagOrFolderResponse = new CreateTagOrFolderResponse() { Tags = _geometryService.GetTags() };
-                    TagResponseDto tagsResponse = new TagResponseDto(createTagOrFolderResponse, "prediction.geometry.refreshtags", Statuses.SUCCESS.ToString());
+                    TagResponseDto tagsResponse = new TagResponseDto(createTagOrFolderResponse, "prediction.geometry.refreshtags", AceStatus.SUCCESS.ToString());
                     _solrozoManager.SendMessageAsync(tagsResponse);
 
                     UpdateHideState(moveTreeViewItemsRequestModel);
@@ -632,7 +632,7 @@ namespace PredictionAPIHandler.Handlers
         private void SendAllTreeViewItemsToFE()
         {
             Dictionary<string, LinkedList<TreeViewItem>> treeViewItemsRepository = _tagService.GetTreeViewItemsRepository();
-            MoveTreeViewItemsResponseDTO moveTreeViewItemsResponseDTO = new MoveTreeViewItemsResponseDTO(treeViewItemsRepository, "prediction.geometry.failedmovetreeviewitems", Statuses.FAILURE.ToString());
+            MoveTreeViewItemsResponseDTO moveTreeViewItemsResponseDTO = new MoveTreeViewItemsResponseDTO(treeViewItemsRepository, "prediction.geometry.failedmovetreeviewitems", AceStatus.FAILURE.ToString());
             _solrozoManager.SendMessageAsync(moveTreeViewItemsResponseDTO);
         }
 
@@ -761,7 +761,7 @@ namespace PredictionAPIHandler.Handlers
                 Dictionary<string, bool> tagIdsToChangeState = default;
                 KeyValuePair<string, List<string>> soloTagIdAndItsChildrenIds = default;
 
-                List<string> geometryIds = _tagService.SoloTagOrFolderTransaction(soloTagRequest, ref tagIdsToChangeState, ref soloTagIdAndItsChildrenIds);
+                List<string> geometryIds = _tagService.SoloTagOrFolderTransaction(soloTagRequest, out tagIdsToChangeState, out soloTagIdAndItsChildrenIds);
                 SoloTagParameters soloTagParameters = new SoloTagParameters() { TagIdsToHide = tagIdsToChangeState, SoloTagIdAndItsChildrenIds = soloTagIdAndItsChildrenIds, IsSolo = soloTagRequest.IsSolo };
 
                 _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds = geometryIds, SoloTagParameters = soloTagParameters });

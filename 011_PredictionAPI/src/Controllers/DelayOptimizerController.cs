@@ -1,10 +1,8 @@
-using PredictionDTO.FEResponse.LoudSpeakers;
 using Utilities;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using PredictionDTO.FEResponse;
 using Infrastructure;
-using VenueDataAccess;
 using Infrastructure.Interfaces;
 using System.Text.Json;
 using System.Net.Http;

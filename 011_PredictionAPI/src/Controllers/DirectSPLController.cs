@@ -9,7 +9,6 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Net.Http;
 using System.Text.Json;
-using VenueDataAccess;
 using System.Reflection;
 
 namespace PredictionAPI.Controllers

@@ -1,22 +1,16 @@
-using PredictionDTO.FEResponse.Venue;
 using System.Reflection;
 using PredictionDTO.FEResponse;
 using Utilities;
 using Microsoft.AspNetCore.Mvc;
-using Collections = PredictionDTO.FEResponse.Collections;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PredictionDTO.FEResponse.LoudSpeakers;
-using PredictionDTO.FEResponse.API;
 using Newtonsoft.Json.Linq;
-using SystemsDTO.FEResponse.API;
 using IO = System.IO;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.AspNetCore.Http;
 using Interfaces;
 using Microsoft.AspNetCore.Hosting.Server;
-using static Utilities.Enum;
 
 namespace PredictionAPI.Controllers
 {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Infrastructure.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 using Utilities;
-using IC = Utilities.IdConstants;
 
 namespace PredictionAPI.Controllers
 {

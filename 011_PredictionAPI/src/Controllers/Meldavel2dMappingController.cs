@@ -1,9 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using PredictionDTO.FEResponse.LoudSpeakers;
 using Utilities;
 using Infrastructure;
-using VenueDataAccess;
 using PredictionDTO.FEResponse;
 using Infrastructure.Interfaces;
 using System.Net.Mime;

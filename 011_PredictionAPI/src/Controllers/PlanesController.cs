@@ -6,8 +6,6 @@ using Infrastructure;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Utilities;
-using Utilities.DTO.Endpoint;
-using IC = Utilities.IdConstants;
 
 namespace PredictionAPI.Controllers
 {

@@ -7,9 +7,6 @@ using Infrastructure.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.SignalR;
 using Utilities;
-using Utilities.DTO.MediaServer;
-using Utilities.DTO.Model;
-using IC = Utilities.IdConstants;
 
 namespace PredictionAPI.Controllers
 {

@@ -10,7 +10,6 @@ using PredictionDTO.SpecialObject;
 using PredictionDTO.RequestsDTO;
 using PredictionDTO.FEResponse;
 using PredictionAPIHandler.Handlers;
-using PredictionAPIHandler.Models.AssetKey;
 
 namespace PredictionAPI.PropertiesProvider
 {
@@ -102,7 +101,7 @@ namespace PredictionAPI.PropertiesProvider
             var enabledText = isReadonly ? Convert.ToString(ControlState.disabled) : "enabled";
             // In Normal SOC mode the range-finder fields are hidden whatever the read-only state;
             // in other modes they follow the enabled text.
-            var showEnabledText = _specialObjectService.GetSocMode() == VenueEnums.SocMode.Normal ? "hidden" : enabledText;
+            var showEnabledText = _specialObjectService.GetSocMode() == VenueEnums.SocMode.Depth_Height ? "hidden" : enabledText;
 
             // The depth spread, in display units, bounds how far front and rear width may differ;
             // the out flag is false when fewer than two depths exist.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PropertiesEngine;
-using PropertiesEngine.Types;
 using PredictionSystems;
 using VenueSynthesisService.Interfaces;
 using PredictionDTO.Mechanics;
@@ -10,8 +9,6 @@ using Utilities;
 using VenueSynthesisService.Models;
 using PredictionSystems.Interfaces;
 using PredictionDTO;
-using VenueSynthesisService.Enums;
-using Utilities.Models.ThreadSafeCollections;
 
 namespace PredictionAPI.PropertiesProvider
 {
@@ -123,7 +120,7 @@ namespace PredictionAPI.PropertiesProvider
             if (!string.IsNullOrEmpty(groundStackParentProductId))
             {
                 var uniqueAcousticUnitType = _mechanicsService.GetUniqueAcousticUnitType(uniqueMechanicalId, arrayAcousticUnits);
-                var groundStack = _predictionAcousticsAPIs.GetGroundStackArray(arrayId, EnumHelper.GetEnumDescription(Configuration.ThreeWayCluster), uniqueAcousticUnitType);
+                var groundStack = _predictionAcousticsAPIs.GetGroundStackArray(arrayId, EnumHelper.GetEnumDescription(Configuration.GroundStackArray), uniqueAcousticUnitType);
                 
                 if (groundStack.DependentBasePlates != null)
                 {
@@ -181,7 +178,7 @@ namespace PredictionAPI.PropertiesProvider
             {
                 // A caster subwoofer takes its base plates from the array's plain speaker entry
                 // rather than from its own name.
-                speaker = groundStackArray.AcousticUnits.FirstOrDefault(x => x.Value.AcousticUnitType.Equals(AcousticUnitType.Speaker)).Value.AcousticUnitName;
+                speaker = groundStackArray.AcousticUnits.FirstOrDefault(x => x.Value.AcousticUnitType.Equals(AcousticUnitType.Subwoofer)).Value.AcousticUnitName;
             }
 
             var baseplates = groundStackArray.GetBasePlates(speaker);
@@ -214,7 +211,7 @@ namespace PredictionAPI.PropertiesProvider
             if (lastPrimaryMechanicalUnitId.Equals(acousticUnits[index].AcousticUnitId)
                     | allowSpeakerChange && !firstPrimaryMechanicalUnitId.Equals(acousticUnits[index].AcousticUnitId))
             {
-                var subWoofers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Speaker) || x.AcousticUnitType.Equals(AcousticUnitType.RearCaster)).ToList();
+                var subWoofers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) || x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).ToList();
                 var subWooferProductIds = subWoofers.Count > 0
                             ? subWoofers.Select(x => x.ProductId).ToList()
                             : new List<string>();
@@ -243,8 +240,8 @@ namespace PredictionAPI.PropertiesProvider
                 if (rearAllowed && isCardioidAllowed)
                 {
                     var cardioidSpeakerType = isCasterAdded
-                        ? AcousticUnitType.RearCaster
-                        : AcousticUnitType.Speaker;
+                        ? AcousticUnitType.CasterSubwoofer
+                        : AcousticUnitType.Subwoofer;
                     var cardioiName = subWoofers
                                           .FirstOrDefault(x => x.ProductId.Equals(availableSubwooferId))
                                           .AcousticUnitName +
@@ -261,7 +258,7 @@ namespace PredictionAPI.PropertiesProvider
                 // matching the placed caster subwoofer is kept.
                 arrayCabinetProperty.PossibleValues =
                     isCasterAdded ?
-                         packedMech.Where(x => x.AcousticUnitType != AcousticUnitType.Speaker && !(x.AcousticUnitType == AcousticUnitType.RearCaster && x.ProductId != availableRearCasterSubwooferId)).Select(x => x.AcousticUnitName).ToArray()
+                         packedMech.Where(x => x.AcousticUnitType != AcousticUnitType.Subwoofer && !(x.AcousticUnitType == AcousticUnitType.CasterSubwoofer && x.ProductId != availableRearCasterSubwooferId)).Select(x => x.AcousticUnitName).ToArray()
                          : packedMech.Select(x => x.AcousticUnitName).ToArray();
 
             }
@@ -274,7 +271,7 @@ namespace PredictionAPI.PropertiesProvider
                 // group" OR "first unit of the first secondary group".
                 if (primarySpeaker != null && acousticUnits[index].AcousticUnitId.Equals(primarySpeaker.FirstOrDefault().AcousticUnitId) || (secondarySpeaker != null && acousticUnits[index].AcousticUnitId.Equals(secondarySpeaker.AcousticUnitId)))
                 {
-                    arrayCabinetProperty.PossibleValues = packedMech.Where(x => !x.AcousticUnitType.Equals(AcousticUnitType.Speaker) && !x.AcousticUnitType.Equals(AcousticUnitType.RearCaster)).Select(x => x.AcousticUnitName).ToArray();
+                    arrayCabinetProperty.PossibleValues = packedMech.Where(x => !x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) && !x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).Select(x => x.AcousticUnitName).ToArray();
                 }
                 else
                 {
@@ -351,7 +348,7 @@ namespace PredictionAPI.PropertiesProvider
                 units.Add(new ArrayAcousticUnit
                 {
                     AcousticUnitName = cardioiName,
-                    AcousticUnitType = AcousticUnitType.Speaker,
+                    AcousticUnitType = AcousticUnitType.Subwoofer,
                     ProductId = acousticUnits[index - 1].ProductId
                 });
             }
@@ -384,10 +381,10 @@ namespace PredictionAPI.PropertiesProvider
                 // Once a subwoofer type is placed, other subwoofer types are dropped so the array
                 // keeps one type; rear-caster entries are only narrowed when the placed one is
                 // itself a rear caster.
-                units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.Speaker) && x.ProductId != availableSubwooferId);
+                units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) && x.ProductId != availableSubwooferId);
                 if (IsRearCaster(availableSubwooferId))
                 {
-                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.RearCaster) && x.ProductId != availableSubwooferId);
+                    units.RemoveAll(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer) && x.ProductId != availableSubwooferId);
                 }
             }
         }
@@ -395,7 +392,7 @@ namespace PredictionAPI.PropertiesProvider
         private static string GetAvailableSubwoofer(List<ArrayAcousticUnit> units,
             List<AcousticUnitModel> acousticUnits)
         {
-            var subWoofers = units.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Speaker) || x.AcousticUnitType.Equals(AcousticUnitType.RearCaster)).ToList();
+            var subWoofers = units.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) || x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).ToList();
             var availableSubwooferId = string.Empty;
             foreach (var sub in subWoofers)
             {

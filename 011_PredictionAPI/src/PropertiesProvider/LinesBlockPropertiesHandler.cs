@@ -10,12 +10,20 @@ using System.Collections.Generic;
 using System.Linq;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using static Infrastructure.PredictionValidator;
 
 namespace PredictionAPI.PropertiesProvider
 {
     public partial class LinesBlockPropertiesHandler : ILinesBlockPropertiesHandler
     {
+        private const string CORNERSECTION = "cornerSection";
+        private readonly PropertyModel _defaultModel;
+        private readonly ILinesBlockService _linesBlockService;
+        private readonly IAppSettingsHandler _appSettingsHandler;
+        private readonly IGeometryService _planeService;
+        private readonly ITagsService _tagsService;
+        private readonly ISolrozoManager _solrozoManager;
+        private readonly IPredictionEvents _predictionEvents;
+
         public LinesBlockPropertiesHandler(PropertiesEngine.IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor, IAppSettingsHandler appSettingsHandler, ILinesBlockService linesBlockService, IGeometryService planeService, ITagsService tagsService, ISolrozoManager solrozoManager, IPredictionEvents predictionEvents)
         {
             _linesBlockService = linesBlockService;

@@ -5,22 +5,16 @@ using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using PredictionAPI.Controllers;
-using PredictionAPI.Handlers;
 using PredictionAPIHandler;
 using PredictionAPIHandler.Handlers;
-using PredictionArrays.CircuitGrouping.Common;
-using PredictionArrays.Mechanics.Common;
 using PredictionDTO;
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Mechanics;
 using PredictionDTO.Property;
-using PredictionSnapshots.SnapshotAPIHandlers;
 using PredictionSystems;
-using PredictionSystems.FlyingSystemRulesEngine;
 using PredictionSystems.Interfaces;
-using PredictionSystems.Mechanics.Common;
 using PredictionSystems.Models;
 using PropertiesEngine;
 using System;
@@ -28,12 +22,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Utilities;
-using VenueSynthesisDataAccess.Enumerator;
 using VenueSynthesisDataAccess.Interfaces;
 using VenueSynthesisService;
-using VenueSynthesisService.Helpers;
 using VenueSynthesisService.Interfaces;
-using VenueSynthesisService.Services;
 using EnumHelper = Utilities.EnumHelper;
 using static PredictionAPI.PropertiesProvider.LoudSpeakerGroupPropertiesHandler;
 
@@ -718,14 +709,14 @@ namespace PredictionAPI.PropertiesProvider
                         if (property.Key.Contains("totalCabinets") || property.Key.Equals("totalArrays"))
                         {
                             HideLoaderStateDTO hideDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS", "");
-                            _ = _solrozoManager.SendMessageAsync(hideDTO);
+                            _solrozoManager.SendMessageAsync(hideDTO);
                             SendErrorSignalRToFE("Mixed Array should have atleast one speaker");
                             return;
                         }
 
                         var failureMessage = "Last operation failed. ";
                         FEResponseDTO errorDTO = new FEResponseDTO("prediction.geometry.predictionoperationfailed", "FAILURE", failureMessage);
-                        _ = _solrozoManager.SendMessageAsync(errorDTO);
+                        _solrozoManager.SendMessageAsync(errorDTO);
 
                     }
 
@@ -742,14 +733,14 @@ namespace PredictionAPI.PropertiesProvider
             if (key.Contains("totalCabinets") || key.Equals("totalArrays"))
             {
                 HideLoaderStateDTO hideDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS", "");
-                _ = _solrozoManager.SendMessageAsync(hideDTO);
+                _solrozoManager.SendMessageAsync(hideDTO);
             }
         }
 
         private void SendErrorSignalRToFE(string message)
         {
             FEResponseDTO messageDTO = new FEResponseDTO("prediction.geometry.notificationmsg", "FAILURE", message);
-            _ = _solrozoManager.SendMessageAsync(messageDTO);
+            _solrozoManager.SendMessageAsync(messageDTO);
         }
 
         /// <summary>
@@ -807,7 +798,7 @@ namespace PredictionAPI.PropertiesProvider
                 if (!string.IsNullOrEmpty(systemGroupId))
                 {
                     List<LoudSpeakerDTO> systemGroupArraysData = new List<LoudSpeakerDTO>();
-                    var groupPropertyModel = _loudSpeakerGroupPropertiesService.GetSystemGroupArrayDetails(systemGroupId, isUnitConversionRequired, ref systemGroupArraysData);
+                    var groupPropertyModel = _loudSpeakerGroupPropertiesService.GetSystemGroupArrayDetails(systemGroupId, isUnitConversionRequired, out systemGroupArraysData);
 
                     // Each asset works on its own clone of the template. Properties can then be
                     // removed or renamed without touching _defaultModel, which later builds and
@@ -834,7 +825,7 @@ namespace PredictionAPI.PropertiesProvider
 
                         // Group position is only editable in automatic layout, so its values are
                         // filled only for that method.
-                        if (groupPropertyModel.Method.Equals(SystemGroupConstants.Method.Automatic.GetEnumDescription()))
+                        if (groupPropertyModel.Method.Equals(SystemGroupConstants.Method.Auto.GetEnumDescription()))
                         {
                             GetGroupPosition(clonedModel, groupPropertyModel);
                         }
@@ -956,7 +947,7 @@ namespace PredictionAPI.PropertiesProvider
                         }
 
                         // Arrays with no horn orientation do not show the horn property.
-                        if (_predictionAcousticsAPIs.GetHornOrientation(groupPropertyModel.ArrayId, groupPropertyModel.Configuration) != CommonSgfEnums.HornOrientation.None)
+                        if (_predictionAcousticsAPIs.GetHornOrientation(groupPropertyModel.ArrayId, groupPropertyModel.Configuration) != CommonSgfEnums.HornOrientation.Unknown)
                         {
                             GetHornOrientation(clonedModel, systemGroupArrayId);
                         }
@@ -1172,7 +1163,7 @@ namespace PredictionAPI.PropertiesProvider
         private void GetCaster(PropertyModel model, SystemGroupPropertiesModel groupPropertyModel, string systemGroupId, List<AcousticUnitModel> acousticUnits, string uniqueMechanicalId)
         {
             var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(groupPropertyModel.ArrayId, groupPropertyModel.Configuration);
-            var arrayCasterSpeakers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Caster)).Select(x => x.ProductId).ToList();
+            var arrayCasterSpeakers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).Select(x => x.ProductId).ToList();
             var casterSupportedSpeakers = arrayAcousticUnits.Where(x => x.IsCasterSupported).Select(x => x.ProductId).ToList();
 
             // The rear caster row is shown only when the current cabinets include a speaker that
@@ -1232,7 +1223,7 @@ namespace PredictionAPI.PropertiesProvider
                 // acoustic and mechanical units is added. For example, 8 acoustic and 2 mechanical
                 // units give 9 added rows, 10 in all.
                 clonedModel.AddChildrenToCompositeProperty("cabinetsSubsection", (acousticUnits.Count + mechanicalUnits.Count) - 1);
-                GetCabinetSection(asseId, clonedModel, acousticUnits, mechanicalUnits, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArraysPropertyModel.Config), systemGroupArraysPropertyModel.ArrayId, systemGroupArrayId,
+                GetCabinetSection(asseId, clonedModel, acousticUnits, mechanicalUnits, EnumHelper.GetEnumDescription(systemGroupArraysPropertyModel.Config), systemGroupArraysPropertyModel.ArrayId, systemGroupArrayId,
                                   isCircuitGroupingNotAllowedForPrimary, isCircuitGroupingNotAllowedForSubs, isCircuitGroupingNotAllowedForSecondary);
             }
         }
@@ -1274,8 +1265,8 @@ namespace PredictionAPI.PropertiesProvider
             // Caster units are only asked for when a caster is present and the rear caster row was
             // kept.
             var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(arrayId, configuration, IsCasterAdded && rearCasterProperty != null);
-            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
-            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimary));
+            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
+            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             _scl.GetPreRequisitesForSCL(acousticUnits, primarySpeaker, identicalPrimarySpeaker, out var firstPrimaryAcousticUnitId, out var lastPrimaryAcousticUnitId);
             // LastOrDefault().AcousticUnitId needs at least one acoustic unit. The caller only
             // gets here when the count is above zero.
@@ -1293,7 +1284,7 @@ namespace PredictionAPI.PropertiesProvider
                 }
             }
 
-            var casterSubwooferGroups = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Caster)).ToList();
+            var casterSubwooferGroups = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).ToList();
             var casterSubwooferIds = new List<IGrouping<int, AcousticUnitModel>>();
             foreach (var sub in casterSubwooferGroups)
             {
@@ -1304,7 +1295,7 @@ namespace PredictionAPI.PropertiesProvider
                 }
             }
 
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             IEnumerable<IGrouping<int, AcousticUnitModel>> primarySpeakerGroups = primarySpeaker == null && identicalPrimarySpeaker == null ?
                 new List<IGrouping<int, AcousticUnitModel>>() : acousticUnits.Where(x => x.ProductId.Equals(primarySpeaker?.ProductId) || x.ProductId.Equals(identicalPrimarySpeaker?.ProductId)).GroupBy(x => x.CircuitId);
             IEnumerable<IGrouping<int, AcousticUnitModel>> secondarySpeakerGroups = secondarySpeaker == null ? new List<IGrouping<int, AcousticUnitModel>>() : acousticUnits.Where(x => x.ProductId.Equals(secondarySpeaker.ProductId)).GroupBy(x => x.CircuitId);
@@ -1329,7 +1320,7 @@ namespace PredictionAPI.PropertiesProvider
                     var currentUnit = acousticUnits.FirstOrDefault(x => x.AcousticUnitId.Equals(acousticUnits[cabinetIndexSuspendedArray].AcousticUnitId));
 
                     var isCircuitGroupingNotAllowed = IsCircuitGroupingNotAllowedForUnit(currentUnit, arrayAcousticUnits, isCircuitGroupingNotAllowedForPrimary, isCircuitGroupingNotAllowedForSubs, isCircuitGroupingNotAllowedForSecondary);
-                    propertyValue.Metadata = new RowMetadata
+                    propertyValue.Metadata = new Metadata
                     {
                         Hover = true,
                         Selectable = !isCircuitGroupingNotAllowed
@@ -1604,7 +1595,7 @@ namespace PredictionAPI.PropertiesProvider
         {
             isCircuitGroupingNotAllowedForPrimary = false;
             GetAmplifier(clonedModel, systemGroupArrayProperties);
-            var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config));
+            var arrayAcousticUnits = _predictionAcousticsAPIs.GetAllAcousticUnitsOfArray(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config));
             GetPrimarySpeakerSettingsSection(clonedModel, systemGroupArrayProperties, acousticUnits, arrayAcousticUnits, out isCircuitGroupingNotAllowedForPrimary);
             GetSubwooferSettingsSection(clonedModel, systemGroupArrayProperties, acousticUnits, arrayAcousticUnits, out isCircuitGroupingNotAllowedForSubs);
             GetSecondarySpeakerSettingsSection(clonedModel, systemGroupArrayProperties, acousticUnits, arrayAcousticUnits, out isCircuitGroupingNotAllowedForSecondary);
@@ -1632,15 +1623,15 @@ namespace PredictionAPI.PropertiesProvider
             {
                 // When the regular primary is absent, the identical primary's presets are used.
                 // The mixed flag is true only when both kinds are present.
-                GetSpeakerPresets(out speakerPresets, clonedModel, systemGroupArrayProperties, "PrimarySpeakerPreset", AcousticUnitType.Primary, arrayAcousticUnits, isPrimarySpeakerAvailable & isIdenticalPrimarySpeakerAvailable);
+                GetSpeakerPresets(out speakerPresets, clonedModel, systemGroupArrayProperties, "PrimarySpeakerPreset", AcousticUnitType.PrimarySpeaker, arrayAcousticUnits, isPrimarySpeakerAvailable & isIdenticalPrimarySpeakerAvailable);
             }
             else
             {
-                GetSpeakerPresets(out speakerPresets, clonedModel, systemGroupArrayProperties, "PrimarySpeakerPreset", AcousticUnitType.IdenticalPrimary, arrayAcousticUnits, isPrimarySpeakerAvailable & isIdenticalPrimarySpeakerAvailable);
+                GetSpeakerPresets(out speakerPresets, clonedModel, systemGroupArrayProperties, "PrimarySpeakerPreset", AcousticUnitType.IdenticalPrimarySpeaker, arrayAcousticUnits, isPrimarySpeakerAvailable & isIdenticalPrimarySpeakerAvailable);
             }
 
             GetCircuitGroupingForPrimarySpeaker(clonedModel, systemGroupArrayProperties, speakerPresets, out isCircuitGroupingNotAllowed);
-            GetAmplificationMode(clonedModel, systemGroupArrayProperties, "PrimarySpeakerAmplificationMode", AcousticUnitType.Primary, arrayAcousticUnits);
+            GetAmplificationMode(clonedModel, systemGroupArrayProperties, "PrimarySpeakerAmplificationMode", AcousticUnitType.PrimarySpeaker, arrayAcousticUnits);
         }
 
         /// <summary>
@@ -1672,7 +1663,7 @@ namespace PredictionAPI.PropertiesProvider
             if (selectedValue != null)
             {
                 amplificationModeProperty.Value = selectedValue.AmplificationMode;
-                var presetAndCircuitGrouping = _predictionAcousticsAPIs.GetPresetsAndCircuitGroupForAllUnits(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), isUpdateRequired: false);
+                var presetAndCircuitGrouping = _predictionAcousticsAPIs.GetPresetsAndCircuitGroupForAllUnits(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), false);
                 var presetAndCircuitGroupingModel = presetAndCircuitGrouping.First(x => x.SpeakerName.Equals(speakerName));
                 amplificationModeProperty.PossibleValues = presetAndCircuitGroupingModel.PossibleAmplificationModes.ToArray();
 
@@ -1740,15 +1731,15 @@ namespace PredictionAPI.PropertiesProvider
             // For suspended subwoofer caster subs are primary speakers
             if (systemGroupArrayProperties.Config.Equals(Configuration.SuspendedSubwooferArray))
             {
-                if (uniqueAcousticUnitType.TryGetValue(AcousticUnitType.Caster.ToString(), out var casterUnit))
+                if (uniqueAcousticUnitType.TryGetValue(AcousticUnitType.CasterSubwoofer.ToString(), out var casterUnit))
                 {
-                    uniqueAcousticUnitType.Remove(AcousticUnitType.Caster.ToString());
-                    var primaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary)).AcousticUnitName;
-                    uniqueAcousticUnitType.Add(AcousticUnitType.Primary.ToString(), primaryUnit);
+                    uniqueAcousticUnitType.Remove(AcousticUnitType.CasterSubwoofer.ToString());
+                    var primaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker)).AcousticUnitName;
+                    uniqueAcousticUnitType.Add(AcousticUnitType.PrimarySpeaker.ToString(), primaryUnit);
                 }
             }
 
-            speakerPresetsAndCG = _predictionAcousticsAPIs.GetPresetsForCurrentArray(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), uniqueAcousticUnit: uniqueAcousticUnitType, isMixedWithIdenticalSpeaker: isMixedWithIdenticalSpeaker);
+            speakerPresetsAndCG = _predictionAcousticsAPIs.GetPresetsForCurrentArray(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), null, uniqueAcousticUnitType, isMixedWithIdenticalSpeaker: isMixedWithIdenticalSpeaker);
 
             var presetProperty = clonedModel.GetProperty(propertyName);
             var arrayUnit = arrayAcousticUnits.First(x => x.AcousticUnitType.Equals(acousticUnitType));
@@ -1772,7 +1763,7 @@ namespace PredictionAPI.PropertiesProvider
             }
 
             // The stored preset is turned into its display name before being shown.
-            var speakerPresetName = _predictionAcousticsAPIs.GetSpeakerPresetDisplayName(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), selectedValue, isMixedWithIdenticalSpeaker);
+            var speakerPresetName = _predictionAcousticsAPIs.GetSpeakerPresetDisplayName(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), selectedValue, isMixedWithIdenticalSpeaker);
             presetProperty.Value = speakerPresetName;
         }
 
@@ -1793,7 +1784,7 @@ namespace PredictionAPI.PropertiesProvider
                 return true; 
             }
 
-            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+            var primarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
             var primarySpeakerList = new List<AcousticUnitModel>(); 
 
             if (primarySpeaker != null)
@@ -1814,7 +1805,7 @@ namespace PredictionAPI.PropertiesProvider
         /// </returns>
         private bool IsIdenticalPrimarySpeakerAvailable(List<AcousticUnitModel> acousticUnits, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimary));
+            var identicalPrimarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
             var identicalPrimarySpeakerList = new List<AcousticUnitModel>();
             
             if (identicalPrimarySpeaker != null)
@@ -1835,7 +1826,7 @@ namespace PredictionAPI.PropertiesProvider
         /// </returns>
         private bool IsSecondarySpeakerAvailable(List<AcousticUnitModel> acousticUnits, List<ArrayAcousticUnit> arrayAcousticUnits)
         {
-            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondarySpeaker = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             var secondarySpeakerList = new List<AcousticUnitModel>();
             
             if (secondarySpeaker != null)
@@ -1888,7 +1879,7 @@ namespace PredictionAPI.PropertiesProvider
         private bool IsCasterSubwooferAvailable(List<AcousticUnitModel> acousticUnits, List<ArrayAcousticUnit> arrayAcousticUnits, out string availableSubwooferProductId)
         {
             var subwooferSpeakers = arrayAcousticUnits.Where(x => x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer));
-            var casterSubwoofer = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Caster));
+            var casterSubwoofer = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer));
 
             availableSubwooferProductId = string.Empty;
 
@@ -2007,10 +1998,10 @@ namespace PredictionAPI.PropertiesProvider
         /// <param name="acousticUnits">The acoustic units.</param>
         private void UpdateSettingsSectionTitle(List<ArrayAcousticUnit> arrayAcousticUnits, PropertyModel clonedModel, List<AcousticUnitModel> acousticUnits)
         {
-            var primaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Primary));
+            var primaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
             var primaryCompositeProperty = clonedModel.GetCompositeProperty("PrimarySpeaker Settings");
             primaryCompositeProperty.Title = primaryUnit != null ? _predictionAcousticsAPIs.GetArrayNameByPrimarySpeakerName(primaryUnit.AcousticUnitName) : primaryCompositeProperty.Title;
-            var secondaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.Secondary));
+            var secondaryUnit = arrayAcousticUnits.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.SecondarySpeaker));
             var secondaryCompositeProperty = clonedModel.GetCompositeProperty("SecondarySpeaker Settings");
             secondaryCompositeProperty.Title = secondaryUnit != null ? _predictionAcousticsAPIs.GetArrayNameByPrimarySpeakerName(secondaryUnit.AcousticUnitName) : secondaryCompositeProperty.Title;
             // The return value is ignored. Only the out id is used, with the caster subwoofer as
@@ -2046,7 +2037,7 @@ namespace PredictionAPI.PropertiesProvider
         /// <param name="propertyName">Name of the property.</param>
         private void GetSpeakerPresetsForPointSource(PropertyModel clonedModel, SystemGroupArraysPropertyModel systemGroupArrayProperties, string propertyName)
         {
-            var speakerPresetsAndCG = _predictionAcousticsAPIs.GetPresetsForCurrentArray(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config));
+            var speakerPresetsAndCG = _predictionAcousticsAPIs.GetPresetsForCurrentArray(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), null, null);
             var presetProperty = clonedModel.GetProperty(propertyName);
             // Point source arrays are taken to have one speaker: the first preset entry sets the
             // name used for the rest.
@@ -2061,7 +2052,7 @@ namespace PredictionAPI.PropertiesProvider
                 selectedValue = selectedValueModel.Preset;
             }
 
-            var speakerPresetName = _predictionAcousticsAPIs.GetSpeakerPresetDisplayName(systemGroupArrayProperties.ArrayId, PredictionSystems.EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), selectedValue, false);
+            var speakerPresetName = _predictionAcousticsAPIs.GetSpeakerPresetDisplayName(systemGroupArrayProperties.ArrayId, EnumHelper.GetEnumDescription(systemGroupArrayProperties.Config), selectedValue, false);
             presetProperty.Value = speakerPresetName;
             UpdateSettingsSectionTitleForPointSource(clonedModel, speakerName);
         }
@@ -2085,9 +2076,9 @@ namespace PredictionAPI.PropertiesProvider
                 return;
             }
 
-            GetSpeakerPresets(out var speakerPresetsAndCG, clonedModel, systemGroupArrayProperties, "SecondarySpeakerPreset", AcousticUnitType.Secondary, arrayAcousticUnits);
-            GetCircuitGrouping(speakerPresetsAndCG, clonedModel, systemGroupArrayProperties, "SecondarySpeakerCircuitGrouping", AcousticUnitType.Secondary, arrayAcousticUnits, out isCircuitGroupingNotAllowed);
-            GetAmplificationMode(clonedModel, systemGroupArrayProperties, "SecondarySpeakerAmplificationMode", AcousticUnitType.Secondary, arrayAcousticUnits);
+            GetSpeakerPresets(out var speakerPresetsAndCG, clonedModel, systemGroupArrayProperties, "SecondarySpeakerPreset", AcousticUnitType.SecondarySpeaker, arrayAcousticUnits);
+            GetCircuitGrouping(speakerPresetsAndCG, clonedModel, systemGroupArrayProperties, "SecondarySpeakerCircuitGrouping", AcousticUnitType.SecondarySpeaker, arrayAcousticUnits, out isCircuitGroupingNotAllowed);
+            GetAmplificationMode(clonedModel, systemGroupArrayProperties, "SecondarySpeakerAmplificationMode", AcousticUnitType.SecondarySpeaker, arrayAcousticUnits);
         }
 
         /// <summary>
@@ -2123,13 +2114,13 @@ namespace PredictionAPI.PropertiesProvider
 
             switch (arrayUnit.AcousticUnitType)
             {
-                case AcousticUnitType.Primary:
-                case AcousticUnitType.IdenticalPrimary:
+                case AcousticUnitType.PrimarySpeaker:
+                case AcousticUnitType.IdenticalPrimarySpeaker:
                     return isCircuitGroupingNotAllowedForPrimary;
                 case AcousticUnitType.Subwoofer:
-                case AcousticUnitType.Caster:
+                case AcousticUnitType.CasterSubwoofer:
                     return isCircuitGroupingNotAllowedForSubs;
-                case AcousticUnitType.Secondary:
+                case AcousticUnitType.SecondarySpeaker:
                     return isCircuitGroupingNotAllowedForSecondary;
                 default:
                     return false;
@@ -2201,7 +2192,7 @@ namespace PredictionAPI.PropertiesProvider
             foreach (var subwooferCabinets in meldavelCabinetsData[0].CabinetsData)
             {
                 var subProductId = subwooferCabinets.Value[0].SubwooferType;
-                presetsAndCircuitGroupings.AddRange(_predictionAcousticsAPIs.GetPresetsAndCircuitGroupForAllUnits(subProductId, PredictionSystems.EnumHelper.GetEnumDescription(Configuration.DistributedSub), false));
+                presetsAndCircuitGroupings.AddRange(_predictionAcousticsAPIs.GetPresetsAndCircuitGroupForAllUnits(subProductId, EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray), false));
             }
 
             // This series uses presets made of everything after the first space of the first
@@ -2422,7 +2413,7 @@ namespace PredictionAPI.PropertiesProvider
             UpdateIdForProperty("PositionOrientation", "row2Subwoofer", clonedModel, positionId);
             var positionOrientation = clonedModel.GetProperty($"{positionId} PositionOrientation");
             positionOrientation.Value = meldavelPropertiesModel[0].PositionOrientation;
-            positionOrientation.PossibleValues = new object[] { CommonSgfEnums.SubWooferOrientation.Normal.ToString(), CommonSgfEnums.SubWooferOrientation.Reversed.ToString() };
+            positionOrientation.PossibleValues = new object[] { CommonSgfEnums.SubWooferOrientation.Column.ToString(), CommonSgfEnums.SubWooferOrientation.Row.ToString() };
 
             UpdateIdForProperty("totalCabinets", "row2Subwoofer", clonedModel, positionId);
             var totalCabinets = clonedModel.GetProperty($"{positionId} totalCabinets");
@@ -2541,7 +2532,7 @@ namespace PredictionAPI.PropertiesProvider
             // reversed position allows editing on every cabinet.
             property.State = index == 1 ? Convert.ToString(ControlState.Enabled) : Convert.ToString(ControlState.Disabled);
 
-            if (noOfPositions == 1 && positionOrientation.Equals(CommonSgfEnums.SubWooferOrientation.Reversed))
+            if (noOfPositions == 1 && positionOrientation.Equals(CommonSgfEnums.SubWooferOrientation.Row))
             {
                 property.State = Convert.ToString(ControlState.Enabled);
             }
@@ -3036,11 +3027,11 @@ namespace PredictionAPI.PropertiesProvider
 
             if (systemGroupProperties.SystemGroupPosition.SymmetryState)
             {
-                symmetryItems.Value = PredictionSystems.EnumHelper.GetEnumDescription<SystemGroupConstants.SystemGroupSymmetryState>(SystemGroupConstants.SystemGroupSymmetryState.On);
+                symmetryItems.Value = EnumHelper.GetEnumDescription<SystemGroupConstants.SystemGroupSymmetryState>(SystemGroupConstants.SystemGroupSymmetryState.InsideOut);
                 return;
             }
 
-            symmetryItems.Value = PredictionSystems.EnumHelper.GetEnumDescription<SystemGroupConstants.SystemGroupSymmetryState>(SystemGroupConstants.SystemGroupSymmetryState.Off);
+            symmetryItems.Value = EnumHelper.GetEnumDescription<SystemGroupConstants.SystemGroupSymmetryState>(SystemGroupConstants.SystemGroupSymmetryState.Off);
         }
 
         /// <summary>
@@ -3243,7 +3234,7 @@ namespace PredictionAPI.PropertiesProvider
                             partialPropertyDTO.AssetId = assetId;
                             PropertiesDTO propertiesDTO = new PropertiesDTO(new PropertiesWithRequest() { Properties = JsonConvert.SerializeObject(partialPropertyDTO, serializerSetting), RequestId = requestId },
                                                                 "prediction.geometry.partialpropertyrecall", "SUCCESS", "");
-                            _ = _solrozoManager.SendMessageAsync(propertiesDTO);
+                            _solrozoManager.SendMessageAsync(propertiesDTO);
                         }
                     }
                 }
@@ -3293,7 +3284,7 @@ namespace PredictionAPI.PropertiesProvider
                 PartialPropertyDTO partialPropertyDTO = new PartialPropertyDTO() { AssetId = assetId, Properties = gainOrder };
                 PropertiesDTO propertiesDTO = new PropertiesDTO(new PropertiesWithRequest() { Properties = JsonConvert.SerializeObject(partialPropertyDTO, serializerSetting), RequestId = requestId },
                                             "prediction.geometry.partialpropertyrecallwithoutrequestid", "SUCCESS", "");
-                _ = _solrozoManager.SendMessageAsync(propertiesDTO);
+                _solrozoManager.SendMessageAsync(propertiesDTO);
             }
         }
 
@@ -3483,7 +3474,7 @@ namespace PredictionAPI.PropertiesProvider
                     CommonSgfEnums.SubWooferOrientation orientation = _arraySystemsService.GetMeldavelOrientation(loudspeakerId);
                     // Values are copied out for multiple positions, or for a single normal
                     // position.
-                    if (arrayIds.Count > 1 || orientation.Equals(CommonSgfEnums.SubWooferOrientation.Normal))
+                    if (arrayIds.Count > 1 || orientation.Equals(CommonSgfEnums.SubWooferOrientation.Column))
                     {
                         var lastPropKey = propertyKey;
                         var mechanicalId = _mechanicsService.GetUniqueMechanicalId(loudspeakerId);
@@ -3515,7 +3506,7 @@ namespace PredictionAPI.PropertiesProvider
                 case "CabinetDelay":
                     List<string> allsSameGroupArrayIds = _arraySystemsService.GetAllSameGroupArrayIds(loudspeakerId);
                     CommonSgfEnums.SubWooferOrientation meldavelOrientation = _arraySystemsService.GetMeldavelOrientation(loudspeakerId);
-                    if (allsSameGroupArrayIds.Count > 1 || meldavelOrientation.Equals(CommonSgfEnums.SubWooferOrientation.Normal))
+                    if (allsSameGroupArrayIds.Count > 1 || meldavelOrientation.Equals(CommonSgfEnums.SubWooferOrientation.Column))
                     {
                         var lastPropKey = propertyKey;
                         var mechanicalId = _mechanicsService.GetUniqueMechanicalId(loudspeakerId);
@@ -3709,7 +3700,7 @@ namespace PredictionAPI.PropertiesProvider
 
             if (propertyKey.Equals("CabinetDirection") && arraysCount == 1)
             {
-                if (_arraySystemsService.GetMeldavelOrientationUsingGroupId(systemGroupArrayId).Equals(CommonSgfEnums.SubWooferOrientation.Reversed))
+                if (_arraySystemsService.GetMeldavelOrientationUsingGroupId(systemGroupArrayId).Equals(CommonSgfEnums.SubWooferOrientation.Row))
                 {
                     isReset = true;
                 }
@@ -3817,7 +3808,7 @@ namespace PredictionAPI.PropertiesProvider
         {
             var systemGroupDTO = _loudSpeakerGroupPropertiesService.GetSystemGroups(assetId);
             var systemGroupResponseDTO = new PredictionDTO.FEResponse.SystemGroupResponseDTO(systemGroupDTO, outParam.EventType, "SUCCESS", "", outParam.partialViewUpdateDTO, outParam.IsRefreshOffAxis);
-            _ = _solrozoManager.SendMessageAsync(systemGroupResponseDTO);
+            _solrozoManager.SendMessageAsync(systemGroupResponseDTO);
         }
 
         /// <summary>
@@ -3831,7 +3822,7 @@ namespace PredictionAPI.PropertiesProvider
             List<string> loudspeakerIds = meldavelLoudspeakerIds ?? outParam.ImpactedSystemGroupArrayIds;
             var arrayDataInfo = _loudSpeakerGroupPropertiesService.GetArraysData(loudspeakerIds);
             var systemGroupArrayResponseDTO = new PredictionDTO.FEResponse.SystemGroupArrayResponseDTO(arrayDataInfo, outParam.EventType, "SUCCESS", "", outParam.partialViewUpdateDTO, outParam.IsRefreshOffAxis);
-            _ = _solrozoManager.SendMessageAsync(systemGroupArrayResponseDTO);
+            _solrozoManager.SendMessageAsync(systemGroupArrayResponseDTO);
             SendSignalRForMELDAVELViewPoints(loudspeakerGroupId, outParam);
         }
 
@@ -3852,7 +3843,7 @@ namespace PredictionAPI.PropertiesProvider
                 var systemGroupDTO = _arraySystemsService.GetSystemGroupClone(loudspeakerGroupId);
                 ViewPointInfo viewPointInfo = new ViewPointInfo { LoudspeakerGroupId = loudspeakerGroupId, ViewPoints = systemGroupDTO.ViewPoints };
                 var response = new ViewPointsResponseDTO(viewPointInfo, "prediction.geometry.updatedswviewpoints", "SUCCESS", "");
-                _ = _solrozoManager.SendMessageAsync(response);
+                _solrozoManager.SendMessageAsync(response);
             }
         }
 
@@ -3876,7 +3867,7 @@ namespace PredictionAPI.PropertiesProvider
                     var soloDto = new PredictionDTO.AcousticsDTO.SoloResponse();
                     _arraySystemsService.ResetSoloOnSystemGroupOrArray(soloDto);
                     var message = new PredictionDTO.FEResponse.SoloResponseDTO(soloDto, "prediction.geometry.sologroup", "SUCCESS", "");
-                    _ = _solrozoManager.SendMessageAsync(message);
+                    _solrozoManager.SendMessageAsync(message);
                 }
             }
 
@@ -3898,7 +3889,7 @@ namespace PredictionAPI.PropertiesProvider
                 {
                     var message = new PredictionDTO.FEResponse.CabinetOperationResponseDto(new List<PredictionDTO.AcousticsDTO.CabinetOperationsResponse>() { cabinetOperationsResponse }, "prediction.geometry.cabinetsmutesolostatechange",
                         "SUCCESS", "");
-                    _ = _solrozoManager.SendMessageAsync(message);
+                    _solrozoManager.SendMessageAsync(message);
                 }
             }
         }

@@ -205,7 +205,7 @@ namespace PredictionAPI.PropertiesProvider
         {
             ArrayDataInfo datainfo = _loudSpeakerPropertiesService.GetArraysData(systemGroupArrayIds);
 
-            SystemGroupArrayResponseDTO data = new SystemGroupArrayResponseDTO(datainfo, "prediction.geometry.systemgrouparraychanged", "SUCCESS", "", outParam.partialViewUpdateDTO, useSavedLocation: false);
+            SystemGroupArrayResponseDTO data = new SystemGroupArrayResponseDTO(datainfo, "prediction.geometry.systemgrouparraychanged", "SUCCESS", "", outParam.partialViewUpdateDTO);
             _solrozoManager.SendMessageAsync(data);
         }
 

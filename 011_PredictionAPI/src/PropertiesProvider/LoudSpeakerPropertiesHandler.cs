@@ -3,7 +3,6 @@ using Newtonsoft.Json.Serialization;
 using Infrastructure;
 using Infrastructure.Interfaces;
 using PredictionAPIHandler.Handlers;
-using PredictionAPI.Handlers;
 using PredictionDTO;
 using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Property;
@@ -19,6 +18,16 @@ namespace PredictionAPI.PropertiesProvider
 {
     public partial class LoudSpeakerPropertiesHandler : ILoudSpeakerPropertiesHandler
     {
+        private readonly ILoudSpeakerPropertiesService _loudSpeakerPropertiesService;
+        private readonly IAppSettingsService _appSettingsService;
+        private readonly IArraySystemsService _arraySystemsService;
+        private readonly ISolrozoManager _solrozoManager;
+        private readonly IPredictionEvents _predictionEvents;
+        private readonly ILoudSpeakerRule _loudSpeakerRule;
+        private readonly ILoudSpeakerGroupPropertiesService _loudspeakerGroupPropertiesService;
+        private readonly IPartialPropertyService _partialPropertyService;
+        private readonly IMechanicsService _mechanicsService;
+
         public LoudSpeakerPropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor,
             ILoudSpeakerPropertiesService loudSpeakerPropertiesService, IAppSettingsService appSettingsService,
             IArraySystemsService arraySystemsService, ISolrozoManager solrozoManager,

@@ -18,7 +18,7 @@ namespace PredictionAPI.PropertiesProvider
         /// </summary>
         public void SendArrayPanelInfoToFE(ArrayPanelInfo arrayPanelInfo)
         {
-            if (arrayPanelInfo.Configuration == Configuration.Suspended || arrayPanelInfo.Configuration == Configuration.GroundStack || arrayPanelInfo.Configuration == Configuration.SpatialDemux)
+            if (arrayPanelInfo.Configuration == Configuration.SuspendedArray || arrayPanelInfo.Configuration == Configuration.GroundStackArray || arrayPanelInfo.Configuration == Configuration.SpatialDemux)
             {
                 ArrayPanelInfoResponseDTO data = new ArrayPanelInfoResponseDTO(arrayPanelInfo, "prediction.geometry.suspendedorgroundstackarraypanelinfo", "SUCCESS", "");
                 _solrozoManager.SendMessageAsync(data);
@@ -28,7 +28,7 @@ namespace PredictionAPI.PropertiesProvider
                 ArrayPanelInfoResponseDTO data = new ArrayPanelInfoResponseDTO(arrayPanelInfo, "prediction.geometry.pointsourcepanelinfo", "SUCCESS", "");
                 _solrozoManager.SendMessageAsync(data);
             }
-            else if (arrayPanelInfo.Configuration == Configuration.DistributedSubwoofer)
+            else if (arrayPanelInfo.Configuration == Configuration.DistributedSubwooferArray)
             {
                 ArrayPanelInfoResponseDTO data = new ArrayPanelInfoResponseDTO(arrayPanelInfo, "prediction.geometry.distributedsubwooferarraypanelinfo", "SUCCESS", "");
                 _solrozoManager.SendMessageAsync(data);

@@ -24,7 +24,7 @@ using System.Linq;
 
 using VenueSynthesisService.Interfaces;
 
-using static CommonSgfEnums;
+using CommonSgfEnums;
 using static PredictionAPI.Constants;
 
 using ISolrozoManager = Infrastructure.ISolrozoManager;
@@ -212,7 +212,7 @@ namespace PredictionAPI.PropertiesProvider
                 // single allowed location matches the form used for the other possible values. It
                 // assumes GetProperty returns the property; if extensionBarLocation was already
                 // removed earlier, this dereferences null.
-                string mechanicalPropertyExtBarLocationAsString = EnumHelper.GetValueFromDescription<Orientation>(EnumHelper.GetEnumDescription<Orientation>(Orientation.B)).ToString();
+                string mechanicalPropertyExtBarLocationAsString = EnumHelper.GetValueFromDescription<Orientation>(EnumHelper.GetEnumDescription<Orientation>(Orientation.Rear)).ToString();
                 mechanicalPropertyExtBarLocation.PossibleValues = new string[] { mechanicalPropertyExtBarLocationAsString };
             }
         }
@@ -234,7 +234,7 @@ namespace PredictionAPI.PropertiesProvider
         {
             // pullBack is only meaningful in bottom suspension mode and is removed in every other
             // mode. A null result from GetPullBack is shown as "No".
-            if (arrayFrameOptionsDTO.SuspensionMode != (int)ModeType.Bottom)
+            if (arrayFrameOptionsDTO.SuspensionMode != (int)ModeType.Compression)
             {
                 clonedModel.RemoveProperties(pullBackProperty);
             }
@@ -377,7 +377,7 @@ namespace PredictionAPI.PropertiesProvider
             if (propertyAndPosibleValues.TryGetValue("suspensionPoint", out List<string> suspensionPointsPossibleValue) && suspensionPointsPossibleValue.Count > 0)
             {
                 var suspensionPointProperty = clonedModel.GetProperty("suspensionPoint");
-                suspensionPointProperty.Value = PredictionSystems.EnumHelper.GetEnumDescription(suspensionPoints);
+                suspensionPointProperty.Value = EnumHelper.GetEnumDescription(suspensionPoints);
                 suspensionPointProperty.PossibleValues = suspensionPointsPossibleValue.ToArray();
                 // Pick point is shown only for high-adjust suspension types and never for a single
                 // frame.
@@ -579,7 +579,7 @@ namespace PredictionAPI.PropertiesProvider
             {
                 SendPartialProperties(assetId, property.Key, requestId);
             }
-            else if (PropertyListToRecallProperties.Contains(property.Key) || ModeType.Bottom == _mechanicsPropertyService.GetSuspensionMode(assetId))
+            else if (PropertyListToRecallProperties.Contains(property.Key) || ModeType.Compression == _mechanicsPropertyService.GetSuspensionMode(assetId))
             {
                 SendPropertiesToFE(assetId, requestId);
             }
@@ -603,7 +603,7 @@ namespace PredictionAPI.PropertiesProvider
             var responseDTO = new SystemGroupArrayResponseDTO(arrayDataInfo, "prediction.geometry.partialviewupdate", "SUCCESS", "", partialViewUpdateDTO, false);
             // The send is fire-and-forget: the task is discarded, so send failures do not reach
             // this method.
-            _ = _solrozoManager.SendMessageAsync(responseDTO);
+            _solrozoManager.SendMessageAsync(responseDTO);
         }
 
         private PartialViewUpdateDTO GetPartialViewUpdateDTO(KeyValuePair<string, string> property, string assetId)
@@ -717,7 +717,7 @@ namespace PredictionAPI.PropertiesProvider
                     },
                     "prediction.geometry.partialpropertyrecallwithoutrequestid", 
                     "SUCCESS", "");
-                _ = _solrozoManager.SendMessageAsync(responseDTO);
+                _solrozoManager.SendMessageAsync(responseDTO);
             }
         }
 

@@ -114,7 +114,7 @@ public class NormalPropertiesHandler : SOPropertiesHandler, INormalPropertiesHan
 
         // In absolute SOC mode the range-finder fields are hidden outright rather than just
         // disabled.
-        string value = _specialObjectService.GetSocMode() == SocMode.Absolute ? "hidden" : tagState;
+        string value = _specialObjectService.GetSocMode() == SocMode.Depth_Height ? "hidden" : tagState;
         
         var width = model.GetProperty("width");
         var soType = model.GetProperty("specialObjectType");

@@ -109,7 +109,7 @@ public class RevolutionPropertiesHandler : SOPropertiesHandler,IRevolutionProper
         string state = isReadonly ? Convert.ToString(ControlState.Disabled)! : Convert.ToString(ControlState.Enabled)!;
 
         // In absolute SOC mode the range-finder fields are hidden instead of disabled.
-        string value = _specialObjectService.GetSocMode() == SocMode.Absolute ? "hidden" : state;
+        string value = _specialObjectService.GetSocMode() == SocMode.Depth_Height ? "hidden" : state;
 
         var discretization = model.GetProperty("discretization");
         var angle = model.GetProperty("describedAngle");

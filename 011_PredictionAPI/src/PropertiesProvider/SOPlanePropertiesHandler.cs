@@ -5,7 +5,6 @@ using System.Reflection;
 using Infrastructure;
 using Infrastructure.Interfaces;
 using PredictionAPIHandler.Handlers;
-using PredictionAPIHandler.Helpers;
 using PredictionDTO;
 using PredictionDTO.FEResponse;
 using PredictionDTO.Tags;
@@ -22,12 +21,14 @@ namespace PredictionAPI.PropertiesProvider
     /// </summary>
     public class SOPlanePropertiesHandler : PlanePropertiesHandler, ISOPlanePropertiesHandler
     {
+        private readonly IGeometryService _planeService;
+
         public SOPlanePropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor, IAppSettingsService appSettingService, IGeometryService planeService, IPlanesHandler planesHandler, IPredictionEvents predictionEvents, ISolrozoManager solrozoManager, IAppSettingsHandler appSettingsHandler, IProbesService probesService, ISpecialObjectService specialObjectService, ISignallingEvents signallingEvents, GCFSPL.Interfaces.IGCFSnapshots gcfSnapshots, ISplPersistencyHandler splPersistencyHandler, ITagsService tagsService) 
             : base(assetPropertyMetadataProcessor, appSettingService, planeService, planesHandler, predictionEvents, solrozoManager, appSettingsHandler, probesService, specialObjectService, signallingEvents, gcfSnapshots, splPersistencyHandler, tagsService)
         {
             // The plane name property is stripped from the panel when more than one id is
             // selected.
-            RemoveableProperties = new List<string> { PlaneNameAsset };
+            RemovableProperties = new List<string> { PlaneNameAsset };
             _planeService = planeService;
             _predictionEvents = predictionEvents;
             _defaultModel = assetPropertyMetadataProcessor.GetProperty("SOPlane");
@@ -98,7 +99,7 @@ namespace PredictionAPI.PropertiesProvider
                 }
                 else
                 {
-                    soPlanePropertyModel.RemoveProperties(RemoveableProperties);
+                    soPlanePropertyModel.RemoveProperties(RemovableProperties);
                 }
 
                 propertyModel.Add(soPlanePropertyModel);

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using VenueSynthesisService.Entities;
 using VenueSynthesisService.Interfaces;
 
 namespace PredictionAPI.PropertiesProvider
@@ -21,12 +20,15 @@ namespace PredictionAPI.PropertiesProvider
     /// </summary>
     public class SOPropertiesHandler
     {
-        private readonly IGeometryService _geometryService;
-        private readonly ITagsService _tagsService;
-        private readonly ISolrozoManager _solrozoManager;
-        private readonly ISplPersistencyHandler _splPersistencyHandler;
-        private readonly ISpecialObjectService _specialObjectService;
-        private readonly IPredictionEvents _predictionEvents;
+        protected IGeometryService _geometryService;
+        protected ITagsService _tagsService;
+        protected ISolrozoManager _solrozoManager;
+        protected ISplPersistencyHandler _splPersistencyHandler;
+        protected ISpecialObjectService _specialObjectService;
+        protected IPredictionEvents _predictionEvents;
+        protected PropertyModel _defaultModel;
+        protected IAppSettingsHandler _appSettingsHandler;
+        protected IProbesService _probesService;
         protected Stopwatch _stopwatch = new Stopwatch();
         /// <summary>
         /// Property keys removed from the model when no plane is selected.
@@ -67,7 +69,7 @@ namespace PredictionAPI.PropertiesProvider
             planesData = new List<ThreeJsPlaneData>();
             if (args.Count > 1)
             {
-                intermediateState = _geometryService.GetPlaneTypeInfoForSoc(args, ref listeningHeight, ref planesData);
+                intermediateState = _geometryService.GetPlaneTypeInfoForSoc(args, ref listeningHeight, out planesData);
             }
             else if (args.Count == 1)
             {

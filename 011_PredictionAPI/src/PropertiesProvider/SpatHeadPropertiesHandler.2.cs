@@ -3,9 +3,7 @@ using Infrastructure.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NPOI.Util;
 using PredictionAPIHandler.Handlers;
-using PredictionDTO.Assets;
 using PredictionDTO.FEResponse;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.Tags;
@@ -15,13 +13,20 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using Utilities;
-using VenueSynthesisData.Interfaces;
 using VenueSynthesisService.Interfaces;
 
 namespace PredictionAPI.PropertiesProvider
 {
     public partial class SpatHeadPropertiesHandler : ISpatHeadPropertiesHandler
     {
+        private readonly PropertyModel _defaultModel;
+        private readonly IPredictionEvents _predictionEvents;
+        private readonly ISolrozoManager _solrozoManager;
+        private readonly ITagsService _tagsService;
+        private readonly IGeometryService _planeService;
+        private readonly IAppSettingsHandler _appSettingsHandler;
+        private readonly ISpecialGeometryService _specialGeometryService;
+
         #region Constructor
         /// <summary>
         /// Reads and edits panel properties for speaker array heads, stored as special geometry.

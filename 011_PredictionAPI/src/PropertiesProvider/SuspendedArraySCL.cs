@@ -203,7 +203,7 @@ namespace PredictionAPI.PropertiesProvider
                 // not the first primary circuit or both downfill and center exist.
                 if ((!acousticUnits[index].CircuitId.Equals(primarySpeakerGroups.FirstOrDefault().Key) || (downfill != null && center != null)) && (primary != null && acousticUnits[index].AcousticUnitId.Equals(primary.FirstOrDefault().AcousticUnitId)) || (secondary != null && acousticUnits[index].AcousticUnitId.Equals(secondary.AcousticUnitId)))
                 {
-                    arrayCabinetProperty.PossibleValues = possibleAcousticUnits.Where(x => !x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) && !x.AcousticUnitType.Equals(AcousticUnitType.Caster)).Select(x => x.AcousticUnitName).ToArray();
+                    arrayCabinetProperty.PossibleValues = possibleAcousticUnits.Where(x => !x.AcousticUnitType.Equals(AcousticUnitType.Subwoofer) && !x.AcousticUnitType.Equals(AcousticUnitType.CasterSubwoofer)).Select(x => x.AcousticUnitName).ToArray();
                 }
                 else
                 {

@@ -1,4 +1,3 @@
-using PredictionDTO.Arrays;
 using PredictionDTO.Mechanics;
 using PropertiesEngine;
 using PredictionSystems;
@@ -77,9 +76,9 @@ namespace PredictionAPI.PropertiesProvider
         /// </summary>
         private bool IsCardioidOrPartOfCardioid(List<AcousticUnitModel> acousticUnits, int index)
         {
-            if (!acousticUnits[index].Orientation.Equals((int)PolarPatterns.Cardioid))
+            if (!acousticUnits[index].Orientation.Equals((int)Orientation.Rear))
             {
-                return acousticUnits[index - 1].Orientation.Equals((int)PolarPatterns.Cardioid);
+                return acousticUnits[index - 1].Orientation.Equals((int)Orientation.Rear);
             }
             return true;
         }
@@ -105,7 +104,7 @@ namespace PredictionAPI.PropertiesProvider
             }
             else
             {
-                if (acousticUnits[index].Orientation.Equals((int)PolarPatterns.Cardioid))
+                if (acousticUnits[index].Orientation.Equals((int)Orientation.Rear))
                 {
                     arrayCabinetProperty.Value = arrayCabinetProperty.Value + " - REAR";
                 }

@@ -175,7 +175,7 @@ namespace PredictionDTO.AcousticsDTO
         DrawRays = 1 << 0,
         DrawPlanesOffAxis = 1 << 1,
         DrawAll = DrawRays | DrawPlanesOffAxis,
-        SoundField, Available, NeedReCalculation, Null, BeamWidth, SPL_SPREAD, Location, Aiming, ChangedWithoutSPL, Plane, MoveProbePointsClearInspect2DSpl, Inspect2DSpl, ClearInspect2DSpl, Magnitude, ClearAll, ReceiversHit, Line, RemoveProbes, GeometryChanged, CabinetCoordinates, HighFrequency, CombinedSPLAndMaxPressure
+        SoundField, Available, NeedReCalculation, Null, BeamWidth, SPL_SPREAD, Location, Aiming, ChangedWithoutSPL, Plane, MoveProbePointsClearInspect2DSpl, Inspect2DSpl, ClearInspect2DSpl, Magnitude, ClearAll, ReceiversHit, Line, RemoveProbes, GeometryChanged, CabinetCoordinates, CombinedSPLAndMaxPressure
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Utilities;
@@ -9,14 +8,6 @@ namespace PredictionTests.Utilities;
 public class HasherTests
 {
     private const string ProjectJson = "{\"ProjectName\":\"Arena\",\"Planes\":[\"p_1\",\"p_2\",\"p_10\"],\"Notes\":\"Söderhamn Hall, 25 m\"}";
-
-    public HasherTests()
-    {
-        // The shipped key store holds placeholders; the tests put a key of their own into it.
-        Hasher.VersionToKeyIVMap[1] = Tuple.Create(
-            Convert.ToBase64String(Enumerable.Range(1, 32).Select(i => (byte)i).ToArray()),
-            Convert.ToBase64String(Enumerable.Range(100, 16).Select(i => (byte)i).ToArray()));
-    }
 
     [Fact]
     public void ProjectData_RoundTripsThroughEncryption()

@@ -1,0 +1,8 @@
+using PropertiesEngine;
+
+namespace PredictionAPI
+{
+    public interface IPlanePropertiesHandler : IPropertyHandler
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using PropertiesEngine;
+
+namespace PredictionAPI.PropertiesProvider
+{
+    public interface ILoudSpeakerGroupPropertiesHandler : IPropertyHandler
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PredictionAPI.PropertiesProvider
+{
+    public interface ILoudSpeakerPropertiesHandler
+    {
+        void UpdatePropertyModel(string assetId, Dictionary<string, string> properties, string requestId);
+    }
+}
