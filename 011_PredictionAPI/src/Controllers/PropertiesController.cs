@@ -61,18 +61,18 @@ namespace PredictionAPI.Controllers
 
                 JsonSerializerSettings serializerSettings = new JsonSerializerSettings { ContractResolver = contractResolver, Formatting = Formatting.Indented };
                 var jsonResult = string.Empty;
-                var isEmptyAssetIds = false;
-                // A null or empty list skips the query, leaving jsonResult empty and
-                // isEmptyAssetIds false, so an empty stream is returned.
+                var isShowProperty = false;
+                // A null or empty list skips the query, leaving isShowProperty false, so the text
+                // acknowledgement is returned.
                 if (requestModel != null && requestModel.Any())
                 {
-                    var propertyModel = _queryHandler.GetBulkAssetPropertiesQuery(requestModel, out isEmptyAssetIds);
+                    var propertyModel = _queryHandler.GetBulkAssetPropertiesQuery(requestModel, out isShowProperty);
                     jsonResult = JsonConvert.SerializeObject(propertyModel, serializerSettings);
                 }
 
-                // If the handler reports empty asset ids, a text acknowledgement is returned
-                // instead of the property JSON.
-                if (!isEmptyAssetIds)
+                // When the panel is not to be shown (no ids, or a class of another tab), a text
+                // acknowledgement is returned instead of the property JSON.
+                if (isShowProperty)
                 {
                     if(AppSettingsHelper.RunTimers)
                     {
@@ -107,14 +107,14 @@ namespace PredictionAPI.Controllers
 
                 JsonSerializerSettings serializerSettings = new JsonSerializerSettings { ContractResolver = contractResolver, Formatting = Formatting.Indented };
                 var jsonResult = string.Empty;
-                var isEmptyAssetIds = false;
+                var isShowProperty = false;
                 if (requestModel != null && requestModel.Any())
                 {
-                    var propertyModel = _queryHandler.GetBulkAssetPropertiesQuery(requestModel, out isEmptyAssetIds);
+                    var propertyModel = _queryHandler.GetBulkAssetPropertiesQuery(requestModel, out isShowProperty);
                     jsonResult = JsonConvert.SerializeObject(propertyModel, serializerSettings);
                 }
 
-                if (!isEmptyAssetIds)
+                if (isShowProperty)
                 {
                     return Ok(jsonResult.GetMemoryStream());
                 }

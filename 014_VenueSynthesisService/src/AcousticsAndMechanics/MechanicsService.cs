@@ -115,11 +115,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             List<SuspendedOrGroundStackArrayPanelInfo> panelInfo = new();
             // Ground-stack cabinets are numbered from the top down. With 4 cabinets the primary
             // speakers are labelled 4, 3, 2, 1 in list order.
-            int cabinetCount = acousticUnits.Count(x => x.UnitType.Equals((int)AcousticUnitType.PrimarySpeaker));
+            int cabinetCount = acousticUnits.Count(x => x.UnitType.Equals((int)UnitType.Acoustic));
             foreach (var acousticUnit in acousticUnits)
             {
                 SuspendedOrGroundStackArrayPanelInfo info = new();
-                if (acousticUnit.UnitType == (int)AcousticUnitType.PrimarySpeaker)
+                if (acousticUnit.UnitType == (int)UnitType.Acoustic)
                 {
                     info.CabinetPosition = (cabinetCount--).ToString();
                     string speakerName = _predictionAccousticsAPIs.GetAcousticUnitName(arrayId, configuration, acousticUnit.ProductId);
@@ -278,7 +278,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             foreach (var acousticUnit in acousticUnits)
             {
                 SuspendedOrGroundStackArrayPanelInfo info = new();
-                if (acousticUnit.UnitType == (int)AcousticUnitType.PrimarySpeaker)
+                if (acousticUnit.UnitType == (int)UnitType.Acoustic)
                 {
                     info.CabinetPosition = (position++).ToString();
                     string speakerName = _predictionAccousticsAPIs.GetAcousticUnitName(arrayId, configuration, acousticUnit.ProductId);
@@ -336,10 +336,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             if (!isMeldavel && !isGroundStack)
             {
                 string systemGroupId = _arraySystemsService.Value.GetSGIdUsingSystemGroupArrayId(systemGroupArrayId);
-                var unitRelative = mechanicalData.UnitsRelativeDTO.FirstOrDefault(x => x.UnitType.Equals((int)AcousticUnitType.IdenticalPrimarySpeaker));
+                var unitRelative = mechanicalData.UnitsRelativeDTO.FirstOrDefault(x => x.UnitType.Equals((int)UnitType.Acoustic));
                 var arrayFrameOption = _mechanicsDataAccess.GetArrayFrameOptions(uniqueMechanicalId);
-                // In single-point suspension, the array's vertical angle follows the identical
-                // primary speaker's relative angle. unitRelative is dereferenced without a null
+                // In single-point suspension, the array's vertical angle follows the first
+                // cabinet's relative angle. unitRelative is dereferenced without a null
                 // check here.
                 bool isWhenSuspensionPointIsSinglePoint = arrayFrameOption != null && (arrayFrameOption.SuspensionPoints == ArrayFrameSuspensionType.SinglePoint || arrayFrameOption.SuspensionPoints == ArrayFrameSuspensionType.SinglePointLow);
                 if (isWhenSuspensionPointIsSinglePoint)
@@ -512,7 +512,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private IDictionary<int, UnitRelativeModel> ModifyPositionOnCabinetCountChange(bool isMeldavel, bool isGroundStack, List<UnitRelativeResponseDTO> unitsRelatives, IDictionary<int, UnitRelativeModel> positionAndGain)
         {
             Dictionary<int, UnitRelativeModel> dictPositionAndGain = new Dictionary<int, UnitRelativeModel>();
-            int cabinetCount = unitsRelatives.Count(x => x.UnitType.Equals((int)AcousticUnitType.PrimarySpeaker));
+            int cabinetCount = unitsRelatives.Count(x => x.UnitType.Equals((int)UnitType.Acoustic));
             // The non-short-circuit | evaluates both flags, which gives the same result as ||
             // here.
             if (isGroundStack | isMeldavel)
@@ -1445,7 +1445,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             SystemGroupDTO systemGroup = _loudspeakersDataAccess.GetSystemGroupWithSystemGroupIdOrLoudspeakerId(systemGroupArrayId);
             string configuration = systemGroup.Configuration;
             MechanicalData mechanicalData = _mechanical.GetRiggingManualDataFromME(systemGroupArrayId, false, configuration, systemGroup.LoudSpeakerSystemId, uniqueMechanicalId);
-            List<UnitRelativeResponseDTO> acousticUnits = mechanicalData.UnitsRelativeDTO.Where(x => x.UnitType.Equals((int)AcousticUnitType.PrimarySpeaker)).ToList();
+            List<UnitRelativeResponseDTO> acousticUnits = mechanicalData.UnitsRelativeDTO.Where(x => x.UnitType.Equals((int)UnitType.Acoustic)).ToList();
 
             List<UnitsRelativeAcoustics> unitRelative = _mechanicsDataAccess.GetUnitRelativesAcoustics(uniqueMechanicalId);
             float width = mechanicalData.OtherDetails.Width;

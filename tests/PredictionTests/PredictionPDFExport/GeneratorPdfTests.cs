@@ -50,6 +50,7 @@ public class GeneratorPdfTests
         using var document = PdfReader.Open(path, PdfDocumentOpenMode.Import);
         Assert.Equal(pages, document.PageCount);
         Assert.Equal("Venue Synthesis", document.Info.Title);
+        File.Delete(path);
     }
 
     [Fact]
