@@ -155,7 +155,7 @@ namespace PredictionPDFExport.Generators
                 };
                 // Width and height are scaled like the other helpers. The text is not inset,
                 // unlike DrawTextRectLeft.
-                formatter.DrawString(text, font, brush, new XRect((rect.X * _scale) + TopMX, (rect.Y * _scale) + TopMY, (rect.Width * _scale), (rect.Height * _scale)));
+                formatter.DrawString(text, font, brush, new XRect((rect.X * _scale) + TopMX, (rect.Y * _scale) + TopMY, (rect.Width * _scale), (rect.Height * _scale)), new TextFormatAlignment());
             }
         }
 

@@ -31,7 +31,7 @@ public class GeneratorPdfTests
         });
         var services = new ServiceCollection().AddSingleton(rigging).AddSingleton(pdfData).BuildServiceProvider();
         var loudspeakers = Stub<ILoudspeakersDataAccess>.With(new() { ["GetSystemGroupsIdLinkedList"] = new LinkedList<string>(groups.Select(g => g.SystemGroupId)) });
-        var generator = new GeneratorPdf(rigging, new CreatePdf(), Stub<ISolrozoManager>.With(new() { ["get_ActiveProjectName"] = "Arena" }), loudspeakers, services);
+        var generator = new GeneratorPdf(rigging, new CreatePdf(), Stub<ISolrozoManager>.With(new() { ["get_ActiveProjectName"] = "Arena", ["get_ProjectDescription"] = "Main hall\nBalcony" }), loudspeakers, services);
 
         var request = new PdfRequestModel { FullPath = path, SystemGroupDetails = { new SystemGroupDetails { SystemGroupId = "group_1" } } };
         return generator.Generate(request, id => new ArrayPanelInfo { Configuration = Configuration.DistributedSubwooferArray });

@@ -1,0 +1,43 @@
+using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
+using Xunit;
+
+namespace PredictionTests.PredictionAPI;
+
+[Collection("Program")]
+public class HubTests(ProgramHost program)
+{
+    [Fact]
+    public async Task MessagesWaitForTheFrontEndToCallFeReadyForMessagesOnSignalR()
+    {
+        await program.Hub.StopAsync();
+        await program.Hub.StartAsync();
+        var from = program.Count;
+
+        Assert.Equal("Create New Project Request Received", await program.Post("api/Projects/CreateNewProject"));
+        await Task.Delay(1000);
+        Assert.Equal(from, program.Count);
+
+        await program.Hub.InvokeAsync("FeReadyForMessages");
+        var details = await program.Next("prediction.geometry.projectdetails", from);
+        Assert.Equal("Untitled Project", details.GetProperty("data").GetProperty("projectName").GetString());
+    }
+
+    [Fact]
+    public async Task CasHubAnswersConnectAndRejectsACommandOfAnotherConnection()
+    {
+        await using var cas = new HubConnectionBuilder().WithUrl("http://localhost:11007/cas").Build();
+        var notified = new TaskCompletionSource<JsonElement>();
+        cas.On<JsonElement>("notify", message => notified.TrySetResult(message));
+        await cas.StartAsync();
+
+        var connected = await cas.InvokeAsync<JsonElement>("Connect", new { userName = "test" });
+        Assert.Equal(cas.ConnectionId, connected.GetProperty("connectionId").GetString());
+        Assert.Equal("", connected.GetProperty("errorType").GetString());
+
+        await cas.InvokeAsync("Execute", new { commandId = Guid.NewGuid(), connectionId = "other", topic = "get", data = new { command = "GET", idInfo = new { id = "gain", path = "/a/gain" } } });
+        var error = await notified.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal("Invalid Connection Id", error.GetProperty("errorType").GetString());
+        Assert.Equal("AT_GET", error.GetProperty("data").GetProperty("command").GetString());
+    }
+}

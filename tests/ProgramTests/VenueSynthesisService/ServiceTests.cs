@@ -1,0 +1,173 @@
+using Microsoft.Extensions.DependencyInjection;
+using PredictionDTO.AcousticsDTO;
+using PredictionDTO.ArrayTemplate;
+using PredictionDTO.GCFThreeJS;
+using PredictionDTO.Projects;
+using PredictionDTO.UndoRedoDTO;
+using PredictionDTO.Tags;
+using PredictionTests.PredictionAPI;
+using Utilities;
+using VenueSynthesisService.Interfaces;
+using Xunit;
+
+namespace PredictionTests.VenueSynthesisService;
+
+/// <summary>014's services as the running program resolves them from its container, each test on a new project.</summary>
+[Collection("Program")]
+public class ServiceTests
+{
+    private readonly IServiceProvider _program;
+
+    public ServiceTests(ProgramHost program)
+    {
+        _program = program.Host.Services;
+        var projects = Get<IProjectsService>();
+        projects.ClearTransaction();
+        projects.CreateNewProjectTransaction();
+    }
+
+    private T Get<T>() => _program.GetRequiredService<T>();
+
+    /// <summary>A venue of one triangle plane per id, each in the tag given.</summary>
+    private static void CreateVenue(IVenueService venue, params (string PlaneId, string TagId)[] planes)
+    {
+        var threeJs = new ThreeJs();
+        foreach (var (planeId, tagId) in planes)
+        {
+            var vertexIds = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                var vertex = new ThreeJsVertex { Id = $"v_{threeJs.Vertices.Count + 1}", Value = new() { i, i * i, 0 } };
+                threeJs.Vertices[vertex.Id] = vertex;
+                vertexIds.Add(vertex.Id);
+            }
+            threeJs.PlaneDataCollection[planeId] = new ThreeJsPlaneData { Id = planeId, Value = vertexIds, TriangulatedValues = string.Join(",", vertexIds), TagId = tagId, Type = 1 };
+        }
+        venue.CreateVenueTransaction(threeJs, new());
+    }
+
+    [Fact]
+    public void HidingAFolderHidesThePlanesOfTheTagsInIt()
+    {
+        var tags = Get<ITagsService>();
+        tags.CreateTagOrFolderTransaction(new CreateTagRequest { TagCategory = TagCategory.FOLDER.ToString() }, out var folder, out _);
+        tags.CreateTagOrFolderTransaction(new CreateTagRequest { TagCategory = TagCategory.TAG.ToString(), ParentId = folder.Id }, out var tag, out var isTag);
+        CreateVenue(Get<IVenueService>(), ("p_1", tag.Id), ("p_2", "t_1"));
+
+        var hidden = tags.HideTagOrFolderTransaction(new HideTagRequest { IsHidden = true, TagData = { new BaseTag { Id = folder.Id } } });
+
+        Assert.True(isTag);
+        Assert.Contains("p_1", hidden);
+        Assert.DoesNotContain("p_2", hidden);
+    }
+
+    [Fact]
+    public void PastingCopiedPlanesGivesThemNewIds()
+    {
+        CreateVenue(Get<IVenueService>(), ("p_1", "t_1"), ("p_2", "t_1"));
+        var operations = Get<IOperationsService>();
+
+        operations.CopyRequest(new List<string> { "p_1" }, new List<string>());
+        var pasted = operations.PasteHereTransaction("t_1");
+
+        Assert.Single(pasted.PlaneDataCollection);
+        Assert.DoesNotContain("p_1", pasted.PlaneDataCollection.Keys);
+    }
+
+    [Fact]
+    public void DeletingAPlaneLeavesTheOthersInTheVenue()
+    {
+        CreateVenue(Get<IVenueService>(), ("p_1", "t_1"), ("p_2", "t_1"));
+
+        var deleted = Get<IGeometryService>().DeletePlanesTransaction(new List<string> { "p_1" });
+
+        Assert.Equal(new[] { "p_1" }, deleted.PlaneDataCollection.Keys);
+        Assert.Equal(new[] { "p_2" }, Get<IVenueService>().GetThreeJsDataFromVenue().PlaneDataCollection.Keys);
+    }
+
+    [Theory]
+    [InlineData("{\"currentValues\":{\"Humidity\":35,\"Temperature\":18,\"AirAbsorption\":0,\"AtmosphericPressure\":100000,\"SoundSpeed\":342}}", true, 35)]
+    [InlineData("{\"currentValues\":", false, 50)]
+    public void EnvironmentSettingsAreTakenOnlyFromValidJson(string content, bool isSet, double humidity)
+    {
+        var settings = Get<IProjectSettingsService>();
+
+        Assert.Equal(isSet, settings.SetEnvironmentSettings(content));
+        Assert.Equal(humidity, settings.GetEnvironmentSettings().EnvironmentSettings.Humidity);
+    }
+
+    [Fact]
+    public void SavingThenOpeningAProjectKeepsItsVenueAndSystemGroups()
+    {
+        var projects = Get<IProjectsService>();
+        CreateVenue(Get<IVenueService>(), ("p_1", "t_1"), ("p_2", "t_1"));
+        var group = AddSystemGroup();
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vsyn");
+
+        Assert.Equal("SUCCESS", projects.SaveProject(new SaveProjectDTO { FilePath = file, VenueName = "Hall" }, false));
+        projects.ClearTransaction();
+        Assert.Empty(Get<IArraySystemsService>().GetAllSystemGroupIds());
+        var opened = projects.OpenProjectTransaction(file, out var project, out var model, out _, out var isNewer, false);
+        projects.InitiateAcoustics(model);
+
+        Assert.False(isNewer);
+        Assert.Equal(Path.GetFileName(file), project.FileName);
+        Assert.Equal(new[] { "p_1", "p_2" }, opened.PlaneDataCollection.Keys.Order());
+        Assert.Equal(new[] { group.SystemGroupId }, Get<IArraySystemsService>().GetAllSystemGroupIds());
+    }
+
+    [Fact]
+    public void UndoTakesAPlanePropertyChangeBack()
+    {
+        var undoRedo = Get<IUndoRedoService>();
+        CreateVenue(Get<IVenueService>(), ("p_1", "t_1"));
+        undoRedo.CreateUndoRedoBaseSnapshot();
+        Get<IGeometryService>().UpdateBulkPlanePropertyTransaction(new List<string> { "p_1" }, "planeType", "Architectural");
+        undoRedo.CreateNewSnapshot("1", "Updated Plane Type: Architectural");
+
+        Assert.Equal(2, Get<IGeometryService>().GetPlaneDetails("p_1").Type);
+        Assert.Equal("SUCCESS", undoRedo.Undo(new UndoRedoData("1", null, null, null), 0));
+        Assert.Equal(1, Get<IGeometryService>().GetPlaneDetails("p_1").Type);
+    }
+
+    [Theory]
+    [InlineData(DirectSPLTrigger.DirectSpl, 1)]
+    [InlineData(DirectSPLTrigger.DelaySpread, 2)]
+    [InlineData(DirectSPLTrigger.MeldavelMapping, 3)]
+    public void EachSplTriggerSendsTheSettingsOfItsOwnPanel(DirectSPLTrigger trigger, double gain)
+    {
+        Get<IDirectSPLService>().SetDirectSPLSettings(new SPLSettingsDTO { Gain = 1 });
+        Get<IDelaySpreadService>().SetDelaySpreadSettings(new SPLSettingsDTO { Gain = 2 });
+        Get<IMeldavelMappingService>().SetMeldavelMappingSettings(new SPLSettingsDTO { Gain = 3 });
+
+        Assert.Equal(gain, Get<ISPLService>().GetSPLSettingsACE(trigger).Gain);
+    }
+
+    /// <summary>A suspended group of one VTX A8 array of six cabinets, added as the front end asks for it (ArraySystemsHandler).</summary>
+    private SystemGroupDTO AddSystemGroup()
+    {
+        var group = new SystemGroupDTO { LoudSpeakerSystemId = "VTX_A8", Configuration = "Suspended Array", NoOfLoudSpeakers = 1, NoOfCabinets = 6, LoudSpeakerDTO = { new LoudSpeakerDTO() }, MechanicalData = new() };
+        Get<IArraySystemsService>().AddSystemGroupTransaction(group);
+        Get<IArraySystemsService>().PostProcessingAddSystemsGrpTransaction(group);
+        return group;
+    }
+
+    [Fact]
+    public void ASystemGroupIsAddedMovedAndDeleted()
+    {
+        var arrays = Get<IArraySystemsService>();
+
+        var group = AddSystemGroup();
+        var arrayId = group.LoudSpeakerDTO[0].GeneratedLoudSpeakerId;
+        Assert.Equal(new[] { group.SystemGroupId }, arrays.GetAllSystemGroupIds());
+        Assert.Equal(new[] { arrayId }, arrays.GetAllSystemGroupArrayIds());
+
+        arrays.TransformArraysTransaction(new() { new TransformArraysDto { GeneratedLoudSpeakerId = arrayId, LoudSpeakerTopPosX = 3, LoudSpeakerTopPosY = 4, LoudSpeakerTopPosZ = 8 } }, "Move", false, out _);
+        var position = arrays.GetLoudspeaker(arrayId).LoudSpeakerLayout.LoudSpeakerAbsolutePosition;
+        Assert.Equal((3d, 4d, 8d), (position.LoudSpeakerTopPosX, position.LoudSpeakerTopPosY, position.LoudSpeakerTopPosZ));
+
+        arrays.DeleteSystemGroupTransaction(new() { group.SystemGroupId });
+        Assert.Empty(arrays.GetAllSystemGroupIds());
+        Assert.Empty(arrays.GetAllSystemGroupArrayIds());
+    }
+}
