@@ -20,8 +20,8 @@ public class ArraySeriesResponseDTO : FEResponseDTO
 }
 
 /// <summary>
-/// The product library file (series by name), passed to the front end as read.
+/// The product library file: the array ids of each series, passed to the front end as read.
 /// </summary>
-public class ArraySeriesDTO : Dictionary<string, object>
+public class ArraySeriesDTO : Dictionary<string, List<string>>
 {
 }
