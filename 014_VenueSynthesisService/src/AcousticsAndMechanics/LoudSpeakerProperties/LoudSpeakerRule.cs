@@ -30,12 +30,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         private readonly ILoudspeakerGenericDataAccess _loudSpeakerGenericData;
         private readonly ILoudspeakersDataAccess _loudspeakersDataAccess;
         /// <summary>
-        /// S60-family configurations support a top position and a V angle, and S60 and S70 support
-        /// DSP. Lists are compared by enum value.
+        /// S60-family configurations support a top position and a V angle, and S60, S70 and
+        /// suspended arrays support DSP. Lists are compared by enum value.
         /// </summary>
         private readonly List<Configuration> SystemsWithTopPosition = new() { Configuration.S60, Configuration.S60L, Configuration.S60C };
         private readonly List<Configuration> VAngleSupportedSystem = new() { Configuration.S60, Configuration.S60L, Configuration.S60C };
-        private readonly List<Configuration> ArrayConfigsWithDspSupport = new() { Configuration.S60, Configuration.S70};
+        private readonly List<Configuration> ArrayConfigsWithDspSupport = new() { Configuration.S60, Configuration.S70, Configuration.SuspendedArray };
 
         #endregion private Variable
 
