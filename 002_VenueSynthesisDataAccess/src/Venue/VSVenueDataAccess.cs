@@ -1603,8 +1603,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     #region SpecialGeometries
     public SpecialGeometry CreateSpecialGeometry(string modelName)
     {
-        // The counter is incremented before use, so the first id is "splgm_1". Because deletion
-        // decrements it, the next id can collide with an id still in use.
+        // The counter is incremented before use, so the first id is "splgm_1".
         var defaultGeometryId = $"splgm_{++this._venueData.SpecialGeometryCount}";
         SpecialGeometry sp = new()
         {
@@ -1644,7 +1643,6 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         if (_venueData.GeometryData.SpecialGeometry!.Remove(specialGeometryId, out var geometry))
         {
-            --_venueData.SpecialGeometryCount;
             DeleteSpecialGeometryInTreeView(specialGeometryId);
         }
     }

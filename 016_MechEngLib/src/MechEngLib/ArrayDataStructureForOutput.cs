@@ -340,7 +340,7 @@ namespace MechEngLib
         public PointForOutput ArrayCoG
         {
             // A centre of gravity with any NaN coordinate comes out as null.
-            get => m_ArrayCoG.IsValid() == false ? null : m_ArrayCoG;
+            get => m_ArrayCoG?.IsValid() == false ? null : m_ArrayCoG;
             set => m_ArrayCoG = value;
         }
         public string ext_bar_position = string.Empty;

@@ -265,7 +265,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
 
             }
-            DeleteMechanicalData(uniqueMechanicalIds.ToList());
+            DeleteMechanicalData(uniqueMechanicalIds.Except(GetAllUniqueMechIds()).ToList());
         }
 
         public void UpdateCircuitGroupInfo(List<CircuitGrouping> circuitGroupings, List<string> uniqueMechanicalIds)
