@@ -91,6 +91,8 @@ public class Program
             ompConfiguration.OptimalThreadCount = optimalThreadCount;
             var mgr = scope.ServiceProvider.GetService<ISolrozoManager>();
             mgr.TcpIpPort = GetAvailablePort(args);
+            // Created at start, as its constructor subscribes the only listener of the import-finished event.
+            scope.ServiceProvider.GetService<IPlanesHandler>();
 
         }
         catch (Exception ex)

@@ -91,7 +91,6 @@ namespace PredictionAPIHandler.Handlers
                 }
                 catch (Exception ex)
                 {
-                    ProcessOnImportFromDashBoard(importProjectDTO.ImportFrom);
                     OnFailedImport(string.Empty);
                     PredictionLogger.Error(ex, ImportFailed + $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
                 }

@@ -645,8 +645,8 @@ public class ProjectsHandler : IProjectsHandler
 
     private void ProcessOnEditProjectRequest()
     {
-        ProjectsCollectionDTO projectsCollectionDTO = JsonConvert.DeserializeObject<ProjectsCollectionDTO>(this.GetRecentProjectsRequest(count: 0));
-        _solrozoManager.SendMessageAsync(projectsCollectionDTO);
+        ProjectsCollectionDTO projectsCollectionDTO = _projectsService.GetProjects(0, true);
+        _solrozoManager.SendMessageAsync(new RecentProjectsResponseDTO(projectsCollectionDTO, "prediction.geometry.recentprojects", "SUCCESS"));
     }
 
     private void StoreSettingsInLocal(SaveProjectModel saveProjectModel, string filePath)

@@ -42,6 +42,8 @@ namespace PredictionVersionManager.Services
             saveProjectModel.ProbesData = version1SPM.ProbesData;
             saveProjectModel.SplvsDistanceSettings = version1SPM.SplvsDistanceSettings;
             saveProjectModel.FiltersData = version1SPM.FiltersData;
+            saveProjectModel.VenueTreeViewItemsRepository = [];
+            saveProjectModel.AutoSplayPoints = [];
         }
 
         private void GetSystemGroups(SaveProjectModel_V1_0_0_0 version1SPM, SaveProjectModel saveProjectModel)

@@ -39,12 +39,12 @@ namespace PredictionVersionManager.Services
         private static void GetThreeJsWithTags(SaveProjectModelWithGroup saveModelWithGroups, SaveProjectModel saveProjectModel)
         {
             saveProjectModel.ThreeJs = ConvertToThreeJsWithTags(saveModelWithGroups.ThreeJs);
-            // Each tag's tree list is shared by reference with this repository, so later edits to
-            // a tag's list show up here too.
+            // The repository gets copies of each tag's tree items, as a saved file holds them apart,
+            // so renaming plane ids in one does not rename them twice.
             saveProjectModel.VenueTreeViewItemsRepository = new Dictionary<string, LinkedList<TreeViewItem>>();
             foreach (var item in saveProjectModel.ThreeJs.Tags)
             {
-                saveProjectModel.VenueTreeViewItemsRepository.Add(item.Key, item.Value.TreeViewItems);
+                saveProjectModel.VenueTreeViewItemsRepository.Add(item.Key, new LinkedList<TreeViewItem>(item.Value.TreeViewItems.Select(x => (TreeViewItem)x.Clone())));
             }
         }
 
@@ -480,7 +480,7 @@ namespace PredictionVersionManager.Services
             saveProjectModel.AcousticUnitCircuitGroupModel = saveModelWithGroups.AcousticUnitCircuitGroupModel;
             saveProjectModel.ArrayFrames = saveModelWithGroups.ArrayFrames;
             saveProjectModel.ArrayInputsToME = saveModelWithGroups.ArrayInputsToME;
-            saveProjectModel.AutoSplayPoints = saveModelWithGroups.AutoSplayPoints;
+            saveProjectModel.AutoSplayPoints = saveModelWithGroups.AutoSplayPoints ?? [];
             saveProjectModel.PresetAndCircuitGroup = saveModelWithGroups.PresetAndCircuitGroup;
             saveProjectModel.ProjectDetails = saveModelWithGroups.ProjectDetails;
             saveProjectModel.RayShadowing = saveModelWithGroups.RayShadowing;
