@@ -40,7 +40,7 @@ namespace MechEngLib
                     error = "Error! Problem with DLL";
                     return ImportUnits.UNKNOWN;
                 }
-                if (resValue < 0)
+                if (resValue < -1)
                 {
                     error = "Error! Problem with input file";
                     return ImportUnits.UNKNOWN;
@@ -101,7 +101,7 @@ namespace MechEngLib
                     Id = "p_" + (i + 1),
                     VenueDrawingId = string.Empty,
                     Corners = planeOda.Corners,
-                    loops = planeOda.loops.Count > 0 ? planeOda.loops : null,
+                    loops = planeOda.loops,
                     Corner_Ids = planeOda.Corner_Ids.Select(eachId => eachId + firstId).ToList(),
                     Triangulated_Corner_Ids = planeOda.Triangulated_Corner_Ids.Select(eachId => eachId + firstId).ToList()
                 };
