@@ -64,19 +64,7 @@ static double num(const char *v) { return v ? strtod(v, NULL) : 0; }
 static double nth(const char *a, int i) { const char *e = first(a); while (e && i--) e = next(e); return num(e); }
 
 /* Writing: a growing text buffer. */
-typedef struct { char *s; size_t n, cap; } buf;
-static void put(buf *b, const char *fmt, ...)
-{
-    va_list a, c;
-    va_start(a, fmt);
-    va_copy(c, a);
-    int k = vsnprintf(NULL, 0, fmt, c);
-    va_end(c);
-    if (b->n + k + 1 > b->cap) b->s = realloc(b->s, b->cap = 2 * (b->n + k + 1));
-    vsnprintf(b->s + b->n, k + 1, fmt, a);
-    b->n += k;
-    va_end(a);
-}
+#include "../buf.h"
 static void raw(buf *b, const char *v) { if (v) put(b, "%.*s", (int)(skip(v) - ws(v)), ws(v)); else put(b, "null"); }
 
 static void fan(buf *b, const char *ids) /* triangles (0,i,i+1) over a polygon's corners */

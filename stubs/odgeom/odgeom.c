@@ -15,19 +15,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-typedef struct { char *s; size_t n, cap; } buf;
-static void put(buf *b, const char *fmt, ...)
-{
-    va_list a, c;
-    va_start(a, fmt);
-    va_copy(c, a);
-    int k = vsnprintf(NULL, 0, fmt, c);
-    va_end(c);
-    if (b->n + k + 1 > b->cap) b->s = realloc(b->s, b->cap = 2 * (b->n + k + 1));
-    vsnprintf(b->s + b->n, k + 1, fmt, a);
-    b->n += k;
-    va_end(a);
-}
+#include "../buf.h"
 #define GROW(p, n) (p = realloc(p, ((n) + 1) * sizeof *(p)))
 
 /* ---- reader ---- */
