@@ -83,9 +83,8 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
         /// </summary>
         public void UpdateAcoustics(AcousticsDTO acousticsDTO)
         {
-            // Any exception is logged and swallowed, so a failure partway leaves the steps before
-            // it applied and the later ones skipped; callers get no signal that the restore was
-            // partial.
+            // Any exception is logged and rethrown, so a failure partway leaves the steps before
+            // it applied and the later ones skipped; callers receive the exception.
             try
             {
                 // Systems are added first because the frame, array input and preset steps below
@@ -138,6 +137,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             catch (Exception ex)
             {
                 PredictionLogger.Error(ex, "Exception in " + System.Reflection.MethodBase.GetCurrentMethod()?.Name);
+                throw;
             }
         }
     }
