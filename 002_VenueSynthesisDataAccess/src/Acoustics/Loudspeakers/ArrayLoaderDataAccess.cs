@@ -407,8 +407,9 @@ public class ArrayLoaderDataAccess(
         arrayDefinition.AimY = arrayDBModel.AimY;
         arrayDefinition.AimZ = arrayDBModel.AimZ;
 
-        arrayDefinition.LeftX = arrayDBModel.LeftY;
-        arrayDefinition.LeftZ = arrayDBModel.AimZ;
+        arrayDefinition.LeftX = arrayDBModel.LeftX;
+        arrayDefinition.LeftY = arrayDBModel.LeftY;
+        arrayDefinition.LeftZ = arrayDBModel.LeftZ;
 
         arrayDefinition.TopX = arrayDBModel.TopX;
         arrayDefinition.TopY = arrayDBModel.TopY;
