@@ -126,8 +126,9 @@ public class ArraysInfoDataAccess : IArraysInfoDataAccess
         }
         else
         {
-            var lastArrayStatistics = _data.ArrayStatistics;
-            return arrayStatistics.Width / 2 + lastArrayStatistics.Width / 2;
+            var firstArrayStatistics = _loudspeakerDataAccess.GetArrayStatistics(firstArrayIdUniqueMechanicalId);
+            var lastArrayStatistics = _loudspeakerDataAccess.GetArrayStatistics(lastArrayIdUniqueMechanicalId);
+            return firstArrayStatistics.Width / 2 + lastArrayStatistics.Width / 2;
         }
     }
 
