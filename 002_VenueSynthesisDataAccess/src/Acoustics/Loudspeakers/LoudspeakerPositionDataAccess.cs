@@ -326,6 +326,10 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 		{
 			var inputsMechanical = _loudspeakersDataAccess.GetArrayInputsMechanical(uniqueMechIdToCopy);
 			_loudspeakersDataAccess.RemoveArrayInputsMechanical(uniqueMechIdToPaste);
+			if (inputsMechanical == null)
+			{
+				return;
+			}
 			var input = (ArrayInputsMechanical)inputsMechanical?.Clone();
 			input.UniqueMechanicalId = uniqueMechIdToPaste;
 			// Takes the text after the first underscore as the numeric array id. Example: "A_3"
@@ -490,6 +494,10 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			// Array size compensation on the linked array is replaced by a single clone of the
 			// source's entry.
 			_loudspeakersDataAccess.RemoveASC(linkedSystemGroupArrayId);
+			if (asc == null)
+			{
+				return;
+			}
 			var ascFilter = (ArraySizeCompensation)asc?.Clone();
 			ascFilter.SystemGroupArrayId = linkedSystemGroupArrayId;
 			_loudspeakersDataAccess.AddASC(new List<ArraySizeCompensation> { ascFilter });
