@@ -23,8 +23,8 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             var mechanicalUnits = GetMechanicalUnitInputToME(uniqueMechanicalId);
             if (mechanicalUnits.Any())
             {
-                // Access the first unit
-                var cabinetMechanicalUnit = mechanicalUnits.FirstOrDefault();
+                // Access the cabinet unit, chosen in the same way as GetFrontPoint and GetRearPoint
+                var cabinetMechanicalUnit = mechanicalUnits.FirstOrDefault(x => x.UnitType.Equals(1) && x.ParentProductId == null) ?? mechanicalUnits.First();
                 cabinetMechanicalUnit.FrontSuspensionPoint = mechanicalData.LoudSpeakerFrames.FrontPoint;
                 cabinetMechanicalUnit.RearSuspensionPoint = mechanicalData.LoudSpeakerFrames.RearPoint;
                 if (mechanicalData.OtherDetails != null)
