@@ -263,7 +263,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
         string loudSpeakerUniqueId = GetUniqueMechIdUsingLoudspeakerId(loudSpeakerId);
         List<AcousticUnitCircuitGroupModel> acousticUnitCircuitGroupModels = GetCircuitGroupInfo(loudSpeakerUniqueId);
 
-        // Returns null when the cabinet is not listed in the circuit info of its loudspeaker.
+        // Returns an empty list when the cabinet is not listed in the circuit info of its loudspeaker.
         AcousticUnitCircuitGroupModel cabinetDetailsFoundInCircuit = acousticUnitCircuitGroupModels.FirstOrDefault(x => x.AcousticUnitId == acousticUnitId);
         if (cabinetDetailsFoundInCircuit != null)
         {
@@ -277,7 +277,7 @@ public partial class LoudspeakersDataAccess : ILoudspeakersDataAccess
             return acousticUnitIds;
         }
 
-        return null;
+        return [];
     }
 
     private List<string> HandleCabinetSoloOperation(string acousticUnitId, string loudSpeakerId, out string soloedCabinetId, out string previouslySoloedCabinetId)
