@@ -364,9 +364,9 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
             var identicalPrimary = identicalSpeakereUnit.ProductId.Split('_')[1];
             var presetsAndCircuitGroups = GetPresetsAndCircuitGroupsUsingUniqueMechId(uniqueMechanicalId);
             var presetAndCgSpeaker = presetsAndCircuitGroups.FirstOrDefault(x => x.SpeakerType.Equals(identicalPrimary));
-            // The preset id is looked up with the matched entry's ProductId, where the other
-            // preset updates pass the system group's LoudSpeakerSystemId.
-            var primarySpeakerPresetID = _predictionAcousticsAPIs.GetSpeakerPresetID(presetAndCgSpeaker.ProductId, configuration, value);
+            // The preset id is looked up with the system group's LoudSpeakerSystemId, as in the
+            // other preset updates.
+            var primarySpeakerPresetID = _predictionAcousticsAPIs.GetSpeakerPresetID(systemGroup.LoudSpeakerSystemId, configuration, value);
             presetAndCgSpeaker.Preset = primarySpeakerPresetID;
             UpdatePresetsInUnitsRelative(presetAndCgSpeaker.ProductId, uniqueMechanicalId, primarySpeakerPresetID);
         }
