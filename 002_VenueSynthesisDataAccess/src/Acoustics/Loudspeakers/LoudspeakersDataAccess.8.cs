@@ -57,12 +57,12 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             foreach (int id in remainingCircuitIds)
             {
-                List<AcousticUnitCircuitGroupModel> circuits = allUnitCircuitGroupInfoClone.Where(x => x.CircuitId.Equals(id)).ToList();
+                List<AcousticUnitCircuitGroupModel> circuits = allUnitCircuitGroupInfoClone.Where(x => x.CircuitId.Equals(id) && !cabinetIds.Contains(x.AcousticUnitId)).ToList();
 
-                // A circuit whose first unit is one of the merged cabinets is skipped without
+                // A circuit whose units were all merged is skipped without
                 // taking an id. This closes the gap it leaves. With circuits 1..5 and cabinets of
                 // circuit 3 merged into 2, old 4 and 5 become 3 and 4.
-                if (!cabinetIds.Contains(circuits[0].AcousticUnitId))
+                if (circuits.Count > 0)
                 {
                     int circuitId = ++currentSelectedCircuitId;
                     // A circuit with a single cabinet gets the fixed colour "#181C21", and only a
