@@ -213,9 +213,9 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     }
                     else
                     {
-                        // On this path OtherDetails is dereferenced without the null check used
-                        // above, so it must be non-null whenever the first branch is skipped.
-                        mechData.OtherDetails.IsRC500Compatible = isRC500Compatible;
+                        // On this path OtherDetails may be null, in which case nothing is set.
+                        if (mechData.OtherDetails != null)
+                            mechData.OtherDetails.IsRC500Compatible = isRC500Compatible;
                     }
                 }
             }
@@ -284,10 +284,9 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                             List<AcousticUnitCircuitGroupModel> acoUnitCircuitGroupingInfo;
                             GetCircuitGroupInfo().TryGetValue(uniqueMechId, out acoUnitCircuitGroupingInfo);
 
-                            // First throws when no entry matches, so the null check below never
-                            // takes effect. If the uniqueMechId is absent from
-                            // GetCircuitGroupInfo, the list is null and this line throws too.
-                            AcousticUnitCircuitGroupModel acousticUnit = acoUnitCircuitGroupingInfo.First(x => x.AcousticUnitId == mechUnitId);
+                            // This gives null when no entry matches or the uniqueMechId is absent
+                            // from GetCircuitGroupInfo, and such unit ids are skipped.
+                            AcousticUnitCircuitGroupModel acousticUnit = acoUnitCircuitGroupingInfo?.FirstOrDefault(x => x.AcousticUnitId == mechUnitId);
 
                             if (acousticUnit != null)
                             {
@@ -299,7 +298,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                             // The acoustic unit is matched by Position, not Id, so the
                             // circuit-group entry and the acoustic unit must share the same
                             // position numbering.
-                            UnitsRelativeAcoustics unit = unitsRelativeAcoustics.FirstOrDefault(x => x.Position.Equals(acousticUnit.Position));
+                            UnitsRelativeAcoustics unit = acousticUnit == null ? null : unitsRelativeAcoustics.FirstOrDefault(x => x.Position.Equals(acousticUnit.Position));
                             if (unit != null)
                                 unit.Cgroup = acousticUnit.CircuitId;
                         }
