@@ -122,7 +122,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
             // Position 0 is handled apart because AddAfter can only place a node after an existing
             // one, never at the head.
-            if (newPosition == 0)
+            if (newPosition == 0 || _acousticsAndMechanicsData.SystemGroupIdLinkedList.Count == 0)
             {
                 _acousticsAndMechanicsData.SystemGroupIdLinkedList.AddFirst(systemGroupId);
             }
@@ -141,8 +141,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     currentNode = currentNode.Next;
                     newPosition--;
                 }
-                // If the list was left empty by the removal, First is null and this call gets a
-                // null node.
+                // An empty list is handled above with AddFirst, so First is never null here.
                 _acousticsAndMechanicsData.SystemGroupIdLinkedList.AddAfter(currentNode!, systemGroupId);
             }
 
@@ -277,9 +276,8 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 }
             }
 
-            // Clone is called even when the lookup failed, so a missing id needs a null check
-            // before this line.
-            return (SystemGroupDTO)systemGroup.Clone();
+            // A missing id returns null, as GetSystemGroup does.
+            return (SystemGroupDTO)systemGroup?.Clone();
         }
 
         public List<SystemGroupDTO> GetAllSystemGroupsClone()
