@@ -733,9 +733,9 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                         }
                     }
 
-                    // Max() throws when neither a parent nor a primary speaker is found in the
-                    // list.
-                    position = parentUnitsPositions.Max() + 1;
+                    // When neither a parent nor a primary speaker is found in the list, no
+                    // position is given and the stored position is used.
+                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : (int?)null;
                 }
             }
             return position;
@@ -775,7 +775,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                         }
                     }
 
-                    position = parentUnitsPositions.Max() + 1;
+                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : (int?)null;
                 }
             }
             return position;
@@ -930,12 +930,12 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                 }
                 else if (unit.unitType.Equals(UnitType.Acoustic))
                 {
-                    // This compares the index in the full unit list, which counts mechanical units
-                    // too. Cabinets below that index keep the running circuitIndex, counting up
+                    // This compares the cabinet's index among cabinets only, so mechanical units
+                    // are not counted. Cabinets below that index keep the running circuitIndex, counting up
                     // from 1. Later cabinets borrow the circuit of the old position p - N and
                     // shift it by N. Example: with N = 2, position 3 takes the circuit of old
                     // position 1 plus 2.
-                    if (arrayInputs.UnitsInArray.IndexOf(unit) >= newlyAddedCabinetCount)
+                    if (positionIndex - 1 >= newlyAddedCabinetCount)
                     {
                         var circuitGroupInfo = circuitGroupInfos.First(x => x.UniqueMechanicalId.Equals(uniqueMechanicalId) && x.Position.Equals((positionIndex - newlyAddedCabinetCount)));
                         // circuitIndex is set again here and then increased after each cabinet, so
@@ -1090,9 +1090,9 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                     AngleLabel = 0
                 };
 
-                // The next id comes from the count. After a deletion it can repeat an id that
-                // still exists, for example with mechunit_1 and mechunit_3 present.
-                var mIndex = mechUnits.Count + 1;
+                // The next id follows the highest existing id number, so an id that still
+                // exists is not repeated after a deletion.
+                var mIndex = mechUnits.Select(x => Convert.ToInt32(x.MechanicalUnitId.Split('_')[1])).DefaultIfEmpty(0).Max() + 1;
                 mechUnitId = $"mechunit_{mIndex}";
                 _loudspeakersDataAccess.AddMechanicalUnitInputToME(ConvertToMechanicalUnitInputToMEDBModel(unit,
                     uniqueMechanicalId, mechUnitId, position, false, parentProductId));
