@@ -41,8 +41,13 @@ namespace VenueSynthesisDataAccess.Acoustics
                 _data.AllArraysInSystemGroup.ForEach(item =>
                 {
                     // Uses the first relative-acoustics entry of each array; an array with none
-                    // makes FirstOrDefault return null and Type throw.
-                    string relativeAcousticsType = _loudspeakerDataAccess.GetUnitsRelativeAcoustics(item.UniqueMechanicalId).FirstOrDefault().Type;
+                    // is left out of the map.
+                    var firstRelativeAcoustics = _loudspeakerDataAccess.GetUnitsRelativeAcoustics(item.UniqueMechanicalId).FirstOrDefault();
+                    if (firstRelativeAcoustics == null)
+                    {
+                        return;
+                    }
+                    string relativeAcousticsType = firstRelativeAcoustics.Type;
                     MELDAVELArrayIdSystemTypeMap.Add(item.GeneratedLoudSpeakerId, _predictionAcousticsAPI.GetArrayNamebyId(relativeAcousticsType));
                 });
 
