@@ -211,6 +211,8 @@ namespace PredictionAdapter
                 UnitRelativeRollAngle = unitRelative.RollAngle,
                 ProductId = unitRelative.ProductId,
                 UniqueMechanicalId = unitRelative.UniqueMechanicalId,
+                Position = unitRelative.Position,
+                ParentProductId = unitRelative.ParentProductId,
                 PinPosition = unitRelative.PinPosition,
                 FrontTop = unitRelative.FrontTop,
                 FrontBottom = unitRelative.FrontBottom,
