@@ -147,7 +147,7 @@ namespace PredictionAdapter
                         // The first character of each token is skipped whatever it is. Tokens that
                         // do not parse are dropped, and an empty TriangulatedValues string gives
                         // an empty list.
-                        if (int.TryParse(PlaneTriangularvalue.AsSpan(1), out int id))
+                        if (PlaneTriangularvalue.Length > 0 && int.TryParse(PlaneTriangularvalue.AsSpan(1), out int id))
                         {
                             PlaneTriangularvalue_Ids.Add(id);
                         }
