@@ -135,7 +135,7 @@ namespace Utilities
                 {
                     // Example: 1234 Hz gives "1.23", cut to 4 characters, "1.23 kHz"; 12345 gives
                     // "12.35" cut to "12.3 kHz".
-                    string truncated = output.ToString("#0.00", CultureInfo.InstalledUICulture);
+                    string truncated = output.ToString("#0.00", CultureInfo.InvariantCulture);
                     value = truncated.Substring(0, Math.Min(truncated.Length, 4)) + " " + si_prefix + unit;
                     return true;
                 }
@@ -149,7 +149,7 @@ namespace Utilities
             {
                 // Strips all but digits, dot and minus, then scales: "1.5 kHz" becomes 1500. The
                 // cast truncates any fraction of a Hz.
-                int intVal = (int)(double.Parse(Regex.Replace(value.ToString(), "[^0-9.-]", "")) * si_prefix_multiplier);
+                int intVal = (int)(double.Parse(Regex.Replace(value.ToString(), "[^0-9.-]", ""), CultureInfo.InvariantCulture) * si_prefix_multiplier);
                 return base.SetValue(IntForFrequency, intVal, min, max, _class);
             }
             return base.SetValue(incomingFormat, value, min, max, _class);
@@ -268,9 +268,9 @@ namespace Utilities
                     switch (_format)
                     {
                         case _FormatControl.NUMBER:
-                            // The format string always shows one decimal and follows the installed
-                            // UI culture, so the separator may be a comma.
-                            value = ((decimal)Math.Round(Convert.ToSingle(_value), precision == null ? 1 : precision ?? default(int))).ToString("#0.0", CultureInfo.InstalledUICulture);
+                            // The format string always shows one decimal and uses the invariant
+                            // culture, so the separator is always a dot.
+                            value = ((decimal)Math.Round(Convert.ToSingle(_value), precision == null ? 1 : precision ?? default(int))).ToString("#0.0", CultureInfo.InvariantCulture);
                             break;
                         case _FormatControl.INTEGER:
                             value = Convert.ToInt32(_value).ToString();
@@ -469,7 +469,7 @@ namespace Utilities
                 // Keeps digits, dots and minus signs, so "-3.5 dB" parses as -3.5; anything
                 // unparsable, e.g. "1.2.3", yields min.
                 string numberOnly = new string(numericalText.ToString().Where(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
-                return Double.Parse(numberOnly.ToString());
+                return Double.Parse(numberOnly.ToString(), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
