@@ -41,26 +41,26 @@ namespace Utilities
 
         public static void AddParamForDbUpdate(string systemGroupId, string circuitName, string paramId)
         {
-            if (ChangedParameters.ContainsKey(systemGroupId) == false)
+            // The inner Dictionary and HashSet are not thread-safe; access to a group's entries is
+            // locked on that group's dictionary.
+            Dictionary<string, HashSet<string>> groupParams = ChangedParameters.GetOrAdd(systemGroupId, key => new Dictionary<string, HashSet<string>>());
+            lock (groupParams)
             {
-                // The inner Dictionary and HashSet are not thread-safe; concurrent adds to the
-                // same group are not guarded.
-                ChangedParameters.AddOrUpdate(systemGroupId, new Dictionary<string, HashSet<string>>(), (key, value) => { return new Dictionary<string, HashSet<string>>(); }); ;
-            }
-            if (ChangedParameters[systemGroupId].ContainsKey(circuitName) == false)
-            {
-                ChangedParameters[systemGroupId].Add(circuitName, new HashSet<string>());
-            }
+                if (groupParams.ContainsKey(circuitName) == false)
+                {
+                    groupParams.Add(circuitName, new HashSet<string>());
+                }
 
-            //making sure param is in param/Derived format
-            string deRivedForm = paramId.Substring(0, paramId.LastIndexOf("/"));
-            // Keeps the second-to-last path segment: "a/b/gain/value" records "gain". A paramId
-            // without "/" throws.
-            deRivedForm = deRivedForm.Substring(deRivedForm.LastIndexOf("/") + 1);
-            ChangedParameters[systemGroupId][circuitName].Add(deRivedForm);
+                //making sure param is in param/Derived format
+                string deRivedForm = paramId.Substring(0, paramId.LastIndexOf("/"));
+                // Keeps the second-to-last path segment: "a/b/gain/value" records "gain". A paramId
+                // without "/" throws.
+                deRivedForm = deRivedForm.Substring(deRivedForm.LastIndexOf("/") + 1);
+                groupParams[circuitName].Add(deRivedForm);
 
-            //keep recording time of most recent update to systemGroupId
-            ChangedGroupIds.AddOrUpdate(systemGroupId, DateTime.Now, (key, value) => { return DateTime.Now; });
+                //keep recording time of most recent update to systemGroupId
+                ChangedGroupIds.AddOrUpdate(systemGroupId, DateTime.Now, (key, value) => { return DateTime.Now; });
+            }
             // The timer restarts on every change but is stopped by each sweep.
             if (SweepTimer.Enabled == false)
             {
@@ -83,7 +83,11 @@ namespace Utilities
                 // copied, but the HashSets inside are shared.
                 if (groupIdEntry.Value >= LastDbUpdateTime)
                 {
-                    affectedGroupIds.Add(groupIdEntry.Key, new Dictionary<string, HashSet<string>>(ChangedParameters[groupIdEntry.Key]));
+                    Dictionary<string, HashSet<string>> groupParams = ChangedParameters[groupIdEntry.Key];
+                    lock (groupParams)
+                    {
+                        affectedGroupIds.Add(groupIdEntry.Key, new Dictionary<string, HashSet<string>>(groupParams));
+                    }
                 }
             }
 
@@ -108,12 +112,15 @@ namespace Utilities
                     DateTime changedGroupIdTime;
                     // Groups changed again after the sweep started keep their entries for the next
                     // sweep.
-                    if (ChangedGroupIds.TryGetValue(groupId, out changedGroupIdTime) &&  changedGroupIdTime < timeOfSweep)
+                    lock (ChangedParameters[groupId])
                     {
-                        //remove anything no longer changed
-                        if (ChangedGroupIds.TryRemove(groupId, out DateTime discard))
+                        if (ChangedGroupIds.TryGetValue(groupId, out changedGroupIdTime) &&  changedGroupIdTime < timeOfSweep)
                         {
-                            ChangedParameters[groupId].Clear();
+                            //remove anything no longer changed
+                            if (ChangedGroupIds.TryRemove(groupId, out DateTime discard))
+                            {
+                                ChangedParameters[groupId].Clear();
+                            }
                         }
                     }
                 }
