@@ -173,7 +173,7 @@ public static class MathHelper
         {
             // Two adjacent entries: midpoint decides, a value exactly at the midpoint takes the
             // endIndex entry.
-            if (Math.Abs(startIndex - endIndex) == 1)
+            if (Math.Abs(startIndex - endIndex) <= 1)
             {
                 if (value < (existingDataSet[startIndex] + existingDataSet[endIndex]) / 2)
                 {
