@@ -343,6 +343,7 @@ namespace Utilities
                 {
                     case ProcessingState.DropIt:
                     case ProcessingState.DequeuedWhenSentToEngine:
+                    case ProcessingState.DequeuedByCaller:
                         if (RequestsQueue.TryDequeue(out requestItem))
                         {
                             RequestCollection.Remove(requestItem.GetItemIdentifier());
