@@ -5,7 +5,8 @@ namespace PredictionSystems
     /// <summary>
     /// Serialized by name, so renaming a member breaks saved data.
     /// </summary>
-    [JsonConverter(typeof(StringEnumConverter))]
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    [Newtonsoft.Json.JsonConverter(typeof(StringEnumConverter))]
     public enum ArrayFrameOptionType
     {
         /// <summary>
