@@ -6,7 +6,8 @@ namespace PredictionSystems
     /// <summary>
     /// Type of array frames used
     /// </summary>
-    [JsonConverter(typeof(StringEnumConverter))]
+    [global::Newtonsoft.Json.JsonConverter(typeof(StringEnumConverter))]
+    [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum ArrayFrameType
     {
         /// <summary>
