@@ -6,7 +6,8 @@ namespace PredictionSystems
     /// <summary>
     /// Defines type of array make when mix speaker/sub is enabled
     /// </summary>
-    [JsonConverter(typeof(StringEnumConverter))]
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    [Newtonsoft.Json.JsonConverter(typeof(StringEnumConverter))]
     public enum ArrayMakeType
     {
         /// <summary>
