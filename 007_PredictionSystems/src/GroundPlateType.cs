@@ -6,7 +6,8 @@ namespace PredictionSystems
     /// <summary>
     /// Serialized by name through the converter, so renaming a member breaks saved data.
     /// </summary>
-    [JsonConverter(typeof(StringEnumConverter))]
+    [Newtonsoft.Json.JsonConverter(typeof(StringEnumConverter))]
+    [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum GroundPlateType
     {
         /// <summary>
