@@ -6,7 +6,8 @@ namespace PredictionSystems
     /// <summary>
     /// Serialized by name, so the member names are the saved form.
     /// </summary>
-    [JsonConverter(typeof(StringEnumConverter))]
+    [Newtonsoft.Json.JsonConverter(typeof(StringEnumConverter))]
+    [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum GroundStackArraySubsystems
     {
         [Description("A8")]
