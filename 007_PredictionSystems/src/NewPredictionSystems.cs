@@ -223,6 +223,10 @@ namespace PredictionSystems
                     // those of this unit.
                     var primarySpeakerPreset = result.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.PrimarySpeaker));
                     var identicalPreset = result.FirstOrDefault(x => x.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker));
+                    if (ReferenceEquals(primarySpeakerPreset.PossiblePresets, identicalPreset.PossiblePresets))
+                    {
+                        continue;
+                    }
                     for (int i=0; i < primarySpeakerPreset.PossiblePresets.Count; i++)
                     {
                         primarySpeakerPreset.PossiblePresets[i] = primarySpeakerPreset.PossiblePresets[i] + "/" + identicalPreset.PossiblePresets[i];
