@@ -476,8 +476,8 @@ namespace PredictionSystems
                 }
             }
 
-            // An unmatched id caches null here. GetArrayOffAxisAngles then passes that null on as
-            // a dictionary key.
+            // An unmatched id caches null here. GetArrayOffAxisAngles then returns null for that
+            // id.
             _primarySpeakerNameByArrayId[arrayId] = primarySpeakerName;
             return primarySpeakerName;
         }
@@ -1083,7 +1083,7 @@ namespace PredictionSystems
             else
             {
                 string primarySpeakerName = GetPrimarySpeakerNameByArrayID(arrayId);
-                model = GetOffAxisAngleByPrimarySpeakerName(primarySpeakerName);
+                model = primarySpeakerName == null ? null : GetOffAxisAngleByPrimarySpeakerName(primarySpeakerName);
             }
 
             return model;
