@@ -100,15 +100,17 @@ namespace PredictionVersionManager.Services
         private static void UpdateTreeViewItems(ThreeJs threeJs)
         {
             // Planes that sat directly under the old root group are moved into Untagged. The query
-            // is lazy, so the second loop runs it again; removing items there doesn't change what
-            // it yields, because the second loop enumerates the "g_0" list and removes from "t_0".
-            if (threeJs.Tags.TryGetValue("g_0", out var tag_0))
+            // is materialised into a list, so removing items from "t_0" in the second loop doesn't
+            // change what it yields.
+            if (threeJs.Tags.TryGetValue("t_0", out var tag_0))
             {
-                var tag_0_planes = tag_0.TreeViewItems.Where(x => x.ItemId.StartsWith("p_"));
+                var tag_0_planes = tag_0.TreeViewItems.Where(x => x.ItemId.StartsWith("p_")).ToList();
                 foreach (var item in tag_0_planes)
                 {
                     item.ItemType = TagCategory.Plane;
-                    threeJs.Tags["t_1"].TreeViewItems.AddLast(item);
+                    // Untagged already lists the root planes, so each is added only once.
+                    if (!threeJs.Tags["t_1"].TreeViewItems.Any(x => x.ItemId == item.ItemId))
+                        threeJs.Tags["t_1"].TreeViewItems.AddLast(item);
                 }
                 foreach (var item in tag_0_planes)
                 {
