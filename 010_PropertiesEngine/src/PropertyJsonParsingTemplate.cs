@@ -15,14 +15,14 @@ internal sealed class PropertyJsonParsingTemplate : BasePropertyJsonParsingTempl
     }
 
     /// <summary>
-    /// Path is parent path plus separator plus the assigned Name, while the stored name may come
-    /// from the JSON instead.
+    /// Path is parent path plus separator plus the stored name, which may come from the JSON
+    /// instead of the assigned Name.
     /// </summary>
     public override void AddToPropertyModelTree(PropertyModel propertyModel, CompositeProperty compositeProperty, string separator)
     {
         var name = GetName();
 
-        _property.Path = compositeProperty.Path + separator + Name;
+        _property.Path = compositeProperty.Path + separator + name;
         _property.Name = name;
 
         if (string.IsNullOrEmpty(_property.Id))
