@@ -338,6 +338,12 @@ namespace PropertiesEngine
             foreach (var item in rows)
             {
                 subsectionProperty.CompositePropertyChildren.Remove(item.Id);
+                foreach (var leafId in item.Properties)
+                {
+                    Properties.Remove(leafId);
+                }
+
+                CompositePropertyChildren.Remove(item.Id);
             }
         }
 
