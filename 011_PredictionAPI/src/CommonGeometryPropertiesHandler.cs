@@ -211,7 +211,10 @@ namespace PredictionAPI
                 List<string>? blockIds = new List<string>();
                 if (tagCount > 0)
                 {
-                    planeIds = GetPlanesInTags(propertyUpdateRequest.AssetIds, out spatIds, out blockIds);
+                    planeIds = GetPlanesInTags(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("t_")).ToList(), out spatIds, out blockIds);
+                    planeIds = planeIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("p"))).ToList();
+                    spatIds = spatIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("splgm_"))).ToList();
+                    blockIds = blockIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("b_"))).ToList();
                 }
                 else
                 {
