@@ -14,6 +14,9 @@ namespace PredictionAPI.Hubs
         // Variable: Stores the Client Information
         private static ClientInformation? ClientInformation;
 
+        // Variable: Stores the hub clients captured when the client connected
+        private static IHubCallerClients? HubClients;
+
         // Variable: Stores the CASCommandHandler
         private readonly CASCommandHandler CasCommandHandler;
 
@@ -41,7 +44,7 @@ namespace PredictionAPI.Hubs
         /// The command handler passes the CASResponse as the event sender rather than in the event
         /// args.
         /// </summary>
-        private void _casCommandHandler_RespondToCac(object? sender, EventArgs e)
+        private static void _casCommandHandler_RespondToCac(object? sender, EventArgs e)
         {
             if (ClientInformation == null)
             {
@@ -60,8 +63,8 @@ namespace PredictionAPI.Hubs
             // it to its session.
             response.ConnectionId = ClientInformation.ConnectionId;
             // Fire-and-forget from a synchronous event handler; only faults are logged, and the
-            // send is made through this hub instance's Clients.
-            SendMessage(response).ContinueWith(t =>
+            // send is made through the clients captured when the client connected.
+            HubClients!.Client(ClientInformation.ConnectionId).SendAsync("notify", response).ContinueWith(t =>
             {
                 PredictionLogger.Error(t.Exception, "CASHub SendMessage failed in RespondToCac");
             }, TaskContinuationOptions.OnlyOnFaulted);
@@ -97,6 +100,7 @@ namespace PredictionAPI.Hubs
 
             // Static, so the last successful Connect replaces any earlier client for all hub
             // instances.
+            HubClients = Clients;
             ClientInformation = clientInformation;
             ClientInformation.ConnectionId = Context.ConnectionId;
 
@@ -141,11 +145,14 @@ namespace PredictionAPI.Hubs
             PredictionLogger.Information("CASHub disconnected. Exception: " + exception?.Message);
 
             CasCommandHandler.RespondToCac -= _casCommandHandler_RespondToCac;
-            // Releases the command handler on every disconnect, and the stored client is cleared
-            // even if another connection made it.
-            CasCommandHandler.Release();
+            // Releases the command handler and clears the stored client only when no client is
+            // registered or the registered client is the one disconnecting.
+            if (ClientInformation == null || ClientInformation.ConnectionId == Context.ConnectionId)
+            {
+                CasCommandHandler.Release();
 
-            ClientInformation = null;
+                ClientInformation = null;
+            }
             await base.OnDisconnectedAsync(exception);
         }
         #endregion
