@@ -246,7 +246,7 @@ public class PropertiesHandler : IPropertyHandler
         }
         if (OnlySpecialGeometryAvailable(anyPlanes, anyGeometries, anyLines))
         {
-            return _serviceProvider.GetService<ISpatHeadPropertiesHandler>();
+            return geometriesIds.Count > 1 ? _serviceProvider.GetService<ICommonGeometryPropertiesHandler>() : _serviceProvider.GetService<ISpatHeadPropertiesHandler>();
         }
         if (OnlyLinesAvailable(anyPlanes, anyGeometries, anyLines))
         {
