@@ -55,7 +55,7 @@ namespace PredictionAPI.PropertiesProvider
                 // The list steps by 0.1 from Min to Max inclusive; for Min 0 and Max 2.5 the count
                 // is (2.5 - 0) / 0.1 + 1 = 26 values, 0.0 through 2.5. Each step is rounded to one
                 // decimal so float drift such as 0.30000000000000004 never reaches the picker.
-                arrayCabinetProperty.PossibleValues = Enumerable.Range(0, (int)((arrayCabinetProperty.Max - arrayCabinetProperty.Min) / 0.1) + 1)
+                arrayCabinetProperty.PossibleValues = Enumerable.Range(0, (int)Math.Round((arrayCabinetProperty.Max - arrayCabinetProperty.Min) / 0.1) + 1)
                     .Select(i => Math.Round((arrayCabinetProperty.Min + i * 0.1), 1))
                     .Cast<object>()
                     .ToArray();
@@ -205,9 +205,9 @@ namespace PredictionAPI.PropertiesProvider
         {
             List<ArrayAcousticUnit> packedMech = arrayAcousticUnits.ToList();
 
-            // The single | means both sides are always evaluated, and since & binds tighter than
-            // |, this reads as "last primary unit" OR "speaker change allowed and not the first
-            // primary unit".
+            // The single | means both sides are always evaluated, and since | binds tighter than
+            // &&, this reads as ("last primary unit" OR "speaker change allowed") AND "not the
+            // first primary unit".
             if (lastPrimaryMechanicalUnitId.Equals(acousticUnits[index].AcousticUnitId)
                     | allowSpeakerChange && !firstPrimaryMechanicalUnitId.Equals(acousticUnits[index].AcousticUnitId))
             {
