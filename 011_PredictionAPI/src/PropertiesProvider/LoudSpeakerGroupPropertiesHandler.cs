@@ -1656,9 +1656,9 @@ namespace PredictionAPI.PropertiesProvider
             }
 
             var speakerName = arrayUnit.AcousticUnitName;
-            // First() throws rather than returning null when no entry matches the speaker name, so
-            // the else branch only runs for a null entry in the list.
-            var selectedValue = systemGroupArrayProperties.PresetAndCircuitGroupingModel.First(x => x.SpeakerName.Equals(speakerName));
+            // FirstOrDefault() returns null when no entry matches the speaker name, and the else
+            // branch then removes the property.
+            var selectedValue = systemGroupArrayProperties.PresetAndCircuitGroupingModel.FirstOrDefault(x => x.SpeakerName.Equals(speakerName));
 
             if (selectedValue != null)
             {
@@ -2223,10 +2223,12 @@ namespace PredictionAPI.PropertiesProvider
 
                     for (int i = 1; i < presetsAndCircuitGroupings.Count; i++)
                     {
+                        temp.Clear();
+
                         foreach (var preset in presetsAndCircuitGroupings[i].PossiblePresets)
                         {
-                            // temp is never cleared between types, so each intersection uses the
-                            // endings of every type seen so far.
+                            // temp is cleared for each type, so each intersection uses only the
+                            // endings of the current type.
                             temp.Add(preset.Split(' ').LastOrDefault());
                         }
 
