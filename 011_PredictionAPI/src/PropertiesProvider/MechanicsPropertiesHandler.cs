@@ -178,7 +178,7 @@ namespace PredictionAPI.PropertiesProvider
             GetPullBackProperties(clonedModel, arrayFrameOptionsDTO, propertyAndPosibleValues, unitConversionRequired, uniqueMechanicalId);
             // This must run after GetArrayFrameProperties, because it overwrites the possible
             // values that method set for extensionBarLocation.
-            HandleA12SystemSpecialCase(clonedModel, systemGroup.LoudSpeakerSystemId, mechanicalUnitConfig.FrameOrientationDisplayValue);
+            HandleA12SystemSpecialCase(clonedModel, systemGroup.LoudSpeakerSystemId, mechanicalUnitConfig?.FrameOrientationDisplayValue);
         }
 
         private void GetPropertiesForPointSource(PropertyModel clonedModel, ArrayFrameOptionsDTO arrayFrameOptionsDTO, SystemGroupDTO systemGroup, string uniqueMechanicalId)
@@ -610,11 +610,10 @@ namespace PredictionAPI.PropertiesProvider
         {
             var uniqueArrayId = _mechanicsPropertyService.GetUniqueMechanicalId(assetId);
             var ArrayFrameOptionsDTO = _mechanicsPropertyService.GetArrayFrameOptions(uniqueArrayId);
-            // Operator precedence makes this (A && B) || (C ? D : false); the conditional binds
-            // last, so the result is true for either adjust suspension type when options exist,
+            // The result is true for either adjust suspension type when options exist,
             // and false when options are null.
-            bool isEnableAdjust = ArrayFrameOptionsDTO != null && ArrayFrameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.SurfaceMountBackHangHighAdjust || ArrayFrameOptionsDTO != null
-                ? ArrayFrameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.SoldierMountHighAdjust : false;
+            bool isEnableAdjust = ArrayFrameOptionsDTO != null && (ArrayFrameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.SurfaceMountBackHangHighAdjust
+                || ArrayFrameOptionsDTO.SuspensionPoints == ArrayFrameSuspensionType.SoldierMountHighAdjust);
             var partialViewUpdateDTO = new PartialViewUpdateDTO();
             // The branches are checked in order and only the first match sets flags. For example,
             // "arrayFrameType" under an adjust suspension type only sets SpeakerAngleChanged, and
