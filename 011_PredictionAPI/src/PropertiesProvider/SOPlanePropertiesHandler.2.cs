@@ -70,6 +70,10 @@ namespace PredictionAPI.PropertiesProvider
             // Tag ids are expanded to their planes only when every selected id is a tag; a mixed
             // selection of tags and planes is used as given.
             args = tagCount == args.Count ? GetPlanesInTags(args) : args;
+            if (args.Count == 0)
+            {
+                return response;
+            }
             var planeType = GetValuesForMultiSelection(args, out var listeningHeight, out var planesDetails);
             var tagId = GetTagsForMultiSelection(planesDetails);
             var allowEditPlaneTypeOrIsSolid = AllowEditPlaneTypeOrIsSolidForMultiSelection(planesDetails);
