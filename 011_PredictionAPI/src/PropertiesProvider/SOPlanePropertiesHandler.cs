@@ -51,6 +51,10 @@ namespace PredictionAPI.PropertiesProvider
             // those tags. A mixed selection is used as given.
             var tagsCount = args.Count(x => x.StartsWith("t_"));
             args = tagsCount == args.Count ? GetPlanesInTags(args) : args;
+            if (args.Count == 0)
+            {
+                return propertyModels;
+            }
 
             // Values, the minimum listening height and the scene planes are gathered over the
             // whole selection. Only the first id then drives the plane details below.
@@ -60,7 +64,7 @@ namespace PredictionAPI.PropertiesProvider
             var isMutatedForAll = _planeService.IsIntermediateState(threeJsPlanes);
             var isMutatedForIsSolid = _planeService.IsIntermediateStateForIsSolid(threeJsPlanes);
             var isDegenerate = _planeService.IsDegenerateSelected(threeJsPlanes);
-            // Throws when args is empty, including when the tags expand to no planes.
+            // args is not empty here, so the first id is always present.
             var planeId = args[0];
             var plane = _planeService.GetPlaneDetails(planeId);
             if (plane != null)
