@@ -187,7 +187,7 @@ namespace PredictionAPI.PropertiesProvider
                 // As when reading, only the first id decides whether the whole list is tag ids.
                 if (spatIds[0].StartsWith("t_"))
                 {
-                    spatIds = _planeService.GetSpecialGeometryIdsByTagIds(spatIds);
+                    spatIds = _planeService.GetSpecialGeometryIdsByTagIds(GetAllChildTags(spatIds));
                 }
                 // All listed geometries are updated in one transaction call with the single
                 // property and value.
