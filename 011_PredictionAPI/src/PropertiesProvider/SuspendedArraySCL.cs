@@ -75,7 +75,7 @@ namespace PredictionAPI.PropertiesProvider
             // keeps the first and under-mechanical boxes out of the last two cases.
             if ((angles.Any() && !isMechanical) || (downfill != null && center != null && !arrayCabinetProperty.Metadata.VariantType.Equals("custom-range-string")) || (angles.Any() && !arrayCabinetProperty.Metadata.VariantType.Equals("custom-range-string") && isPinLocationAvailable))
             {
-                if (!isCardioid && !isRearAvailable)
+                if (!isCardioid && !isRearAvailable && angles.Any())
                 {
                     arrayCabinetProperty.Min = angles.Min();
                     arrayCabinetProperty.Max = angles.Max();
