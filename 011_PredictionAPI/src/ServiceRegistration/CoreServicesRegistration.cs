@@ -45,10 +45,10 @@ namespace PredictionAPI.ServiceRegistration
                 .AddSingleton<IGcfFormatter, GcfFormatter>();
             _ = services
                 .AddSingleton<IAceCommunicator, AceCommunicator>();
-            // Registered concretely as a singleton, so code receiving CASHub by injection shares a
-            // single instance, unlike the hub instances SignalR creates per call.
+            // Registered concretely as transient, so SignalR and code receiving CASHub by injection
+            // each get their own instance, keeping per-call context separate.
             _ = services
-                .AddSingleton<CASHub, CASHub>();
+                .AddTransient<CASHub, CASHub>();
             _ = services
                 .AddSingleton<IPredictionEvents, PredictionEvents>();
             // Must stay a singleton implementing IDisposable, because OnShutdown resolves it from
