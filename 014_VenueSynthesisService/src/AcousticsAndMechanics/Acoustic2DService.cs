@@ -161,14 +161,14 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         }
                         else
                         {
-                            // Min() and Max() on an empty list throw InvalidOperationException;
-                            // unlike the path below, there is no Count == 0 check here.
+                            // An empty list means no angle choices; 0..0 with null Angles marks the
+                            // cabinet as fixed, as in the path below.
                             IList<double> cabinetAnglesOfHardware = _arraySystemsService.GetPossibleAnglesForSpeakerByconfiguration(hardwareId, config);
                             acoustic2DPlanes.CabinetAngles.Add("uRel_" + uniqueId, new CabinetAngles()
                             {
-                                MinAngle = cabinetAnglesOfHardware.Min(),
-                                MaxAngle = cabinetAnglesOfHardware.Max(),
-                                Angles = cabinetAnglesOfHardware,
+                                MinAngle = cabinetAnglesOfHardware.Count == 0 ? 0 : cabinetAnglesOfHardware.Min(),
+                                MaxAngle = cabinetAnglesOfHardware.Count == 0 ? 0 : cabinetAnglesOfHardware.Max(),
+                                Angles = cabinetAnglesOfHardware.Count == 0 ? null : cabinetAnglesOfHardware,
                                 PropertyName = propertyName
                             });
                         }
