@@ -72,16 +72,15 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 }
             }
 
-            // Old circuits above the first one that don't begin with a removed cabinet are
-            // renumbered after the new single-cabinet circuits, and each keeps its members
-            // together.
-            List<int> listOfChangedCircuitIds = tempCircuitGroupInfo.Where(x => x.CircuitId > firstCircuitGroupId)
+            // Old circuits from the first one upward are renumbered after the new single-cabinet
+            // circuits, and each keeps its members that were not removed together.
+            List<int> listOfChangedCircuitIds = tempCircuitGroupInfo.Where(x => x.CircuitId >= firstCircuitGroupId)
                 .OrderBy(x => x.CircuitId).Select(x => x.CircuitId).Distinct().ToList();
 
             foreach (var circuitId in listOfChangedCircuitIds)
             {
-                List<AcousticUnitCircuitGroupModel> listOfCircuitGroups = tempCircuitGroupInfo.Where(x => x.CircuitId.Equals(circuitId)).ToList();
-                if (!cabinetIds.Contains(listOfCircuitGroups[0].AcousticUnitId))
+                List<AcousticUnitCircuitGroupModel> listOfCircuitGroups = tempCircuitGroupInfo.Where(x => x.CircuitId.Equals(circuitId) && !cabinetIds.Contains(x.AcousticUnitId)).ToList();
+                if (listOfCircuitGroups.Count > 0)
                 {
                     // A circuit with a single cabinet gets the neutral color; a shared circuit
                     // takes the next color from the picker.
