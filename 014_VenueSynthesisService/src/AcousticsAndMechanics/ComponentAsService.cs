@@ -629,11 +629,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
             foreach (var ampType in linkedArrayIdsToInAppForDb)
             {
-                // This list is shared by all arrays of one amp type, so a filter key built for the
-                // first array is reused for later arrays of that type.
+                // This list is cleared for each array of one amp type, so a filter key built for
+                // one array is not reused for later arrays of that type.
                 var consolidatedFilterList = new Dictionary<string, Filter>();
                 foreach (var linkedArray in ampType.Value)
                 {
+                    consolidatedFilterList.Clear();
                     var filterBaseItemKey = linkedArray.Key;
                     impactedArrayIds.AddRange(linkedArray.Value);
                     Filters galneLixFilters = new Filters();
@@ -1097,7 +1098,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
         static bool GetMasterByPassParamValue()
         {
-            object data = new object();
+            object data = false;
             GetValue("system_group/master_bypass", ref data);
             return Convert.ToBoolean(data);
         }
