@@ -138,8 +138,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
 
                 // The loudspeaker DTO and the array definition keep the same angles, so both are
                 // written with identical values.
-                ArrayDefinition.OffAxisAngle = offaxisAngle;
-                ArrayDefinition.OffAxisVAngle = offaxisVAngle;
+                if (ArrayDefinition != null)
+                {
+                    ArrayDefinition.OffAxisAngle = offaxisAngle;
+                    ArrayDefinition.OffAxisVAngle = offaxisVAngle;
+                }
             }
         }
 
