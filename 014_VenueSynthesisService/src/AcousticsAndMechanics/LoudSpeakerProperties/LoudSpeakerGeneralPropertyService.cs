@@ -565,7 +565,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             List<string> symmetricalArraysPositionChanged = new List<string>();
             if (systemGroup.Method == SystemGroupConstants.Method.Auto.GetEnumDescription())
             {
-                _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPositionOnDeletion(systemGroup, useTopPosition);
+                symmetricalArraysPositionChanged = _loudSpeakerPositionPropertyService.ApplyOriginalGroupCenterPositionOnDeletion(systemGroup, useTopPosition);
             }
             else
             {
