@@ -230,7 +230,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             LoudSpeakerDTO systemGroupArray = systemGroupArrays[0];
             // Z is read before the spacing update so the original height of the reference array
             // survives the re-layout.
-            double posOfFirstArray = useTopPosition ? systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ : systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ;
+            double posOfFirstArray = useTopPosition && !_appSettingsService.GetShowZBottomForArrays() ? systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosZ : systemGroupArray.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosZ;
             // Resetting the bottom X centre to 0 makes the spacing service lay the arrays out
             // around the origin.
             systemGroup.CenterPositions.BottomX = 0;
@@ -1009,9 +1009,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
         {
             ArrayCenterPositions centerPositions = _loudspeakersDataAccess.CalculateCentrePositions(systemGroup);
             List<string> systemGroupArrayIds = _loudSpeakerRule.GetLinkedArrayIdsBasedOnSymmetry(systemGroupArrayId);
-            // With a symmetric pair, the first id is moved and the second is placed at its mirror
-            // image about the group centre. The edited array may therefore be either one of the
-            // pair.
+            // With a symmetric pair, the edited array is moved and its partner is placed at its
+            // mirror image about the group centre.
             if (systemGroupArrayIds.Count == 2)
             {
                 LoudSpeakerDTO firstArray = _loudspeakersDataAccess.GetLoudspeaker(systemGroupArrayIds[0]);
