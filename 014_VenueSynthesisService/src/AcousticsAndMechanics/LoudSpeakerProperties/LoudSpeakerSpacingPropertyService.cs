@@ -227,12 +227,15 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudSpeakerProperties
         /// </summary>
         private static void HandleOddArraysPositionUpdateOnSpacingMethodCenterToCenter(SystemGroupDTO systemGroup)
         {
-            // Centre to centre, odd count: the middle array at index count / 2 is never assigned
-            // here, so it keeps the position it was read with. Its neighbours sit one spacing
+            // Centre to centre, odd count: the middle array at index count / 2 takes the group
+            // centre, top and bottom separately. Its neighbours sit one spacing
             // either side of the centre BottomX.
             var loudSpeakerDTOList = systemGroup.LoudSpeakerDTO;
             int count = systemGroup.LoudSpeakerDTO.Count;
             int i = 0;
+
+            loudSpeakerDTOList[count / 2].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosX = systemGroup.CenterPositions.TopX;
+            loudSpeakerDTOList[count / 2].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosX = systemGroup.CenterPositions.BottomX;
 
             for (int index = (count / 2) - 1; index >= 0; index--)
             {
