@@ -509,10 +509,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     _mechanicalConfigurationService.UpdateOrientation(acousticUnitId, uniqueMechanicalId, 0);
                     var filteredAcousticUnits = acousticUnits.TakeWhile(x => !x.AcousticUnitId.Equals(acousticUnitId));
                     // For a ground stack the list runs upward from the ground, so the units before
-                    // the changed one sit below it. When the last of those has UnitType 1, the
-                    // first element is dropped, not the last, and the partner is still taken with
+                    // the changed one sit below it. When the last of those has UnitType 1, that
+                    // last element is dropped, and the partner is then taken with
                     // LastOrDefault.
-                    filteredAcousticUnits = filteredAcousticUnits.Any() ? filteredAcousticUnits.Last().UnitType == 1 ? filteredAcousticUnits.Skip(1) : filteredAcousticUnits : filteredAcousticUnits;
+                    filteredAcousticUnits = filteredAcousticUnits.Any() ? filteredAcousticUnits.Last().UnitType == 1 ? filteredAcousticUnits.SkipLast(1) : filteredAcousticUnits : filteredAcousticUnits;
 
                     // With no unit below, belowSpeaker is null and the three updates that follow
                     // are called with a null id.
