@@ -64,10 +64,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             }
             catch (Exception exception)
             {
-                // Every failure is logged and swallowed, so the caller cannot tell the add failed.
+                // Every failure is logged and rethrown, so the caller can tell the add failed.
                 // Steps that completed before the exception, such as the database insert, are not
                 // undone.
                 PredictionLogger.Error(exception, $"Exception in {System.Reflection.MethodBase.GetCurrentMethod()?.Name}");
+                throw;
             }
         }
 
