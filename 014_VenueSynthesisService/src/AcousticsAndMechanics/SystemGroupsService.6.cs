@@ -382,8 +382,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         public ArrayDataInfo GetMeldavelArray3DInfoTransaction(string arrayId, int noOfPositions, int noOfCabinets)
         {
             var arrayDat = _mechanical.GetDefault3DInfoForMeldavel(arrayId, noOfPositions, noOfCabinets);
-            // The flag is set to the opposite of what IsMixAllowedForMeldavel returns.
-            arrayDat.LoudSpeakerDTO[0].IsMixProductsAllowed = !(_predictionAcousticsAPIs.IsMixAllowedForMeldavel(arrayId));
+            // The flag is set to what IsMixAllowedForMeldavel returns.
+            arrayDat.LoudSpeakerDTO[0].IsMixProductsAllowed = _predictionAcousticsAPIs.IsMixAllowedForMeldavel(arrayId);
             return arrayDat;
         }
         public ArraySeriesResponseDTO GetSeriesTransaction()
