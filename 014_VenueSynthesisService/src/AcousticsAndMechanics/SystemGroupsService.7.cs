@@ -339,8 +339,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                                 // circuits down to one unit each.
                                 if (selectableItems.IndexOf(selectedUnit) == selectableItems.Count - 1 || productIds!=null && productIds.Contains(cgModel.ProductId))
                                 {
-                                    index = index + selectableItems.Count - 1;
                                     circutLabel = circutLabel + 1;
+                                }
+                                if (selectableItems.IndexOf(selectedUnit) == selectableItems.Count - 1)
+                                {
+                                    index = index + selectableItems.Count - 1;
                                 }
                             }
                         }
@@ -348,9 +351,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 }
                 // When the identical product also appears in the ordered list, it was numbered
                 // together with this one above, so its turn is skipped.
-                if (!string.IsNullOrEmpty(identicalSpeaker) && orderedProductIdBasedOnposition.Contains(identicalSpeaker))
+                if (!string.IsNullOrEmpty(identicalSpeaker) && orderedProductIdBasedOnposition.IndexOf(identicalSpeaker) > i)
                 {
-                    i = i + 1;
+                    orderedProductIdBasedOnposition.Remove(identicalSpeaker);
                 }
             }
         }
