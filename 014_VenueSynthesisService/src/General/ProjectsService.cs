@@ -395,7 +395,7 @@ namespace VenueSynthesisService.General
 
                 // The date stored in the file is only a fallback. The recent-projects entry, if
                 // there is one, wins.
-                var accessedDateUTC = saveProjectModel.AccessedDateUTC;  
+                var accessedDateUTC = saveProjectModel?.AccessedDateUTC ?? default(DateTime);
                 var project = _userprojects.GetProject(filePath);
                 if (project != null)
                 {
@@ -1381,11 +1381,11 @@ namespace VenueSynthesisService.General
 
                 Dictionary<string, List<AcousticUnitCircuitGroupModel>> mechanicalIdToCgGroups =
                        saveProjectModel.AcousticUnitCircuitGroupModel
-                            .GroupBy(x => x.UniqueMechanicalId)
+                            ?.GroupBy(x => x.UniqueMechanicalId)
                             .ToDictionary(
                                 y => y.Key,
                                 y => y.ToList()
-                            );
+                            ) ?? new Dictionary<string, List<AcousticUnitCircuitGroupModel>>();
 
                 //loop through each mechanicalid
                 foreach (var pair in mechanicalIdToCgGroups)
@@ -1810,6 +1810,7 @@ namespace VenueSynthesisService.General
                     else
                     {
                         PredictionLogger.Error("Lock not aquired for saving the file. So aborting SaveProject");
+                        status = "FAILURE";
                     }
                 }
             }
