@@ -70,11 +70,9 @@ namespace VenueSynthesisService.Interfaces
             GetNewNormalSO(venueData, newNormalSO, oldRealvsNewTempObjectIds);
             GetNewRevolutionSO(venueData, newRevolutionSO, oldRealvsNewTempObjectIds);
             // This must run after GetNewPlaneDataCollection, because each drawing collects the
-            // planes whose VenueDrawingId was assigned there. Both methods start counting from the
-            // same lastVenueDrawingIndex, so the nth type-4 plane and the nth drawing get the same
-            // id. For example, with a last index of 7, the first type-4 plane and the first
-            // drawing both become "vd_8". If the iteration order of the planes and of the drawings
-            // does not match, drawings are linked to the wrong planes.
+            // pasted planes built there. Both methods start counting from the same
+            // lastVenueDrawingIndex. Each drawing is relinked to the pasted copies of the planes
+            // that referenced it in the source, and those planes take the drawing's new id.
             GetNewDrawing(venueData, newVenueDrawing, lastVenueDrawingIndex, newPlaneDataCollection.Values);
 
             newSpecialObject.PlaneDataCollection = newPlaneDataCollection;
@@ -94,14 +92,17 @@ namespace VenueSynthesisService.Interfaces
             {
                 string key = "vd_";
                 PredictionDTO.Venue.VenueDrawingDTO newVenueDrawings;
-                // The id is built with the same pre-increment as the plane loop, so this id
-                // matches a plane's VenueDrawingId when both are visited in the same position.
+                // The id is built with the same pre-increment as the plane loop.
                 var newId = key + (++lastVenueDrawingIndex).ToString();
+                var oldDrawingId = venueDrawing.Value.VenueDrawingId;
                 newVenueDrawings =(PredictionDTO.Venue.VenueDrawingDTO)venueDrawing.Value.Clone();
                 newVenueDrawings.VenueDrawingId = newId;
-                // This relinks the drawing to the temporary plane ids built earlier. If no pasted
-                // plane carries this id, the list is empty.
-                newVenueDrawings.PlaneIDs = newPlaneData.Where(x => x.VenueDrawingId == newId).Select(y => y.Id).ToList();
+                // This relinks the drawing to the temporary plane ids built earlier, using the
+                // source planes that referenced this drawing. If none did, the list is empty.
+                var linkedPlaneIds = venueData.PlaneDataCollection.Where(p => p.Value.VenueDrawingId == oldDrawingId).Select(p => "tmpp_" + p.Key).ToList();
+                var linkedPlanes = newPlaneData.Where(x => linkedPlaneIds.Contains(x.Id)).ToList();
+                foreach (var linkedPlane in linkedPlanes) linkedPlane.VenueDrawingId = newId;
+                newVenueDrawings.PlaneIDs = linkedPlanes.Select(y => y.Id).ToList();
                 newVenueDrawing[newId] = newVenueDrawings;
             }
         }
