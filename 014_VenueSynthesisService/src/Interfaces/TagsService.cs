@@ -27,7 +27,8 @@ public class TagsService : ITagsService
     private readonly ISpecialGeometryService _specialGeometryService;
     /// <summary>
     /// Hide state of every tag taken when solo is turned on, kept so turning solo off can put it
-    /// back; entries are overwritten on each solo and only cleared by ClearPreSoloHideStateOfTags.
+    /// back; entries are overwritten when solo is turned on with no tag soloed and only cleared by
+    /// ClearPreSoloHideStateOfTags.
     /// </summary>
     private Dictionary<string, ButtonState> _preSoloHideStateOfTags = new ();
 
@@ -466,7 +467,10 @@ public class TagsService : ITagsService
         {
             // Hide states are saved before solo changes them, so turning solo off can restore
             // them.
-            StorePreSoloHideStateOfTags();
+            if (string.IsNullOrEmpty(GetSoloTagAndItsChildIds().Key))
+            {
+                StorePreSoloHideStateOfTags();
+            }
             _tagsData.SoloTag(tagId, isSolo);
 
             var tagIdsToHideOnSolo = _tagsData.GetTagIdsToHideOnSolo(tagId,
