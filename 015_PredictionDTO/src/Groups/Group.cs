@@ -32,10 +32,11 @@ namespace PredictionDTO.Groups
         public bool IsLocked { get; set; }
         public object Clone()
         {
-            // GroupType is not copied, so a cloned group has a null GroupType.
+            // All properties are copied, and tree items are deep-copied.
             Group clonedGroup = new Group();
             clonedGroup.Id = Id;
             clonedGroup.Name = Name;
+            clonedGroup.GroupType = GroupType;
 
             // A null TreeViewItems list makes this loop throw.
             foreach (TreeViewItem tree in TreeViewItems)
