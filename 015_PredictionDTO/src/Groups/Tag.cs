@@ -38,7 +38,7 @@ namespace PredictionDTO.Groups
         public bool IsSolo { get; set; }
         public object Clone()
         {
-            // TagType is not copied, so a cloned tag has a null TagType.
+            // TagType is copied along with the other fields.
             Tag clonedtag = new Tag();
             clonedtag.Id = Id;
             clonedtag.Name = Name;
@@ -52,6 +52,7 @@ namespace PredictionDTO.Groups
             clonedtag.ParentTagID = ParentTagID;
             clonedtag.IsHidden = IsHidden;
             clonedtag.IsSOTag = IsSOTag;
+            clonedtag.TagType = TagType;
             clonedtag.IsCollapsed = IsCollapsed;
             clonedtag.TagCategory = TagCategory;
             clonedtag.Color = Color;
