@@ -78,7 +78,7 @@ namespace PredictionDTO.Ucf
                             {
                                 if (this.VAngle.Equals(other.VAngle))
                                 {
-                                    if (this.RollAngle.Equals(other.RollAngle) && this.ABC.Equals(other.ABC))
+                                    if (this.RollAngle.Equals(other.RollAngle) && string.Equals(this.ABC, other.ABC))
                                     {
                                         if (this.Cgroup.Equals(other.Cgroup))
                                         {
@@ -86,7 +86,7 @@ namespace PredictionDTO.Ucf
                                             {
                                                 if (this.Gain.Equals(other.Gain))
                                                 {
-                                                    return this.Preset.Equals(other.Preset);
+                                                    return string.Equals(this.Preset, other.Preset);
                                                 }
                                             }
                                         }
