@@ -47,12 +47,12 @@ public class CalcSplay
   private PointF ArrayCnt;
 
   /// <summary>
-  /// Static, so every instance shares one engine and one model, and each constructor call replaces
-  /// the engine for all of them.
+  /// Held per instance, so each instance has its own engine and model, created or set through its
+  /// own calls.
   /// </summary>
-  private static MechEngine? mechEngine;
+  private MechEngine? mechEngine;
 
-  private static ArrayModel? arrayModel;
+  private ArrayModel? arrayModel;
 
   public CalcSplay()
   {
@@ -161,7 +161,7 @@ public class CalcSplay
     // sit at the end, because later loops index boxes from firstBox up to the reduced
     // NumberOfBoxes.
     int acousticBoxCount = NumberOfBoxes - arrayModel.IndexOfFirstNonSubWoofer;
-    for (int i = arrayModel.IndexOfFirstNonSubWoofer; i < NumberOfBoxes; i++)
+    for (int i = arrayModel.IndexOfFirstNonSubWoofer; i < Objects.Length; i++)
     {
       if (!Objects[i].isAcousticalUnit)
       {
@@ -208,7 +208,7 @@ public class CalcSplay
     // The first pass tilts the array toward the first plane's far point. The geometry is then
     // recomputed so that the second pass can aim from the real acoustic centre of the top box.
     ArrayAngle = -minAngle / MathHelper.DEG_TO_RAD;
-    Objects[0].ObjectAngle = -ArrayAngle;
+    Objects[firstBox].ObjectAngle = -ArrayAngle;
 
     // Preserve config around the label write so that setting the angle does not disturb it.
     int? config = arrayModel.First.config;
@@ -252,7 +252,7 @@ public class CalcSplay
     // rad before conversion back to degrees.
     minAngle -= angleOS * MathHelper.DEG_TO_RAD;
     ArrayAngle = -minAngle / MathHelper.DEG_TO_RAD;
-    Objects[0].ObjectAngle = -ArrayAngle;
+    Objects[firstBox].ObjectAngle = -ArrayAngle;
     arrayModel.First.AngleLabel = ArrayAngle;
     arrayModel.First.config = config;
 
@@ -1217,8 +1217,8 @@ public class CalcSplay
         }
         else if (gap < 0f)
         {
-          // rayStart is still the default (0,0) at this point, so these intersections are taken
-          // from the origin and not from the array centre.
+          // These intersections are taken from the array centre.
+          rayStart = origin;
           rayEnd = planes[next].P2L;
           if (LineSLineS(lineStart, lineEnd, rayStart, rayEnd, out u))
           {
@@ -1319,8 +1319,8 @@ public class CalcSplay
         }
 
         // Each plane after the first needs a transition box that turns the aim from the previous
-        // plane to this plane's start. Needed angles above the largest index are met by stacking
-        // boxes at maximum splay.
+        // plane to this plane's start. Needed angles above the largest allowed angle are met by
+        // stacking boxes at maximum splay.
         if (i > 0)
         {
           center = arrayModel.output[box].GetAcousticalCenter();
@@ -1338,10 +1338,9 @@ public class CalcSplay
           {
             float neededAngle = (currentAngle - startAngle) / MathHelper.DEG_TO_RAD;
             int maxIndex = Objects[box].Angles.Length - 1;
-            // Compares the needed angle in degrees with the largest index of the angle list, not
-            // with its largest value.
-            bool exceedsMax = neededAngle > maxIndex;
-            for (int p = 0; p < boxesOnPlane + 1 && neededAngle > maxIndex; p++)
+            // Compares the needed angle in degrees with the largest value of the angle list.
+            bool exceedsMax = neededAngle > Objects[box].Angles[maxIndex];
+            for (int p = 0; p < boxesOnPlane + 1 && neededAngle > Objects[box].Angles[maxIndex]; p++)
             {
               Objects[box].ObjectAngle = Objects[box].Angles[maxIndex];
               currentAngle -= MathHelper.Deg2Rad(Objects[box].ObjectAngle, 4);
