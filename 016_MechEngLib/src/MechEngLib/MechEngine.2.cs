@@ -450,9 +450,15 @@ namespace MechEngLib
                 }
 
                 arrayModel.First.config = configGroup * 3 + 1;
+                suspensionPoints = GetSuspensionPoints(arrayModel[0]);
                 if (!GeometricCalcs(arrayModel))
                 {
                     return false;
+                }
+
+                for (int q = 0; q < pointCount; q++)
+                {
+                    rotatedPoints[q] = PointRotate(suspensionPoints[q], arrayModel.First.AngleAbsoluteInRad);
                 }
 
                 // The holes decrease in X along the index. The first hole whose X falls below the
@@ -645,23 +651,23 @@ namespace MechEngLib
 
                 if (arrayModel.ArrayCoG.X > rotatedPoints[0].X)
                 {
-                    if (!GetAngleForHoleNumber(ref arrayModel, 0, bABC))
+                    if (!GetAngleForHoleNumber(ref arrayModel, FlipForOrientation(arrayModel.First) ? pointCount - 1 : 0, bABC))
                     {
                         return false;
                     }
 
-                    arrayModel.output.otherDetails.angleLabelsForRigging[0] = 1;
+                    arrayModel.output.otherDetails.angleLabelsForRigging[0] = FlipForOrientation(arrayModel.First) ? pointCount : 1;
                     return true;
                 }
 
                 if (arrayModel.ArrayCoG.X < rotatedPoints[pointCount - 1].X)
                 {
-                    if (!GetAngleForHoleNumber(ref arrayModel, pointCount - 1, bABC))
+                    if (!GetAngleForHoleNumber(ref arrayModel, FlipForOrientation(arrayModel.First) ? 0 : pointCount - 1, bABC))
                     {
                         return false;
                     }
 
-                    arrayModel.output.otherDetails.angleLabelsForRigging[0] = pointCount;
+                    arrayModel.output.otherDetails.angleLabelsForRigging[0] = FlipForOrientation(arrayModel.First) ? 1 : pointCount;
                     return true;
                 }
             }
