@@ -406,8 +406,8 @@ namespace MechEngLib
             CoordinatesForLabelArray = new List<PointF?[]>();
 
 
-            // lLabelIndex counts only units that are not skipped, yet it indexes arrayModel
-            // directly. The two match only while no unit before it has been skipped.
+            // lLabelIndex counts only units that are not skipped. Units in arrayModel are
+            // indexed by their own position, which differs once a unit has been skipped.
             int lLabelIndex = 0;
             foreach (var singleUnit in arrayModel.unitsInArray)
             {
@@ -425,6 +425,7 @@ namespace MechEngLib
                 }
 
                 List<PointF?> pointsForOrange = new List<PointF?>();
+                int lUnitIndex = arrayModel.unitsInArray.IndexOf(singleUnit);
 
                 PointF[] pointsRot = new PointF[] { };
 
@@ -487,8 +488,8 @@ namespace MechEngLib
                     singleUnit.ProductId != ProductStore.PRODUCTID_VTX_F40H &&
                     singleUnit.ProductId != ProductStore.PRODUCTID_VTX_F121H)
                 {
-                    PointF lCoG = GetCoG(arrayModel[lLabelIndex]);
-                    angle = arrayModel.unitsInArray[lLabelIndex].AngleAbsoluteInRad - arrayModel.First.AngleAbsoluteInRad;
+                    PointF lCoG = GetCoG(arrayModel[lUnitIndex]);
+                    angle = arrayModel.unitsInArray[lUnitIndex].AngleAbsoluteInRad - arrayModel.First.AngleAbsoluteInRad;
 
                     points[1] = points[0] + new SizeF(PointRotate(lCoG, angle));
                 }
@@ -496,7 +497,7 @@ namespace MechEngLib
                 // The last unit of a pull-back array uses its absolute angle. Every other unit
                 // uses its angle including any sub-angle.
                 angle = arrayModel.PullBack && arrayModel.IndexOfLast == arrayModel.unitsInArray.IndexOf(singleUnit) ?
-                        arrayModel.unitsInArray[lLabelIndex].AngleAbsoluteInRad : singleUnit.AngleIncludeSubAngleRad;
+                        arrayModel.unitsInArray[lUnitIndex].AngleAbsoluteInRad : singleUnit.AngleIncludeSubAngleRad;
 
 
 
@@ -530,7 +531,7 @@ namespace MechEngLib
                         angle = 0;
                     }
 
-                    PointF cog = PointRotate(GetCoG(arrayModel[lLabelIndex]), angle);
+                    PointF cog = PointRotate(GetCoG(arrayModel[lUnitIndex]), angle);
                     string LabelText = Utilities.TextHelper.IsNullOrEmpty(data.label_text) ? singleUnit.id : data.label_text;
                     // GetCOGData may adjust cog.X and reports how many marker points this label
                     // needs.
@@ -543,14 +544,14 @@ namespace MechEngLib
                                 // directly. For that unit it is rotated back by the first unit's
                                 // angle and then forward by its own absolute angle less the
                                 // first's.
-                                if (!arrayModel.PullBack || (arrayModel.IndexOfLast != lLabelIndex))
+                                if (!arrayModel.PullBack || (arrayModel.IndexOfLast != lUnitIndex))
                                 {
                                     pointsForOrange.Add(points[1]);
                                 }
                                 else
                                 {
                                     float angleRel = -arrayModel.First.AngleAbsoluteInRad;
-                                    angle = arrayModel.unitsInArray[lLabelIndex].AngleAbsoluteInRad + angleRel;
+                                    angle = arrayModel.unitsInArray[lUnitIndex].AngleAbsoluteInRad + angleRel;
                                     PointF ptTest = RelatedAlgorithms.MultiplyByRotationMatrix(points[1], angleRel);
                                     pointsForOrange.Add(PointRotate(ptTest, (float)angle));
                                 }
