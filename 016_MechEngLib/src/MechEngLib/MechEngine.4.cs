@@ -593,7 +593,7 @@ public partial class MechEngine
             // LiftPoint lies L3 along the link from its lower end. The LH unit's connection point
             // and CoG are measured from there.
             LiftPoint = PointRotate(new PointF(0, arrayModel.Compression_L3), arrayModel.AnglePB) + new SizeF(G_last);
-            CoGend = PointRotate(GetCoG(arrayModel.Last), arrayModel.AnglePB) + new SizeF(G_last);
+            CoGlift = PointRotate(GetCoG(arrayModel.Last), arrayModel.AnglePB) + new SizeF(G_last);
 
             //Adjust the position of LH Link to LH Link Link
             PullBackCoG = PointRotate(LHpos, arrayModel.AnglePB) + new SizeF(LiftPoint);
@@ -611,6 +611,7 @@ public partial class MechEngine
                 if (arrayModel.Compression_L3 + maxlensLH < arrayModel.CompressionLink_L)
                 {
                     arrayModel.Compression_L2 = maxlensLH;
+                    arrayModel.LHlength = arrayModel.Compression_L3 + arrayModel.Compression_L2 / 2;
                     arrayModel.Compression_L1 = arrayModel.CompressionLink_L - arrayModel.Compression_L2 - arrayModel.Compression_L3;
                     CoGfpull = PointRotate(new PointF(0, arrayModel.Compression_L1 / 2), arrayModel.AnglePB) + new SizeF(PullBackCoG);
                 }
