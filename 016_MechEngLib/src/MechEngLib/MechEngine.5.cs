@@ -840,7 +840,7 @@ namespace MechEngLib
             {
                 renderPoint = ((MechanicalBasePlateUnit)productStore[unit]).m_A;
             }
-            else if (unit is IGroundUnit)
+            else if (productStore[unit] is IGroundUnit)
             {
                 var groundPoints = ((IGroundUnit)productStore[unit]).GetGroundPoints();
                 ProductHelper.GetGroundPoint(groundPoints, 2, ref renderPoint);
