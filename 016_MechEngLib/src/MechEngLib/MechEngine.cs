@@ -333,7 +333,7 @@ namespace MechEngLib
                                 && MEConstants.DUAL_MODE.Contains(unit.ProductId) 
                                 && ProductStore.GetExtensionBarCount(unit) > 0)
                             {
-                                frameDetails.AddFrameSpecs(new FrameSpecsForOutput(arrayModel.First.ProductId + EB_EXTENSION_FOR_AF));
+                                frameDetails.AddFrameSpecs(new FrameSpecsForOutput(unit.ProductId + EB_EXTENSION_FOR_AF));
                             }
                             break;
                         }
@@ -428,6 +428,7 @@ namespace MechEngLib
             var retVal = true;
             // Arrays from any previous setup are dropped first, so ids refer only to this input.
             arrayDict.Clear();
+            arrayIds.Clear();
 
             ArrayModel.GetArrays(jsonInput, ref arrayDict);
 
@@ -599,9 +600,9 @@ namespace MechEngLib
                         arrayMdl.unitsInArray[indexToCheckForPointsFirstNonSubWoofer].AngleAbsolute = arrayMdl.unitsInArray[indexToCheckForPointsFirstNonSubWoofer + 1].AngleAbsolute;
 
                         indexToCheckForPointsFirstNonSubWoofer = arrayMdl.TraverseOneBox(indexToCheckForPointsFirstNonSubWoofer);
-                        // Here the loop is entered only for an index above 0, whereas the
-                        // mixed-stack branch also accepts 0.
-                        if (indexToCheckForPointsFirstNonSubWoofer > 0)
+                        // Here the loop is entered for any index of 0 or above, as in the
+                        // mixed-stack branch.
+                        if (indexToCheckForPointsFirstNonSubWoofer >= 0)
                         {
                             int indexToTakeAngleFrom = indexToCheckForPointsFirstNonSubWoofer;
                             for (; indexToCheckForPointsFirstNonSubWoofer >= 0; indexToCheckForPointsFirstNonSubWoofer +=(arrayMdl.TraverseOneBox(0)),
