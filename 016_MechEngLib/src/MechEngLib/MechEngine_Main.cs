@@ -1199,7 +1199,7 @@ public partial class MechEngine
                                 // SRX 922 uses only the array angle.
                                 if ((mufOut.id == "VRX_AF" || mufOut.id == "VRX_AF_II" || mufOut.id == "VRX_SMAF") && !ProductStore.IsSubwoofer(arrayModel[1]))
                                 {
-                                    oldpnt = PointRotate(new PointF(val.Y, val.Z), arrayModel.Last.AngleAbsoluteInRad - ProductStore.GetAngleForFirstNonSubWoofer(mufOut.productId, arrayModel.IsFlown));
+                                    oldpnt = PointRotate(new PointF(val.Y, val.Z), arrayModel.Last.AngleAbsoluteInRad - MathHelper.Deg2Rad(ProductStore.GetAngleForFirstNonSubWoofer(mufOut.productId, arrayModel.IsFlown)));
                                 }
                                 else if (mufOut.id == "SRX_906LA_PB" || mufOut.id == "SRX_910LA_PB")
                                 {
