@@ -2,6 +2,7 @@ using System;
 using DORVOLIO;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using Utilities;
 
@@ -144,7 +145,8 @@ namespace MechEngLib
                     // same product take the cached branch.
                     if (BlockIDs.Count == 0)
                     {
-                        GetVerticesAndFacesOfAnObj(item.productId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple);
+                        if (!GetVerticesAndFacesOfAnObj(item.productId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple))
+                            return false;
                         InitDataDLL();
                         foreach (Point3D item3d in verticesAndFacesForThisUnit.Vertices)
                             SetVertices(item3d.X, item3d.Y, item3d.Z);
@@ -170,7 +172,8 @@ namespace MechEngLib
                     {
                         // Same conversion as the first-block branch. InitDataDLL was already
                         // called at the start of this iteration, so no second call is made here.
-                        GetVerticesAndFacesOfAnObj(item.productId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple);
+                        if (!GetVerticesAndFacesOfAnObj(item.productId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple))
+                            return false;
                         foreach (Point3D item3d in verticesAndFacesForThisUnit.Vertices)
                             SetVertices(item3d.X, item3d.Y, item3d.Z);
                         foreach (Face itemFace in verticesAndFacesForThisUnit.Faces)
@@ -247,16 +250,15 @@ namespace MechEngLib
                                                 // The Y term uses sin(−a) where the Z term uses
                                                 // sin(a), so this is not the rotation used for frame
                                                 // positions above. Here X is taken from the point
-                                                // alone, not offset by the unit position.
+                                                // unrotated; the unit offset is added below.
                                                 Point3D rotatedPosition = new Point3D(hp.X, (float)(hp.Y * Math.Cos(angleAbs) - hp.Z * Math.Sin(-angleAbs)),
                                                                           (float)(hp.Y * Math.Sin(-angleAbs) + hp.Z * Math.Cos(angleAbs)));
-                                                // The offset is scaled by ScaleUnits here, and the
-                                                // result is scaled again when passed to
-                                                // SetSuspPoint. With ScaleUnits 1000, a 0.5 offset
-                                                // becomes 500000.
-                                                Point3D uShiftedPoint = new Point3D(hp.X * ScaleUnits,
-                                                                                  (rotatedPosition.Y + munits.position.Y) * ScaleUnits,
-                                                                                  (rotatedPosition.Z + munits.position.Z) * ScaleUnits);
+                                                // The offset is added in model units, and the
+                                                // result is scaled once when passed to
+                                                // SetSuspPoint.
+                                                Point3D uShiftedPoint = new Point3D(hp.X + munits.position.X,
+                                                                                  rotatedPosition.Y + munits.position.Y,
+                                                                                  rotatedPosition.Z + munits.position.Z);
                                                 SetSuspPoint(uShiftedPoint.X * ScaleUnits, uShiftedPoint.Y * ScaleUnits, uShiftedPoint.Z * ScaleUnits);
                                             }
                                             else
@@ -365,7 +367,8 @@ namespace MechEngLib
                 {
                     // Same cache logic as for frame units. The cache is shared, so a product
                     // converted earlier in this call, or in an earlier call, is reused.
-                    GetVerticesAndFacesOfAnObj(arrayModel[i].ProductId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple);
+                    if (!GetVerticesAndFacesOfAnObj(arrayModel[i].ProductId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple))
+                        return false;
                     InitDataDLL();
                     foreach (Point3D item3d in verticesAndFacesForThisUnit.Vertices)
                         SetVertices(item3d.X, item3d.Y, item3d.Z);
@@ -387,7 +390,8 @@ namespace MechEngLib
                 }
                 else
                 {
-                    GetVerticesAndFacesOfAnObj(arrayModel[i].ProductId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple);
+                    if (!GetVerticesAndFacesOfAnObj(arrayModel[i].ProductId, out verticesAndFacesForThisUnit, ScaleUnits, isSimple))
+                        return false;
                     InitDataDLL();
                     foreach (Point3D item3d in verticesAndFacesForThisUnit.Vertices)
                         SetVertices(item3d.X, item3d.Y, item3d.Z);
@@ -644,7 +648,7 @@ namespace MechEngLib
         }
         /// <summary>
         /// Returns false with a null result for the NO_FRAME placeholder. Otherwise the result is
-        /// whatever OBJ_Read produced, which is null when the file could not be read.
+        /// whatever OBJ_Read produced, which is null, with false returned, when the file could not be read.
         /// </summary>
         private static bool GetVerticesAndFacesOfAnObj(string productId, out VerticesAndFacesOfAnObj verticesAndFacesForThisUnit, float ScaleUnits, bool bSimple = false)
         {
@@ -660,7 +664,7 @@ namespace MechEngLib
             }
             // OBJ_Read appends the ".obj" extension itself.
             OBJ_Read(fileName + productId, ScaleUnits, out verticesAndFacesForThisUnit);
-            return true;
+            return verticesAndFacesForThisUnit != null;
         }
         /// <summary>
         /// Writes the built database to Path in the given format and units. The path is passed
@@ -698,14 +702,14 @@ namespace MechEngLib
                         // Tokens come from splitting on single spaces, so coordinates must be
                         // separated by exactly one space. An unparsable coordinate ends reading of
                         // the whole file, and the mesh keeps whatever was read so far.
-                        // float.TryParse uses the current culture, so the decimal separator
-                        // depends on it.
+                        // float.TryParse uses the invariant culture, so the decimal separator
+                        // is a dot.
                         if (line.Contains("v "))
                         {
                             String[] strCoor = line.Split(' ');
-                            if (!float.TryParse(strCoor[1], out float x) ||
-                               !float.TryParse(strCoor[2], out float y) ||
-                               !float.TryParse(strCoor[3], out float z))
+                            if (!float.TryParse(strCoor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) ||
+                               !float.TryParse(strCoor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ||
+                               !float.TryParse(strCoor[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float z))
                             {
                                 break;
                             }
@@ -715,9 +719,9 @@ namespace MechEngLib
                         if (line.Contains("vn "))
                         {
                             String[] strCoor = line.Split(' ');
-                            if (!float.TryParse(strCoor[1], out float x) ||
-                               !float.TryParse(strCoor[2], out float y) ||
-                               !float.TryParse(strCoor[3], out float z))
+                            if (!float.TryParse(strCoor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) ||
+                               !float.TryParse(strCoor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ||
+                               !float.TryParse(strCoor[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float z))
                             {
                                 break;
                             }
