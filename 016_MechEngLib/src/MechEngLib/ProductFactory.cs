@@ -311,7 +311,10 @@ namespace MechEngLib
                         else
                         {
                             CaptureSuspensionPoints(pmdt.Value<JToken>("suspensionPoints"), out sp);
-                            products.Add(new AcousticalSubUnit(id, name, GetPointF(topPoint), (float)weight, (float)limitFront,
+                            products.Add(unitType == _UnitType.ACOUSTICAL_SUB_GROUND_ONLY
+                                ? new AcousticalSubUnit(id, name, GetPointF(topPoint), (float)weight,
+                                    GetPointF(bottomFrontPoint), GetPointF(cLinkPoint), sp)
+                                : new AcousticalSubUnit(id, name, GetPointF(topPoint), (float)weight, (float)limitFront,
                                 (float)limitRear, GetPointF(ATokenValue), GetPointF(bottomRearPoint),
                                 GetPointF(bottomFrontPoint),  GetPointF(cLinkPoint), sp), null);
                         }
@@ -426,10 +429,10 @@ namespace MechEngLib
                         products.Add(new MechanicalFrameUnit(id, name, GetPointF(topPoint), (float)weight, (float)limitFront,
                             (float)limitRear, GetPointF(bottomRearPoint), GetPointF(bottomFrontPoint),
                             null,
-                            (int)min_front_angle,
-                            (int)max_front_angle,
-                            (int)min_rear_angle,
-                            (int)max_rear_angle, sp, cablePoint,
+                            (int?)min_front_angle,
+                            (int?)max_front_angle,
+                            (int?)min_rear_angle,
+                            (int?)max_rear_angle, sp, cablePoint,
                             minAngle, maxAngle), "1");
                     }
                     captureMiscDetails(id, products, "CONNECTION_POINT", misc);
