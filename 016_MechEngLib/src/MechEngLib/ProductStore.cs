@@ -369,8 +369,7 @@ namespace MechEngLib
 
         /// <summary>
         /// For a product seen before, this only updates the existing mapper and refreshes the
-        /// ground ranges. A first sight creates a mapper but records no ground range, because the
-        /// ranges need misc values that are only read on the update branch.
+        /// ground ranges. A first sight creates a mapper and then records the ground ranges too.
         /// </summary>
         public void CaptureMiscInfo(string thisUnitId, in JObject misc)
         {
@@ -387,6 +386,8 @@ namespace MechEngLib
                 ConfigMapper cfMapper = new ConfigMapper();
                 cfMapper.RegisterMiscInfo(misc);
                 riggingConfigs.Add(thisUnitId, cfMapper);
+                UpdateGroundRangeIfPresent(thisUnitId, "GROUND_MIN_ANGLE", "GROUND_MAX_ANGLE");
+                UpdateGroundRangeIfPresent(thisUnitId, "GROUND_MIN_ANGLE_WITH_EB", "GROUND_MAX_ANGLE_WITH_EB");
             }
         }
 
@@ -765,8 +766,8 @@ namespace MechEngLib
         }
         public float GetSuspensionPointsLimit(UnitModel unit, int N = 0)
         {
-            // N is not passed on, so this always reads point 0.
-            return GetSuspensionPointsLimit(this[unit]);
+            // N selects which suspension point is read.
+            return GetSuspensionPointsLimit(this[unit], N);
         }
 
         /// <summary>
