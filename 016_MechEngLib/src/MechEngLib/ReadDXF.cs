@@ -49,6 +49,9 @@ namespace MechEngLib
 
         private IntPtr libHandle = IntPtr.Zero;
 
+        private readonly object libLock = new object(); //guards unloading against a running import
+        private bool importing = false; //true while LoadDXF is reading objects
+
         public int IndCurr; //current object index
 
         /// <summary>
@@ -83,7 +86,7 @@ namespace MechEngLib
 
 
             //load the library
-            libHandle = NativeLibrary.Load(librarypath);
+            NativeLibrary.TryLoad(librarypath, out libHandle);
             if (libHandle  == IntPtr.Zero)
             {
                 return -2;
@@ -128,6 +131,7 @@ namespace MechEngLib
         public bool LoadDXF(float ScaleUnits, bool bLines, ref string ifConversionFailed)
         {
             int res = -1;
+            lock (libLock) { importing = true; }
             try
             {
                 res = GetGeomObjs(false);
@@ -267,24 +271,32 @@ namespace MechEngLib
             }
             finally
             {
-                FreeLibrary();
+                lock (libLock)
+                {
+                    importing = false;
+                    FreeLibrary();
+                }
             }
         }
 
         /// <summary>
         /// Asks the native side to stop by calling GetGeomObjs(true), but only while the library is
-        /// still loaded; it then unloads it.
+        /// still loaded; it then unloads it, unless LoadDXF is still reading, which unloads it itself.
         /// </summary>
         public void CancelImport()
         {
-            try
+            lock (libLock)
             {
-                if (libHandle != IntPtr.Zero)
-                    GetGeomObjs(true);
-            }
-            finally
-            {
-                FreeLibrary();
+                try
+                {
+                    if (libHandle != IntPtr.Zero)
+                        GetGeomObjs(true);
+                }
+                finally
+                {
+                    if (!importing)
+                        FreeLibrary();
+                }
             }
         }
 
@@ -372,14 +384,14 @@ namespace MechEngLib
         /// </summary>
         private bool GetExportedFuncs(IntPtr hdll)
         {
-            IntPtr ptr = NativeLibrary.GetExport(hdll, "GetUnits");
+            NativeLibrary.TryGetExport(hdll, "GetUnits", out IntPtr ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetUnits = (ReadDXF.pGetUnits)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetUnits));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetGeomObjs");
+            NativeLibrary.TryGetExport(hdll, "GetGeomObjs", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
@@ -387,49 +399,49 @@ namespace MechEngLib
             GetGeomObjs = (ReadDXF.pGetGeomObjs)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetGeomObjs));
 
 
-            ptr = NativeLibrary.GetExport(hdll, "GetPlanesNumber");
+            NativeLibrary.TryGetExport(hdll, "GetPlanesNumber", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetPlanesNumber = (ReadDXF.pGetPlanesNumber)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetPlanesNumber));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetPlaneParams");
+            NativeLibrary.TryGetExport(hdll, "GetPlaneParams", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetPlaneParams = (ReadDXF.pGetPlaneParams)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetPlaneParams));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetPlaneData");
+            NativeLibrary.TryGetExport(hdll, "GetPlaneData", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetPlaneData = (ReadDXF.pGetPlaneData)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetPlaneData));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetPlaneCorner");
+            NativeLibrary.TryGetExport(hdll, "GetPlaneCorner", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetPlaneCorner = (ReadDXF.pGetPlaneCorner)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetPlaneCorner));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetLinesNumber");
+            NativeLibrary.TryGetExport(hdll, "GetLinesNumber", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetLinesNumber = (ReadDXF.pGetLinesNumber)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetLinesNumber));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetLineData");
+            NativeLibrary.TryGetExport(hdll, "GetLineData", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
             }
             GetLineData = (ReadDXF.pGetLineData)Marshal.GetDelegateForFunctionPointer(ptr, typeof(ReadDXF.pGetLineData));
 
-            ptr = NativeLibrary.GetExport(hdll, "GetLineLayer");
+            NativeLibrary.TryGetExport(hdll, "GetLineLayer", out ptr);
             if (ptr == IntPtr.Zero)
             {
                 return false;
