@@ -114,11 +114,12 @@ namespace MechEngLib
                 GetPlaneParamsSKP(i, out Nids, out NcornIds, out NtrcIds, out Nloops, out Nlayer, colors);
 
                 // Faces with fewer than three corners, or with negative sizes, cannot form a plane
-                // or size the arrays below, so they are dropped. They get no Plane_Data entry,
-                // which leaves Planes shorter than NumberOfPlanes.
+                // or size the arrays below, so they are dropped. They get a null Plane_Data entry,
+                // which keeps Planes aligned with the native index.
                 if (Nids < 3 || NcornIds < 3 || NtrcIds < 0 || Nloops < 0 || Nlayer < 0)
                 {
                     indStart += 1;
+                    Planes.Add(null);
                     continue;
                 }
 
@@ -308,10 +309,15 @@ namespace MechEngLib
             // Group planes
             for (int i = 0; i < NumberOfPlanes; i++)
             {
+                if (Planes[i] == null)
+                {
+                    continue;
+                }
+
                 if (groupByPlaneColor)
                 {
-                    // Planes[i] assumes that no plane was skipped above. Every skipped face
-                    // shortens Planes, so this index and the i+1 plane number drift apart.
+                    // Planes[i] matches the i+1 plane number, since skipped faces hold a null
+                    // entry.
                     PLANECOLOR planeColor = Planes[i].Color;
 
                     // PLANECOLOR equality decides grouping, so block[j] stays parallel to
@@ -512,7 +518,7 @@ namespace MechEngLib
 
             if (bLines)
             {
-                if (groupByLineColor)
+                if (groupByLineColor && !bTagForLines)
                 {
                     int n = ColorsLines.Count;
                     for (int i = 0; i < n; i++)
@@ -553,7 +559,7 @@ namespace MechEngLib
                         }
                     }
                 }
-                else if (groupByLineLayer)
+                else if (groupByLineLayer && !bTagForLines)
                 {
                     int n = LayersLines.Count;
                     for (int i = 0; i < n; i++)
