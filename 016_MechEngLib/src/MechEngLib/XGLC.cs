@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MechEngLib
 {
@@ -458,7 +459,7 @@ namespace MechEngLib
                 {
                     sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
                 }
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 // "906 BP" and "910 BP" are not equal to "BP", so they pass the skip above and are
                 // written as silent elements.
                 if (boxName == "906 BP" || boxName == "910 BP")
