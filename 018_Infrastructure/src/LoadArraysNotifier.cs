@@ -30,9 +30,9 @@ namespace Infrastructure
         /// <param name="systemGroupArrayIds">The system group array ids for which load array process is completed.</param>
         public void Remove(List<string> systemGroupArrayIds)
         {
-            // Ids are removed first, then observers are checked only against the ids passed in
-            // this call. A watcher that spans two separate Remove calls is not matched by either
-            // call on its own.
+            // Ids are removed first, then observers are checked against the ids passed in this
+            // call and the ids still in progress, so a watcher spanning several Remove calls is
+            // matched once its last id completes.
             _loadArraysInProgress.RemoveAll(x => systemGroupArrayIds.Contains(x));
             NotifyObservers(systemGroupArrayIds);
         }
@@ -88,7 +88,7 @@ namespace Infrastructure
                 foreach (var id in systemGroupArrayIds)
                 {
                     // A watcher with an empty id list always counts as ready.
-                    if (!loadArrayCompleteForSystemGroupArrayIds.Contains(id))
+                    if (!loadArrayCompleteForSystemGroupArrayIds.Contains(id) && _loadArraysInProgress.Contains(id))
                     {
                         requestIdIsReady = false;
                         break;
