@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using PredictionDTO.ArrayTemplate;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System;
 using Infrastructure;
@@ -54,10 +55,10 @@ namespace PredictionMechanicalConfiguration
                         var number = numValues.Value<string>();
                         if (number != null)
                         {
-                            // float.Parse uses the current culture, so a decimal separator that
-                            // differs from it will fail to parse.
+                            // The value is parsed with the invariant culture, independent of the
+                            // app's current culture.
                             errorMessage = PrepErrorMessage("%S", isConversionNeeded, errorMessage,
-                                float.Parse(number));
+                                float.Parse(number, CultureInfo.InvariantCulture));
                         }
                     }
                 }
