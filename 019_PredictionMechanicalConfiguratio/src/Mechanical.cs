@@ -315,7 +315,7 @@ namespace PredictionMechanicalConfiguration {
             // acoustics API.
             if (systemGrpDTO.Configuration.Equals(EnumHelper.GetEnumDescription(Configuration.DistributedSubwooferArray))) {
                 distributedSubwooferArrayOutput = JsonConvert.DeserializeObject<List<ArrayOutputModel>>(jsonArrayRendering);
-                arrayOutput = distributedSubwooferArrayOutput.First();
+                arrayOutput = distributedSubwooferArrayOutput?.FirstOrDefault();
             } else {
                 arrayOutput = JsonConvert.DeserializeObject<ArrayOutputModel>(jsonArrayRendering);
             }
@@ -327,6 +327,10 @@ namespace PredictionMechanicalConfiguration {
                 mechanicalData.LoudSpeakerFrames.FrameUnits = arrayOutput.FrameUnits;
                 mechanicalData.LoudSpeakerRelativePosition = GetLoudSpeakerRelativePosition(arrayOutput);
                 mechanicalData.UnitsRelativeDTO = GetUnitsRelative(systemGrpDTO.LoudSpeakerSystemId, unitsInArray, uniqueMechanicalId, arrayOutput, systemGrpDTO.Configuration, isAddSystem);
+            } else {
+                // Without engine output nothing is added for this id, as when GetDefaultArray's
+                // setup fails.
+                return;
             }
 
             // Frame details here come from product defaults, because stored frame options may not
@@ -442,10 +446,10 @@ namespace PredictionMechanicalConfiguration {
                         RearTop = unitDetails.TT_Point_RT,
                         RearBottom = unitDetails.TT_Point_RB
                     });
-                    // i moves forward only when a unit is emitted. It is both the input index and
-                    // the 1-based Position.
-                    ++i;
                 }
+                // i moves forward for every engine unit. It is both the input index and the
+                // 1-based Position.
+                ++i;
             }
 
             return unitsRelative;
