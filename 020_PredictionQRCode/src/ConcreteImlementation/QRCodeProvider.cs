@@ -224,11 +224,11 @@ namespace PredictionQRCode.ConcreteImlementation
         public string GetMinPullBackLoad()
         {
             double value = _qrCodeGeneratorDataAccess.GetMinPullBackLoad();
-            // -1 marks no pull-back load and maps to an empty string. Unlike the span, this uses
-            // the current culture.
+            // -1 marks no pull-back load and maps to an empty string. Like the span, this uses
+            // the invariant culture.
             if (value != -1)
             {
-                return Convert.ToString(value.TruncateValue());
+                return Convert.ToString(value.TruncateValue(), CultureInfo.InvariantCulture);
             }
             return string.Empty;
         }
