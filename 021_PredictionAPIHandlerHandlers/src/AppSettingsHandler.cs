@@ -154,15 +154,22 @@ namespace PredictionAPIHandler.Handlers
         }
 
         /// <summary>
-        /// Nothing is caught here, so a malformed body faults the task inside async void, and the
-        /// exception is not returned to the caller.
+        /// A malformed body is caught and logged inside async void, and the exception is not
+        /// returned to the caller.
         /// </summary>
         public async void SetProductTourSettings(string body)
         {
             await Task.Run(() =>
             {
-                var productTourSetting = JsonConvert.DeserializeObject<bool>(body);
-                _appSettingService.SetProductTourSettings(productTourSetting);
+                try
+                {
+                    var productTourSetting = JsonConvert.DeserializeObject<bool>(body);
+                    _appSettingService.SetProductTourSettings(productTourSetting);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
@@ -213,8 +220,15 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var reverseDuct = JsonConvert.DeserializeObject<bool>(body);
-                _appSettingService.SetPlaneOrientationSettings(reverseDuct);
+                try
+                {
+                    var reverseDuct = JsonConvert.DeserializeObject<bool>(body);
+                    _appSettingService.SetPlaneOrientationSettings(reverseDuct);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
@@ -232,11 +246,18 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-               PredictionLogger.Information("SetThemeSettings is called with the data {0}", body);
-                var themeQtDto = JsonConvert.DeserializeObject<ThemeQtDto>(body);
-                _appSettingService.SetDisplayTheme(themeQtDto.ThemeOptionSelected);
+                try
+                {
+                    PredictionLogger.Information("SetThemeSettings is called with the data {0}", body);
+                    var themeQtDto = JsonConvert.DeserializeObject<ThemeQtDto>(body);
+                    _appSettingService.SetDisplayTheme(themeQtDto.ThemeOptionSelected);
 
-                SendThemeToFE(themeQtDto.CurrentTheme);
+                    SendThemeToFE(themeQtDto.CurrentTheme);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
         /// <summary>
@@ -257,10 +278,17 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                _undoRedoHandler.SendCurrentSnapshot();
+                try
+                {
+                    _undoRedoHandler.SendCurrentSnapshot();
 
-                // SPL data needs to be restored after loading different themes
-                HandleSpl();
+                    // SPL data needs to be restored after loading different themes
+                    HandleSpl();
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
@@ -310,8 +338,15 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var showZBottomForArrays = JsonConvert.DeserializeObject<bool>(body);
-                _appSettingService.SetShowZBottomForArrays(showZBottomForArrays);
+                try
+                {
+                    var showZBottomForArrays = JsonConvert.DeserializeObject<bool>(body);
+                    _appSettingService.SetShowZBottomForArrays(showZBottomForArrays);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
@@ -335,8 +370,15 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var showProjectNameInTitle = JsonConvert.DeserializeObject<bool>(body);
-                _appSettingService.SetShowProjectNameInTitle(showProjectNameInTitle);
+                try
+                {
+                    var showProjectNameInTitle = JsonConvert.DeserializeObject<bool>(body);
+                    _appSettingService.SetShowProjectNameInTitle(showProjectNameInTitle);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
@@ -349,8 +391,15 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var bypassDashboardOnStartup = JsonConvert.DeserializeObject<bool>(body);
-                _appSettingService.SetBypassDashboardOnStartup(bypassDashboardOnStartup);
+                try
+                {
+                    var bypassDashboardOnStartup = JsonConvert.DeserializeObject<bool>(body);
+                    _appSettingService.SetBypassDashboardOnStartup(bypassDashboardOnStartup);
+                }
+                catch (Exception e)
+                {
+                    PredictionLogger.Error(e, "Exception in " + MethodBase.GetCurrentMethod()?.Name);
+                }
             });
         }
 
