@@ -388,18 +388,25 @@ namespace PredictionAPIHandler.Handlers
             });
         }
         /// <summary>
-        /// Unlike the other async handlers this body has no try/catch, so an exception ends the
-        /// task unobserved.
+        /// Like the other async handlers, exceptions are caught inside because they could not
+        /// reach the caller otherwise.
         /// </summary>
         public async void SetRaysRequest(string body)
         {
             await Task.Run(() =>
             {
-                var showRaysRequestDTO = JsonConvert.DeserializeObject<AcousticHideShowRequestDTO>(body);
-                var showRaysResponse = _arraySystemsService.SetRaysTransaction(showRaysRequestDTO);
-                SendToFEHideShowResponse(showRaysResponse);
-                _predictionEvents.FireAcousticChangedEvent(this,
-                    new UserActionEventArgs(GetUserActionForSetRays(showRaysRequestDTO)));
+                try
+                {
+                    var showRaysRequestDTO = JsonConvert.DeserializeObject<AcousticHideShowRequestDTO>(body);
+                    var showRaysResponse = _arraySystemsService.SetRaysTransaction(showRaysRequestDTO);
+                    SendToFEHideShowResponse(showRaysResponse);
+                    _predictionEvents.FireAcousticChangedEvent(this,
+                        new UserActionEventArgs(GetUserActionForSetRays(showRaysRequestDTO)));
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
 
@@ -1198,9 +1205,16 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var showRaysRequestDTO = JsonConvert.DeserializeObject<AcousticHideShowRequestDTO>(body);
-                var showImpactRaysResponse = _arraySystemsService.HideShowImpactPointsTransaction(showRaysRequestDTO);
-                _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs(GetUserActionForHideShowImpactPoints(showRaysRequestDTO)));
+                try
+                {
+                    var showRaysRequestDTO = JsonConvert.DeserializeObject<AcousticHideShowRequestDTO>(body);
+                    var showImpactRaysResponse = _arraySystemsService.HideShowImpactPointsTransaction(showRaysRequestDTO);
+                    _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs(GetUserActionForHideShowImpactPoints(showRaysRequestDTO)));
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
 
