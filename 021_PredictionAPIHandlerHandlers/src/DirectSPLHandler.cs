@@ -25,7 +25,8 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     private readonly IDirectSPLService _directSPLService;
     /// <summary>
     /// Requests waiting for array loads or an ACE reply, keyed by request id. An entry is added in
-    /// TriggerDirectSPL and removed only when OnDirectSPL receives a reply for that id.
+    /// TriggerDirectSPL and removed when OnDirectSPL receives a reply for that id, or in Notify
+    /// when nothing is sent to ACE.
     /// </summary>
     private ConcurrentDictionary<string, DirectSplRequest> _requestIds { get; set; } = new ();
     private readonly IProjectSettingsSnapshot _projectSettingsSnapshot;
@@ -199,6 +200,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
         }
         else
         {
+            _requestIds.TryRemove(requestId, out _);
             ShowWarningNotification(directSplRequest, newAceArraysDto, isSplPlaneExists);
             // Panel-setting requests are reported as an acoustic change so they join undo and
             // redo; other requests go on to 3D SPL post-processing.
