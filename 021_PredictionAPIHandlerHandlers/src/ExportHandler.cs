@@ -143,8 +143,8 @@ namespace PredictionAPIHandler.Handlers
         }
 
         /// <summary>
-        /// Returns the given tag ids together with all their ancestor tags. A parent chain that
-        /// loops without reaching "t_0" or a null parent would recurse without end.
+        /// Returns the given tag ids together with all their ancestor tags. Recursion ends once
+        /// no parent outside the set is found.
         /// </summary>
         private static HashSet<string> GetParentIds(ThreeJs threeJs, HashSet<string> groupIds)
         {
@@ -153,11 +153,12 @@ namespace PredictionAPIHandler.Handlers
                 .Select(x => x.ParentTagID)
                 .ToHashSet();
             parentIds.Remove(null);
+            parentIds.ExceptWith(groupIds);
             if (parentIds.Any())
             {
                 groupIds.UnionWith(parentIds);
                 // Recursion stops once the root tag "t_0" is among the parents just found, or when
-                // no tag in the set has a parent. Each call widens groupIds in place, so the
+                // no new parent is found. Each call widens groupIds in place, so the
                 // caller's set grows too.
                 if (!parentIds.Contains("t_0"))
                 {
