@@ -445,11 +445,18 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                DeleteModel request = JsonConvert.DeserializeObject<DeleteModel>(body);
-                var requestId = Guid.NewGuid().ToString();
-                RequestQueueDataForVenue data = new (request, requestId, actionName);
-                Action<object> method = new Action<object>(DeleteGeometryRequest);
-                VenueRequestQueueHandler.ProcessRequest(requestId, data, method);
+                try
+                {
+                    DeleteModel request = JsonConvert.DeserializeObject<DeleteModel>(body);
+                    var requestId = Guid.NewGuid().ToString();
+                    RequestQueueDataForVenue data = new (request, requestId, actionName);
+                    Action<object> method = new Action<object>(DeleteGeometryRequest);
+                    VenueRequestQueueHandler.ProcessRequest(requestId, data, method);
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
         private void DeleteGeometryRequest(object data)
