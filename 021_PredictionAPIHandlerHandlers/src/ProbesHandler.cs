@@ -47,8 +47,8 @@ namespace PredictionAPIHandler.Handlers
         private readonly IAceCommunicator _aceCommunicator;
         /// <summary>
         /// The map is written from request handlers and read from loader and engine callbacks,
-        /// which is why it is concurrent. Entries are removed only in OnProbesReceived, so the
-        /// cache-hit and early-exit paths in Notify leave their entry behind.
+        /// which is why it is concurrent. Entries are removed in OnProbesReceived, or in Notify on
+        /// the cache-hit and early-exit paths.
         /// </summary>
         private ConcurrentDictionary<string, ProbesRequest> _requestIDs = new ConcurrentDictionary<string, ProbesRequest>();
 
@@ -328,6 +328,7 @@ namespace PredictionAPIHandler.Handlers
                                 SystemGroupArrayIds = new List<String>() { systemGroupArrayId }
                             });
                             CreateSnapshot(userAction);
+                            _requestIDs.TryRemove(requestId, out _);
                             return;
                         }
                     }
@@ -336,6 +337,7 @@ namespace PredictionAPIHandler.Handlers
                 }
                 else
                 {
+                    _requestIDs.TryRemove(requestId, out _);
                     if (probesRequest.Acoustic2DRequest.IsSplActiveTabChanged)
                     {
                         // When the active tab changed, the reset is forced instead of going
