@@ -223,9 +223,11 @@ public class ProjectsHandler : IProjectsHandler
         {
             _appSettingsService.IsFileOpenMode = true;
             OpenProjectDTO openProjectDTO = JsonConvert.DeserializeObject<OpenProjectDTO>(content);
-            // Backslashes become forward slashes and doubled slashes collapse. Example: C:\a\b.x
-            // becomes C:/a/b.x. The path is kept until the next OpenProjectRequest.
-            _projectFilePath = openProjectDTO.FilePath.Replace(@"\", @"/").Replace(@"//", @"/");
+            // Backslashes become forward slashes and doubled slashes collapse, except a leading
+            // network share prefix. Example: C:\a\b.x becomes C:/a/b.x. The path is kept until
+            // the next OpenProjectRequest.
+            string normalizedPath = openProjectDTO.FilePath.Replace(@"\", @"/");
+            _projectFilePath = (normalizedPath.StartsWith(@"//") ? @"/" : string.Empty) + normalizedPath.Replace(@"//", @"/");
         }
         catch (Exception ex)
         {
@@ -453,6 +455,16 @@ public class ProjectsHandler : IProjectsHandler
             }
             catch (Exception ex)
             {
+                if (isQuit)
+                {
+                    SendShowLoaderSignalR(
+                        new ShowLoaderData()
+                        {
+                            ShowLoader = false,
+                            IsHighPriority = true
+                        }
+                    );
+                }
                 PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
             }
         });
