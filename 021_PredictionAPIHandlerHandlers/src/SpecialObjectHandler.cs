@@ -1027,13 +1027,14 @@ namespace PredictionAPIHandler.Handlers
         }
 
         /// <summary>
-        /// Unlike the other entry points, this one has no exception handling around deserializing
-        /// and queueing.
+        /// Like the other entry points, failures while deserializing and queueing are logged.
         /// </summary>
         public async void AddPointRequest(string content, string actionName)
         {
             await Task.Run(() =>
             {
+                try
+                {
                 var addPointsData = JsonConvert.DeserializeObject<AddPointRequestModel>(content);
 
                 #pragma warning disable CS8600
@@ -1044,6 +1045,11 @@ namespace PredictionAPIHandler.Handlers
                 Action<object> action = AddPointRequest;
 
                 VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, action, string.Empty);
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
         /// <summary>
@@ -1202,6 +1208,8 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
+                try
+                {
                 var venueData = JsonConvert.DeserializeObject<ThreeJs>(content);
 
                 #pragma warning disable CS8600
@@ -1212,6 +1220,11 @@ namespace PredictionAPIHandler.Handlers
                 Action<object> action = CreateSoSymmetryRequest;
 
                 VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, action, string.Empty);
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
 
