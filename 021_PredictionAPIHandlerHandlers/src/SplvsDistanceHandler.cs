@@ -18,8 +18,8 @@ namespace PredictionAPIHandler.Handlers
     {
         /// <summary>
         /// Pending requests keyed by a fresh GUID string. An entry is added in TriggerSplvsDistance
-        /// and removed only when the engine reply for that id arrives, so requests answered from
-        /// the cache, or ending with no engine call, stay in this map.
+        /// and removed when the engine reply for that id arrives, or in Notify when the request
+        /// is answered from the cache or ends with no engine call.
         /// </summary>
         private readonly ConcurrentDictionary<string, SplodRequest> _requestIds = [];
         private readonly IProjectSettingsSnapshot _projectSettingsSnapshot;
@@ -169,7 +169,6 @@ namespace PredictionAPIHandler.Handlers
             splOdRequest.Acoustic2DRequest.NewAceArraysDto = arraysDto;
             splOdRequest.SplodFrequencies = splOdFrequencies;
             var projectSettingsACE = _projectSettingsSnapshot.ProjectData;
-            var userAction = splOdRequest.Acoustic2DRequest.UndoRedoActionName;
 
             if (arraysDto.Arrays.Count > 0 && projectSettingsACE != null && !areAllFrequenciesDeleted)
             {
@@ -186,7 +185,6 @@ namespace PredictionAPIHandler.Handlers
                             ActiveSplPanel = PredictionConstants.SplodIndividualFrequncy,
                             SystemGroupArrayIds = new List<string>() { systemGroupArrayId }
                         });
-                        CreateSnapshot(userAction);
                     }
                     else if (splvsDistanceAceInput.FrequencyType == (double)SPLvsDistanceFrequencyType.FrequencyRange && _acoustics2DDataService.TryGetSPLODFreqRangeData(systemGroupArrayId, out SplOdResponseToFE splOdFrequencyRangeResponse))
                     {
@@ -196,17 +194,16 @@ namespace PredictionAPIHandler.Handlers
                             ActiveSplPanel = PredictionConstants.SplodFrequencyRange,
                             SystemGroupArrayIds = new List<string>() { systemGroupArrayId }
                         });
-                        CreateSnapshot(userAction);
                     }
                     else
                     {
                         SendDataToAce(arraysDto, projectSettingsACE, splvsDistanceAceInput, acoustic2DPlaneFromAces, requestId);
+                        return;
                     }
 
-                    // Every branch inside returns here, so the request never reaches the
-                    // post-processing event below. The cached branches fire only the limit refresh
-                    // and snapshot; the engine branch defers post-processing to OnSplvsDistance.
-                    return;
+                    // The cached branches continue to the post-processing event below, which also
+                    // takes the undo snapshot; the engine branch returns and defers
+                    // post-processing to OnSplvsDistance.
                 }
             }
 
@@ -220,23 +217,12 @@ namespace PredictionAPIHandler.Handlers
                 }
             }
 
+            _requestIds.TryRemove(requestId, out _);
             _predictionEvents.FirePostProcessing2dSpl(this, new Spl2dPostprocessingEventArgs()
             {
                 Spl2DPostprocessing = splOdRequest.Acoustic2DRequest.Spl2DPostprocessing,
                 UserAction = splOdRequest.Acoustic2DRequest.UndoRedoActionName
             });
-        }
-
-        /// <summary>
-        /// A snapshot is made only for a named user action, so cache hits with no action name do
-        /// not add undo entries.
-        /// </summary>
-        private void CreateSnapshot(string action)
-        {
-            if (!string.IsNullOrEmpty(action))
-            {
-                _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs(action));
-            }
         }
 
         private void SendDataToAce(NewAceArraysDto arraysDto, ProjectSettingsACE projectSettingsACE, SPLvsDistanceAceInput splvsDistanceAceInput, Acoustic2DAceResponse? acoustic2DAceResponse, string requestId)
