@@ -285,8 +285,8 @@ namespace PredictionAPIHandler.Handlers
 
         /// <summary>
         /// Queued step for hide and show. The hide-state event fires before the loader is
-        /// dismissed; this order is the reverse of create. A failure here is only logged and the
-        /// loader stays visible.
+        /// dismissed; this order is the reverse of create. A failure here is logged and the
+        /// loader is dismissed.
         /// </summary>
         private void HideTagOrFolderRequest(object data)
         {
@@ -307,6 +307,7 @@ namespace PredictionAPIHandler.Handlers
             }
             catch (Exception ex)
             {
+                HideLoader();
                 PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
             }
         }
@@ -772,6 +773,7 @@ namespace PredictionAPIHandler.Handlers
             }
             catch (Exception ex)
             {
+                HideLoader();
                 PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
             }
         }
