@@ -187,15 +187,18 @@ namespace PredictionAPI
                 RequestQueueDataForVenue queueData = (RequestQueueDataForVenue)data;
                 PropertyUpdateRequestModel queueItem = (PropertyUpdateRequestModel)queueData._queueItem;
 
-                // Unlike the read path, any single "t_" id makes every asset id go through tag
-                // expansion.
+                // Unlike the read path, any single "t_" id triggers tag expansion; the tags are
+                // expanded and the directly selected ids are added to what they hold.
                 int spatCount = queueItem.AssetIds.Count(x => x.StartsWith("t_"));
                 List<string> geometriesIds = new List<string>();
                 List<string> planeIds = new List<string>();
                 List<string> blockIds = new List<string>();
                 if (spatCount > 0)
                 {
-                    planeIds = GetPlanesInTags(queueItem.AssetIds, out geometriesIds, out blockIds);
+                    planeIds = GetPlanesInTags(queueItem.AssetIds.Where(x => x.StartsWith("t_")).ToList(), out geometriesIds, out blockIds);
+                    planeIds = planeIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("p"))).ToList();
+                    geometriesIds = geometriesIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("splgm_"))).ToList();
+                    blockIds = blockIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("b_"))).ToList();
                 }
                 else
                 {
