@@ -159,10 +159,10 @@ namespace PredictionAPI.PropertiesProvider
                 string value = properties.FirstOrDefault().Value;
 
                 // If the first id is a tag, all ids are treated as tags and swapped for their
-                // geometry ids. Child tags are not expanded here, unlike in GetPropertyModels.
+                // geometry ids. Child tags are expanded too, as in GetPropertyModels.
                 if (targetIds[0].StartsWith("t_"))
                 {
-                    targetIds = _planeService.GetSpecialGeometryIdsByTagIds(targetIds);
+                    targetIds = _planeService.GetSpecialGeometryIdsByTagIds(GetAllChildTags(targetIds));
                 }
 
                 // All targets are updated in one transaction call with the single property and
