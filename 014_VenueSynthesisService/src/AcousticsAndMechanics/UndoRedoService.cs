@@ -132,17 +132,16 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, out venueData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
-                        result = "SUCCESS";
                         undoRedoData.ThreeJsData = venueData.ThreeJs;
                         undoRedoData.VenueTreeViewItemsRepository = venueData.VenueTreeViewItemsRepository;
                         // The error tray is reset before storage is rewritten, so the plane errors
                         // match the restored snapshot.
                         GlobalErrorTray.ResetPlaneErrorsOnUndoRedo(venueData.PlaneErrors);
                         undoRedoData.UndoRedoStateDTO = undoRedoStateDTO;
-                        // Storage is cleared and rebuilt from the snapshot. If this throws, the
-                        // result has already been set to "SUCCESS" but "FAILURE" is returned,
-                        // because result is reassigned only in the try block.
+                        // Storage is cleared and rebuilt from the snapshot. If this throws,
+                        // "FAILURE" is returned.
                         UpdateVenueDB(undoRedoData.ThreeJsData, undoRedoData.VenueTreeViewItemsRepository);
+                        result = "SUCCESS";
                     }
                 }
                 else if (undoRedoData.PageType == "2" || undoRedoData.PageType == "3")
@@ -151,11 +150,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     bool isSuccess = _undoRedo.Redo(undoRedoData.PageType, customActionIndex, out acousticData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
-                        result = "SUCCESS";
                         undoRedoData.AcousticsData = acousticData.AcousticsData;
                         GlobalErrorTray.ResetMechanicalErrorsOnUndoRedo(acousticData.MechanicalErrors);
                         undoRedoData.UndoRedoStateDTO = undoRedoStateDTO;
                         UpdateAcousticsDB(undoRedoData.AcousticsData);
+                        result = "SUCCESS";
                     }
                 }
             }
@@ -183,12 +182,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, out venueData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
-                        result = "SUCCESS";
                         undoRedoData.ThreeJsData = venueData.ThreeJs;
                         undoRedoData.VenueTreeViewItemsRepository = venueData.VenueTreeViewItemsRepository;
                         GlobalErrorTray.ResetPlaneErrorsOnUndoRedo(venueData.PlaneErrors);
                         undoRedoData.UndoRedoStateDTO = undoRedoStateDTO;
                         UpdateVenueDB(undoRedoData.ThreeJsData, undoRedoData.VenueTreeViewItemsRepository);
+                        result = "SUCCESS";
                     }
                 }
                 else if (undoRedoData.PageType == "2" || undoRedoData.PageType == "3")
@@ -197,11 +196,11 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                     bool isSuccess = _undoRedo.Undo(undoRedoData.PageType, customActionIndex, out acousticData, out undoRedoStateDTO);
                     if (isSuccess)
                     {
-                        result = "SUCCESS";
                         undoRedoData.AcousticsData = acousticData.AcousticsData;
                         GlobalErrorTray.ResetMechanicalErrorsOnUndoRedo(acousticData.MechanicalErrors);
                         undoRedoData.UndoRedoStateDTO = undoRedoStateDTO;
                         UpdateAcousticsDB(undoRedoData.AcousticsData);
+                        result = "SUCCESS";
                     }
                 }
             }
