@@ -697,11 +697,18 @@ namespace PredictionAPIHandler.Handlers
         {
             await Task.Run(() =>
             {
-                var request = JsonConvert.DeserializeObject<DeleteCornerRequestModel>(body);
-                var requestId = Guid.NewGuid().ToString();
-                RequestQueueDataForVenue data = new (request, requestId, string.Empty, "prediction.geometry.deletevertex", body);
-                Action<object> method = new Action<object>(DeleteCornerRequest);
-                VenueRequestQueueHandler.ProcessRequest(requestId, data, method);
+                try
+                {
+                    var request = JsonConvert.DeserializeObject<DeleteCornerRequestModel>(body);
+                    var requestId = Guid.NewGuid().ToString();
+                    RequestQueueDataForVenue data = new (request, requestId, string.Empty, "prediction.geometry.deletevertex", body);
+                    Action<object> method = new Action<object>(DeleteCornerRequest);
+                    VenueRequestQueueHandler.ProcessRequest(requestId, data, method);
+                }
+                catch (Exception ex)
+                {
+                    PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                }
             });
         }
 
