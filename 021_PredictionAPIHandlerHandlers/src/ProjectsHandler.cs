@@ -239,30 +239,37 @@ public class ProjectsHandler : IProjectsHandler
     {
         await Task.Run(() =>
         {
-            RequestQueue.DropAllPreviousRequest();
-            OpenProjectDTO openProjectDTO = null;
-            // The file open mode flag is cleared once it has been used, so a later open from the
-            // app reads the path from content instead of the stored path.
-            if (_appSettingsService.IsFileOpenMode == true)
+            try
             {
-                PredictionLogger.Information("Open project with file double click");
-                openProjectDTO = new OpenProjectDTO()
+                RequestQueue.DropAllPreviousRequest();
+                OpenProjectDTO openProjectDTO = null;
+                // The file open mode flag is cleared once it has been used, so a later open from
+                // the app reads the path from content instead of the stored path.
+                if (_appSettingsService.IsFileOpenMode == true)
                 {
-                    FilePath = _projectFilePath
-                };
-                _appSettingsService.IsFileOpenMode = false;
-                NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("fileOpen", "prediction.geometry.navigatetovenue", "SUCCESS");
-                _solrozoManager.SendMessageAsync(navDTO);
+                    PredictionLogger.Information("Open project with file double click");
+                    openProjectDTO = new OpenProjectDTO()
+                    {
+                        FilePath = _projectFilePath
+                    };
+                    _appSettingsService.IsFileOpenMode = false;
+                    NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("fileOpen", "prediction.geometry.navigatetovenue", "SUCCESS");
+                    _solrozoManager.SendMessageAsync(navDTO);
+                }
+                else
+                {
+                    PredictionLogger.Information("Open project with VS");
+                    openProjectDTO = JsonConvert.DeserializeObject<OpenProjectDTO>(content);
+                }
+                string requestId = Guid.NewGuid().ToString();
+                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(openProjectDTO, requestId);
+                Action<object> requestAction = OpenProjectRequest;
+                VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, requestAction);
             }
-            else
+            catch (Exception ex)
             {
-                PredictionLogger.Information("Open project with VS");
-                openProjectDTO = JsonConvert.DeserializeObject<OpenProjectDTO>(content);
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
             }
-            string requestId = Guid.NewGuid().ToString();
-            RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(openProjectDTO, requestId);
-            Action<object> requestAction = OpenProjectRequest;
-            VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, requestAction);
         });
     }
 
@@ -906,8 +913,15 @@ public class ProjectsHandler : IProjectsHandler
     {
         await Task.Run(() =>
         {
-            OpenProjectDTO openProjectDTO = JsonConvert.DeserializeObject<OpenProjectDTO>(content);
-            this._projectsService.DeleteProject(openProjectDTO.FilePath);
+            try
+            {
+                OpenProjectDTO openProjectDTO = JsonConvert.DeserializeObject<OpenProjectDTO>(content);
+                this._projectsService.DeleteProject(openProjectDTO.FilePath);
+            }
+            catch (Exception ex)
+            {
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+            }
         });
     }
 
@@ -923,15 +937,22 @@ public class ProjectsHandler : IProjectsHandler
     {
         await Task.Run(() =>
         {
-            // Readiness signals are reset before the reload is queued, so the queued request waits
-            // for the reloaded front end rather than the old one.
-            ResetEventsForReload();
-            RequestQueue.DropAllPreviousRequest();
-            string requestId = Guid.NewGuid().ToString();
-            ReloadApplicationDTO reloadProject = JsonConvert.DeserializeObject<ReloadApplicationDTO>(body);
-            RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(reloadProject, requestId);
-            Action<object> requestAction = ReloadRequest;
-            VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, requestAction);
+            try
+            {
+                // Readiness signals are reset before the reload is queued, so the queued request
+                // waits for the reloaded front end rather than the old one.
+                ResetEventsForReload();
+                RequestQueue.DropAllPreviousRequest();
+                string requestId = Guid.NewGuid().ToString();
+                ReloadApplicationDTO reloadProject = JsonConvert.DeserializeObject<ReloadApplicationDTO>(body);
+                RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(reloadProject, requestId);
+                Action<object> requestAction = ReloadRequest;
+                VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, requestAction);
+            }
+            catch (Exception ex)
+            {
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+            }
         });
     }
 
