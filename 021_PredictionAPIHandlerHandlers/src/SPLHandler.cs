@@ -440,18 +440,25 @@ public class SPLHandler : ISPLHandler
     }
 
     /// <summary>
-    /// Runs on a thread-pool task from an async void method. Nothing here catches errors, so a bad
-    /// payload escapes to the process's unhandled-exception handling.
+    /// Runs on a thread-pool task from an async void method, so a bad payload is caught and
+    /// logged here.
     /// </summary>
     public async void SetRayShadowing(string content)
     {
         await Task.Run(() =>
         {
-            var shadowingRays = JsonConvert.DeserializeObject<bool>(content);
-            _splService.SetRayShadowing(shadowingRays);
+            try
+            {
+                var shadowingRays = JsonConvert.DeserializeObject<bool>(content);
+                _splService.SetRayShadowing(shadowingRays);
 
-            var status = shadowingRays ? "On" : "Off";
-            _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs($"Ray Shadowing {status}"));
+                var status = shadowingRays ? "On" : "Off";
+                _predictionEvents.FireAcousticChangedEvent(this, new UserActionEventArgs($"Ray Shadowing {status}"));
+            }
+            catch (Exception ex)
+            {
+                PredictionLogger.Error(ex, $"Exception in {System.Reflection.MethodBase.GetCurrentMethod()?.Name}");
+            }
         });
     }
 
