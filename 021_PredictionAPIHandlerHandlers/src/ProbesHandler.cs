@@ -318,7 +318,7 @@ namespace PredictionAPIHandler.Handlers
                     {
 
                         // On a cache hit the stored result is sent without an engine round-trip,
-                        // and the undo snapshot is taken here instead of in OnProbesReceived.
+                        // and post-processing fires here instead of in OnProbesReceived.
                         if (_spl2DLocalRepo.TryGetProbesData(systemGroupArrayId, receivers.Select(x => x.ID), out ProbesACEResponse probesACEResponse))
                         {
                             SendProbesResponse(probesACEResponse, "SUCCESS");
@@ -327,8 +327,12 @@ namespace PredictionAPIHandler.Handlers
                                 ActiveSplPanel = AcousticStateSettings.TwoDActiveTab,
                                 SystemGroupArrayIds = new List<String>() { systemGroupArrayId }
                             });
-                            CreateSnapshot(userAction);
                             _requestIDs.TryRemove(requestId, out _);
+                            _predictionEvents.FirePostProcessing2dSpl(this, new Spl2dPostprocessingEventArgs()
+                            {
+                                Spl2DPostprocessing = probesRequest.Acoustic2DRequest.Spl2DPostprocessing,
+                                UserAction = userAction
+                            });
                             return;
                         }
                     }
