@@ -44,8 +44,8 @@ namespace PredictionAPIHandler.Handlers
         /// </summary>
         private ConcurrentDictionary<string, string> ArrayIdRequestIdCollection { get; set; } = new();
         /// <summary>
-        /// Pending requests by request id; an entry is added on trigger and removed only when a
-        /// matching QuickSPL reply arrives.
+        /// Pending requests by request id; an entry is added on trigger and removed when a
+        /// matching QuickSPL reply arrives, or in Notify when nothing is sent.
         /// </summary>
         private ConcurrentDictionary<string, QuickSplRequest> _requestIds = new();
 
@@ -281,7 +281,8 @@ namespace PredictionAPIHandler.Handlers
                 return;
             }
             // With no arrays nothing is sent, but post-processing still fires and the request
-            // entry remains in the pending map.
+            // entry is removed from the pending map.
+            _requestIds.TryRemove(requestId, out _);
             _predictionEvents.FirePostProcessing3dSpl(this, EventArgs.Empty);
         }
 
