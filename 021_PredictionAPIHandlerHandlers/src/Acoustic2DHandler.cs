@@ -36,8 +36,8 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
     private readonly ISignallingEvents _signallingEvents;
     private readonly IAceCommunicator _aceCommunicator;
     /// <summary>
-    /// Keyed by request id. Entries are added in TriggerAcoustic2D and removed only in
-    /// On2DDataReceived, so cache hits and requests with no 2D data leave their entry in place.
+    /// Keyed by request id. Entries are added in TriggerAcoustic2D and removed in
+    /// On2DDataReceived, or in Notify for cache hits and requests with no 2D data.
     /// </summary>
     private readonly ConcurrentDictionary<string, Acoustic2DRequest> _requestIdArrayIdCollection = new();
 
@@ -116,6 +116,7 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
             else
             {
                 SendDataToAce(newArraysDto, projectSettingsACE, requestId);
+                return;
             }
         }
         else if (acoustic2DRequest.Acoustic2DData == Acoustic2DData.NoRedraw)
@@ -123,6 +124,8 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
             RefreshHeadroom(acoustic2DRequest.SystemGroupArrayId);
             Fire2dPlanesChangedEvent(acoustic2DRequest);
         }
+
+        _requestIdArrayIdCollection.TryRemove(requestId, out _);
     }
 
     private void RefreshHeadroom(string systemGroupArrayId)
