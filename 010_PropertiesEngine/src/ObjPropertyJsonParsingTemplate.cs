@@ -38,7 +38,7 @@ internal sealed class ObjPropertyJsonParsingTemplate : BasePropertyJsonParsingTe
     public override void AddToPropertyModelTree(PropertyModel propertyModel, CompositeProperty compositeProperty, string separator)
     {
         // Example: parent path "/a" with name "b" gives "/a/b".
-        var path = compositeProperty.Path + separator + Name;
+        var path = compositeProperty.Path + separator + (_compositeProperty.Name ?? Name);
         ParseInternal(_compositeProperty, _commonProperties, propertyModel, path, separator);
         // The ID is read after ParseInternal, which is what assigns it when missing.
         compositeProperty.CompositePropertyChildren.Add(_compositeProperty.Id.ToString());
