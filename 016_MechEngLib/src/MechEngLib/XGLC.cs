@@ -453,11 +453,11 @@ namespace MechEngLib
                 // and the catch would then report false.
                 if (boxName == "V20" || boxName == "SRX906LA" || boxName == "SRX910LA")
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
                 sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 // "906 BP" and "910 BP" are not equal to "BP", so they pass the skip above and are
@@ -571,8 +571,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"Bypass\", \"No\"");
                 // These values come from the array gain and delay, not from the per-box gain
                 // written above.
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -675,13 +675,13 @@ namespace MechEngLib
                 }
                 else if (i > 1 && boxName == "V20" && ArrayModel[i - 1].ProductId == "VTX_V20_DF")
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i - 1].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i - 1].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("         \"Input Config\", \"InputConfig\"");
                 sw.WriteLine("            \"Inputs\", 1");
                 sw.WriteLine("               \"Input\"");
@@ -763,8 +763,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -823,13 +823,13 @@ namespace MechEngLib
                     {
                         // An A6 takes the connecting angle from the unit at the next higher index,
                         // so that index must exist.
-                        sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02"));
+                        sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                     }
                     else
                     {
-                        sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                        sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                     }
-                    sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                    sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                     if (ProdType == "VTX_A6")
                     {
                         sw.WriteLine("         \"Input Config\", \"A6-pas-Xov\"");
@@ -894,8 +894,8 @@ namespace MechEngLib
                     sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                     sw.WriteLine("");
                     sw.WriteLine("                     \"Bypass\", \"No\"");
-                    sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                    sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                    sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                    sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                     sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                     sw.WriteLine("");
                     sw.WriteLine("                     \"Filters\", 0");
@@ -945,9 +945,9 @@ namespace MechEngLib
                 }
                 else
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 //
                 // if the box is an A6, then Input Config is A6-pas-Xov, otherwise is the normal.
                 //
@@ -1012,8 +1012,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -1073,13 +1073,13 @@ namespace MechEngLib
                 if (ProdType == "VTX_A8")
                 {
                     // Like the A6, an A8 reads its angle from index i + 1.
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("         \"Input Config\", \"InputConfig\"");
                 sw.WriteLine("            \"Inputs\", 1");
                 sw.WriteLine("               \"Input\"");
@@ -1112,8 +1112,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -1152,8 +1152,8 @@ namespace MechEngLib
                 {
                     sw.WriteLine("         \"Box Type\", \"A8\"");
                 }
-                sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("         \"Input Config\", \"InputConfig\"");
                 sw.WriteLine("            \"Inputs\", 1");
                 sw.WriteLine("               \"Input\"");
@@ -1184,8 +1184,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -1250,13 +1250,13 @@ namespace MechEngLib
                 // parts use their own index.
                 if (ProdType == "VTX_A12" || ProdType == "VTX_A12W")
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i + 1].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
+                    sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
                 }
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 // Ground parts have no input, and they get an empty internal filter below.
                 if (ProdType == "VTX_A12_VT_GND" || ProdType == "VTX_B35_VT_GND" || ProdType == "VTX_B35G_VT_GND")
                 {
@@ -1291,8 +1291,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -1326,8 +1326,8 @@ namespace MechEngLib
                 sw.WriteLine("      \"Element\"");
                 // Throws if the ID has no BoxesNames entry, and the write then reports false.
                 sw.WriteLine("         \"Box Type\", \"" + BoxesNames[ArrayModel[i].ProductId] + "\"");
-                sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02"));
-                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02"));
+                sw.WriteLine("         \"Connecting Angle\", " + ArrayModel[i].AngleLabel.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("         \"Gain\", " + ArrayModel[i].Gain.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("         \"Input Config\", \"InputConfig\"");
                 sw.WriteLine("            \"Inputs\", 1");
                 sw.WriteLine("               \"Input\"");
@@ -1342,8 +1342,8 @@ namespace MechEngLib
                 sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Bypass\", \"No\"");
-                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+                sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+                sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
                 sw.WriteLine("                     \"Invert Polarity\", \"No\"");
                 sw.WriteLine("");
                 sw.WriteLine("                     \"Filters\", 0");
@@ -1472,8 +1472,8 @@ namespace MechEngLib
             sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Bypass\", \"No\"");
-            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
             sw.WriteLine("                     \"Invert Polarity\", \"No\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Filters\", 0");
@@ -1518,8 +1518,8 @@ namespace MechEngLib
             sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Bypass\", \"No\"");
-            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
             sw.WriteLine("                     \"Invert Polarity\", \"No\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Filters\", 0");
@@ -1619,8 +1619,8 @@ namespace MechEngLib
             sw.WriteLine("                     \"FormatVersion\", \"1.0\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Bypass\", \"No\"");
-            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02"));
-            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02"));
+            sw.WriteLine("                     \"Gain\", " + ArrayGain.ToString("F02", CultureInfo.InvariantCulture));
+            sw.WriteLine("                     \"Delay\", " + ArrayDelay.ToString("F02", CultureInfo.InvariantCulture));
             sw.WriteLine("                     \"Invert Polarity\", \"No\"");
             sw.WriteLine("");
             sw.WriteLine("                     \"Filters\", 0");
