@@ -41,6 +41,20 @@ public class RequestQueueTests
     }
 
     [Fact]
+    public void RequestDequeuedWhileWaiting_IsSkippedAndTheNextOneRuns()
+    {
+        RequestQueue.ClearRequestQueue();
+        RequestQueue.EnQueueRequest(Request("a", "A"));
+        RequestQueue.EnQueueRequest(Request("b", "B"));
+        RequestQueue.EnQueueRequest(Request("c", "C"));
+
+        RequestQueue.DequeAndProcessNextQueue("B");
+        RequestQueue.DequeAndProcessNextQueue("A");
+
+        Assert.Equal(new[] { "A", "C" }, _ran);
+    }
+
+    [Fact]
     public void DroppedRequests_AreBlacklistedUntilTheQueueIsCleared()
     {
         RequestQueue.ClearRequestQueue();

@@ -1,4 +1,6 @@
+using Infrastructure;
 using Infrastructure.Events;
+using Infrastructure.Interfaces;
 using Xunit;
 
 namespace PredictionTests.Infrastructure;
@@ -23,5 +25,26 @@ public class SignallingEventsTests
         events.Dispose();
 
         Assert.Throws<ObjectDisposedException>(() => events.IsFeReady.WaitOne(0));
+    }
+}
+
+public class LoadArraysNotifierTests : IArrayLoaderWatcher
+{
+    private readonly List<string> _notified = new();
+
+    public void Notify(string requestId) => _notified.Add(requestId);
+
+    [Fact]
+    public void WatcherOfTwoArrays_IsNotifiedWhenTheLastOneLoads()
+    {
+        var notifier = new LoadArraysNotifier();
+        notifier.Add(new List<string> { "a", "b" });
+        notifier.NotifyWhenReady("spl", new LoadArrayWatcher { Sender = this, SystemGroupArrayIds = new List<string> { "a", "b" } });
+
+        notifier.Remove(new List<string> { "a" });
+        Assert.Empty(_notified);
+        notifier.Remove(new List<string> { "b" });
+
+        Assert.Equal(new[] { "spl" }, _notified);
     }
 }

@@ -66,6 +66,21 @@ public class MechEngineTests
     }
 
     [Fact]
+    public void SetUpProducts_TakesAGroundOnlySubWithoutRearPoints()
+    {
+        string pmd = "";
+        Engine.SetUpProducts("""
+            [{"id":"VTX_B8_GO","name":"Ground sub","pmdt":{"i":1,"misc":{"TYPE":11},"MASS":40,"LIMIT_FRONT":1000,
+              "H":{"X":0,"Y":-0.5},"G":{"X":-0.3,"Y":-0.25},"L":{"X":0,"Y":-0.25},
+              "suspensionPoints":[{"LIMIT":0,"X":0,"Y":-0.5},{"LIMIT":0,"X":-0.6,"Y":-0.5}]}}]
+            """, ref pmd);
+
+        string error = string.Empty;
+        Assert.True(Engine.SetUpArrays("{\"ArrayId\":1,\"ArrayType\":2,\"IndexOfFirstNonSubWoofer\":1,\"unitsInArray\":[" +
+            "{\"ProductId\":\"VTX_B8_GO\",\"AngleLabel\":0},{\"ProductId\":\"VTX_A8_BP\",\"AngleLabel\":0}]}", ref error), error);
+    }
+
+    [Fact]
     public void FlownArray_AccumulatesSplayFromTheFrameAngleAndPicksTheRiggingPointAboveTheCoG()
     {
         var output = Render(Flown("", 0, 0, 2, 4));
@@ -123,6 +138,27 @@ public class MechEngineTests
         double pointX = -0.2 * Math.Cos(angle) - 0.05 * Math.Sin(angle);
         Assert.Equal(pointX, (double)output["otherDetails"]["ArrayCoG"]["Y"], 2);
         Assert.NotEqual(-5, (double)output["units"][0]["AbsAngleInDeg"]);
+    }
+
+    [Fact]
+    public void NewSinglePointArray_OnAFlippedFrame_HangsFromTheHoleNearestTheCoG()
+    {
+        string pmd = "";
+        Engine.SetUpProducts("""
+            [{"id":"VTX_A8_FLIP_AF","name":"Frame","pmdt":{"i":1,"configs":[{"id":1,"fields":{"orientation":1}}],
+              "misc":{"TYPE":2,"MAX_BOX":12,"FLIP_LABELS":1,"front_min":1,"front_max":3,"rear_min":1,"rear_max":3},
+              "MASS":20,"LIMIT_FRONT":1500,"LIMIT_REAR":1500,"G":{"X":-0.25,"Y":0},"B":{"X":-0.45,"Y":-0.05},"H":{"X":0,"Y":-0.05},"CP":{"LIMIT":200,"X":-0.25,"Y":0.05},
+              "suspensionPoints":[{"LIMIT":750,"X":-0.6,"Y":0.05},{"LIMIT":750,"X":-0.5,"Y":0.05},{"LIMIT":750,"X":-0.4,"Y":0.05}]}}]
+            """, ref pmd);
+
+        var output = Render(Flown(",\"suspension_points_mode\":1", 0, 0, 2, 4).Replace("{\"ArrayId\":1,", "{\"ArrayId\":1,\"IsAddArray\":true,")
+            .Replace("\"VTX_A8_AF\",\"AngleLabel\":-5,\"config\":{\"orientation\":0}", "\"VTX_A8_FLIP_AF\",\"AngleLabel\":-5,\"config\":{\"orientation\":1}"));
+
+        // A front-facing frame lists its holes from the other end, so they run -0.4, -0.5, -0.6. The CoG
+        // lies beyond the first of them, so the array hangs from it, which the flipped labels call 3.
+        double angle = (double)output["units"][0]["AbsAngleInDeg"] * Math.PI / 180;
+        Assert.Equal(3, (int)output["otherDetails"]["angleLabelsForRigging"][0]);
+        Assert.Equal(-0.4 * Math.Cos(angle) - 0.05 * Math.Sin(angle), (double)output["otherDetails"]["ArrayCoG"]["Y"], 2);
     }
 
     [Fact]

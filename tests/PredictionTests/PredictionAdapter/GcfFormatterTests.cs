@@ -56,6 +56,19 @@ namespace PredictionTests.PredictionAdapter
         }
 
         [Fact]
+        public void GetGCFPlanes_KeepsAllPlanes_WhenOneIsNotTriangulated()
+        {
+            var untriangulated = Plane("p2", PlaneType.Audience);
+            untriangulated.TriangulatedValues = "";
+            var scene = Scene(new ThreeJsForAcosuticGcfSnapshot(), Plane("p1", PlaneType.Audience), untriangulated);
+
+            var planes = new GcfFormatter().GetGCFPlanes(scene);
+
+            Assert.Equal(new[] { "p1", "p2" }, planes[PlaneType.Audience].Select(x => x.Id).OrderBy(x => x));
+            Assert.Empty(planes[PlaneType.Audience].Single(x => x.Id == "p2").Triangulated_Corner_Ids);
+        }
+
+        [Fact]
         public void ThreeJsFormatter_NumbersAfterArgs_AndKeepsDuplicateCornerPlanesApart()
         {
             var gcf = new Gcf();

@@ -71,5 +71,19 @@ namespace PredictionTests.PredictionVersionManager
             Assert.Equal(new[] { "t_1", "t_2" }, threeJs.Tags["t_0"].TreeViewItems.Select(x => x.ItemId));
             Assert.Equal("p_2", Assert.Single(threeJs.Tags["t_1"].TreeViewItems).ItemId);
         }
+
+        [Fact]
+        public void ConvertToThreeJsWithTags_ListsARootPlaneOnlyUnderUntagged()
+        {
+            var old = new ThreeJsOld();
+            old.PlaneDataCollection["p_1"] = new ThreeJsPlaneDataOld { Id = "p_1", GroupId = "g_0", Normals = new double[] { 0, 0, 1 } };
+            old.Groups["g_0"] = new Group { Id = "g_0", Name = "Root" };
+            old.Groups["g_0"].TreeViewItems.AddLast(new TreeViewItem("p_1", TagCategory.Plane));
+
+            var threeJs = ThreeJsWithTagsUpdater.ConvertToThreeJsWithTags(old);
+
+            Assert.Equal(new[] { "t_1" }, threeJs.Tags["t_0"].TreeViewItems.Select(x => x.ItemId));
+            Assert.Equal("p_1", Assert.Single(threeJs.Tags["t_1"].TreeViewItems).ItemId);
+        }
     }
 }

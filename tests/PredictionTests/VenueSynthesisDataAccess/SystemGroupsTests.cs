@@ -1,5 +1,6 @@
 using PredictionDTO.AcousticsDTO;
 using PredictionDTO.ArrayTemplate;
+using PredictionDTO.Mechanics;
 using Utilities;
 using VenueSynthesisData;
 using VenueSynthesisDataAccess.Acoustics.Loudspeakers;
@@ -71,6 +72,17 @@ public class SystemGroupsTests
     }
 
     [Fact]
+    public void MergingPartOfALaterCircuit_KeepsEveryCircuitIdApart()
+    {
+        var circuits = new[] { ("c1", 1), ("c2", 2), ("c3", 2), ("c4", 3) };
+        _data.CircuitGroupInfo["m_x"] = circuits.Select(c => new AcousticUnitCircuitGroupModel { AcousticUnitId = c.Item1, UniqueMechanicalId = "m_x", CircuitId = c.Item2 }).ToList();
+
+        _access.Add("m_x", ["c1", "c2"]);
+
+        Assert.Equal("c1:1,c2:1,c3:2,c4:3", string.Join(",", _access.GetCircuitGroupInfo("m_x").OrderBy(c => c.AcousticUnitId).Select(c => $"{c.AcousticUnitId}:{c.CircuitId}")));
+    }
+
+    [Fact]
     public void SoloThenUnsoloCabinet_RestoresThePreviousMuteState()
     {
         AddGroup();
@@ -89,5 +101,15 @@ public class SystemGroupsTests
         Assert.Equal(((string)null, (string)null), _access.GetSoloedCabinetInfo());
         Assert.False(Muted("a", "a1") || Muted("a", "a2") || Muted("b", "b1"));
         Assert.Equal(ButtonState.Off, _access.GetLoudspeaker("b").LoudSpeakerProperties.IsMute);
+    }
+
+    [Fact]
+    public void AddingARiggingUnitAfterADeletion_TakesAnIdNotInUse()
+    {
+        _data.MechanicalUnitInputToME["m_x"] = new[] { ("mechunit_1", "p1"), ("mechunit_3", "p3") }.Select(u => new MechanicalUnitsInputToME { MechanicalUnitId = u.Item1, UniqueMechanicalId = "m_x", ParentProductId = u.Item2 }).ToList();
+
+        var id = new MechanicalConfigurationDataAccess(null, null, _access).AddOrUpdateMechanicalUnit("m_x", "rig", "p4", 1, out _);
+
+        Assert.Equal("mechunit_4", id);
     }
 }

@@ -79,4 +79,20 @@ public class CasParameterTests(ProgramHost program)
         var unsubscribed = await Execute(cas, new { command = "UNSUBSCRIBE_PARAMETER", format = "number", idInfo = bypass }, Answer("AT_UNSUBSCRIBE_PARAMETER"));
         Assert.Equal(200, unsubscribed.GetProperty("status").GetInt32());
     }
+
+    [Fact]
+    public async Task CasKeepsTheSessionWhenAnotherConnectionCloses()
+    {
+        await using var cas = new HubConnectionBuilder().WithUrl("http://localhost:11007/cas").Build();
+        cas.On<JsonElement>("notify", m => { lock (_notified) _notified.Add(m); });
+        await cas.StartAsync();
+        await cas.InvokeAsync<JsonElement>("Connect", new { userName = "test" });
+        var other = new HubConnectionBuilder().WithUrl("http://localhost:11007/cas").Build();
+        await other.StartAsync();
+        await other.DisposeAsync();
+
+        var info = await Execute(cas, new { command = "GET_PARAMETER_INFO", idInfo = new { Id = "system_group", Path = "/master_bypass" } }, Answer("AT_GET_PARAMETER_INFO"));
+
+        Assert.Equal(200, info.GetProperty("status").GetInt32());
+    }
 }

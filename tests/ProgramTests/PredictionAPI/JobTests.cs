@@ -32,6 +32,14 @@ public class JobTests(ProgramHost program)
     }
 
     [Fact]
+    public async Task AppSettingsOutliveAThemeBodyOfNull()
+    {
+        await program.Post("api/AppSettings/SetThemeSettings", "null");
+        var theme = await program.Send("api/AppSettings/SetThemeSettings", """{"currentTheme":1}""", "prediction.geometry.themechanged");
+        Assert.Equal("1", Str(theme, "theme"));
+    }
+
+    [Fact]
     public async Task ThreeDSpaceViewOptionsKeepTheGridLineSetting()
     {
         await program.Post("api/ThreeDSpaceViewOptions/SetShowGridLine?showGridLine=false");

@@ -148,6 +148,53 @@ public class GeometryPropertiesTests
         Assert.Equal(tag.Id, _services.GetService<ISpecialGeometryService>().GetSpecialGeometry(spatId).TagId);
     }
 
+    private Tag AddTag(string parentId = null)
+    {
+        _services.GetService<ITagsService>().CreateTagOrFolderTransaction(new CreateTagRequest { TagCategory = "TAG", ParentId = parentId }, out Tag tag, out _);
+        return tag;
+    }
+
+    private void PutInTag(string spatId, Tag tag)
+    {
+        var spats = _services.GetService<ISpecialGeometryService>();
+        var spat = spats.GetSpecialGeometry(spatId);
+        spat.TagId = tag.Id;
+        spats.UpdateSpecialGeometryTrasaction(spat);
+    }
+
+    [Fact]
+    public async Task TagEditOfATagAndASpat_RetagsTheSpatOfTheTagAndTheSelectedSpat()
+    {
+        var tagged = AddSpat(0);
+        var selected = AddSpat(1);
+        var tag = AddTag();
+        PutInTag(tagged, tag);
+        var target = AddTag();
+
+        var from = _program.Count;
+        _properties.UpdatePropertyModels(new List<string> { tag.Id, selected }, new Dictionary<string, string> { ["tagName"] = target.Id }, "r5");
+
+        await _program.Next("prediction.geometry.deletetag", from);
+        var spats = _services.GetService<ISpecialGeometryService>();
+        Assert.Equal(target.Id, spats.GetSpecialGeometry(tagged).TagId);
+        Assert.Equal(target.Id, spats.GetSpecialGeometry(selected).TagId);
+    }
+
+    [Fact]
+    public void SpatEditThroughAParentTag_MovesTheSpatOfTheChildTag()
+    {
+        var spatId = AddSpat(1.5);
+        var parent = AddTag();
+        PutInTag(spatId, AddTag(parent.Id));
+        var spats = _services.GetService<ISpecialGeometryService>();
+
+        _properties.UpdatePropertyModels(new List<string> { parent.Id }, new Dictionary<string, string> { ["posX"] = "3" }, "r6");
+
+        for (int i = 0; i < 50 && spats.GetSpecialGeometry(spatId).X != 3; i++)
+            Thread.Sleep(100);
+        Assert.Equal(3, spats.GetSpecialGeometry(spatId).X);
+    }
+
     private string AddStraightObject()
     {
         var threeJs = new ThreeJs();

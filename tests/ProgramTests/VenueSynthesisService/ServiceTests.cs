@@ -62,6 +62,20 @@ public class ServiceTests
     }
 
     [Fact]
+    public void TurningSoloOffAfterSoloingASecondTagShowsTheTagsAsBeforeSolo()
+    {
+        var tags = Get<ITagsService>();
+        tags.CreateTagOrFolderTransaction(new CreateTagRequest { TagCategory = TagCategory.TAG.ToString() }, out var first, out _);
+        tags.CreateTagOrFolderTransaction(new CreateTagRequest { TagCategory = TagCategory.TAG.ToString() }, out var second, out _);
+
+        tags.SoloTagOrFolderTransaction(new SoloTagRequest { IsSolo = true, TagData = new BaseTag { Id = first.Id } }, out _, out _);
+        tags.SoloTagOrFolderTransaction(new SoloTagRequest { IsSolo = true, TagData = new BaseTag { Id = second.Id } }, out _, out _);
+        tags.SoloTagOrFolderTransaction(new SoloTagRequest { IsSolo = false, TagData = new BaseTag { Id = second.Id } }, out _, out _);
+
+        Assert.All(new[] { "t_1", first.Id, second.Id }, id => Assert.Equal(ButtonState.Off, tags.GetTag(id).IsHidden));
+    }
+
+    [Fact]
     public void PastingCopiedPlanesGivesThemNewIds()
     {
         CreateVenue(Get<IVenueService>(), ("p_1", "t_1"), ("p_2", "t_1"));
@@ -117,6 +131,25 @@ public class ServiceTests
     }
 
     [Fact]
+    public void AProjectFromBefore4_7WithoutACircuitGroupListOpens()
+    {
+        var projects = Get<IProjectsService>();
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vsyn");
+        Assert.Equal("SUCCESS", projects.SaveProject(new SaveProjectDTO { FilePath = file, VenueName = "Hall" }, false));
+        projects.OpenProjectTransaction(file, out _, out var saved, out _, out _, false);
+        saved.Version = new Version("4.6.0.0");
+        saved.AcousticUnitCircuitGroupModel = null;
+        File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(saved));
+        projects.ClearTransaction();
+
+        var opened = projects.OpenProjectTransaction(file, out var project, out _, out _, out _, false);
+        File.Delete(file);
+
+        Assert.NotNull(opened);
+        Assert.Equal(Path.GetFileName(file), project.FileName);
+    }
+
+    [Fact]
     public void UndoTakesAPlanePropertyChangeBack()
     {
         var undoRedo = Get<IUndoRedoService>();
@@ -169,5 +202,17 @@ public class ServiceTests
         arrays.DeleteSystemGroupTransaction(new() { group.SystemGroupId });
         Assert.Empty(arrays.GetAllSystemGroupIds());
         Assert.Empty(arrays.GetAllSystemGroupArrayIds());
+    }
+
+    [Fact]
+    public void RemovingTwoOfThreeGroupedCabinetsLeavesEachOnItsOwnCircuit()
+    {
+        var array = AddSystemGroup().LoudSpeakerDTO[0];
+        var circuits = Get<ICircuitGroupService>();
+        circuits.AddTransaction(array.GeneratedLoudSpeakerId, new() { "acousticunit_1", "acousticunit_2", "acousticunit_3" });
+
+        circuits.RemoveTransaction(array.GeneratedLoudSpeakerId, new() { "acousticunit_1", "acousticunit_2" });
+
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Get<IArraySystemsService>().GetCircuitGroupInfo(array.UniqueMechanicalId).OrderBy(x => x.Position).Select(x => x.CircuitId));
     }
 }
