@@ -47,8 +47,8 @@ namespace PredictionAPIHandler.Handlers
         private readonly IAceCommunicator _aceCommunicator;
         /// <summary>
         /// The map is written from request handlers and read from loader and engine callbacks,
-        /// which is why it is concurrent. Entries are removed only in OnProbesReceived, so the
-        /// cache-hit and early-exit paths in Notify leave their entry behind.
+        /// which is why it is concurrent. Entries are removed in OnProbesReceived, or in Notify on
+        /// the cache-hit and early-exit paths.
         /// </summary>
         private ConcurrentDictionary<string, ProbesRequest> _requestIDs = new ConcurrentDictionary<string, ProbesRequest>();
 
@@ -318,7 +318,7 @@ namespace PredictionAPIHandler.Handlers
                     {
 
                         // On a cache hit the stored result is sent without an engine round-trip,
-                        // and the undo snapshot is taken here instead of in OnProbesReceived.
+                        // and post-processing fires here instead of in OnProbesReceived.
                         if (_spl2DLocalRepo.TryGetProbesData(systemGroupArrayId, receivers.Select(x => x.ID), out ProbesACEResponse probesACEResponse))
                         {
                             SendProbesResponse(probesACEResponse, "SUCCESS");
@@ -327,7 +327,12 @@ namespace PredictionAPIHandler.Handlers
                                 ActiveSplPanel = AcousticStateSettings.TwoDActiveTab,
                                 SystemGroupArrayIds = new List<String>() { systemGroupArrayId }
                             });
-                            CreateSnapshot(userAction);
+                            _requestIDs.TryRemove(requestId, out _);
+                            _predictionEvents.FirePostProcessing2dSpl(this, new Spl2dPostprocessingEventArgs()
+                            {
+                                Spl2DPostprocessing = probesRequest.Acoustic2DRequest.Spl2DPostprocessing,
+                                UserAction = userAction
+                            });
                             return;
                         }
                     }
@@ -336,6 +341,7 @@ namespace PredictionAPIHandler.Handlers
                 }
                 else
                 {
+                    _requestIDs.TryRemove(requestId, out _);
                     if (probesRequest.Acoustic2DRequest.IsSplActiveTabChanged)
                     {
                         // When the active tab changed, the reset is forced instead of going
