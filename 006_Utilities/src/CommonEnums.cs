@@ -16,7 +16,7 @@ namespace Utilities
         {
             TagColorPicker.Colors = new System.Collections.Generic.List<string>();
             TagColorPicker.SelectedIndex = 0;
-            TagColorPicker.Colors.AddRange((System.Collections.Generic.IEnumerable<string>)new System.Collections.Generic.List<string>()
+            TagColorPicker.Colors.AddRange(new System.Collections.Generic.List<string>()
             {
                 "#E3371E",
                 "#00B3AD",

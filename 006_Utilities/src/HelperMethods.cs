@@ -14,7 +14,7 @@ namespace Utilities
                 return "0" + suffix[0];
 
             int magnitude = Convert.ToInt32(Math.Floor(Math.Log(byteCount, 1024)));
-            return $"{Math.Round((double)byteCount / Math.Pow(1024, magnitude), 1)} {suffix[magnitude]}";
+            return $"{Math.Round(byteCount / Math.Pow(1024, magnitude), 1)} {suffix[magnitude]}";
         }
     }
 }

@@ -19,7 +19,7 @@ public static class MathHelper
     {
         // Goes through the double overload via float; ints beyond 2^24 may lose precision in the
         // comparison.
-        return InRange((float)min, (float)value, (float)max);
+        return InRange(min, value, (float)max);
     }
 
     public static bool InRangeExcludingMinMax(int min, int value, int max)

@@ -26,7 +26,7 @@ namespace PredictionSystems
                 {
                     using (Microsoft.Win32.RegistryKey? key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Talvitra\Venue Synthesis"))
                     {
-                        bool key1 = ((Microsoft.Win32.RegistryKey?)key) is not null;
+                        bool key1 = key is not null;
                         if (key1)
                         {
                             var value = key?.GetValue("Location");

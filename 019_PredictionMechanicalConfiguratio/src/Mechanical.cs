@@ -1048,7 +1048,7 @@ namespace PredictionMechanicalConfiguration {
             // rewritten JSON.
             var arrayOutput = JsonConvert.DeserializeObject<ArrayOutputModel>(jsonArrayRendering);
             if (arrayOutput.OtherDetails.LoadLimit == null || arrayOutput.OtherDetails.LoadLimit == 0f) {
-                arrayOutput.OtherDetails.LoadLimit = (float)_predictionAcousticsAPIs.GetSystemCapacity(loudspeakerSystemId, configuration);
+                arrayOutput.OtherDetails.LoadLimit = _predictionAcousticsAPIs.GetSystemCapacity(loudspeakerSystemId, configuration);
             }
 
             return JsonConvert.SerializeObject(arrayOutput);

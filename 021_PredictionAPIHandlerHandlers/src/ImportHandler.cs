@@ -81,7 +81,7 @@ namespace PredictionAPIHandler.Handlers
                 ImportProjectDTO importProjectDTO = new ImportProjectDTO();
                 try
                 {
-                    importProjectDTO = (ImportProjectDTO)JsonConvert.DeserializeObject<ImportProjectDTO>(content);
+                    importProjectDTO = JsonConvert.DeserializeObject<ImportProjectDTO>(content);
                     var itemId = Guid.NewGuid().ToString();
                     RequestQueueDataForVenue requestQueueDataForVenue = new RequestQueueDataForVenue(importProjectDTO, itemId, string.Empty, "");
                     // The method group resolves to the private overload that takes an object,

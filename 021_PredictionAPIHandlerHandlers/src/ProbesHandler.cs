@@ -95,7 +95,7 @@ namespace PredictionAPIHandler.Handlers
                 // Takes the text after the first underscore of the first receiver's ID, for the
                 // undo label. This throws if Receivers is empty or the ID has no underscore, and
                 // the catch below then swallows it.
-                string probeID = ((ReceiverACE)probesDTO.Receivers[0]).ID.Split('_')[1];
+                string probeID = probesDTO.Receivers[0].ID.Split('_')[1];
                 TriggerMeasurementMode(probesDTO, new SPLEventArgs()
                 {
                     Acoustic2DData = Acoustic2DData.ClearAll,
@@ -123,7 +123,7 @@ namespace PredictionAPIHandler.Handlers
                 string UserAction = GetUserActionForEnableProbe(probesDTO.SystemGroupArrayID, probe);
                 // The averaged receiver "rec_avg" is never sent to the engine, as GetReceiversACE
                 // filters it out. Toggling it only records an undo snapshot.
-                if (((ReceiverACE)probe).ID.Equals("rec_avg"))
+                if (probe.ID.Equals("rec_avg"))
                 {
                     CreateSnapshot(UserAction);
                     return;
@@ -175,7 +175,7 @@ namespace PredictionAPIHandler.Handlers
 
         private string GetUserActionForEnableProbe(string systemGroupArrayID, Receiver probe)
         {
-            string probeID = ((ReceiverACE)probe).ID.Split('_')[1];
+            string probeID = probe.ID.Split('_')[1];
             string action = probe.IsEnabled ? "enabled" : "disabled";
             return $"{_arraySystemsService.GetArrayNameFromId(systemGroupArrayID)}: Probe {probeID} {action}";
         }
@@ -497,13 +497,13 @@ namespace PredictionAPIHandler.Handlers
             List<ReceiverACE> receiversACE = new List<ReceiverACE>();
             foreach (Receiver probe in receivers)
             {
-                if (probe.IsEnabled && ((ReceiverACE)probe).ID != "rec_avg")
+                if (probe.IsEnabled && probe.ID != "rec_avg")
                     receiversACE.Add(new ReceiverACE()
                     {
-                        ID = ((ReceiverACE)probe).ID,
-                        ImpX = ((ReceiverACE)probe).ImpX,
-                        ImpY = ((ReceiverACE)probe).ImpY,
-                        ImpZ = ((ReceiverACE)probe).ImpZ
+                        ID = probe.ID,
+                        ImpX = probe.ImpX,
+                        ImpY = probe.ImpY,
+                        ImpZ = probe.ImpZ
                     });
             }
 
@@ -543,7 +543,7 @@ namespace PredictionAPIHandler.Handlers
             MarkersDTO probesDTO = _probesService.GetProbes(systemGroupArrayId);
             // Removes every off-axis-plane probe except "rec_avg". With none found, nothing is
             // removed or refreshed.
-            List<Receiver> receivers = probesDTO.Receivers.Where(x => x.IsProbeBelongsToOffAxisPlane && ((ReceiverACE)x).ID != "rec_avg").ToList();
+            List<Receiver> receivers = probesDTO.Receivers.Where(x => x.IsProbeBelongsToOffAxisPlane && x.ID != "rec_avg").ToList();
 
             if (receivers.Count > 0)
             {
@@ -566,7 +566,7 @@ namespace PredictionAPIHandler.Handlers
             MarkersDTO probesDTO = _probesService.GetProbes(systemGroupArrayId);
             // Keeps the probes on the requested side. Only those whose IsOffAxisPositive differs
             // from isOffAxisPositive are removed.
-            List<Receiver> receivers = probesDTO.Receivers.Where(x => x.IsProbeBelongsToOffAxisPlane && x.IsOffAxisPositive != isOffAxisPositive && ((ReceiverACE)x).ID != "rec_avg").ToList();
+            List<Receiver> receivers = probesDTO.Receivers.Where(x => x.IsProbeBelongsToOffAxisPlane && x.IsOffAxisPositive != isOffAxisPositive && x.ID != "rec_avg").ToList();
             if (receivers.Count > 0)
             {
 

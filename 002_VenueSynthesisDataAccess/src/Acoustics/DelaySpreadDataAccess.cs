@@ -32,10 +32,10 @@ namespace VenueSynthesisDataAccess.Acoustics
         /// </summary>
         public void ResetDelaySpreadSplSettings()
         {
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DelaySpreadSPLSettingsData).SignalType = (int)Infrastructure.DirectSplSignalType.PinkNoise;
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DelaySpreadSPLSettingsData).CenterFrequency = 6300;
+            _acousticsAndMechanicsData.DelaySpreadSPLSettingsData.SignalType = (int)Infrastructure.DirectSplSignalType.PinkNoise;
+            _acousticsAndMechanicsData.DelaySpreadSPLSettingsData.CenterFrequency = 6300;
             _acousticsAndMechanicsData.DelaySpreadSPLSettingsData.AutoCalculate = false;
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DelaySpreadSPLSettingsData).WeightedType = (int)Weighted.AWeighted; //AWeighted
+            _acousticsAndMechanicsData.DelaySpreadSPLSettingsData.WeightedType = (int)Weighted.AWeighted; //AWeighted
         }
     }
 }

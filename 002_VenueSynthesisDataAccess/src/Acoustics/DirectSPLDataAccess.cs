@@ -35,11 +35,11 @@ namespace VenueSynthesisDataAccess.Acoustics
             // The reset also limits map planes to audience only, and this affects the
             // reverberation options too.
             SetMapPlanes(true, false, false);
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DirectSPLSettingsData).SignalType = (int)Infrastructure.DirectSplSignalType.WhiteNoise;
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DirectSPLSettingsData).CenterFrequency = 800;
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DirectSPLSettingsData).Gain = 0;
+            _acousticsAndMechanicsData.DirectSPLSettingsData.SignalType = (int)Infrastructure.DirectSplSignalType.WhiteNoise;
+            _acousticsAndMechanicsData.DirectSPLSettingsData.CenterFrequency = 800;
+            _acousticsAndMechanicsData.DirectSPLSettingsData.Gain = 0;
             _acousticsAndMechanicsData.DirectSPLSettingsData.AutoCalculate = false;
-            ((SPLSettingsACE)_acousticsAndMechanicsData.DirectSPLSettingsData).WeightedType = (int)Weighted.AWeighted;
+            _acousticsAndMechanicsData.DirectSPLSettingsData.WeightedType = (int)Weighted.AWeighted;
         }
 
         /// <summary>

@@ -103,16 +103,16 @@ namespace VenueSynthesisDataAccess.Acoustics2D
 
             foreach (var receiver in autoSplayDTO.Receivers)
             {
-                var storedReceiver = data.Receivers.Find(x => ((ReceiverACE)x).ID.Equals(((ReceiverACE)receiver).ID));
+                var storedReceiver = data.Receivers.Find(x => x.ID.Equals(receiver.ID));
 
                 if (storedReceiver == null) continue;
 
                 storedReceiver.IsEnabled = receiver.IsEnabled;
                 storedReceiver.PlaneId   = receiver.PlaneId;
                 storedReceiver.ImpR      = receiver.ImpR;
-                ((ReceiverACE)storedReceiver).ImpX = ((ReceiverACE)receiver).ImpX;
-                ((ReceiverACE)storedReceiver).ImpY = ((ReceiverACE)receiver).ImpY;
-                ((ReceiverACE)storedReceiver).ImpZ = ((ReceiverACE)receiver).ImpZ;
+                storedReceiver.ImpX = receiver.ImpX;
+                storedReceiver.ImpY = receiver.ImpY;
+                storedReceiver.ImpZ = receiver.ImpZ;
             }
         }
 
@@ -158,8 +158,8 @@ namespace VenueSynthesisDataAccess.Acoustics2D
                 {
                     StartPointR = sp != null ? (float)sp.ImpR : 0,
                     EndPointR = ep != null ? (float)ep.ImpR : 0,
-                    StartPointZ = sp != null ? (float)((ReceiverACE)sp).ImpZ : 0,
-                    EndPointZ = ep != null ? (float)((ReceiverACE)ep).ImpZ : 0,
+                    StartPointZ = sp != null ? (float)sp.ImpZ : 0,
+                    EndPointZ = ep != null ? (float)ep.ImpZ : 0,
                     CanExecute = sp != null && ep != null
                 }
                 : new AutoSplayMarkerModel();
@@ -178,7 +178,7 @@ namespace VenueSynthesisDataAccess.Acoustics2D
             Receiver receivers = null;
             if (_acoustic2DData.AutoSplayPoints.TryGetValue(systemGroupArrayId, out MarkersDTO data))
             {
-                receivers = data.Receivers.FirstOrDefault(x => ((ReceiverACE)x).ID == AutoSplayStartPoint);
+                receivers = data.Receivers.FirstOrDefault(x => x.ID == AutoSplayStartPoint);
             }
             return receivers;
         }
@@ -188,7 +188,7 @@ namespace VenueSynthesisDataAccess.Acoustics2D
             Receiver receivers = null;
             if (_acoustic2DData.AutoSplayPoints.TryGetValue(systemGroupArrayId, out MarkersDTO data))
             {
-                receivers = data.Receivers.FirstOrDefault(x => ((ReceiverACE)x).ID == AutoSplayEndPoint);
+                receivers = data.Receivers.FirstOrDefault(x => x.ID == AutoSplayEndPoint);
             }
             return receivers;
         }
@@ -228,10 +228,10 @@ namespace VenueSynthesisDataAccess.Acoustics2D
                     switch (_venueDataDataAccess.GetListeningHeightType(receiver.PlaneId))
                     {
                         case "Seated":
-                            ((ReceiverACE)receiver).ImpZ += sittingHeightDelta;
+                            receiver.ImpZ += sittingHeightDelta;
                             break;
                         case "Standing":
-                            ((ReceiverACE)receiver).ImpZ += standingHeightDelta;
+                            receiver.ImpZ += standingHeightDelta;
                             break;
                     }
                 }

@@ -78,11 +78,11 @@ namespace VenueSynthesisDataAccess.Acoustics2D
         {
             SetMapPlanes(true, false, false);
 
-            ((SPLSettingsACE)_acoustic2DData.MeldavelMappingData).SignalType      = 1;
-            ((SPLSettingsACE)_acoustic2DData.MeldavelMappingData).CenterFrequency = 50;
-            ((SPLSettingsACE)_acoustic2DData.MeldavelMappingData).Gain            = 0;
+            _acoustic2DData.MeldavelMappingData.SignalType      = 1;
+            _acoustic2DData.MeldavelMappingData.CenterFrequency = 50;
+            _acoustic2DData.MeldavelMappingData.Gain            = 0;
             _acoustic2DData.MeldavelMappingData.AutoCalculate                     = false;
-            ((SPLSettingsACE)_acoustic2DData.MeldavelMappingData).WeightedType    = 1;
+            _acoustic2DData.MeldavelMappingData.WeightedType    = 1;
         }
 
         /// <summary>

@@ -219,7 +219,7 @@ namespace PredictionPDFExport.Generators
             {
                 // nW is in page points and is not scaled, unlike the position. The text is centred
                 // over nW starting at pnt.X.
-                _xGraphics.DrawString(text, font, XBrushes.Black, new XRect((pnt.X * _scale) + TopMX, (pnt.Y * _scale) + TopMY, (double)nW, 0), XStringFormats.TopCenter);
+                _xGraphics.DrawString(text, font, XBrushes.Black, new XRect((pnt.X * _scale) + TopMX, (pnt.Y * _scale) + TopMY, nW, 0), XStringFormats.TopCenter);
             }
         }
 
@@ -227,7 +227,7 @@ namespace PredictionPDFExport.Generators
         {
             if (!string.IsNullOrEmpty(text))
             {
-                _xGraphics.DrawString(text, font, brush, new XRect((pnt.X * _scale) + TopMX, (pnt.Y * _scale) + TopMY, (double)nW, 0), XStringFormats.TopCenter);
+                _xGraphics.DrawString(text, font, brush, new XRect((pnt.X * _scale) + TopMX, (pnt.Y * _scale) + TopMY, nW, 0), XStringFormats.TopCenter);
             }
         }
 

@@ -1247,7 +1247,7 @@ namespace PredictionAPI.PropertiesProvider
             Property cabinetLabelGain = model.GetProperty("cabinetLabelGain");
             // The dB suffix is appended to the cloned label, so it appears once per build.
             cabinetLabelGain.Metadata.LabelValue += " (dB)";
-            var compositeProperty = (CompositeProperty)model.GetCompositeProperty("cabinetsSubsection");
+            var compositeProperty = model.GetCompositeProperty("cabinetsSubsection");
             var uniqueMechanicalId = _mechanicsService.GetUniqueMechanicalId(systemGroupArrayId);
             // Suspended arrays read gain data for acoustic cabinets only. Other configurations
             // read all cabinets.
@@ -3228,11 +3228,11 @@ namespace PredictionAPI.PropertiesProvider
                         GetPartialProperties(partialPropertyModel, partialPropertyDTO, key);
                         if (resetDelayRequired)
                         {
-                            AddMeldavelCabinetDelayAndGainProperties(assetId, (Dictionary<string, object>)partialPropertyDTO.Properties);
+                            AddMeldavelCabinetDelayAndGainProperties(assetId, partialPropertyDTO.Properties);
                         }
-                        if (((Dictionary<string, object>)partialPropertyDTO.Properties).Count > 0)
+                        if (partialPropertyDTO.Properties.Count > 0)
                         {
-                            ((Dictionary<string, object>)partialPropertyDTO.Properties).Remove(property.Key);
+                            partialPropertyDTO.Properties.Remove(property.Key);
                             partialPropertyDTO.AssetId = assetId;
                             PropertiesDTO propertiesDTO = new PropertiesDTO(new PropertiesWithRequest() { Properties = JsonConvert.SerializeObject(partialPropertyDTO, serializerSetting), RequestId = requestId },
                                                                 "prediction.geometry.partialpropertyrecall", "SUCCESS", "");
@@ -3549,7 +3549,7 @@ namespace PredictionAPI.PropertiesProvider
             {
                 if (IsPartialProperty(key, changedPropertyKey))
                 {
-                    ((Dictionary<string, object>)partialPropertyDTO.Properties)[key] = value.Value;
+                    partialPropertyDTO.Properties[key] = value.Value;
                 }
             }
         }

@@ -174,7 +174,7 @@ namespace MechEngLib
                     // box's label plus 15, and a result of 12 is shown as 12.5; the VTX_V20_BP
                     // itself is labelled "0".
                     float anglelabel=arrayMdl.unitsInArray[i+1].AngleLabel+(float)15.0;
-                    if(anglelabel==(float)12)
+                    if(anglelabel==12)
                         anglelabel=(float)12.5;
                     units[i].SetPinPosition(anglelabel.ToString());
                     units[count].SetPinPosition("0");

@@ -1560,13 +1560,13 @@ public class CalcSplay
     int lastIndex = Objects[iB].Angles.Length - 1;
     if (Objects[iB].Angles[lastIndex] > Objects[iB].Angles[0])
     {
-      if ((double)ang >= (double)Objects[iB].Angles[lastIndex])
+      if ((double)ang >= Objects[iB].Angles[lastIndex])
       {
         Objects[iB].ObjectAngle = Objects[iB].Angles[lastIndex];
         return;
       }
 
-      if ((double)ang < (double)Objects[iB].Angles[0])
+      if ((double)ang < Objects[iB].Angles[0])
       {
         Objects[iB].ObjectAngle = Objects[iB].Angles[0];
         return;
@@ -1580,7 +1580,7 @@ public class CalcSplay
 
       for (int i = 1; i <= lastIndex; i++)
       {
-        if (!((double)Objects[iB].Angles[i] > (double)ang))
+        if (!(Objects[iB].Angles[i] > (double)ang))
         {
           continue;
         }
@@ -1594,13 +1594,13 @@ public class CalcSplay
     }
     else
     {
-      if ((double)ang <= (double)Objects[iB].Angles[lastIndex])
+      if ((double)ang <= Objects[iB].Angles[lastIndex])
       {
         Objects[iB].ObjectAngle = Objects[iB].Angles[lastIndex];
         return;
       }
 
-      if ((double)ang > (double)Objects[iB].Angles[0])
+      if ((double)ang > Objects[iB].Angles[0])
       {
         Objects[iB].ObjectAngle = Objects[iB].Angles[0];
         return;
@@ -1614,7 +1614,7 @@ public class CalcSplay
 
       for (int i = 1; i <= lastIndex; i++)
       {
-        if (!((double)Objects[iB].Angles[i] < (double)ang))
+        if (!(Objects[iB].Angles[i] < (double)ang))
         {
           continue;
         }

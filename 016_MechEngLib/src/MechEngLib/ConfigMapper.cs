@@ -48,7 +48,7 @@ namespace MechEngLib
 
             foreach (var token in misc.Children<JProperty>())
             {
-                var prop = (JProperty)token;
+                var prop = token;
                 JToken value = prop.Value;
 
                 if (value.Type != JTokenType.Array && value.Type != JTokenType.Object)

@@ -615,7 +615,7 @@ namespace MechEngLib
 
                 // Abs is used because the remainder can come out negative when the rear share
                 // exceeds the unit weight.
-                loadData.Flv[PBind] = (float)Math.Abs(loadOnFrontMotor);
+                loadData.Flv[PBind] = Math.Abs(loadOnFrontMotor);
 
                 load1 = GetLimitFront(arrayModel[PBind]) / loadData.Flv[PBind];
                 if (arrayModel.SafetyFactor > load1)

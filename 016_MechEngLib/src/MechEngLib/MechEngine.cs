@@ -144,7 +144,7 @@ namespace MechEngLib
                         }
                     }
 
-                    var ebCount = (int)ProductStore.GetExtensionBarCount(arrayModel.First);
+                    var ebCount = ProductStore.GetExtensionBarCount(arrayModel.First);
 
                     if (arrayModel.PullBack && ebCount == 0)
                     {

@@ -150,7 +150,7 @@ public partial class MechEngine
                                 // the previous absolute angle minus its own relative angle. It
                                 // starts at index 2 because units 0 and 1 (the bar and the unit it
                                 // carries) were already given the solved angle above.
-                                for (int jk = 2; jk < (int)arrayModel.NumberOfObjects; jk++)
+                                for (int jk = 2; jk < arrayModel.NumberOfObjects; jk++)
                                 {
                                     arrayModel.unitsInArray[jk].AngleAbsolute = arrayModel.unitsInArray[(jk - 1)].AngleAbsolute - arrayModel.unitsInArray[jk].AngleRelative;
                                 }

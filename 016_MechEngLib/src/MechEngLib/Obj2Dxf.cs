@@ -203,7 +203,7 @@ namespace MechEngLib
                     }
                     // The second angle argument, 0, means no roll for frame units. The unit's
                     // orientation enum is passed as its integer value.
-                    res = CreateInsert(iFrameBlockID, angleToRotate, 0, rotatedPosition.X, rotatedPosition.Y, rotatedPosition.Z, (int)item.Orientation, dam);
+                    res = CreateInsert(iFrameBlockID, angleToRotate, 0, rotatedPosition.X, rotatedPosition.Y, rotatedPosition.Z, item.Orientation, dam);
                     if (res == -1)
                     {
                         return false;

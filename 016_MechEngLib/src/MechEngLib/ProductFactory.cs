@@ -69,7 +69,7 @@ namespace MechEngLib
             if (jsonToken.Type == JTokenType.Object)
             {
                 // This read is not used. The limit is read again on the next lines.
-                JToken temp = (JToken)jsonToken.Value<JToken>("LIMIT");                
+                JToken temp = jsonToken.Value<JToken>("LIMIT");                
                 suspensionPoints = new SuspensionPoint[1];
                 suspensionPoints[0] = new SuspensionPoint();
                 suspensionPoints[0].Limit = jsonToken.Value<float>("LIMIT");                                
@@ -142,7 +142,7 @@ namespace MechEngLib
         {
             // A negative index is not guarded here. Callers only pass counters starting at 0.
             if (jArray != null && jArray.Type == JTokenType.Array && index < jArray.Count())
-                return (float?)jArray[index].Value<float>();
+                return jArray[index].Value<float>();
             return null;
         }
 
@@ -497,7 +497,7 @@ namespace MechEngLib
                         foreach (var indexVal in configIndex.Values<string>())
                         {
                             CaptureSuspensionPoints(pmdt.Value<JToken>("suspensionPoints"), index, out sp);
-                            products.Add(new MechanicalGroundUnit(id, name, GetPointF(topPoint, index), (float)weight[index], GetPointF((JToken)bottomFrontPoint, index), sp), indexVal);
+                            products.Add(new MechanicalGroundUnit(id, name, GetPointF(topPoint, index), (float)weight[index], GetPointF(bottomFrontPoint, index), sp), indexVal);
                             index++;
                         }
                     }
@@ -541,8 +541,8 @@ namespace MechEngLib
                         foreach (var indexVal in configIndex.Values<string>())
                         {
                             CaptureSuspensionPoints(pmdt.Value<JToken>("suspensionPoints"), index, out SuspensionPoint pp);
-                            products.Add(new MechanicalPullBackUnit(id, name, GetPointF((JToken)topPoint, index),
-                                (float)limitFront[index], (float)limitRear[index], (float)weight[index], GetPointF((JToken)ATokenValue, index),
+                            products.Add(new MechanicalPullBackUnit(id, name, GetPointF(topPoint, index),
+                                (float)limitFront[index], (float)limitRear[index], (float)weight[index], GetPointF(ATokenValue, index),
                                 pp), indexVal);
                             index++;
                         }
@@ -577,11 +577,11 @@ namespace MechEngLib
                     foreach (var indexVal in configIndex.Values<string>())
                     {
                         CaptureSuspensionPoints(pmdt.Value<JToken>("suspensionPoints"), index, out SuspensionPoint pp);
-                        products.Add(new MechanicalAdapterUnit(id, name, GetPointF((JToken)topPoint, index),
+                        products.Add(new MechanicalAdapterUnit(id, name, GetPointF(topPoint, index),
                             (float)weight[index], (float)limitFront[index], (float)limitRear[index],
-                            GetPointF((JToken)ATokenValue, index), GetPointF(bottomRearPoint, index),
+                            GetPointF(ATokenValue, index), GetPointF(bottomRearPoint, index),
                             GetPointF(bottomFrontPoint, index),                            
-                            GetPointF((JToken)temp2, index), pp), indexVal);
+                            GetPointF(temp2, index), pp), indexVal);
                         index++;
                     }
                     break;

@@ -145,7 +145,7 @@ namespace MechEngLib
                 {
                     // Native ids are local to the face. Adding idx shifts them to the global
                     // vertex numbering; for example, local 0 with idx 7 becomes 7.
-                    planGeo.Corner_Ids.Add((long)(Ids[j] + idx));
+                    planGeo.Corner_Ids.Add(Ids[j] + idx);
                 }
 
                 Point3d[] pnts = new Point3d[NcornIds];
@@ -157,7 +157,7 @@ namespace MechEngLib
                     planGeo.loops = new List<long>();
                     for (int j = 0; j < Nloops; j++)
                     {
-                        planGeo.loops.Add((long)Loops[j]);
+                        planGeo.loops.Add(Loops[j]);
                     }
                 }
 

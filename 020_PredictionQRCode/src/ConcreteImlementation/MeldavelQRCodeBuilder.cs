@@ -289,10 +289,10 @@ namespace PredictionQRCode.ConcreteImlementation
             {
                 // With a manual layout, the four position slots are kept as empty strings so the
                 // field count does not change, for example ",,,".
-                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (object)(IsSuspendedSystem ? systemGroupDTO.CenterPositions.TopX.RoundOffToFourDigits() : systemGroupDTO.CenterPositions.BottomX.RoundOffToFourDigits()) : string.Empty));
-                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (object)(IsSuspendedSystem ? systemGroupDTO.CenterPositions.TopY.RoundOffToFourDigits() : systemGroupDTO.CenterPositions.BottomY.RoundOffToFourDigits()) : string.Empty));
-                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (object)systemGroupDTO.CenterPositions.TopZ.RoundOffToFourDigits() : string.Empty));
-                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (object)systemGroupDTO.CenterPositions.BottomZ.RoundOffToFourDigits() : string.Empty));
+                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (IsSuspendedSystem ? systemGroupDTO.CenterPositions.TopX.RoundOffToFourDigits() : systemGroupDTO.CenterPositions.BottomX.RoundOffToFourDigits()) : string.Empty));
+                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? (IsSuspendedSystem ? systemGroupDTO.CenterPositions.TopY.RoundOffToFourDigits() : systemGroupDTO.CenterPositions.BottomY.RoundOffToFourDigits()) : string.Empty));
+                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? systemGroupDTO.CenterPositions.TopZ.RoundOffToFourDigits() : string.Empty));
+                resultItems.Add(QRCodeUtility.ToCultureInvariant(IsLayoutAuto ? systemGroupDTO.CenterPositions.BottomZ.RoundOffToFourDigits() : string.Empty));
             }
 
             return QRCodeUtility.FormString(resultItems);

@@ -735,7 +735,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 
                     // When neither a parent nor a primary speaker is found in the list, no
                     // position is given and the stored position is used.
-                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : (int?)null;
+                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : null;
                 }
             }
             return position;
@@ -775,7 +775,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                         }
                     }
 
-                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : (int?)null;
+                    position = parentUnitsPositions.Count > 0 ? parentUnitsPositions.Max() + 1 : null;
                 }
             }
             return position;
