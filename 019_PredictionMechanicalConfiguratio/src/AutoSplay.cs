@@ -269,12 +269,10 @@ public class AutoSplay : CalcSplay
             var anglesRange = _mechanical.GetAnglesRangeForGroundStack(arrayInputs.UnitsInArray[index].ProductId, extBarCount);
             if (anglesRange != null)
             {
-                var maxAngle = System.Math.Round(anglesRange.Item1, 2);
-                var minAngle = System.Math.Round(anglesRange.Item2, 2);
+                var minAngle = System.Math.Round(anglesRange.Item1, 2);
+                var maxAngle = System.Math.Round(anglesRange.Item2, 2);
 
-                // Item1 is passed as the first argument, which the callee treats as the range
-                // start.
-                return GetStepAnglesFromRange(maxAngle, minAngle);
+                return GetStepAnglesFromRange(minAngle, maxAngle);
             }
             return GetPossibleAngles(arrayInputs, index);
         }
