@@ -1,53 +1,36 @@
-using Microsoft.AspNetCore.Http;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using System.Diagnostics.Contracts;
+using System.Reflection;
 using Infrastructure;
 using Infrastructure.Interfaces;
-using PredictionAPIHandler;
 using PredictionAPIHandler.Handlers;
-using PredictionDTO.FEResponse;
-using PredictionDTO.FEResponse.Alignment;
-using PredictionDTO.Geometries;
-using PredictionDTO.LayoutConfiguration;
-using PredictionDTO.Mechanics;
-using PredictionDTO.Settings;
-using PredictionDTO.Tags;
-using PredictionSnapshots;
-using PredictionSystems;
-using PredictionSystems.SnapshotState;
-using PredictionUtilities;
 using PropertiesEngine;
-using System.Collections.Generic;
-using System.Security.AccessControl;
-using System.Timers;
-using Utilities;
-using VenueSynthesisDataAccess;
+using PredictionDTO.Tags;
+using PredictionAPI.PropertiesProvider;
 using VenueSynthesisService.Interfaces;
-using static PredictionUtilities.PredictionEnums.VenueSynthesisEnums;
+using PredictionDTO.FEResponse;
+using Utilities;
 
 namespace PredictionAPI
 {
-    /// <summary>
-    /// Builds the shared tag property panel for planes, special geometries and line blocks, and
-    /// applies tag reassignment to all three kinds together.
-    /// </summary>
-    public class CommonGeometryPropertiesHandler : PropertiesProvider.ICommonGeometryPropertiesHandler, IPropertyHandler
+    public class CommonGeometryPropertiesHandler : ICommonGeometryPropertiesHandler
     {
-        object lockObject = new object();
-        private readonly PropertyModel _defaultModel;
+        private PropertyModel _defaultModel;
         private IGeometryService _planeService;
-        private IPredictionEvents _predictionEvents;
-        private ISolrozoManager _solrozoManager;
-        private ITagsService _tagsService;
-        private ILinesBlockService _linesBlockService;
-        private ISpecialGeometryService _specialGeometryService;
-
-        public CommonGeometryPropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor, IGeometryService planeService, IPredictionEvents predictionEvents, ISolrozoManager solrozoManager, ITagsService tagsService
-            , ILinesBlockService linesBlockService, ISpecialGeometryService specialGeometryService)
+        private readonly IPredictionEvents _predictionEvents;
+        private readonly ISolrozoManager _solrozoManager;
+        private readonly ITagsService _tagsService;
+        private readonly ILinesBlockService _linesBlockService;
+        private readonly ISpecialGeometryService _specialGeometryService;
+        public CommonGeometryPropertiesHandler(
+            IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor,
+            IGeometryService planeService,
+            IPredictionEvents predictionEvents,
+            ISolrozoManager solrozoManager,
+            ITagsService tagsService,
+            ILinesBlockService linesBlockService,
+            ISpecialGeometryService specialGeometryService)
         {
             _planeService = planeService;
-            // The template is loaded once from the "CommonGeometry" metadata and cloned for every
-            // request, so the template itself is never edited.
             _defaultModel = assetPropertyMetadataProcessor.GetProperty("CommonGeometry");
             _predictionEvents = predictionEvents;
             _solrozoManager = solrozoManager;
@@ -55,56 +38,58 @@ namespace PredictionAPI
             _linesBlockService = linesBlockService;
             _specialGeometryService = specialGeometryService;
         }
+
+        private readonly object lockObject = new object();
         public virtual Dictionary<string, List<PropertyModel>> GetPropertyModels(List<string> args, bool isPartial = false)
         {
-            Dictionary<string, List<PropertyModel>> clonedModelsCollection = new Dictionary<string, List<PropertyModel>>();
+            Dictionary<string, List<PropertyModel>> propertyModels = new Dictionary<string, List<PropertyModel>>();
             try
             {
-                var clonedModels = new List<PropertyModel>();
-                clonedModelsCollection.Add("CommonGeometry", clonedModels);
-
-                // The lock serialises panel builds through this instance; it does not cover the
-                // queued update path.
+                List<PropertyModel> clonedModels = new List<PropertyModel>();
+                propertyModels.Add("CommonGeometry", clonedModels);
+                // Serialises property reads on this handler instance so concurrent selections do
+                // not interleave service queries.
                 lock (lockObject)
                 {
-                    // Tag ids start with "t_". The selection is expanded through tags only when
-                    // every id is a tag.
-                    var tagCount = args.Count(x => x.StartsWith("t_"));
-                    if (tagCount != 0)
+
+                    // Any "t_" id switches to tag handling. Only an all-tag selection is expanded
+                    // into member planes, geometries and blocks; a mix of tags and other ids is
+                    // passed through whole as plane ids, with no geometry or block ids.
+                    int count = args.Count(x => x.StartsWith("t_"));
+
+                    if (count != 0)
                     {
                         List<string> geometriesIds = new List<string>();
                         List<string> blockIds = new List<string>();
-                        // In a mixed selection of tags and other ids, args goes through whole as
-                        // plane ids while the geometry and block lists stay empty. Example:
-                        // ["t_1","p_2"] gives planeIds = ["t_1","p_2"].
-                        var planeIds = tagCount == args.Count ? GetPlanesInTags(args, out geometriesIds, out blockIds) : args;
-                        GetProperties(clonedModels, geometriesIds, planeIds, blockIds);
+                        var allIds = count == args.Count ? GetPlanesInTags(args, out geometriesIds, out blockIds) : args;
+                        GetProperties(clonedModels, geometriesIds, allIds, blockIds);
                     }
                     else
                     {
-                        // Ids are split by prefix: "splgm_" for special geometry, "p" for planes,
-                        // "b_" for blocks. Ids with any other prefix are dropped.
-                        List<string> geometryIds = args.Where(x => x.StartsWith("splgm_")).ToList();
-                        List<string> planeIds = args.Where(x => x.StartsWith("p")).ToList();
-                        List<string> blockIds = args.Where(x => x.StartsWith("b_")).ToList();
-                        GetProperties(clonedModels, geometryIds, planeIds, blockIds);
+                        var geometriesIds = args.Where(x => x.StartsWith("splgm_")).ToList();
+                        // Matches any id starting with "p", not just a fixed prefix, so every id
+                        // with a leading "p" lands in the plane list.
+                        var planeIds = args.Where(x => x.StartsWith("p")).ToList();
+                        var blockIds = args.Where(x => x.StartsWith("b_")).ToList();
+
+                        GetProperties(clonedModels, geometriesIds, planeIds, blockIds);
                     }
+
                 }
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                // On error the caller still gets the "CommonGeometry" key, possibly with an empty
-                // list.
-                PredictionLogger.Error(e, $"Exception in {System.Reflection.MethodInfo.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
-
-            return clonedModelsCollection;
+            return propertyModels;
         }
 
         private void GetProperties(List<PropertyModel> clonedModels, List<string> spatIds, List<string> planeIds, List<string> blockIds)
         {
             string tags = GetTagsForMultiSelection(planeIds, spatIds, blockIds);
             Dictionary<string, string> availableTags = _planeService.GetAvailableTags();
+            // Works on a clone so the shared default model loaded at construction is never changed
+            // by one selection's values.
             PropertyModel clonedModel = (PropertyModel)_defaultModel.Clone();
             GetTag(clonedModel, tags, availableTags);
             clonedModels.Add(clonedModel);
@@ -112,186 +97,194 @@ namespace PredictionAPI
 
         private List<string> GetPlanesInTags(List<string> args, out List<string> geometriesIds, out List<string> blockIds)
         {
-            List<string>? childTagIds = new List<string>();
-            foreach (string tagId in args)
+            var tagIds = new List<string>();
+            foreach (var tagId in args)
             {
-                List<string>? tagIds = new List<string>();
-                // Collects every descendant tag so the objects in nested tags count as part of the
-                // selection.
-                _planeService.GetChildTagIdsRecursively(tagId, ref tagIds);
-                childTagIds.AddRange(tagIds);
+                List<string> list = new List<string>();
+                _planeService.GetChildTagIdsRecursively(tagId, ref list);
+                tagIds.AddRange(list);
             }
-            // The selected tags are added after their children and Distinct removes repeats, so
-            // each tag is looked up once.
-            childTagIds.AddRange(args);
-
-            List<string> distinctTagIds = childTagIds.Distinct().ToList();
-            geometriesIds = _planeService.GetSpecialGeometryIdsByTagIds(distinctTagIds);
-            blockIds = _linesBlockService.GetBlockIdsByTagIds(distinctTagIds);
-            return _planeService.GetPlanesInTags(distinctTagIds);
+            // The selected tags are added after their descendants and then deduplicated, so a tag
+            // picked together with its own parent is counted once.
+            tagIds.AddRange(args);
+            var list1 = tagIds.Distinct().ToList();
+            geometriesIds = _planeService.GetSpecialGeometryIdsByTagIds(list1);
+            blockIds = _linesBlockService.GetBlockIdsByTagIds(list1);
+            return _planeService.GetPlanesInTags(list1);
         }
+
         private string GetTagsForMultiSelection(List<string> planeIds, List<string> geometryIds, List<string> blockIds)
         {
             return _tagsService.GetTagForMultiSelection(planeIds, geometryIds, blockIds);
         }
+
         private void GetTag(PropertyModel model, string tagsForMultiple, Dictionary<string, string> availableTags)
         {
-            Property? pro = model.GetProperty("tagName");
-            List<DropdownValuesList> dropDownValuesList = new List<DropdownValuesList>();
-            DropdownValuesList ddList = new DropdownValuesList();
-            foreach (KeyValuePair<string, string> item in availableTags)
+            Property tagNameProperty = model.GetProperty("tagName");
+            List<DropdownValuesList> dropdownValues = new List<DropdownValuesList>();
+            DropdownValuesList dropdownValuesList = new DropdownValuesList();
+            foreach (KeyValuePair<string, string> tag in availableTags)
             {
-                ddList.DropdownValues.Add(new DropdownValues { Id = item.Key, Label = item.Value });
+                dropdownValuesList.DropdownValues.Add(new DropdownValues { Id = tag.Key, Label = tag.Value });
             }
-            // The literal "Multiple" marks a selection holding more than one tag; otherwise the
-            // value is a tag id and is turned into a name.
-            bool isMultipleTag = tagsForMultiple.Equals("Multiple");
-            string assignedTagName = isMultipleTag ? tagsForMultiple : _tagsService.GetTagName(tagsForMultiple);
-            // The master tag is shown as an empty dropdown choice rather than by its name.
-            if (assignedTagName == "MasterTag")
-            {
-                assignedTagName = string.Empty;
-            }
-            ddList.DropdownOption = assignedTagName;
-            dropDownValuesList.Add(ddList);
-            // The "tagName" property must exist in the template, or this throws a
-            // NullReferenceException.
-            pro!.PossibleValues = dropDownValuesList.ToArray();
-            
-            pro.Value = tagsForMultiple;
 
-            // The shortcut text is only changed on Unix-like platforms; elsewhere the template's
-            // shortcut stays.
+            // "Multiple" is shown as the label as is; any other value is treated as a tag id and
+            // resolved to its display name.
+            var isOnlyMultipleSeletionOption = tagsForMultiple.Equals("Multiple");
+            string selectedTagName = isOnlyMultipleSeletionOption ? tagsForMultiple : _tagsService.GetTagName(tagsForMultiple);
+            // The master tag is shown as an empty dropdown selection rather than by its name.
+            if (selectedTagName == "MasterTag")
+            {
+                selectedTagName = string.Empty;
+            }
+
+            dropdownValuesList.DropdownOption = selectedTagName;
+            dropdownValues.Add(dropdownValuesList);
+
+            tagNameProperty.PossibleValues = dropdownValues.ToArray();
+            // Value keeps the raw tag id (or "Multiple"), while DropdownOption holds the display
+            // name.
+            tagNameProperty.Value = tagsForMultiple;
+
+            // On Unix-family hosts the shortcut label is switched to the Cmd form.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                pro.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
+                tagNameProperty.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
             }
         }
 
         public virtual void UpdatePropertyModel(string assetId, Dictionary<string, string> properties, string requestId)
         {
-            // Only the first property is applied; any others in the dictionary are ignored.
-            KeyValuePair<string, string> firstProperty = properties.FirstOrDefault();
+            // Only the first entry of the dictionary is applied; on an empty dictionary the key is
+            // null and the resulting error is logged.
+            var keyValuePair = properties.FirstOrDefault();
             try
             {
-                string propertyKey = firstProperty.Key;
-                _planeService.UpdateBasicProperties(assetId, propertyKey, firstProperty.Value);
+                var key = keyValuePair.Key;
+                _planeService.UpdateBasicProperties(assetId, key, keyValuePair.Value);
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                PredictionLogger.Error(e, $"Exception in {System.Reflection.MethodInfo.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
         }
-
-        /// <summary>
-        /// Bulk updates go through the venue request queue and run later in the private overload,
-        /// not on the calling thread.
-        /// </summary>
         public virtual void UpdatePropertyModels(List<string> assetIds, Dictionary<string, string> properties, string requestId)
         {
-            PropertyUpdateRequestModel propertyUpdateRequest = new PropertyUpdateRequestModel();
-            propertyUpdateRequest.AssetIds = assetIds;
-            propertyUpdateRequest.Properties = properties;
-            RequestQueueDataForVenue req = new RequestQueueDataForVenue(propertyUpdateRequest, requestId, string.Empty, "", "", false);
-            Action<object> _testMethod = UpdatePropertyModels;
-            VenueRequestQueueHandler.ProcessRequest(requestId, req, _testMethod, "");
+            PropertyUpdateRequestModel requestModel = new PropertyUpdateRequestModel();
+            requestModel.AssetIds = assetIds;
+            requestModel.Properties = properties;
+            RequestQueueDataForVenue requestQueueData = new RequestQueueDataForVenue(requestModel, requestId);
+            // The work runs later through the venue request queue under this request id, not on
+            // the calling thread.
+            Action<object> action = UpdatePropertyModels;
+            VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, action);
         }
 
         private void UpdatePropertyModels(object data)
         {
             try
             {
-                var reqInfo1 = (RequestQueueDataForVenue)data;
-                PropertyUpdateRequestModel propertyUpdateRequest = (PropertyUpdateRequestModel)reqInfo1._queueItem;
-                // Here any tag in the list triggers tag expansion. This differs from
-                // GetPropertyModels, which expands only when every id is a tag.
-                int tagCount = propertyUpdateRequest.AssetIds.Count(x => x.StartsWith("t_"));
-                List<string>? spatIds = new List<string>();
-                List<string>? planeIds = new List<string>();
-                List<string>? blockIds = new List<string>();
-                if (tagCount > 0)
+                RequestQueueDataForVenue queueData = (RequestQueueDataForVenue)data;
+                PropertyUpdateRequestModel queueItem = (PropertyUpdateRequestModel)queueData._queueItem;
+
+                // Unlike the read path, any single "t_" id triggers tag expansion; the tags are
+                // expanded and the directly selected ids are added to what they hold.
+                int spatCount = queueItem.AssetIds.Count(x => x.StartsWith("t_"));
+                List<string> geometriesIds = new List<string>();
+                List<string> planeIds = new List<string>();
+                List<string> blockIds = new List<string>();
+                if (spatCount > 0)
                 {
-                    planeIds = GetPlanesInTags(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("t_")).ToList(), out spatIds, out blockIds);
-                    planeIds = planeIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("p"))).ToList();
-                    spatIds = spatIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("splgm_"))).ToList();
-                    blockIds = blockIds.Union(propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("b_"))).ToList();
+                    planeIds = GetPlanesInTags(queueItem.AssetIds.Where(x => x.StartsWith("t_")).ToList(), out geometriesIds, out blockIds);
+                    planeIds = planeIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("p"))).ToList();
+                    geometriesIds = geometriesIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("splgm_"))).ToList();
+                    blockIds = blockIds.Union(queueItem.AssetIds.Where(x => x.StartsWith("b_"))).ToList();
                 }
                 else
                 {
-                    planeIds = propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("p")).ToList();
-                    spatIds = propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("splgm_")).ToList();
-                    blockIds = propertyUpdateRequest.AssetIds.Where(x => x.StartsWith("b_")).ToList();
+                    planeIds = queueItem.AssetIds.Where(x => x.StartsWith("p")).ToList();
+                    geometriesIds = queueItem.AssetIds.Where(x => x.StartsWith("splgm_")).ToList();
+                    blockIds = queueItem.AssetIds.Where(x => x.StartsWith("b_")).ToList();
                 }
+                Dictionary<string, string> properties = queueItem.Properties;
+                // Only the first property is applied; an empty dictionary makes propertyName null,
+                // and the exception is logged without sending the hide-loader message.
+                string propertyName = properties.FirstOrDefault().Key;
+                string propertyValue = properties.FirstOrDefault().Value;
 
-                string propertyName = propertyUpdateRequest.Properties.FirstOrDefault().Key;
-                string propertyValue = propertyUpdateRequest.Properties.FirstOrDefault().Value;
-
-                // Only "tagName" changes are applied; other property names skip straight to hiding
-                // the loader and raising the venue event.
+                // Only "tagName" changes are written; any other property still hides the loader
+                // and fires a venue change event with an empty action name.
                 if (propertyName.Equals("tagName"))
                 {
                     _linesBlockService.UpdateBlockProperty(blockIds, propertyName, propertyValue);
-                    _specialGeometryService.UpdateSpatPropertyTransaction(spatIds, propertyName, propertyValue);
+                    _specialGeometryService.UpdateSpatPropertyTransaction(geometriesIds, propertyName, propertyValue);
                     _planeService.UpdateBulkPlanePropertyTransaction(planeIds, propertyName, propertyValue);
                 }
                 if (propertyName.Equals("tagName"))
                 {
-                    var resp = new UpdateTagResponse
+                    var updateTagResponse = new UpdateTagResponse
                     {
                         ImpactedBlockIds = blockIds,
-                        ImpactedSpecialGeometryIds = spatIds,
+                        ImpactedSpecialGeometryIds = geometriesIds,
                         ImpactedPlaneIds = planeIds,
-                        TargetTagId = propertyUpdateRequest.Properties.FirstOrDefault().Value,
+                        TargetTagId = properties.FirstOrDefault().Value,
                         Tags = _planeService.GetTags()
                     };
-                    // The tag update is sent under the "prediction.geometry.deletetag" message
-                    // name, which the front end listens for.
-                    var updateTagResponseModel = new UpdateTagResponseDto(resp, "prediction.geometry.deletetag");
-                    _solrozoManager.SendMessageAsync(updateTagResponseModel);
-                    List<string> geometryIds = new List<string>();
-                    geometryIds.AddRange(planeIds);
-                    geometryIds.AddRange(spatIds);
-                    geometryIds.AddRange(blockIds);
-                    // All affected ids are passed on so hide and solo states can be recomputed for
-                    // objects that moved between tags.
-                    _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds= geometryIds });
-                }
 
-                // The loader is hidden on every non-throwing path, including updates that change
-                // nothing.
+                    // The front end gets the impacted ids with the "deletetag" event name and the
+                    // refreshed tag list.
+                    var updateTagResponseDto = new UpdateTagResponseDto(updateTagResponse, "prediction.geometry.deletetag", "SUCCESS", "");
+                    _solrozoManager.SendMessageAsync(updateTagResponseDto);
+
+                    // Every changed object, whatever its kind, goes into one list so hide and solo
+                    // states are re-evaluated together.
+                    List<string> geomList = new List<string>();
+                    geomList.AddRange(planeIds);
+                    geomList.AddRange(geometriesIds);
+                    geomList.AddRange(blockIds);
+
+                    _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs()
+                    {
+                        GeometryIds = geomList
+                    });
+                }
+                // Sent on every completed update so the front end drops its loader, including when
+                // nothing was written.
                 SendHideLoaderToFE();
-                // planeIds is extended in place after the response was built, only to count the
-                // objects for the message. Example: 1 plane plus 1 block gives "Updated Geometries
-                // Tag".
-                planeIds.AddRange(spatIds);
+                // planeIds is reused as the full changed list so the count covers all kinds.
+                // Example: 1 plane and 1 block gives 2, so the action reads "Geometries".
+                planeIds.AddRange(geometriesIds);
                 planeIds.AddRange(blockIds);
-                string msgLastUserAction = GetUpdatedUserAction(propertyUpdateRequest.Properties.FirstOrDefault(),planeIds.Count>1);
-                _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(msgLastUserAction));
+                var userActionEventName = GetUpdatedUserAction(properties.FirstOrDefault(), planeIds.Count > 1);
+                _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(userActionEventName));
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                PredictionLogger.Error(e, $"Exception in {System.Reflection.MethodInfo.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
         }
 
         private void SendHideLoaderToFE()
         {
-            HideLoaderStateDTO hideLoaderStateDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader");
-            _solrozoManager.SendMessageAsync(hideLoaderStateDTO);
+            HideLoaderStateDTO hideLoaderStateChanged = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS", "");
+            _solrozoManager.SendMessageAsync(hideLoaderStateChanged);
         }
 
         /// <summary>
-        /// Returns an empty string for any property other than "tagName".
+        /// Returns an empty string for any key other than "tagName".
         /// </summary>
         private string GetUpdatedUserAction(KeyValuePair<string, string> property, bool multipleUpdates = false)
         {
-            string msgLastUserAction = string.Empty;
-            var propertyKey = property.Key;
-            if (propertyKey == "tagName")
+
+            string userAction = string.Empty;
+            var key = property.Key;
+            switch (key)
             {
-                msgLastUserAction = $"Updated {(!multipleUpdates ? "Geometry" : "Geometries")} Tag";
+                case "tagName":
+                    userAction = $"Updated {(!multipleUpdates ? "Geometry" : "Geometries")} Tag";
+                    break;
             }
-            return msgLastUserAction;
+            return userAction;
         }
     }
 }

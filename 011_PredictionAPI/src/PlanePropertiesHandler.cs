@@ -1,297 +1,349 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System;
 using System.Linq;
 using System.Reflection;
-using GCFSPL.Interfaces;
+using PropertiesEngine;
+using VenueSynthesisService.Interfaces;
+using PredictionAPI;
 using Infrastructure;
+using Infrastructure.Events;
+using PredictionDTO.GCFThreeJS;
+using Newtonsoft.Json;
+using PredictionDTO.FEResponse;
+using Utilities;
+using System.Diagnostics;
 using Infrastructure.Interfaces;
 using PredictionAPIHandler.Handlers;
-using PredictionDTO.Common;
-using PredictionDTO.FEResponse;
-using PredictionDTO.GCFThreeJS;
-using PredictionDTO.ManageAssets.Request;
 using PredictionDTO.Tags;
 using PredictionDTO.Venue;
-using PropertiesEngine;
-using Utilities;
-using VenueSynthesisService.Interfaces;
-
+using System.Drawing;
+using GCFSPL.Interfaces;
+using static Utilities.VenueEnums;
 
 namespace PredictionAPI
 {
+    /// <summary>
+    /// Handles the plane property requests
+    /// </summary>
     public partial class PlanePropertiesHandler : IPlanePropertiesHandler, IPropertyHandler
     {
+        protected dynamic _defaultModel;
+        protected IGeometryService _geometryService;
+        protected IPlanesHandler _planesHandler;
+        protected IPredictionEvents _predictionEvents;
+        protected ISolrozoManager _solrozoManager;
+        protected IProbesService _probesService;
+        protected readonly IAppSettingsService _appSettingService;
+        protected ISpecialObjectService _specialObjectService;
+        protected IAppSettingsHandler _appSettingsHandler;
+        protected object lockObject;
+        protected readonly ISignallingEvents _signallingEvents;
+        protected readonly IGCFSnapshots _gcfSnapshots;
+        protected readonly ISplPersistencyHandler _splPersistencyHandler;
+        protected ITagsService _tagsService;
+
+
+        private readonly List<string> _listOfXYZ = new List<string>() { "X", "Y", "Z" };
+        private readonly Stopwatch _stopwatch = new Stopwatch();
+        protected List<string> RemovableProperties = new List<string> { PlaneNameAsset, "CornerX", "CornerY", "CornerZ", VertexIndexLabel, RectangleBreadthName, RectangleLengthName, RectangleLength, RectangleBreadth, NoOfSidesName, PolygonRadiusName, NoOfSides, PolygonRadius, PositionX, PositionY, PositionZ, PositionLabel, "HAngle", "VAngle", "RAngle", AngleLabel};
+        protected List<string> RemovableRectanglePolygonProperties = new List<string> { RectangleBreadthName, RectangleLengthName, RectangleLength, RectangleBreadth, NoOfSidesName, PolygonRadiusName, NoOfSides, PolygonRadius, PositionX, PositionY, PositionZ, PositionLabel};
+        protected List<string> RemovableRectangleProperties = new List<string> { RectangleBreadthName, RectangleLengthName, RectangleLength, RectangleBreadth };
+        protected List<string> RemovablePolygonProperties = new List<string> { NoOfSidesName, PolygonRadiusName, NoOfSides, PolygonRadius };
+        protected List<string> AngleProperties = new List<string> { "HAngle", "VAngle", "RAngle", AngleLabel };
+        protected List <string> PlaneTypeRelatedProperties = new List<string> {PlaneTypeAsset, ListeningHeightAsset, IsMappedProperty};
+
+
+        public PlanePropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor, IAppSettingsService appSettingService, IGeometryService planeService, IPlanesHandler planesHandler, IPredictionEvents predictionEvents, ISolrozoManager solrozoManager, IAppSettingsHandler appSettingsHandler, IProbesService probesService, ISpecialObjectService specialObjectService, ISignallingEvents signallingEvents, IGCFSnapshots gcfSnapshots, ISplPersistencyHandler splPersistencyHandler,ITagsService tagsService)
+        {
+            _appSettingService = appSettingService;
+            _geometryService = planeService;
+            _planesHandler = planesHandler;
+            _defaultModel = assetPropertyMetadataProcessor.GetProperty("Plane");
+            _predictionEvents = predictionEvents;
+            _solrozoManager = solrozoManager;
+            _appSettingsHandler = appSettingsHandler;
+            _probesService = probesService;
+            _predictionEvents.AddCorner += OnAddingCorner;
+            _specialObjectService = specialObjectService;
+            _signallingEvents = signallingEvents;
+            _gcfSnapshots = gcfSnapshots;
+            lockObject = new object();
+            _splPersistencyHandler = splPersistencyHandler;
+            _tagsService = tagsService;
+        }
+
+        ~PlanePropertiesHandler()
+        {
+            _predictionEvents.AddCorner -= OnAddingCorner;
+        }
+
+        private bool _isCornerAdded = false;
+        private void OnAddingCorner(object sender, EventArgs e)
+        {
+            _isCornerAdded = true;
+        }
+
+        /// <summary>
+        /// Gets the PropertyModel corresponding to a Plane
+        /// </summary>
+        /// <param name="args"></param>A list of identifiers for a plane. List will have more than 1 identifier in case of multi-select
+        /// <param name="isPartial"></param> Whether model needs all property values or only a partial list
+        /// <returns>A PropertyModel</returns>
         public virtual Dictionary<string, List<PropertyModel>> GetPropertyModels(List<string> args, bool isPartial = false)
         {
-            // The dictionary always holds a "Plane" key, even when nothing is found or an
-            // exception is caught. Callers get an empty list rather than a missing key.
-            var properties = new Dictionary<string, List<PropertyModel>>();
-                  
+            var planeModels = new Dictionary<string, List<PropertyModel>>();
             try
             {
-                
-                List<PropertyModel> planeProperties = new List<PropertyModel>();
-                properties.Add("Plane", planeProperties);
+                var propertyModels = new List<PropertyModel>();
+                planeModels.Add("Plane", propertyModels);
 
-                // Model building runs under lockObject, so concurrent panel requests never
-                // interleave their reads of the geometry service.
                 lock (lockObject)
                 {
-                    // A selection is expanded into its planes only when every id has the "t_"
-                    // prefix. A mixed selection of tags and planes is used as given.
-                    int count = args.Count(x => x.StartsWith("t_"));
 
-                    // After expansion, args can be empty, for example when the tags hold no
-                    // planes. In that case the "Plane" entry stays an empty list.
-                    args = count == args.Count ?  GetPlanesInTags(args) : args;
+                    // Tag ids carry the "t_" prefix. Only a selection made entirely of tags is
+                    // expanded to planes; a mixed list is passed on unchanged.
+                    var tagArgs = args.Count(x => x.StartsWith("t_"));
+                    // If we already have a tag guid in args use the original code flow else GetPlanesInTags will return you planeGuids from the tag selection
+                    args = tagArgs == args.Count ? GetPlanesInTags(args) : args;
 
                     if (args.Any())
                     {
-                        // For a single id, planeType and listeningHeight come back empty and
-                        // planesData holds just that plane. Only a multi-selection asks the
-                        // geometry service for shared values.
-                        var planeType = GetValuesForMultiSelection(args, out var listeningHeight, out var planesData);
 
+                        // For a single selection planeType and listeningHeight stay empty, so the
+                        // getters below fall back to the first plane's own values.
+                        var planeType = GetValuesForMultiSelection(args, out string listeningHeight, out List<ThreeJsPlaneData> planesData);
+                        //Use Distinct method and check how many tags are available within the list
                         var tagsForMultiple = GetTagsForMultiSelection(planesData);
+                        // The name says "allow edit", but a true result means the selection holds
+                        // an image, and it is passed on as isPlaneReadonly.
+                        bool allowEdit = AllowEditPlaneTypeOrIsSolidForMultiSelection(planesData);
+                        bool isMappedIntermediate = _geometryService.IsIntermediateState(planesData);
+                        bool isSolidIntermediate = _geometryService.IsIntermediateStateForIsSolid(planesData);
 
-                        // The result is passed to the getters below as their isReadonly argument.
-                        // For a single plane it is always false.
-                        var editableForMultiple = AllowEditPlaneTypeOrIsSolidForMultiSelection(planesData);
+                        bool isDegenerate = _geometryService.IsDegenerateSelected(planesData);
 
-                        var isIntermediateMapping = _geometryService.IsIntermediateState(planesData);
-
-                        var isIntermediateIssolid = _geometryService.IsIntermediateStateForIsSolid(planesData);
-
-                        var isDegenerate = _geometryService.IsDegenerateSelected(planesData);
-                        
-                        // The first id stands in for the whole selection. Its data fills every
-                        // field that has no multi-selection value.
-                        string id = args[0];
-
-                        var planeData = _geometryService.GetPlaneDetails(id);
-
+                        // All shown values come from the first plane. Multi-select differences are
+                        // carried only by the aggregated planeType, listeningHeight, tag and
+                        // intermediate flags.
+                        var firstPlane = args.First();
+                        var planeData = _geometryService.GetPlaneDetails(firstPlane);
                         if (planeData != null)
                         {
-                            var availableTags = _geometryService.GetAvailableTags();
-                            var isEditable = editableForMultiple;
-
-                            var plane = (PropertyModel)_defaultModel.Clone();
-
-                            GetPlaneType(plane, planeData, isEditable, planeType, args, isDegenerate, planesData);
-
-                            GetListeningHeight(plane, planeData, isEditable, listeningHeight);
-
-                            GetIsMapped(plane, planeData, isEditable, isIntermediateMapping, isDegenerate);
-
-                            GetIsSolid(plane, planeData, isEditable, isIntermediateIssolid, isDegenerate);
-
-                            GetTag(plane, tagsForMultiple, planeData, availableTags);
-
-                           
-                            // Corners, shape, position and image settings only make sense for one
-                            // plane. A multi-selection removes them instead.
+                            var availableTags = _geometryService.GetAvailableTags();                            
+                            var isPlaneReadonly = allowEdit;
+                            // The default model is cloned so that each request fills its own copy
+                            // and the shared template is left unchanged.
+                            var modelPlane = (PropertyModel)_defaultModel.Clone();
+                            
+                            GetPlaneType(modelPlane, planeData, isPlaneReadonly, planeType, args, isDegenerate, planesData);
+                            GetListeningHeight(modelPlane, planeData, isPlaneReadonly, listeningHeight);
+                            GetIsMapped(modelPlane, planeData, isPlaneReadonly, isMappedIntermediate, isDegenerate);
+                            GetIsSolid(modelPlane, planeData, isPlaneReadonly, isSolidIntermediate, isDegenerate);
+                            GetTag(modelPlane, tagsForMultiple, planeData, availableTags); 
+                            //For single select
                             if (args.Count == 1)
                             {
-                                GetVenueShapesParameters(planeData, plane, id, isEditable, (int)planeData.VenueShape, planeData.VenueDrawingId);
-                                // A non-empty VenueDrawingId marks the plane as an image. Images
-                                // get image controls and angles, while the general, corner and
-                                // angle sections are hidden.
+                                GetVenueShapesParameters(planeData, modelPlane, firstPlane, isPlaneReadonly, (int)planeData.VenueShape, planeData.VenueDrawingId);
+                                // A plane linked to a drawing shows only the image tag, invert,
+                                // opacity and angle rows. The general, corner and angle sections
+                                // are hidden.
                                 if (!string.IsNullOrEmpty(planeData.VenueDrawingId))
                                 {
-                                    var venueDrawingDetails = _geometryService.GetVenueDrawingDetails(planeData.VenueDrawingId);
-
-                                    if (venueDrawingDetails != null)
+                                    var venueDrawingData = _geometryService.GetVenueDrawingDetails(planeData.VenueDrawingId);
+                                    if (venueDrawingData != null)
                                     {
-                                        GetTagForImage(plane, tagsForMultiple, planeData, isEditable, availableTags);
-                                        GetVenueDrawintProperty(plane, VenueDrawingInvertColorsAsset, venueDrawingDetails.ImageInvertColors, isEditable);
-                                        GetVenueDrawintProperty(plane, VenueDrawingOpacityAsset, venueDrawingDetails.ImageOpacity, isEditable);
-                                        GetAngle(plane, planeData, isEditable);
-                                        SetSectionState(plane, PlaneGeneralSessionAsset, "hidden");
-                                        SetSectionState(plane, DynamicCornersAsset, "hidden");
-                                        SetSectionState(plane, AnglesSectionAsset, "hidden");
-                                        // The drawing section state is the literal "read-only"
-                                        // here, while the other controls use ControlState values.
-                                        SetSectionState(plane, VenueDrawingSessionAsset, isEditable ? "read-only" : Convert.ToString(ControlState.Updateable));
+                                        GetTagForImage(modelPlane, tagsForMultiple, planeData, isPlaneReadonly, availableTags);
+                                        GetVenueDrawintProperty(modelPlane, VenueDrawingInvertColorsAsset, venueDrawingData.ImageInvertColors, isPlaneReadonly);
+                                        GetVenueDrawintProperty(modelPlane, VenueDrawingOpacityAsset, venueDrawingData.ImageOpacity, isPlaneReadonly);
+                                        GetAngle(modelPlane, planeData, isPlaneReadonly);
+                                        //Hide other property rows
+                                        SetSectionState(modelPlane, PlaneGeneralSessionAsset, "hidden");
+                                        SetSectionState(modelPlane, DynamicCornersAsset, "hidden");
+                                        SetSectionState(modelPlane, AnglesSectionAsset, "hidden");
+                                        SetSectionState(modelPlane, VenueDrawingSessionAsset, isPlaneReadonly ? "read-only" : Convert.ToString(ControlState.MakeItEditable));
                                     }
                                 }
                                 else
                                 {
-                                    // Angles apply only to image planes, so plain surfaces drop
-                                    // them.
-                                    plane.RemoveProperties(AngleProperties);
+                                    // Angles are shown only for drawing planes, so they are
+                                    // removed for ordinary geometry.
+                                    modelPlane.RemoveProperties(AngleProperties);
                                 }
                             }
+                            // Remove prop corners etc for multi-select
+                            // Single selection needs extra columns
                             else
                             {
-                                plane.RemoveProperties(RemovableProperties);
+                                // Corners, shape size, position and angles describe one plane
+                                // only, so they are dropped when more than one plane is selected.
+                                modelPlane.RemoveProperties(RemovableProperties);
                             }
-
-                            planeProperties.Add(plane);
+                            propertyModels.Add(modelPlane);
                         }
                     }
+
                 }
-               
-              
-               
-
-
             }
             catch (Exception ex)
             {
-                // Exceptions are logged and swallowed, and the partially filled dictionary is
-                // still returned.
-                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                // Errors are logged and swallowed. The caller then gets the "Plane" key with an
+                // empty or partly filled list, never an exception.
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
-
-            return properties;
+            return planeModels;
         }
 
-        /// <summary>
-        /// The result is "Multiple" when the planes carry more than one distinct TagId, otherwise
-        /// the single shared TagId. The list must be non-empty, because First() throws on an empty
-        /// sequence.
-        /// </summary>
         protected string GetTagsForMultiSelection(List<ThreeJsPlaneData> planes)
         {
-            var tagsForMultiple = planes.Select(y => y.TagId).Distinct();
-
-            return tagsForMultiple.Skip(1).Any() ? "Multiple" : tagsForMultiple.First();
+            var selectedTags = planes.Select(y => y.TagId).Distinct();
+            // Skip(1).Any() tests for a second distinct tag id without counting the rest. An empty
+            // plane list would make First() throw, but callers only reach this after args.Any().
+            if(selectedTags.Skip(1).Any()) 
+                return "Multiple";
+            else
+                return selectedTags.First();
         }
 
-        /// <summary>
-        /// Each tag id is expanded through its child tags. The original ids are added as well, and
-        /// duplicates are removed before the planes are looked up. For example, tag t_1 with child
-        /// t_2 becomes [t_2, t_1].
-        /// </summary>
         protected List<string> GetPlanesInTags(List<string> args)
         {
-            var planesIdCollection = new List<string>();
+            List<string> planesinTags = new();
 
-            foreach (var t in args)
+            // Handle Tag Selection outside of Multiselect as well. Adding this functionality to select a single/multiple tags as a single selection is a workaround to push this change to FE
+            foreach (string planeOrTag in args)
             {
-
-                List<string> plnIdList = new List<string>();
-
-                _geometryService.GetChildTagIdsRecursively(t, ref plnIdList);
-
-                planesIdCollection.AddRange(plnIdList);
+                // A fresh list per entry holds the child tag ids found recursively under that
+                // entry.
+                var prevTags = new List<string>();
+                _geometryService.GetChildTagIdsRecursively(planeOrTag, ref prevTags);
+                planesinTags.AddRange(prevTags);
             }
 
-            planesIdCollection.AddRange(args);
+            // To handle if single/multiple is combination of tag and non tag planes. We are retaining the behavior where we show multiple in plane settings property, when multiple tags are selected
+            planesinTags.AddRange(args);
 
-            return _geometryService.GetPlanesInTags(planesIdCollection.Distinct().ToList());
+            // Distinct removes tags that were reached both directly and through a parent before
+            // the ids are resolved to planes.
+            return _geometryService.GetPlanesInTags(planesinTags.Distinct().ToList());
         }
 
-        /// <summary>
-        /// Fills the "tagName" dropdown with every available tag. The selected option is the tag's
-        /// display name, or "Multiple" when the selection spans several tags.
-        /// </summary>
-        protected void GetTag(PropertyModel model, string tagsForMultiple, ThreeJsPlaneData planeData, Dictionary<string, string> availableTags)
-        {
-            var tagNameProperty = model.GetProperty("tagName");
-            var dropDownValues = new List<DropdownValuesList>();
-            var dropDownValue = new DropdownValuesList();
-            foreach (var dict in availableTags)
-            {
-                dropDownValue.DropdownValues.Add(new DropdownValues
-                {
-                    Id = dict.Key, Label = dict.Value
-                });
-            }     
-            bool multipleTags = tagsForMultiple.Equals("Multiple" );
-            string tagName = multipleTags ? tagsForMultiple : _tagsService.GetTagName(planeData.TagId);
-            // The master tag is shown as no tag, so its name appears blank in the dropdown.
-            if (tagName == "MasterTag")
-            {
-                tagName = string.Empty;
-            }
 
-            dropDownValue.DropdownOption = tagName;
-            dropDownValues.Add(dropDownValue);
-            tagNameProperty.PossibleValues = dropDownValues.ToArray();
-            // The value holds the tag id, while DropdownOption above holds the display name.
-            tagNameProperty.Value = multipleTags ? tagsForMultiple : planeData.TagId;
-            // The shortcut label is switched to the Cmd form only on Unix-reported platforms.
-            // Other platforms keep the default from the metadata.
+        protected void GetTag(PropertyModel model, string tagsForMultiple, ThreeJsPlaneData planeData, Dictionary<string, string> availableTags)
+        {            
+            var tagProperty = model.GetProperty("tagName");
+            var thePlanePossibleValues = new List<DropdownValuesList>();
+            // Add data for DropdownValues.
+            var dropDown = new DropdownValuesList();
+
+            foreach (var keyValuePair in availableTags)
+            {
+                dropDown.DropdownValues.Add(new DropdownValues() { Id = keyValuePair.Key, Label = keyValuePair.Value });
+            }
+            
+            // "Multiple" is the sentinel returned by GetTagsForMultiSelection. It is shown as both
+            // the label and the value.
+            var multiSelectState = tagsForMultiple.Equals("Multiple");
+            var label = multiSelectState ? tagsForMultiple : _tagsService.GetTagName(planeData.TagId);
+
+            // The root tag named "MasterTag" is shown as an empty label instead of its name.
+            if (label == "MasterTag")
+                label = string.Empty;
+
+            dropDown.DropdownOption = label;
+
+            thePlanePossibleValues.Add(dropDown);
+            tagProperty.PossibleValues = thePlanePossibleValues.ToArray();
+            tagProperty.Value = multiSelectState ? tagsForMultiple : planeData.TagId;
+            // On Unix platforms (macOS included) the shortcut hint uses Cmd instead of the
+            // metadata default.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                tagNameProperty.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
+                tagProperty.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
             }
         }
 
         /// <summary>
-        /// This mirrors GetTag for the image tag control and also sets its read-only state.
+        /// If the drawing is associated with an image, add the imagetag property
         /// </summary>
+        /// <param name="model"></param>
+        /// <param name="tagsForMultiple"></param>
+        /// <param name="planeData"></param>
+        /// <param name="isReadonly"></param>
+        /// <param name="availableTags"></param>
         protected void GetTagForImage(PropertyModel model, string tagsForMultiple, ThreeJsPlaneData planeData, bool isReadonly, Dictionary<string, string> availableTags)
         {
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-            var tagNameForImageProperty = model.GetProperty("tagImageName");
-            tagNameForImageProperty.ReadOnly = isReadonly;
-            tagNameForImageProperty.State = state;
-           
-            var dropDownValues = new List<DropdownValuesList>();
-            var dropDownValue = new DropdownValuesList();
-            foreach (var dict in availableTags)
+            // Same as GetTag, but this row also takes read-only state because it appears on image
+            // planes.
+            string state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var tagProperty = model.GetProperty("tagImageName");
+            tagProperty.ReadOnly = isReadonly;
+            tagProperty.State = state;
+            var thePlanePossibleValues = new List<DropdownValuesList>();
+            //Add data for DropdownValues.
+            var dropDown = new DropdownValuesList();
+            foreach (var keyValuePair in availableTags)
             {
-                dropDownValue.DropdownValues.Add(new DropdownValues
-                {
-                    Id = dict.Key, Label = dict.Value
-                });
+                dropDown.DropdownValues.Add(new DropdownValues() { Id = keyValuePair.Key, Label = keyValuePair.Value });
             }
-            bool multipleTags = tagsForMultiple.Equals("Multiple");
-            string tagName = multipleTags ? tagsForMultiple : _tagsService.GetTagName(planeData.TagId);
-            if (tagName == "MasterTag")
-            {
-                tagName = string.Empty;
-            }
+            var multiSelectState = tagsForMultiple.Equals("Multiple");
+            var label = multiSelectState ? tagsForMultiple : _tagsService.GetTagName(planeData.TagId);
 
-            dropDownValue.DropdownOption = tagName;
-            dropDownValues.Add(dropDownValue);
-            tagNameForImageProperty.PossibleValues = dropDownValues.ToArray();
-            tagNameForImageProperty.Value = multipleTags ? tagsForMultiple : planeData.TagId;
+            if (label == "MasterTag")
+                label = string.Empty;
+
+            dropDown.DropdownOption = label;
+
+            thePlanePossibleValues.Add(dropDown);
+            tagProperty.PossibleValues = thePlanePossibleValues.ToArray();
+            tagProperty.Value = multiSelectState ? tagsForMultiple : planeData.TagId;
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                tagNameForImageProperty.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
+                tagProperty.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
             }
         }
 
         /// <summary>
-        /// Angles are truncated before display and share one read-only state.
+        /// Sets the angle properties of the plane
         /// </summary>
+        /// <param name="model"></param>
+        /// <param name="planeData"></param>
+        /// <param name="isReadonly"></param>
         private void GetAngle(PropertyModel model, ThreeJsPlaneData planeData, bool isReadonly)
         {
-
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-
-            var hAngleProperty = model.GetProperty("HAngle");
-            hAngleProperty.Value = Convert.ToString(DoubleExtensions.TruncateValue(planeData.HAngle));
-            hAngleProperty.ReadOnly = isReadonly;
-            hAngleProperty.State = state;
-
-
+            string state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var angleProperty = model.GetProperty("HAngle");
+            // Angles are truncated for display. The source values on planeData are left as they
+            // are.
+            angleProperty.Value = Convert.ToString(planeData.HAngle.TruncateValue());
+            angleProperty.ReadOnly = isReadonly;
+            angleProperty.State = state;
             var vAngleProperty = model.GetProperty("VAngle");
-            vAngleProperty.Value = Convert.ToString(DoubleExtensions.TruncateValue(planeData.VAngle));
+            vAngleProperty.Value = Convert.ToString(planeData.VAngle.TruncateValue());
             vAngleProperty.ReadOnly = isReadonly;
             vAngleProperty.State = state;
-
-            var rAngleProperty = model.GetProperty("RAngle");
-            rAngleProperty.Value = Convert.ToString(DoubleExtensions.TruncateValue(planeData.RAngle));
-            rAngleProperty.ReadOnly = isReadonly;
-            rAngleProperty.State = state;
+            var rotationProperty = model.GetProperty("RAngle");
+            rotationProperty.Value = Convert.ToString(planeData.RAngle.TruncateValue());
+            rotationProperty.ReadOnly = isReadonly;
+            rotationProperty.State = state;
         }
 
         /// <summary>
-        /// planesData is never null on return. It is empty when args is empty.
+        /// Gets the Plane type and listening height to determine if they are empty. Determines if plane type update is possible
         /// </summary>
+        /// <param name="args"></param>
+        /// <param name="listeningHeight"></param>
+        /// <param name="planesData"></param>
+        /// <returns></returns>
         public virtual string GetValuesForMultiSelection(List<string> args, out string listeningHeight, out List<ThreeJsPlaneData> planesData)
         {
-            var planeType = string.Empty;
+            string planeType = string.Empty;
             listeningHeight = string.Empty;
             planesData = new List<ThreeJsPlaneData>();
+            // Two or more ids are aggregated by the geometry service, which also fills
+            // listeningHeight and planesData. One id just loads that plane. An empty list gives
+            // empty outputs.
             if (args.Count > 1)
             {
-                planeType = _geometryService.GetPlaneTypeInfo(args, ref listeningHeight, ref planesData);
+                planeType = _geometryService.GetPlaneTypeInfo(args, ref listeningHeight, out planesData);
             }
             else if (args.Count == 1)
             {
@@ -301,357 +353,362 @@ namespace PredictionAPI
             return planeType;
         }
 
+        /// <summary>
+        /// Checks whether a multi-selection contains an image
+        /// </summary>
+        /// <param name="planes"></param>
+        /// <returns></returns>
         public virtual bool AllowEditPlaneTypeOrIsSolidForMultiSelection(List<ThreeJsPlaneData> planes)
         {
-            var editable = false;
+            bool allowEdit = false;
+            // A single selection always returns false here, so its rows stay editable no matter if
+            // an image is present.
             if (planes.Count > 1)
             {
-                editable = _geometryService.HasImage(planes);
+                allowEdit = _geometryService.HasImage(planes);
             }
-            return editable;
+
+            return allowEdit;
         }
 
         /// <summary>
-        /// Applies one property to one asset. Only the first entry of properties is used.
+        /// Accepts an id of asset and edited properties and applies it on the model and the corresponding geometry
         /// </summary>
+        /// <param name="assetId"></param>
+        /// <param name="properties"></param>
         public virtual void UpdatePropertyModel(string assetId, Dictionary<string, string> properties, string requestId)
         {
-            KeyValuePair<string, string> firstProperty = properties.FirstOrDefault();
+            // Only the first entry of properties is applied. Any other keys in the dictionary are
+            // ignored.
+            var propertyData = properties.FirstOrDefault();
             try
             {
-                var propertyKey = firstProperty.Key;
-
-                // Keys starting with "v" are corner edits of the form "<vertexId> <axis>". They go
-                // through the planes handler so the geometry is rebuilt. All other keys are
-                // written as basic properties.
+                string propertyKey = propertyData.Key;
+                // Keys starting with "v" are corner edits in the form "<vertexId> <axis>". All
+                // other keys are plain plane properties.
                 if (propertyKey.StartsWith("v"))
                 {
-                    bool planeCornerUpdateRequired;
-                    ThreeJs threeJs = GetThreeJsForUpdatedVertex(assetId, firstProperty, out planeCornerUpdateRequired);
-
-                    // No request is sent unless the axis is X, Y or Z.
-                    if (planeCornerUpdateRequired)
+                    var threeJsFromDb = GetThreeJsForUpdatedVertex(assetId, propertyData, out bool planeUpdateRequired);
+                    // The plane is resubmitted only when the axis is X, Y or Z. It goes straight
+                    // through and not through the request queue.
+                    if (planeUpdateRequired)
                     {
-                        string userAction = GetUpdatedUserAction(firstProperty);
-                        _planesHandler.PlanesRequestWithoutRequestQueue(threeJs, userAction, requestId, "prediction.geometry.updatevertex", false);
+                        string actionName = GetUpdatedUserAction(propertyData);
+                        _planesHandler.PlanesRequestWithoutRequestQueue(threeJsFromDb, actionName, requestId, "prediction.geometry.updatevertex", false);
                     }
                 }
                 else
                 {
-                    _geometryService.UpdateBasicProperties(assetId, propertyKey, firstProperty.Value);                  
-                }               
-               
+                    _geometryService.UpdateBasicProperties(assetId, propertyKey, propertyData.Value);
+                }
             }
             catch (Exception ex)
             {
-                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
         }
 
         /// <summary>
-        /// The update is queued and processed later by the private overload, keyed by requestId.
-        /// The caller does not wait for it.
+        /// Update method for multiple properties 
         /// </summary>
+        /// <param name="assetIds"></param>
+        /// <param name="properties"></param>
         public virtual void UpdatePropertyModels(List<string> assetIds, Dictionary<string, string> properties, string requestId)
         {
-            var queueItem = new PropertyUpdateRequestModel()
+            var queueItem = new PredictionAPIHandler.Handlers.PropertyUpdateRequestModel()
             {
                 AssetIds = assetIds,
                 Properties = properties
             };
 
-           
-            var requestQueueItem = new RequestQueueDataForVenue(queueItem ,requestId, processorType:"", itemType: "");
-       
-            Action<object> queueDataProcessor = UpdatePropertyModels;
-       
-           VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueItem, queueDataProcessor);
+            // Bulk edits are queued per request id and run later by the private overload below on
+            // the queue's thread.
+            var itemForQueue = new RequestQueueDataForVenue(queueItem, requestId, string.Empty, string.Empty, string.Empty);
+            Action<object> requestHandler = UpdatePropertyModels;
+            VenueRequestQueueHandler.ProcessRequest(requestId, itemForQueue, requestHandler);
         }
 
         private void UpdatePropertyModels(object data)
         {
             try
             {
-                // Timing runs only when RunTimers is set. The same stopwatch is stopped in
-                // whichever branch logs the elapsed time.
+                // Start measuring time taken for a single plane type update
                 if (AppSettingsHelper.RunTimers)
-                {
                     _stopwatch.Restart();
-                }
+            PredictionAPIHandler.Handlers.RequestQueueDataForVenue requestData = (PredictionAPIHandler.Handlers.RequestQueueDataForVenue)data;
+            PredictionAPIHandler.Handlers.PropertyUpdateRequestModel queueItem =
+                (PredictionAPIHandler.Handlers.PropertyUpdateRequestModel)requestData._queueItem;
 
-                List<string> impactedPlanesForTag = new List<string>();
-
-                var requestQueueItem = (RequestQueueDataForVenue) data;
-
-                var queueItem = (PropertyUpdateRequestModel)requestQueueItem._queueItem;
-
-                int count = queueItem.AssetIds.Count(x=> x.StartsWith("t_"));
-
-                // This uses the same all-tags expansion rule as GetPropertyModels, so a tag-only
-                // selection edits the planes inside the tags.
-                var assetIds = count == queueItem.AssetIds.Count ?  GetPlanesInTags(queueItem.AssetIds) : queueItem.AssetIds;
-
+                List<string> signallingMetricsPlaneIds = new();
+                // For plane and venue show / hide and solo operations, _showPlanes and _hidePlanes are populated that may contain tags. Replace it with Planes.
+                var tagArgs = queueItem.AssetIds.Count(x => x.StartsWith("t_"));
+                // If we already have a tag guid in args use the original code flow else GetPlanesInTags will return you planeGuids from the tag selection
+                var assetIds = tagArgs == queueItem.AssetIds.Count ? GetPlanesInTags(queueItem.AssetIds) : queueItem.AssetIds;
                 var properties = queueItem.Properties;
+                var propertyData = properties.FirstOrDefault();
+                var propertyKey = propertyData.Key;
+                var propertyValue = propertyData.Value;
+                bool isPlaneTypeRelatedProperty = IsPlaneTypeRelatedProperty(propertyKey);
 
-                var propertyKey = properties.FirstOrDefault().Key;
-
-                var propertyValue = properties.FirstOrDefault().Value;
-
-                var isPlaneTypeRelatedProperty = IsPlaneTypeRelatedProperty(propertyKey);
-
-                // Type, listening height and mapping on several planes take one bulk transaction
-                // that also resets SPL. The same keys on a single plane fall through to the
-                // per-asset path.
-                if (assetIds.Count > 1 & isPlaneTypeRelatedProperty)
+                // A plane-type related change on several planes is applied as one transaction
+                // after clearing SPL. A single plane goes through the per-plane path below.
+                if (assetIds.Count > 1 && isPlaneTypeRelatedProperty)
                 {
+
                     UpdateBulkPlaneProperty(assetIds, propertyKey, propertyValue);
                     SendHideLoaderToFE();
                 }
-                else if(propertyKey.Equals("tagName") || propertyKey.Equals("tagImageName"))
+                // To reinstate old behaviour of updating signalling receivers and transmitters based on selected geometries using plane settings, dont perform a bulk update in such cases. We need to apply signalling properties only on plane and not the associated image
+
+                else if (propertyKey.Equals("tagName") || propertyKey.Equals("tagImageName"))
                 {
-                    // Before retagging, this collects every plane that shares a tag with each
-                    // edited plane. That lets hide and solo state be refreshed for the old tag
-                    // groups as well.
-                    foreach (var assetId in assetIds)
+                    // Collect all signalling plane
+                    foreach (var planeId in assetIds)
                     {
-                        // Only plane ids ("p" prefix) are looked up; other ids are skipped.
-                        if (assetId.StartsWith("p"))
+                        // Only plane ids (prefix "p") add their whole tag's planes to the
+                        // signalling list.
+                        if (planeId.StartsWith("p")) 
                         {
-                            string tagId = _tagsService.GetTagIdFromPlaneId(assetId);
+                            var tagId = _tagsService.GetTagIdFromPlaneId(planeId);
+                            var tagPlaneIds = _tagsService.GetPlaneIdsByTagId(tagId);
 
-                            List<string> list = _tagsService.GetPlaneIdsByTagId(tagId);
-
-                            impactedPlanesForTag.AddRange(list);
+                            signallingMetricsPlaneIds.AddRange(tagPlaneIds);
                         }
                     }
-                        
-                    _geometryService.UpdateBulkPlanePropertyTransaction(assetIds, propertyKey, propertyValue);
-                }
-                else if (propertyKey.Equals("isSolid"))
-                {
+
                     _geometryService.UpdateBulkPlanePropertyTransaction(assetIds, propertyKey, propertyValue);
                 }
                 else
                 {
-                    // Corner edits and other keys are applied one asset at a time, each under the
-                    // queue item's identifier.
-                    foreach (var assetId in assetIds)
+                    // isSolid always goes through the bulk transaction, even when only one plane
+                    // is selected.
+                    if (propertyKey.Equals("isSolid"))
+                        _geometryService.UpdateBulkPlanePropertyTransaction(assetIds, propertyKey, propertyValue);
+                    else
                     {
-                        UpdatePropertyModel(assetId, properties, requestQueueItem._itemIdentifier);
+                        foreach (var planeId in assetIds)
+                        {
+                            // The per-plane path reuses the queued request id, so vertex edits
+                            // report under the original request.
+                            UpdatePropertyModel(planeId, properties, requestData._itemIdentifier);
+                        }
                     }
                 }
 
-                // A plane-type change makes the front end reload the panel for the ids as sent,
-                // not the expanded ones.
-                if (properties.FirstOrDefault().Key.Contains(PlaneTypeAsset))
-                {
-                    var eventArgs = new PropertyReloadResponseDTO(queueItem.AssetIds, "prediction.geometry.planepropertiesupdated", "SUCCESS", "");
-                    _solrozoManager.SendMessageAsync(eventArgs);
+              // queueItem.AssetIds is sent as given here, which may be tag ids, while other
+              // messages use the expanded planes.
+              if (propertyData.Key.Contains(PlaneTypeAsset))
+              {
+                  PropertyReloadResponseDTO responseDTO = new(queueItem.AssetIds,
+                  "prediction.geometry.planepropertiesupdated", "SUCCESS");
+                  _solrozoManager.SendMessageAsync(responseDTO);
+                  // End measuring time taken for a single plane type update
+                  if (AppSettingsHelper.RunTimers)
+                  {
+                      _stopwatch.Stop();
+                      PredictionLogger.Information("*** Total time taken in Solrozo for Plane Type update is: " +
+                                                   _stopwatch.Elapsed.TotalMilliseconds.ToString());
+                  }
+              }
+              // Reusing the "deletetag" message name makes the front end reload the tag list and
+              // the affected planes after a retag.
+              if (propertyData.Key.Contains("tagName") || propertyData.Key.Contains("tagImageName"))
+              {
+                  UpdateTagResponse updateTagResponse = new UpdateTagResponse()
+                  {
+                      ImpactedPlaneIds = assetIds,
+                      TargetTagId = propertyData.Value,
+                      Tags = _geometryService.GetTags(),
+                  };
 
-                    if (AppSettingsHelper.RunTimers)
-                    {
-                        _stopwatch.Stop();
-                        PredictionLogger.Information($"*** Total time taken in Solrozo for Plane Type update is: {_stopwatch.Elapsed.TotalMilliseconds}");
-                    }
-                }
+                  var feResponse = new UpdateTagResponseDto(updateTagResponse,"prediction.geometry.deletetag","SUCCESS");
+                  _solrozoManager.SendMessageAsync(feResponse);
 
-                if (properties.FirstOrDefault().Key.Contains("tagName") || properties.FirstOrDefault().Key.Contains("tagImageName"))
-                {
-                    // The tag response reports the expanded plane ids and the new tag id, plus the
-                    // full tag list after the change.
-                    var tagName =  new UpdateTagResponse() 
-                    { 
-                        ImpactedPlaneIds = assetIds,
-                        TargetTagId = properties.FirstOrDefault().Value,
-                        Tags = _geometryService.GetTags()
-                    };
-               
-                    var eventArgs = new UpdateTagResponseDto(tagName, "prediction.geometry.deletetag", "SUCCESS", "");
-                    _solrozoManager.SendMessageAsync(eventArgs);
-                    _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds = impactedPlanesForTag });
-                    SendHideLoaderToFE();
-                    if (AppSettingsHelper.RunTimers)
-                    {
-                        _stopwatch.Stop();
-                        PredictionLogger.Information($"*** Total time taken in Solrozo for Tag Name change is: {_stopwatch.Elapsed.TotalMilliseconds}");
-                    }
-                }
+                  // We are sending this event here to support acoustics signalling AppIdle handling. This event is not being handled by the prediction handler
+                  _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds = signallingMetricsPlaneIds});
 
-                // Corner edits get their user action from the per-plane path. This branch covers
-                // every other key, worded as a single or multiple update.
-                if (!properties.FirstOrDefault().Key.StartsWith("v"))
-                {
-                    var userAction = GetUpdatedUserAction(properties.FirstOrDefault(), assetIds.Count > 1?  true:false);
-                    _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(userAction));
-                    SendHideLoaderToFE();
-                }
+                  SendHideLoaderToFE();
+                  // End measuring time taken for a single plane type update
+                  if (AppSettingsHelper.RunTimers)
+                  {
+                      _stopwatch.Stop();
+                      PredictionLogger.Information("*** Total time taken in Solrozo for Tag Name change is: " +
+                                                   _stopwatch.Elapsed.TotalMilliseconds.ToString());
+                  }
+              }
 
-                // Probes are removed only after the type-related change has been applied, and only
-                // from the affected planes.
-                if (isPlaneTypeRelatedProperty)
+              // Vertex edits skip this because the plane request path records its own user action.
+              // Other edits can send hide-loader a second time, which is harmless.
+              if (!propertyData.Key.StartsWith("v"))
+              {
+                      string actionName = GetUpdatedUserAction(propertyData, assetIds.Count > 1);
+                      _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(actionName));
+                      SendHideLoaderToFE();
+
+              }
+              // Probes are removed only after the change is applied, for all affected planes,
+              // because plane type, height or mapping changes make them invalid.
+              if (isPlaneTypeRelatedProperty)
                 {
                     _probesService.RemoveAllProbesOnPlaneTransaction(assetIds);
                 }
             }
             catch (Exception ex)
             {
-                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod()?.Name}");
+                // Exceptions stop any later notifications. A failure midway can leave the
+                // front-end loader shown.
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
         }
 
-
-
-        /// <summary>
-        /// True only for PlaneTypeAsset, ListeningHeightAsset and IsMappedProperty.
-        /// </summary>
         private bool IsPlaneTypeRelatedProperty(string propertyKey)
         {
             return PlaneTypeRelatedProperties.Contains(propertyKey);
         }
-        
+
         protected void SendHideLoaderToFE()
         {
-            var response = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS", "");
-            _solrozoManager.SendMessageAsync(response);
+           HideLoaderStateDTO responseDTO = new HideLoaderStateDTO(true, "prediction.geometry.hideloader", "SUCCESS");
+           _solrozoManager.SendMessageAsync(responseDTO);
         }
 
         protected void GetIsMapped(PropertyModel model, ThreeJsPlaneData planeData, bool isReadonly, bool isIntermediate, bool isDegenerate)
         {
-            // Convert.ToBoolean fails on values it cannot parse as a boolean, and the caller's
-            // catch then ends the whole panel build.
-            var mappedValue = Convert.ToBoolean(planeData.IsMapped);
-            var isMappedprop = model.GetProperty(IsMappedProperty);
-            isMappedprop.Value = Convert.ToString(mappedValue);
-            isMappedprop.ReadOnly = isReadonly;
-            isMappedprop.State = GetStateOfIsMapped(isDegenerate, isReadonly, isIntermediate, mappedValue);
+            bool isMapped = Convert.ToBoolean(planeData.IsMapped);
+            var isMappedProperty = model.GetProperty(IsMappedProperty);
+            isMappedProperty.Value = Convert.ToString(isMapped);
+            isMappedProperty.ReadOnly = isReadonly;
+            isMappedProperty.State = GetStateOfIsMapped(isDegenerate, isReadonly,
+                isIntermediate, isMapped);
         }
 
         protected void GetIsSolid(PropertyModel model, ThreeJsPlaneData planeData, bool isReadonly, bool isIntermediate, bool isDegenerate)
         {
-            var solidValue = Convert.ToBoolean(planeData.IsSolid);
-            var isSolidprop = model.GetProperty("isSolid");
-            isSolidprop.Value = Convert.ToString(solidValue);
-            isSolidprop.ReadOnly = isReadonly;
-            isSolidprop.State = GetStateOfIsSolid(isDegenerate, isReadonly, isIntermediate, solidValue);
+            bool isSolid = Convert.ToBoolean(planeData.IsSolid);
+            var isSolidProperty = model.GetProperty("isSolid");
+            isSolidProperty.Value = Convert.ToString(isSolid);
+            isSolidProperty.ReadOnly = isReadonly;
+            isSolidProperty.State = GetStateOfIsSolid(isDegenerate, isReadonly, isIntermediate,
+                isSolid);
         }
 
         protected void GetPlaneType(PropertyModel model, ThreeJsPlaneData planeData, bool isReadonly, string planeTypeForMultiple, List<string> args, bool isDegenerate, List<ThreeJsPlaneData> planesData)
         {
-            var state = isReadonly || isDegenerate ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-            var planeTypeValue = _geometryService.GetPlaneType(planeData.Type);
-            var planeTypeProp = model.GetProperty(PlaneTypeAsset);
-            // A non-empty multi-selection type takes precedence over the first plane's own type.
-            planeTypeProp.Value = string.IsNullOrEmpty(planeTypeForMultiple)  ? planeTypeValue : planeTypeForMultiple;
-            planeTypeProp.ReadOnly = isReadonly; 
-            planeTypeProp.State = state;
-
-            // When any selected plane is an image, the type subsection is retitled.
-            bool isImage = _geometryService.HasImage(planesData);
-            if (isImage)
+            // A degenerate selection locks the plane type, while listening height ignores it.
+            var state = (isReadonly || isDegenerate) ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var planetype = _geometryService.GetPlaneType(planeData.Type);
+            var planeTypeProperty = model.GetProperty(PlaneTypeAsset);
+            planeTypeProperty.Value = string.IsNullOrEmpty(planeTypeForMultiple) ? planetype : planeTypeForMultiple;
+            planeTypeProperty.ReadOnly = isReadonly;
+            planeTypeProperty.State = state;
+            bool hasImage = _geometryService.HasImage(planesData);
+            if (hasImage)
             {
                 var compositeProperty = model.GetCompositeProperty(PlaneTypeSubSection);
                 compositeProperty.Title = TYPE;
-
             }
         }
 
         protected void GetListeningHeight(PropertyModel model, ThreeJsPlaneData planeData, bool isReadonly, string listeningHeightForMultiple)
         {
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-
-            var listeningHeightProp = model.GetProperty(ListeningHeightAsset);
-            // An unset listening height is shown as "Seated", unless the multi-selection supplied
-            // a shared value.
-            listeningHeightProp.Value = string.IsNullOrEmpty(planeData.ListeningHeightType) ? "Seated" : planeData.ListeningHeightType;
-            listeningHeightProp.Value = string.IsNullOrEmpty(listeningHeightForMultiple)  ? listeningHeightProp.Value : listeningHeightForMultiple;
-            listeningHeightProp.ReadOnly = isReadonly;
-            listeningHeightProp.State = state;
+            var state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var listeningHeightProperty = model.GetProperty(ListeningHeightAsset);
+            // Planes with no stored height default to "Seated". A non-empty multi-select value
+            // then overrides it.
+            listeningHeightProperty.Value = string.IsNullOrEmpty(planeData.ListeningHeightType) ? "Seated" : planeData.ListeningHeightType;
+            listeningHeightProperty.Value = (string.IsNullOrEmpty(listeningHeightForMultiple) ? listeningHeightProperty.Value : listeningHeightForMultiple);
+            listeningHeightProperty.ReadOnly = isReadonly;
+            listeningHeightProperty.State = state;
         }
 
-        /// <summary>
-        /// Builds the undo/history text for one property edit. Keys not listed return an empty
-        /// string.
-        /// </summary>
         protected string GetUpdatedUserAction(KeyValuePair<string, string> property, bool multipleUpdates = false)
         {
-            var userAction = string.Empty;
-            var propertyKey = property.Key;
-            if (propertyKey.StartsWith("v"))
+            string userActionName = string.Empty;
+
+            if (property.Key.StartsWith("v"))
             {
-                userAction = multipleUpdates == false ? "Updated Plane " : "Updated ";
-                // A corner key such as "<vertexId> X" yields "X", giving "Updated Plane Corner X:
-                // 1.5".
-                var corner = propertyKey.Split(' ')?[1]!;
-                userAction += $"Corner {corner}: {property.Value}";
+                userActionName = multipleUpdates ? "Updated " : "Updated Plane ";
+                // Vertex keys are "<vertexId> <axis>", so [1] is the axis letter, not an index.
+                // The action reads as, for example, "Corner X: 2.5".
+                var vertexSplitArr = property.Key.Split(Convert.ToChar(" "));
+                string vertexIndex = vertexSplitArr[1];
+                userActionName += $"Corner {vertexIndex}: {property.Value}";
             }
             else
             {
-                switch (propertyKey)
+                switch (property.Key)
                 {
                     case PlaneNameAsset:
-                        userAction = $"Rename Plane: {property.Value}";
+                        userActionName = $"Rename Plane: {property.Value}";
                         break;
                     case PlaneTypeAsset:
-                        userAction = $"Updated Plane Type: {property.Value}";
+                        userActionName = $"Updated Plane Type: {property.Value}";
                         break;
                     case ListeningHeightAsset:
-                        userAction = $"Updated Listening Height: {property.Value}";
+                        userActionName = $"Updated Listening Height: {property.Value}";
                         break;
                     case IsMappedProperty:
-                        userAction = (multipleUpdates == false ? $"Plane" : MULTIPLEPLANES) + (Convert.ToBoolean(property.Value) ? ": included in mapping" : ": excluded from mapping");
+                        userActionName = (multipleUpdates ? MULTIPLEPLANES : "Plane") + (Convert.ToBoolean(property.Value) ? ": included in mapping" : ": excluded from mapping");
                         break;
                     case "isSolid":
-                        userAction = (multipleUpdates == false ? $"Plane" : MULTIPLEPLANES) +  (Convert.ToBoolean(property.Value) ? ": disabled orbit transparency" : ": enabled orbit transparency");
+                        userActionName = (multipleUpdates ? MULTIPLEPLANES : "Plane") + (Convert.ToBoolean(property.Value) ? ": disabled orbit transparency" : ": enabled orbit transparency");
                         break;
                     case VenueDrawingOpacityAsset:
-                        userAction = $"Updated {(multipleUpdates == false ? "Image": MULTIPLEIMAGES)} Opacity";
+                        userActionName = $"Updated {(multipleUpdates ? MULTIPLEIMAGES : "Image")} Opacity";
                         break;
                     case VenueDrawingInvertColorsAsset:
-                        userAction = $"Updated {(multipleUpdates == false ? "Image" : MULTIPLEIMAGES)} invert drawing color";
+                        userActionName = $"Updated {(multipleUpdates ? MULTIPLEIMAGES : "Image")} invert drawing color";
                         break;
                     case "tagName":
-                        userAction = $"Updated {(multipleUpdates == false ? "Geometry" : "Geometries")} Tag";
+                        userActionName = $"Updated {(multipleUpdates ? "Geometries" : "Geometry")} Tag";
                         break;
                     case "tagImageName":
-                        userAction = $"Updated {(multipleUpdates == false ? "Image" : MULTIPLEIMAGES)} Tag";
+                        userActionName = $"Updated {(multipleUpdates ? MULTIPLEIMAGES : "Image")} Tag";
                         break;
                 }
             }
-
-            return userAction;
+            return userActionName;
         }
 
-        
         protected void GetVenueDrawintProperty(PropertyModel model, string propertyName, object propertyValue, bool isReadonly)
         {
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-            var visibileProperty = model.GetProperty(propertyName);
-            visibileProperty.Value = Convert.ToString(propertyValue);
-            visibileProperty.ReadOnly = isReadonly;
-            visibileProperty.State = state;
+            var state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var venueDrawingProperty = model.GetProperty(propertyName);
+            venueDrawingProperty.Value = Convert.ToString(propertyValue);
+            venueDrawingProperty.ReadOnly = isReadonly;
+            venueDrawingProperty.State = state;
         }
 
-        protected void SetSectionState(PropertyModel model, string propertyName, string state)
+        protected void SetSectionState(PropertyModel model,string propertyName,string state)
         {
-            var visibileProperty = model.GetCompositeProperty(propertyName);
-            if (visibileProperty != null) visibileProperty.State = state;
+            var property = model.GetCompositeProperty(propertyName);
+            if (property != null)
+            {
+                property.State = state;
+            }
         }
 
+        /// <summary>
+        ///  Update plane type or is Solid  
+        /// </summary>
+        /// <param name="assetIds"></param>
+        /// <param name="propertyKey"></param>
+        /// <param name="propertyValue"></param>
         private void UpdateBulkPlaneProperty(List<string> assetIds, string propertyKey, string propertyValue)
         {
-            // SPL results are cleared before the bulk change, so the front end does not keep
-            // showing results from the old plane types.
-            ResetSpl();
+                // SPL is cleared before the change so that stale results are not shown for the new
+                // plane types.
+                ResetSpl();
 
-            _geometryService.UpdateBulkPlanePropertyTransaction(assetIds, propertyKey, propertyValue);
-
-            // Special-object edges follow a plane's type. Only PlaneTypeAsset updates them.
-            UpdateSOEdgeTypeTransaction(assetIds, propertyKey, propertyValue);
+                _geometryService.UpdateBulkPlanePropertyTransaction(assetIds, propertyKey, propertyValue);
+                // Special-object edges follow a plane type change. Other bulk keys leave them
+                // unchanged.
+                UpdateSOEdgeTypeTransaction(assetIds, propertyKey, propertyValue);
         }
 
         private void ResetSpl()
         {
-            _splPersistencyHandler.Set3dSplPersistenceFlagsAndSendClear3dSplToFE();
+            _splPersistencyHandler.Set3dSplPersistenceFlagsAndSendClear3dSplToFE(); 
             _splPersistencyHandler.Clear2dSplCacheAndSendClear2dSplToFE();
         }
 
@@ -659,174 +716,157 @@ namespace PredictionAPI
         {
             if (propertyKey == PlaneTypeAsset)
             {
-                foreach (string assetId in assetIds)
+                foreach (var planeId in assetIds)
                 {
-                    _specialObjectService.UpdatePlaneTypeOfSOEdge(assetId, propertyValue);
+                    _specialObjectService.UpdatePlaneTypeOfSOEdge(planeId, propertyValue);
                 }
             }
         }
 
-        /// <summary>
-        /// Returns a converted copy when feet are in use, leaving the stored vertex in metres.
-        /// Otherwise it returns the same instance.
-        /// </summary>
-        private ThreeJsVertex GetUnitConvertedCornerDetails(ThreeJsVertex cornerDetailsFromDb, bool unitConversionRequired)
-        {
-            if (unitConversionRequired)
-            {
-                var unitConvertedCornerDetails = new ThreeJsVertex();
+      private ThreeJsVertex GetUnitConvertedCornerDetails(ThreeJsVertex cornerDetailsFromDb, bool unitConversionRequired)
+      {
+          // Stored corners are in metres. A new vertex is built so that the stored data is not
+          // changed by the feet conversion.
+          if (unitConversionRequired)
+          {
+              var unitConvertedVertex = new ThreeJsVertex();
+              unitConvertedVertex.Id = cornerDetailsFromDb.Id;
+              foreach (var value in cornerDetailsFromDb.Value)
+              {
+                  unitConvertedVertex.Value.Add(value.ConvertMetersToFeet());
+              }
 
-                unitConvertedCornerDetails.Id = cornerDetailsFromDb.Id;
+              return unitConvertedVertex;
+          }
 
-                foreach (var vertexPoint in cornerDetailsFromDb.Value)
-                {
-                    unitConvertedCornerDetails.Value.Add(vertexPoint.ConvertMetersToFeet());
-                }
-                return unitConvertedCornerDetails;
-            }
-            else
-            {
-                return cornerDetailsFromDb;
-            }
-        }
+          return cornerDetailsFromDb;
+      }
 
-        /// <summary>
-        /// Images skip the corner list. Arbitrary non-image shapes keep only the corners and lose
-        /// size and position.
-        /// </summary>
-        private void GetVenueShapesParameters(ThreeJsPlaneData planeData, PropertyModel model, string planeId, bool isReadonly, int venueShape, string venuDrawingId)
-        {
-            var vertexIds = _geometryService.GetVertices(planeId);
+      private void GetVenueShapesParameters(ThreeJsPlaneData planeData, PropertyModel model, string planeId, bool isReadonly, int venueShape, string venuDrawingId)
+       {
+           var vertexIds = _geometryService.GetVertices(planeId);  
+           var isImage = !string.IsNullOrEmpty(venuDrawingId);
+           //Corners will not be displayed when the geometry is associated with a drawing.
+           if (!isImage)
+           {
+               GetCornerValues(model, isReadonly, vertexIds, venueShape);
+           }
+           // Freeform geometry has no shape parameters or position, so those rows are removed.
+           // Drawing planes always take the parameter path.
+           if (venueShape == (int)VenueShapes.Shape && !isImage)
+           {
+               //Hide parameters rectangle/polygon parameters and position
+               model.RemoveProperties(RemovableRectanglePolygonProperties);
+           }
+           else
+           {
+               GetRectangleOrPolygonParameters(planeData, model, isReadonly, venueShape, vertexIds, isImage);
+           }     
+       }
 
-            bool isImage = !string.IsNullOrEmpty(venuDrawingId);
-
-            if (!isImage)
-            {
-                GetCornerValues(model, isReadonly, vertexIds, venueShape);
-            }
-
-            if (venueShape == (int)VenueShape.Arbitrary && !isImage)
-            {
-                model.RemoveProperties(RemovableRectanglePolygonProperties);
-                return;
-            }
-
-            GetRectangleOrPolygonParameters(planeData, model, isReadonly, venueShape, vertexIds,isImage);
-        }
-
-        private void GetRectangleOrPolygonParameters(ThreeJsPlaneData planeData, PropertyModel model, bool isReadonly, int venueShape, IList<string> vertexIds, bool isImage)
-        {
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-            var unitConversionRequired = _appSettingsHandler.UnitConversionRequired();
-
-            // The centroid is the plain mean of the vertices. For (0,0,0), (2,0,0), (2,2,0) and
-            // (0,2,0) it is (1,1,0). An empty vertex list divides by zero and gives NaN.
+       private void GetRectangleOrPolygonParameters(ThreeJsPlaneData planeData, PropertyModel model, bool isReadonly, int venueShape, IList<string> vertexIds, bool isImage)
+       {
+            var state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            bool unitConversionRequired = _appSettingsHandler.UnitConversionRequired();
+            // The centroid is the plain mean of the vertices. For a square (0,0),(2,0),(2,2),(0,2)
+            // at z=0 it is (1,1,0).
             var centroid = GetCentroid(vertexIds, vertexIds.Count);
-
-            // Image planes show their stored Position. Other planes show the centroid.
             GetPositionProperties(planeData, model, centroid, state, unitConversionRequired, isImage);
-
-            if (venueShape == (int)VenueShape.Rectangle || venueShape == (int)VenueShape.Square)
+            // Triangles share the rectangle length and breadth rows. Any other non-freeform shape
+            // is treated as a regular polygon.
+            if (venueShape == (int)VenueShapes.TopDownRectangle || venueShape== (int) VenueShapes.BottomUpRectangle)
             {
-                // Rectangle and square use vertices 0, 1 and 2, so at least three vertices are
-                // needed.
                 GetRectangleProperties(model, state, unitConversionRequired, vertexIds, venueShape);
-
                 model.RemoveProperties(RemovablePolygonProperties);
             }
+            //Show only position properties
             else
             {
                 model.RemoveProperties(RemovableRectangleProperties);
-
                 if (!isImage)
                 {
-                    // The polygon radius is measured from vertex 0 to the centroid. For the square
-                    // above that is √2 ≈ 1.414.
                     GetPolygonProperties(model, state, unitConversionRequired, vertexIds, centroid);
                 }
                 else
                 {
                     model.RemoveProperties(RemovablePolygonProperties);
                 }
+                
             }
-        }
+       }
 
-        private void GetPolygonProperties(PropertyModel model, string state, bool unitConversionRequired, IList<string> vertexIds, ThreeJsVertex centroid)
-        {
-            var compositeProperty = model.GetCompositeProperty(RectangleParameterSection);
-            // The rectangle section is reused and renamed for polygons.
-            compositeProperty.Name = PolygonParameterSection;
+       private void GetPolygonProperties(PropertyModel model, string state, bool unitConversionRequired, IList<string> vertexIds, ThreeJsVertex centroid)
+       {
+            var parameterSection = model.GetCompositeProperty(RectangleParameterSection);
+            parameterSection.Name = PolygonParameterSection;
             var noOfSidesProperty = model.GetProperty(NoOfSides);
             var polygonRadiusProperty = model.GetProperty(PolygonRadius);
-            var postion1 = _geometryService.GetVertexDetails(vertexIds[0]);
-
-
+            var vertex1 = _geometryService.GetVertexDetails(vertexIds[0]);
             noOfSidesProperty.Value = vertexIds.Count;
-            polygonRadiusProperty.Value = GetDistanceBtnTwoPoints(postion1, centroid, unitConversionRequired).TruncateValue();
+            // The radius is the distance from vertex 0 to the centroid. This holds only for
+            // regular polygons, e.g. a square of side 2 gives about 1.414.
+            polygonRadiusProperty.Value = GetDistanceBtnTwoPoints(vertex1, centroid, unitConversionRequired).TruncateValue();
             noOfSidesProperty.State = state;
             polygonRadiusProperty.State = state;
-
-            // Min and Max are stored in metres and converted here so the limits match the
-            // displayed feet.
-            if (unitConversionRequired)
+            
+            if (unitConversionRequired) 
             {
                 polygonRadiusProperty.Metadata.Unit = FeetUnit;
-                polygonRadiusProperty.Min = polygonRadiusProperty.Min.ConvertMetersToFeet().TruncateValue();
-                polygonRadiusProperty.Max = polygonRadiusProperty.Max.ConvertMetersToFeet().TruncateValue();
+                // Min and Max in the template are in metres and are converted once per freshly
+                // cloned model.
+                polygonRadiusProperty.Min=Utilities.DoubleExtensions.ConvertMetersToFeet(polygonRadiusProperty.Min).TruncateValue();
+                polygonRadiusProperty.Max=Utilities.DoubleExtensions.ConvertMetersToFeet(polygonRadiusProperty.Max).TruncateValue();
             }
-        }
+       }
 
         private ThreeJsVertex GetCentroid(IList<string> vertexIds, int noOfVertices)
         {
             double x = 0, y = 0, z = 0;
-            foreach (var vId in vertexIds)
+            foreach (var vertexId in vertexIds)
             {
-                var vertex = _geometryService.GetVertexDetails(vId);
-                x += vertex.Value[0];
-                y += vertex.Value[1];
-                z += vertex.Value[2];
+                var vertex = _geometryService.GetVertexDetails(vertexId);                
+                x+= vertex.Value[0];
+                y+= vertex.Value[1];
+                z+= vertex.Value[2];
             }
 
-            var centroid = new ThreeJsVertex();
+            ThreeJsVertex centroid = new ThreeJsVertex();
+            // A zero vertex count would divide by zero and give NaN coordinates.
             centroid.Value.Add(x / noOfVertices);
             centroid.Value.Add(y / noOfVertices);
             centroid.Value.Add(z / noOfVertices);
+
             return centroid;
         }
 
-        private void GetRectangleProperties(PropertyModel model, string state, bool unitConversionRequired, IList<string> vertexIds, int venueShape)
-        {
-            var lengthProperty = model.GetProperty(RectangleLength);
-            var breadthProperty = model.GetProperty(RectangleBreadth);
-            var postion1 = _geometryService.GetVertexDetails(vertexIds[0]);
-            var position2 = _geometryService.GetVertexDetails(vertexIds[1]);
-            var position3 = _geometryService.GetVertexDetails(vertexIds[2]);
+      private void GetRectangleProperties(PropertyModel model, string state, bool unitConversionRequired, IList<string> vertexIds, int venueShape)
+      {
+            var rectLength = model.GetProperty(RectangleLength);
+            var rectBreadth = model.GetProperty(RectangleBreadth);
+            // At least three vertices are needed. Sides 0–1 and 1–2 give the two edge lengths.
+            var vertex1 = _geometryService.GetVertexDetails(vertexIds[0]);
+            var vertex2 = _geometryService.GetVertexDetails(vertexIds[1]);
+            var vertex3 = _geometryService.GetVertexDetails(vertexIds[2]);
+            var firstSide = GetDistanceBtnTwoPoints(vertex1, vertex2, unitConversionRequired);
+            var secondSide = GetRectBreadth(vertex2, vertex3, unitConversionRequired);
+            bool isRectangle = venueShape == (int)VenueShapes.TopDownRectangle;
+            //Update property value
+            rectLength.Value = isRectangle ? firstSide.TruncateValue() : secondSide.TruncateValue();
+            rectBreadth.Value = isRectangle ? secondSide.TruncateValue() : firstSide.TruncateValue();
 
-
-            // length is the distance from vertex 0 to vertex 1, and breadth the distance from
-            // vertex 1 to vertex 2.
-            var length = GetDistanceBtnTwoPoints(postion1, position2, unitConversionRequired);
-            var breadth = GetRectBreadth(position2, position3, unitConversionRequired);
-            var isSquare = venueShape == (int)VenueShape.Square;
-
-            // For a square the edges are shown in vertex order. For a rectangle they are swapped,
-            // so 4 m then 2 m displays as length 2 and breadth 4.
-            lengthProperty.Value = isSquare ? length.TruncateValue() : breadth.TruncateValue();
-            breadthProperty.Value = isSquare ? breadth.TruncateValue() : length.TruncateValue();
-            lengthProperty.State = state;
-            breadthProperty.State = state;
+            rectLength.State = state;
+            rectBreadth.State = state;
 
             if (unitConversionRequired)
             {
-                lengthProperty.Metadata.Unit = FeetUnit;
-                breadthProperty.Metadata.Unit = FeetUnit;
-
-                lengthProperty.Min = lengthProperty.Min.ConvertMetersToFeet().TruncateValue();
-                lengthProperty.Max = lengthProperty.Max.ConvertMetersToFeet().TruncateValue();
-
-                breadthProperty.Min = breadthProperty.Min.ConvertMetersToFeet().TruncateValue();
-                breadthProperty.Max = breadthProperty.Max.ConvertMetersToFeet().TruncateValue();
+                rectLength.Metadata.Unit = FeetUnit;
+                rectBreadth.Metadata.Unit = FeetUnit;
+                rectLength.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(rectLength.Min).TruncateValue();
+                rectLength.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(rectLength.Max).TruncateValue();
+                rectBreadth.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(rectBreadth.Min).TruncateValue();
+                rectBreadth.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(rectBreadth.Max).TruncateValue();
             }
+
         }
 
         private void GetPositionProperties(ThreeJsPlaneData planeData, PropertyModel model, ThreeJsVertex centroid, string state, bool unitConversionRequired, bool isImage)
@@ -840,9 +880,10 @@ namespace PredictionAPI
 
             if (unitConversionRequired)
             {
+                // Image planes use their stored Position. Geometry uses the vertex centroid.
                 if (isImage)
                 {
-                    positionXProperty.Value =Convert.ToDouble(planeData.Position.X).ConvertMetersToFeet().TruncateValue();
+                    positionXProperty.Value = Convert.ToDouble(planeData.Position.X).ConvertMetersToFeet().TruncateValue();
                     positionYProperty.Value = Convert.ToDouble(planeData.Position.Y).ConvertMetersToFeet().TruncateValue();
                     positionZProperty.Value = Convert.ToDouble(planeData.Position.Z).ConvertMetersToFeet().TruncateValue();
                 }
@@ -856,18 +897,16 @@ namespace PredictionAPI
                 positionXProperty.Metadata.Unit = FeetUnit;
                 positionYProperty.Metadata.Unit = FeetUnit;
                 positionZProperty.Metadata.Unit = FeetUnit;
-
-                positionXProperty.Min = positionXProperty.Min.ConvertMetersToFeet().TruncateValue();
-                positionXProperty.Max = positionXProperty.Max.ConvertMetersToFeet().TruncateValue();
-
-                positionYProperty.Min = positionYProperty.Min.ConvertMetersToFeet().TruncateValue();
-                positionYProperty.Max = positionYProperty.Max.ConvertMetersToFeet().TruncateValue();
-
-                positionZProperty.Min = positionZProperty.Min.ConvertMetersToFeet().TruncateValue();
-                positionZProperty.Max = positionZProperty.Max.ConvertMetersToFeet().TruncateValue();
+                positionXProperty.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(positionXProperty.Min).TruncateValue();
+                positionXProperty.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(positionXProperty.Max).TruncateValue();
+                positionYProperty.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(positionYProperty.Min).TruncateValue();
+                positionYProperty.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(positionYProperty.Max).TruncateValue();
+                positionZProperty.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(positionZProperty.Min).TruncateValue();
+                positionZProperty.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(positionZProperty.Max).TruncateValue();
             }
             else
             {
+
                 if (isImage)
                 {
                     positionXProperty.Value = Convert.ToDouble(planeData.Position.X).TruncateValue();
@@ -880,357 +919,214 @@ namespace PredictionAPI
                     positionYProperty.Value = centroid.Value[1].TruncateValue();
                     positionZProperty.Value = centroid.Value[2].TruncateValue();
                 }
+
             }
         }
 
-        private static double GetDistanceBtnTwoPoints(ThreeJsVertex vertex1, ThreeJsVertex vertex2, bool unitConversionRequired)
-        {
-            var distance = Math.Sqrt(Math.Pow((vertex2.Value[0] - vertex1.Value[0]), 2) + Math.Pow((vertex2.Value[1] - vertex1.Value[1]), 2) + Math.Pow((vertex2.Value[2] - vertex1.Value[2]), 2));
-            return unitConversionRequired ? distance.ConvertMetersToFeet() : distance;
+       private static double GetDistanceBtnTwoPoints(ThreeJsVertex vertex1, ThreeJsVertex vertex2, bool unitConversionRequired)
+       {
+          var distance = Math.Sqrt(Math.Pow(vertex2.Value[0] - vertex1.Value[0], 2) + Math.Pow(vertex2.Value[1] - vertex1.Value[1], 2) + Math.Pow(vertex2.Value[2] - vertex1.Value[2], 2));
+          // Distance is Euclidean in metres, converted when needed. For (0,0,0) to (3,4,0) it is 5
+          // m.
+          return unitConversionRequired ? Utilities.DoubleExtensions.ConvertMetersToFeet(distance) : distance;
         }
 
-        private static double GetRectBreadth(ThreeJsVertex vertex2, ThreeJsVertex vertex3, bool unitConversionRequired)
-        {
-            var distance = Math.Sqrt(Math.Pow((vertex3.Value[0] - vertex2.Value[0]), 2) + Math.Pow((vertex3.Value[1] - vertex2.Value[1]), 2) + Math.Pow((vertex3.Value[2] - vertex2.Value[2]), 2));
-            return unitConversionRequired ? distance.ConvertMetersToFeet() : distance;
+       private static double GetRectBreadth(ThreeJsVertex vertex2, ThreeJsVertex vertex3, bool unitConversionRequired)
+       {
+          var rectBreadth = Math.Sqrt(Math.Pow(vertex3.Value[0] - vertex2.Value[0], 2) + Math.Pow(vertex3.Value[1] - vertex2.Value[1], 2) + Math.Pow(vertex3.Value[2] - vertex2.Value[2], 2));
+          return unitConversionRequired ? Utilities.DoubleExtensions.ConvertMetersToFeet(rectBreadth) : rectBreadth;
         }
 
-        private void GetCornerValues(PropertyModel model, bool isReadonly, IList<string> vertexIds, int venueShape)
-        {
-            // Corners are editable only on Arbitrary shapes. Rectangle, square and polygon corners
-            // are always read-only.
-            if (venueShape != (int)VenueShape.Arbitrary)
+       private void GetCornerValues(PropertyModel model, bool isReadonly,IList<string> vertexIds, int venueShape)
+       {
+            //The corners are enabled only in freeform and for other shapes it will be shown only read only
+            if (venueShape != (int)VenueShapes.Shape)
             {
                 isReadonly = true;
             }
-            // Corner children are added so that the template ends up with one entry per vertex.
+
+            // The count passed is one less than the number of vertices. This suggests the template
+            // already holds one corner row.
             model.AddPropertyChildren(DynamicCornersAsset, vertexIds.Count - 1);
-            var state = isReadonly ? Convert.ToString(ControlState.Readonly) : Convert.ToString(ControlState.Updateable);
-            var dynamicCornersProperty = model.GetCompositeProperty(DynamicCornersAsset);
-            dynamicCornersProperty.PossibleIcons[0].Disabled = isReadonly;
-            var index = 0;
-            var unitConversionRequired = _appSettingsHandler.UnitConversionRequired();
-
-            var unit = _appSettingService.GetSelectedUnit();
-            dynamicCornersProperty.Title = dynamicCornersProperty.Title + " (" + unit.ToLower() + ")";
-
-            // The last child is the newly added corner. Its X field gets focus when a corner was
-            // just added.
-            var cornerCount = dynamicCornersProperty.CompositePropertyChildren.LastOrDefault();
-            foreach (var child in dynamicCornersProperty.CompositePropertyChildren)
+            var state = isReadonly ? Convert.ToString(ControlState.ReadOnly) : Convert.ToString(ControlState.MakeItEditable);
+            var dynamicCorner = model.GetCompositeProperty(DynamicCornersAsset);
+            // Disables the section's first icon whenever the corners are read-only.
+            dynamicCorner.PossibleIcons.First().Disabled = isReadonly;
+            int counter = 0;
+            bool unitConvertionRequired = _appSettingsHandler.UnitConversionRequired();
+            string unit = _appSettingService.GetSelectedUnit();
+            dynamicCorner.Title += " (" + unit.ToLower()+")";
+            string lastCornerChildGuid = dynamicCorner.CompositePropertyChildren.LastOrDefault();
+            foreach (var compositePropertyChildren in dynamicCorner.CompositePropertyChildren)
             {
-                CompositeProperty modelC;
-                model.CompositePropertyChildren.TryGetValue(child, out modelC);
-                if (modelC != null)
+                CompositeProperty cornerChild;
+                // counter only moves on for children found in the model, so vertexIds stay aligned
+                // with the corner rows that are present.
+                model.CompositePropertyChildren.TryGetValue(compositePropertyChildren, out cornerChild);
+
+                if (cornerChild != null)
                 {
-                    CompositeProperty corner = model.GetLeafCompositePorperty(modelC);
-                    if (corner != null)
+                    var subCornerChild = model.GetLeafCompositePorperty(cornerChild);
+                    if (subCornerChild != null)
                     {
-                        // Children and vertices are matched by position, so index advances only
-                        // for children found in the model.
-                        var cornerFromDb = _geometryService.GetVertexDetails(vertexIds[index]);
-                        var unitConvertedCornerDetails = GetUnitConvertedCornerDetails(cornerFromDb, unitConversionRequired);
+                        var cornerDetailsFromDb = _geometryService.GetVertexDetails(vertexIds[counter]);
+                        var cornerDetails = GetUnitConvertedCornerDetails(cornerDetailsFromDb, unitConvertionRequired);
 
-                        corner.Name = unitConvertedCornerDetails.Id;
-                        corner.State = state;
-                        var propNewCollection = new HashSet<string>();
-
-                        var focusOnText = _isCornerAdded && child.Equals(cornerCount);
-
-                        foreach (var assetProp in corner.Properties)
+                        subCornerChild.Name = cornerDetails.Id;
+                        subCornerChild.State = state;
+                        HashSet<string> subKeyList = new HashSet<string>();
+                        // For tab index focus
+                        bool isFocused = _isCornerAdded && compositePropertyChildren.Equals(lastCornerChildGuid);
+                        foreach (var subKey in subCornerChild.Properties)
                         {
-                            Property modelP;
-                            model.Properties.TryGetValue(assetProp, out modelP);
-                            // Properties are re-keyed from template ids to "<vertexId>" or
-                            // "<vertexId> <axis>". These are the same keys that
-                            // UpdatePropertyModel later parses. Dictionary.Add throws if a vertex
-                            // id repeats.
-                            if (modelP != null && modelP.Name.Equals(VertexIndexLabel))
+                            Property subValue;
+                            model.Properties.TryGetValue(subKey, out subValue);
+                            if (subValue != null && subValue.Name.Equals(VertexIndexLabel))
                             {
-                                //VertexIndex
-                                modelP.Id = unitConvertedCornerDetails.Id;
-                                propNewCollection.Add(modelP.Id);
-                                model.Properties.Add(modelP.Id, modelP);
-                                model.Properties.Remove(assetProp);
-                                var cornerIndex = Convert.ToString(index + 1);
-                                modelP.Metadata.LabelValue = cornerIndex;
+                                subValue.Id = cornerDetails.Id;
+                                subKeyList.Add(subValue.Id);
+                                // Properties are re-keyed from template ids to vertex ids such as
+                                // "<vertexId> X". That is the key format UpdatePropertyModel
+                                // parses.
+                                model.Properties.Add(subValue.Id, subValue);
+                                model.Properties.Remove(subKey);
+                                var displayValue = Convert.ToString(counter + 1);
+                                subValue.Metadata.LabelValue = displayValue;
                             }
-                            else if (modelP != null)
+                            else if (subValue != null)
                             {
-                                modelP.Id = unitConvertedCornerDetails.Id + " " + modelP.PlaceHolder;
-                                modelP.BoundTo = unitConvertedCornerDetails.Id;
-                                modelP.ReadOnly = isReadonly;
-                                modelP.State = state;
+                                subValue.Id = cornerDetails.Id + " " + subValue.PlaceHolder;
+                                subValue.BoundTo = cornerDetails.Id;
+                                subValue.ReadOnly = isReadonly;
+                                subValue.State = state;
+                                subValue.Name = CornerTitle + subValue.PlaceHolder + (counter + 1).ToString();
+                                subKeyList.Add(subValue.Id);
+                                model.Properties.Add(subValue.Id, subValue);
+                                model.Properties.Remove(subKey);
 
-                                modelP.Name = CornerTitle + modelP.PlaceHolder +(index +1).ToString();
-                                propNewCollection.Add(modelP.Id);
-                                model.Properties.Add(modelP.Id, modelP);
-                                model.Properties.Remove(assetProp);
-                                // Corner limits are converted when the selected unit is feet. The
-                                // values themselves were already converted above.
+                                // This checks the selected unit string, while the values use
+                                // UnitConversionRequired. The two are assumed to agree.
                                 if (unit.Equals(FeetUnit))
                                 {
-                                    modelP.Min = modelP.Min.ConvertMetersToFeet();
-                                    modelP.Max = modelP.Max.ConvertMetersToFeet();
+                                    subValue.Min = Utilities.DoubleExtensions.ConvertMetersToFeet(subValue.Min);
+                                    subValue.Max = Utilities.DoubleExtensions.ConvertMetersToFeet(subValue.Max);
                                 }
 
-                                switch (modelP.PlaceHolder)
+                                switch (subValue.PlaceHolder)
                                 {
                                     case "X":
-                                        modelP.Value = unitConvertedCornerDetails.Value[0].TruncateValue();
-                                        modelP.Metadata.Focus = focusOnText;
-                                        break;
+                                        subValue.Value = cornerDetails.Value[0].TruncateValue();
+                                        subValue.Metadata.Focus = isFocused;
+                                      break;
                                     case "Y":
-                                        modelP.Value = unitConvertedCornerDetails.Value[1].TruncateValue();
+                                        subValue.Value = (cornerDetails.Value[1]).TruncateValue();
                                         break;
                                     case "Z":
-                                        modelP.Value = unitConvertedCornerDetails.Value[2].TruncateValue();
+                                        subValue.Value = cornerDetails.Value[2].TruncateValue();
                                         break;
-                                    // Placeholders other than X, Y and Z keep their template
-                                    // value.
-                                    default:
-                                        continue;
                                 }
                             }
                         }
-
-                        // The corner's property list is rebuilt from the new keys, so it no longer
-                        // points at the removed template ids.
-                        corner.Properties.Clear();
-                        foreach (var prop in propNewCollection)
+                        // The child's property list is rebuilt with the new keys so that it
+                        // matches the re-keyed model.Properties.
+                        subCornerChild.Properties.Clear();
+                        foreach (var key in subKeyList)
                         {
-                            corner.Properties.Add(prop);
-                        }                       
-                    }
-
-                    index++;
+                            subCornerChild.Properties.Add(key);
+                        }
+                    } 
+                    counter++; 
                 }
             }
-
-            // The focus flag is reset once consumed, so only the build right after an AddCorner
-            // event focuses a field.
+            // The focus flag is used once, so later panel builds do not move the focus again.
             _isCornerAdded = false;
-        }
+       }
 
         private ThreeJs GetThreeJsForUpdatedVertex(string assetId, KeyValuePair<string, string> properties, out bool planeUpdateRequired)
         {
-            ThreeJs planeData = null;
+            ThreeJs threeJs=null;
             planeUpdateRequired = false;
-            var propertyKey = properties.Key;
-            
-            if (propertyKey.Contains("v"))
+            var key = properties.Key;
+
+            // Contains("v") is looser than the caller's StartsWith. A key with no space would make
+            // [1] throw.
+            if (key.Contains("v"))
             {
-                var vertexId = propertyKey.Split(' ')[0];
-
-                var verticesIndex = propertyKey.Split(' ')[1];
-
-                // The axis must be exactly "X", "Y" or "Z". Anything else returns null with
-                // planeUpdateRequired false.
-                if (_listOfXYZ.Contains(verticesIndex))
+                string vertexId = key.Split(Convert.ToChar(" "))[0];
+                string axis = key.Split(Convert.ToChar(" "))[1];
+                if (_listOfXYZ.Contains(axis))
                 {
                     planeUpdateRequired = true;
-                    planeData = _geometryService.GetThreeJsDataFromDB(new List<string>() { assetId }, false);
-                    ThreeJsVertex vertex = null;
-                    if (planeData.Vertices.ContainsKey(vertexId))
+                    threeJs = _geometryService.GetThreeJsDataFromDB(new List<string>() { assetId });
+                    ThreeJsVertex threeJsVertexPosition = null;
+                    // An unknown vertex id leaves the data unchanged, but planeUpdateRequired is
+                    // still true.
+                    if (threeJs.Vertices.ContainsKey(vertexId))
                     {
-                        vertex = planeData.Vertices[vertexId];
+                        threeJsVertexPosition = threeJs.Vertices[vertexId];
                     }
-                    var value = Convert.ToDouble(properties.Value);
-                    for (var i = 0; i < _listOfXYZ.Count; i++)
+            
+                    double vertexValue = Convert.ToDouble(properties.Value);
+                    for (var index = 0; index < _listOfXYZ.Count; index++)
                     {
-                        if (verticesIndex.Equals(_listOfXYZ[i]))
+                        if (axis.Equals(_listOfXYZ[index]))
                         {
-                            // An unknown vertex id leaves the plane data unchanged but still
-                            // requests an update.
-                            if (vertex == null)
-                            {
-                                break;
-                            }
-                         
-                            // Input shown in feet is converted back to metres, since stored
-                            // geometry is in metres.
-                            vertex.Value[i] = _appSettingsHandler.UnitConversionRequired() ? value.ConvertFeetToMeters() : value;
-                           
+                            if (threeJsVertexPosition == null) break;
+                            // Input arrives in the display unit and is stored in metres.
+                            threeJsVertexPosition.Value[index] = _appSettingsHandler.UnitConversionRequired() ? vertexValue.ConvertFeetToMeters() : vertexValue;
                             break;
                         }
                     }
                 }
             }
 
-            return planeData;
+            return threeJs;
         }
 
-        /// <summary>
-        /// Precedence is intermediate, then disabled-unselected (which also covers degenerate
-        /// planes), then disabled-selected. An editable, non-degenerate plane gets an empty state.
-        /// </summary>
         private string GetStateOfIsMapped(bool isDegenarate, bool isReadonly, bool isIntermediate, bool isMapped)
         {
-            string state = string.Empty;
-
+            string isMappedState = string.Empty;
+            // by default mapping will be enabled. So revert the logic
             if (isIntermediate)
             {
-                state = "intermediate";
-            }
-            else if (!isMapped && isReadonly || isDegenarate)
+                isMappedState = "intermediate";
+            } 
+            else if ((isMapped == false && isReadonly) || isDegenarate)
             {
-                state = "notselected-disabled";
-            }
+                isMappedState = "notselected-disabled";
+            } 
             else if (isMapped && isReadonly)
             {
-                state = "selected-disabled";
-            }
-           
-            return state;
-        }
-
-        private string GetStateOfIsSolid(bool isDegenarate, bool isReadonly, bool isIntermediate, bool isSolid)
-        {
-            string state = string.Empty;
-
-            // A read-only selection hides the solidity control entirely, ahead of every other
-            // state.
-            if (isReadonly)
-            {
-                state = "hidden";
-            }else if (isIntermediate)
-            {
-                state = "intermediate";
-            }
-            else if (!isSolid && isReadonly || isDegenarate)
-            {
-                state = "notselected-disabled";
-            }
-            else if (isSolid && isReadonly)
-            {
-                state = "selected-disabled";
+                isMappedState = "selected-disabled";
             }
 
-            return state;
-        }
+             return isMappedState;
+         }
 
-        public PlanePropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor,
-            IAppSettingsService appSettingService,IGeometryService planeService, 
-            IPlanesHandler planesHandler, IPredictionEvents predictionEvents, ISolrozoManager solrozoManager,
-             IAppSettingsHandler appSettingsHandler, IProbesService probesService, 
-             ISpecialObjectService specialObjectService, ISignallingEvents signallingEvents, 
-             IGCFSnapshots gcfSnapshots, ISplPersistencyHandler splPersistencyHandler, ITagsService tagsService)
-        {
-            _appSettingService = appSettingService;
-            _geometryService = planeService;
-            _planesHandler = planesHandler;
-            _defaultModel = assetPropertyMetadataProcessor.GetProperty("Plane");
-            _predictionEvents = predictionEvents;
+         private string GetStateOfIsSolid(bool isDegenarate, bool isReadonly, bool isIntermediate, bool isSolid)
+         {
+             string isSolidState = string.Empty;
+             // A read-only isSolid row, such as in a selection with images, is hidden, so the
+             // later isReadonly branches never match.
+             if (isReadonly)
+             {
+                 isSolidState = "hidden";
+             }
+             else if (isIntermediate)
+             {
+                 isSolidState = "intermediate";
+             }
+             else if ((isSolid == false && isReadonly) || isDegenarate)
+             {
+                 isSolidState = "notselected-disabled";
+             }
+             else if (isSolid && isReadonly)
+             {
+                 isSolidState = "selected-disabled";
+             }
 
-            _solrozoManager = solrozoManager;
-           
-            _appSettingsHandler = appSettingsHandler;
-
-            _probesService = probesService;
-
-            // The handler subscribes to AddCorner here and unsubscribes only in the finalizer. The
-            // event source therefore keeps this instance alive until the subscription is removed.
-            _predictionEvents.AddCorner += OnAddingCorner;
-
-            _specialObjectService = specialObjectService;
-
-            _signallingEvents = signallingEvents;
-
-            _gcfSnapshots = gcfSnapshots;
-
-            _splPersistencyHandler = splPersistencyHandler;
-
-            _tagsService = tagsService;
-        }
-
-        private void OnAddingCorner(object sender, EventArgs e)
-        {
-            _isCornerAdded = true;
-        }
-
-        #region Destructor
-
-        ~PlanePropertiesHandler()
-        {
-            _predictionEvents.AddCorner -= OnAddingCorner;
-        }
-
-        #endregion
-        #region declarations
-
-        private readonly IPredictionEvents _predictionEvents;
-        private Stopwatch _stopwatch = new Stopwatch();
-        private readonly Model _defaultModel;
-        private readonly IGeometryService _geometryService;
-        private readonly IAppSettingsService _appSettingService;
-        private readonly IPlanesHandler _planesHandler;
-        private readonly ISolrozoManager _solrozoManager;
-        private readonly IAppSettingsHandler _appSettingsHandler;
-        private readonly IProbesService _probesService;
-        private readonly ISpecialObjectService _specialObjectService;
-        private readonly ISignallingEvents _signallingEvents;
-        private readonly IGCFSnapshots _gcfSnapshots;
-        private readonly ISplPersistencyHandler _splPersistencyHandler;
-        private readonly ITagsService _tagsService;
-        private bool _isCornerAdded;
-
-        private readonly List<string> _listOfXYZ = new List<string>()
-        {
-            "X", "Y", "Z"
-        };       
-
-        /// <summary>
-        /// These properties are removed for multi-selections: name, corners, size, position and
-        /// angles.
-        /// </summary>
-        private readonly List<string> RemovableProperties = new List<string>()
-        {
-            PlaneNameAsset,
-            "CornerX",
-            "CornerY",
-            "CornerZ",
-            VertexIndexLabel,
-            RectangleBreadthName,
-            RectangleLengthName,
-            RectangleLength,
-            RectangleBreadth,
-            NoOfSidesName,
-            PolygonRadiusName,
-            NoOfSides,
-            PolygonRadius,
-            PositionX,
-            PositionY,
-            PositionZ,
-            PositionLabel,
-            "HAngle",
-            "VAngle",
-            "RAngle",
-            AngleLabel
-        };
-
-        private readonly List<string> RemovableRectanglePolygonProperties = new List<string>()
-        {
-            RectangleBreadthName,
-            RectangleLengthName,
-            RectangleLength,
-            RectangleBreadth,
-            NoOfSidesName, PolygonRadiusName, NoOfSides,PolygonRadius, PositionX, PositionY, PositionZ ,PositionLabel
-            };
-
-        private readonly List<string> RemovableRectangleProperties = new List<string>() { RectangleBreadthName, RectangleLengthName, RectangleLength, RectangleBreadth };
-
-        private readonly List<string> RemovablePolygonProperties = new List<string>() {NoOfSidesName, PolygonRadiusName, NoOfSides, PolygonRadius};
-
-        private readonly List<string> AngleProperties = new List<string>() { "HAngle", "VAngle", "RAngle" , AngleLabel };
-
-        /// <summary>
-        /// These keys take the bulk path for multiple planes and trigger probe removal.
-        /// </summary>
-        private readonly List<string> PlaneTypeRelatedProperties = new List<string>() { PlaneTypeAsset, ListeningHeightAsset,IsMappedProperty };
-
-        private readonly object lockObject = new object();
-       
-        
-        #endregion
+             return isSolidState;
+         }
+   
     }
 }

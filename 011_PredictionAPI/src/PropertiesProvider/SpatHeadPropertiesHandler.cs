@@ -1,25 +1,35 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Infrastructure;
 using Infrastructure.Interfaces;
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PredictionAPIHandler.Handlers;
-using PredictionDTO;
 using PredictionDTO.FEResponse;
 using PredictionDTO.GCFThreeJS;
 using PredictionDTO.Tags;
+using PredictionSystems;
 using PropertiesEngine;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
 using Utilities;
 using VenueSynthesisService.Interfaces;
-using PropertyUpdateRequestModel = PredictionAPIHandler.Handlers.PropertyUpdateRequestModel;
 
 namespace PredictionAPI.PropertiesProvider
 {
     public partial class SpatHeadPropertiesHandler : ISpatHeadPropertiesHandler
     {
+        private readonly PropertyModel _defaultModel;
+        private readonly IPredictionEvents _predictionEvents;
+        private readonly ISolrozoManager _solrozoManager;
+        private readonly ITagsService _tagsService;
+        private readonly IGeometryService _planeService;
+        private readonly IAppSettingsHandler _appSettingsHandler;
+        private readonly ISpecialGeometryService _specialGeometryService;
+
+        #region Constructor
         /// <summary>
-        /// Property panel handler for "Spathead" special geometry: tag, horizontal angle and
-        /// position.
+        /// Reads and edits panel properties for speaker array heads, stored as special geometry.
         /// </summary>
         public SpatHeadPropertiesHandler(IAssetPropertyMetadataProcessor assetPropertyMetadataProcessor, IGeometryService planesService, ITagsService tagsService, ISolrozoManager solrozoManager, IPredictionEvents predictionEvents, IAppSettingsHandler appSettingsHandler, ISpecialGeometryService specialGeometryService)
         {
@@ -30,224 +40,250 @@ namespace PredictionAPI.PropertiesProvider
             _planeService = planesService;
             _appSettingsHandler = appSettingsHandler;
             _specialGeometryService = specialGeometryService;
-
         }
+        #endregion
 
-        /// <summary>
-        /// Any exception is logged and an empty "Spathead" list is returned, so the caller never
-        /// sees it. Only args[0] is checked for the "t_" tag prefix. Empty args throws and is
-        /// caught here.
-        /// </summary>
+        #region public methods
         public Dictionary<string, List<PropertyModel>> GetPropertyModels(List<string> args, bool isPartial = false)
         {
-            var propertyModels = new Dictionary<string, List<PropertyModel>>();
+            var response = new Dictionary<string, List<PropertyModel>>();
             try
             {
-                var spatheadPropertyModel = new List<PropertyModel>();
-                propertyModels.Add("Spathead", spatheadPropertyModel);
+                var models = new List<PropertyModel>();
+                response.Add("Spathead", models);
 
+                // Only the first id is checked; if it starts with "t_" the whole selection is
+                // treated as tags. An empty list throws here and is caught below, giving an empty
+                // model list.
                 if (args[0].StartsWith("t_"))
                 {
-                    // A selection that starts with a tag is expanded over all nested child tags
-                    // before geometry ids are looked up.
-                    var allTagIds = GetAllChildTags(args);
-                    args = _planeService.GetSpecialGeometryIdsByTagIds(allTagIds);
+                    // Child tags are included, so geometry in nested tags is picked up too.
+                    var allTags = GetAllChildTags(args);
+                    args = _planeService.GetSpecialGeometryIdsByTagIds(allTags);
                 }
-                // The tags may contain no geometry. In that case the panel list stays empty.
+
                 if (args.Any())
                 {
-                    var specialGeometryId = args[0];
-                    var specialGeometry = _specialGeometryService.GetSpecialGeometry(specialGeometryId);
+                    // Only the first geometry fills the model; other selected items are not
+                    // compared.
+                    var id = args[0];
+                    var specialGeometry = _specialGeometryService.GetSpecialGeometry(id);
                     if (specialGeometry != null)
                     {
                         var availableTags = _planeService.GetAvailableTags();
-                        var spatHeadDefaultModel = (PropertyModel)_defaultModel.Clone();
-                        GetTag(spatHeadDefaultModel, specialGeometry, availableTags);
-                        GetAngle(spatHeadDefaultModel, specialGeometry);
+                        var propertyModel = (PropertyModel)_defaultModel.Clone();
+                        GetTag(propertyModel, specialGeometry, availableTags);
+
+                        GetAngle(propertyModel, specialGeometry);
+
+                        // When conversion is required, stored metre values are shown in feet.
                         var unitConversionRequired = _appSettingsHandler.UnitConversionRequired();
-                        GetPositionProperties(specialGeometry, spatHeadDefaultModel, unitConversionRequired);
-                        spatheadPropertyModel.Add(spatHeadDefaultModel);
+                        GetPositionProperties(specialGeometry, propertyModel, unitConversionRequired);
+
+                        models.Add(propertyModel);
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                PredictionLogger.Error(e, $"Exception in {System.Reflection.MethodBase.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
 
-            return propertyModels;
+            return response;
         }
+
         /// <summary>
-        /// Returns each given tag plus all of its descendants, with duplicates removed. Overlapping
-        /// or nested selections are counted once.
+        /// Returns each given tag with all its descendants, with duplicates removed.
         /// </summary>
         private List<string> GetAllChildTags(List<string> args)
         {
             List<string> allTags = new List<string>();
-            foreach (var arg in args)
+            foreach (var tagId in args)
             {
-                List<string> childTagIds = new List<string>();
-                _planeService.GetChildTagIdsRecursively(arg, ref childTagIds);
-                allTags.AddRange(childTagIds);
+                List<string> childTags = new List<string>();
+                _planeService.GetChildTagIdsRecursively(tagId, ref childTags);
+                allTags.AddRange(childTags);
             }
+            // Parent tags are added after their children, and Distinct keeps the first occurrence
+            // of each id.
             allTags.AddRange(args);
-            var distinctTags = allTags.Distinct().ToList();
-            return distinctTags;
+            return allTags.Distinct().ToList();
         }
-        /// <summary>
-        /// Fills posX/posY/posZ from the geometry, which is in meters. With conversion on, the
-        /// values, units and min/max limits all become feet so the panel range matches the shown
-        /// value. For example 2 m becomes about 6.56 ft before truncation.
-        /// </summary>
-        private void GetPositionProperties(SpecialGeometry specialGeometry, PropertyModel model, bool unitConversionRequired)
+
+        private void GetPositionProperties(SpecialGeometry specialGeometry,
+            PropertyModel model, bool unitConversionRequired)
         {
-            var x = model.GetProperty("posX");
-            var y = model.GetProperty("posY");
-            var z = model.GetProperty("posZ");
-            // Min/Max are converted only on this branch. Without conversion the template limits
-            // are kept as they are.
-            if (unitConversionRequired)
+            var posXProperty = model.GetProperty("posX");
+            var posYProperty = model.GetProperty("posY");
+            var posZProperty = model.GetProperty("posZ");
+
+            // Values, units and the Min/Max limits are converted together so the limits match the
+            // shown values. For example, 2 m shows as about 6.56 ft before truncation.
+            if(unitConversionRequired)
             {
-                x.Value = specialGeometry.X.ConvertMetersToFeet().TruncateValue();
-                y.Value = specialGeometry.Y.ConvertMetersToFeet().TruncateValue();
-                z.Value = specialGeometry.Z.ConvertMetersToFeet().TruncateValue();
-                x.Metadata.Unit = "ft";
-                y.Metadata.Unit = "ft";
-                z.Metadata.Unit = "ft";
-                x.Min = x.Min.ConvertMetersToFeet().TruncateValue();
-                x.Max = x.Max.ConvertMetersToFeet().TruncateValue();
-                y.Min = y.Min.ConvertMetersToFeet().TruncateValue();
-                y.Max = y.Max.ConvertMetersToFeet().TruncateValue();
-                z.Min = z.Min.ConvertMetersToFeet().TruncateValue();
-                z.Max = z.Max.ConvertMetersToFeet().TruncateValue();
+                posXProperty.Value = specialGeometry.X.ConvertMetersToFeet().TruncateValue();
+                posYProperty.Value = specialGeometry.Y.ConvertMetersToFeet().TruncateValue();
+                posZProperty.Value = specialGeometry.Z.ConvertMetersToFeet().TruncateValue();
+                posXProperty.Metadata.Unit = "ft";
+                posYProperty.Metadata.Unit = "ft";
+                posZProperty.Metadata.Unit = "ft";
+                posXProperty.Min = posXProperty.Min.ConvertMetersToFeet().TruncateValue();
+                posXProperty.Max = posXProperty.Max.ConvertMetersToFeet().TruncateValue();
+                posYProperty.Min = posYProperty.Min.ConvertMetersToFeet().TruncateValue();
+                posYProperty.Max = posYProperty.Max.ConvertMetersToFeet().TruncateValue();
+                posZProperty.Min = posZProperty.Min.ConvertMetersToFeet().TruncateValue();
+                posZProperty.Max = posZProperty.Max.ConvertMetersToFeet().TruncateValue();
             }
             else
             {
-                x.Value = specialGeometry.X.TruncateValue();
-                y.Value = specialGeometry.Y.TruncateValue();
-                z.Value = specialGeometry.Z.TruncateValue();
+                // In metres only the values are set; units and limits keep the template values.
+                posXProperty.Value = specialGeometry.X.TruncateValue();
+                posYProperty.Value = specialGeometry.Y.TruncateValue();
+                posZProperty.Value = specialGeometry.Z.TruncateValue();
             }
         }
+
         private void GetAngle(PropertyModel model, SpecialGeometry specialGeometry)
         {
-            var hangle = model.GetProperty("HAngle");
-            hangle.Value = Convert.ToString(specialGeometry.HAngle.TruncateValue());
+            var plpProperty = model.GetProperty("HAngle");
+            plpProperty.Value = Convert.ToString(specialGeometry.HAngle.TruncateValue());
         }
 
         /// <summary>
-        /// Spathead edits also go through the venue request queue keyed by requestId.
+        /// Left empty; all spat edits go through the queued UpdatePropertyModels path.
         /// </summary>
+        public void UpdatePropertyModel(string assetId, Dictionary<string, string> properties, string requestId)
+        {
+        }
+
+        /// <summary>
+        /// Queue the request for updating Prediction Data Accordingly
+        /// </summary>
+        /// <param name="assetIds"></param>
+        /// <param name="properties"></param>
         public void UpdatePropertyModels(List<string> assetIds, Dictionary<string, string> properties, string requestId)
         {
-            var queueItem = new PropertyUpdateRequestModel() { AssetIds = assetIds, Properties = properties };
-            var queueData = new RequestQueueDataForVenue(queueItem, requestId);
-            Action<object> act = UpdatePropertyModels;
-            VenueRequestQueueHandler.ProcessRequest(requestId, queueData, act);
+            var requestModel = new PropertyUpdateRequestModel();
+            requestModel.AssetIds = assetIds;
+            requestModel.Properties = properties;
+            var requestQueueData = new RequestQueueDataForVenue(requestModel, requestId, string.Empty, "", "");
+
+            Action<object> updateMethod = UpdatePropertyModels;
+            VenueRequestQueueHandler.ProcessRequest(requestId, requestQueueData, updateMethod);
         }
 
         private void UpdatePropertyModels(object data)
         {
             try
             {
-                var requestData = (RequestQueueDataForVenue)data;
-                var queueItem = (PropertyUpdateRequestModel)requestData._queueItem;
-                var properties = queueItem.Properties;
-                var targetIds = queueItem.AssetIds;
-                // Only the first property is applied. Any further entries in the dictionary are
-                // ignored.
-                string property = properties.FirstOrDefault().Key;
-                string value = properties.FirstOrDefault().Value;
-
-                // If the first id is a tag, all ids are treated as tags and swapped for their
-                // geometry ids. Child tags are expanded too, as in GetPropertyModels.
-                if (targetIds[0].StartsWith("t_"))
+                var planeData = (RequestQueueDataForVenue)data;
+                var requestModel = (PropertyUpdateRequestModel)planeData._queueItem;
+                var properties = requestModel.Properties;
+                var spatIds = requestModel.AssetIds;
+                // Only the first property and its value are applied; any further entries in the
+                // dictionary are ignored.
+                var property = properties.FirstOrDefault().Key;
+                var value = properties.FirstOrDefault().Value;
+                // As when reading, only the first id decides whether the whole list is tag ids.
+                if (spatIds[0].StartsWith("t_"))
                 {
-                    targetIds = _planeService.GetSpecialGeometryIdsByTagIds(GetAllChildTags(targetIds));
+                    spatIds = _planeService.GetSpecialGeometryIdsByTagIds(GetAllChildTags(spatIds));
                 }
-
-                // All targets are updated in one transaction call with the single property and
-                // value.
-                _specialGeometryService.UpdateSpatPropertyTransaction(targetIds, property, value);
-
+                // All listed geometries are updated in one transaction call with the single
+                // property and value.
+                _specialGeometryService.UpdateSpatPropertyTransaction(spatIds, property, value);
+                // A tag change sends the new tag list to the front end and refreshes hide and solo
+                // state for the affected geometry.
                 if (properties.FirstOrDefault().Key.Contains("tagName"))
                 {
-                    UpdateTagResponse updateTagResponse = new UpdateTagResponse
+                    var response = new UpdateTagResponse
                     {
-                        ImpactedSpecialGeometryIds = targetIds,
+                        ImpactedSpecialGeometryIds = spatIds,
                         TargetTagId = properties.FirstOrDefault().Value,
                         Tags = _planeService.GetTags()
                     };
-                    var tagUpdateMessage = new UpdateTagResponseDto(updateTagResponse, "prediction.geometry.deletetag", "SUCCESS");
-                    _solrozoManager.SendMessageAsync(tagUpdateMessage);
-                    _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds = targetIds });
+
+                    UpdateTagResponseDto tagResult = new UpdateTagResponseDto(response,
+                        "prediction.geometry.deletetag", "SUCCESS", string.Empty);
+
+                    _solrozoManager.SendMessageAsync(tagResult);
+
+                    _predictionEvents.FireTagsHideAndSoloStateChanged(this, new TagsObjectsHideStateEventArgs() { GeometryIds = spatIds });
                 }
-                _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(GetUpdatedUserAction(properties.FirstOrDefault())));
+                var updatedUserAction = GetUpdatedUserAction(properties.FirstOrDefault());
+                _predictionEvents.FireVenueChangedEvent(this, new UserActionEventArgs(updatedUserAction));
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                PredictionLogger.Error(e, $"Exception in {System.Reflection.MethodBase.GetCurrentMethod()?.Name}");
+                PredictionLogger.Error(ex, $"Exception in {MethodBase.GetCurrentMethod().Name}");
             }
-
         }
+        #endregion
 
-        /// <summary>
-        /// Fills the tag dropdown with every available tag. The property value is the tag id, while
-        /// the shown option is the tag name.
-        /// </summary>
+        #region Private methods
         private void GetTag(PropertyModel model, SpecialGeometry specialGeometry, Dictionary<string, string> availableTags)
         {
-            var property = model.GetProperty("tagName");
-            List<DropdownValuesList> dropdownValues = new List<DropdownValuesList>();
-            DropdownValuesList tags = new DropdownValuesList();
+            var tagAssetProperty = model.GetProperty("tagName");
+            var tagPossibleValues = new List<DropdownValuesList>();
+            var dropDownValueList = new DropdownValuesList();
 
             foreach (var tag in availableTags)
             {
-                tags.DropdownValues.Add(new DropdownValues { Id = tag.Key, Label = tag.Value });
+                dropDownValueList.DropdownValues.Add(new DropdownValues { Id = tag.Key, Label = tag.Value });
+            }
+            var tagName = _tagsService.GetTagName(specialGeometry.TagId);
+
+            // The top-level tag is shown as no tag, with an empty dropdown option.
+            if (tagName == "MasterTag")
+            {
+                tagName = string.Empty;
             }
 
-            var tagName = _tagsService.GetTagName(specialGeometry.TagId);
-            // The root "MasterTag" is shown as an empty option instead of its name.
-            tagName = tagName == "MasterTag" ? string.Empty : tagName;
-            tags.DropdownOption = tagName;
-            dropdownValues.Add(tags);
+            dropDownValueList.DropdownOption = tagName;
 
-            property.PossibleValues = dropdownValues.ToArray();
-            property.Value = specialGeometry.TagId;
+            tagPossibleValues.Add(dropDownValueList);
 
-            // On Unix-like platforms the shortcut label reads "Cmd + T"; elsewhere the template
-            // value stays.
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            tagAssetProperty.PossibleValues = tagPossibleValues.ToArray();
+            // The value holds the tag id, while the dropdown option holds the name.
+            tagAssetProperty.Value = specialGeometry.TagId;
+
+            // PlatformID.Unix also covers Linux, so the Cmd shortcut label is used on any Unix
+            // host.
+            bool isMac = Environment.OSVersion.Platform == PlatformID.Unix;
+            if (isMac)
             {
-                property.Metadata.ActionableValues.ActionShortCut = "Cmd + T";
+                var actionableValues = tagAssetProperty.Metadata.ActionableValues;
+                actionableValues.ActionShortCut = "Cmd + T";
             }
         }
+
         /// <summary>
-        /// Builds the venue-change note for the first property. Unlisted keys give an empty note.
+        /// Builds the text for the venue-changed event; keys not listed give an empty string.
         /// </summary>
         private string GetUpdatedUserAction(KeyValuePair<string, string> property)
         {
-            var actionNote = string.Empty;
-            var key = property.Key;
+            var updatedUserAction = string.Empty;
             var value = property.Value;
             switch (property.Key)
             {
                 case "tagName":
-                    actionNote = $"Updated SPAT Tag {value}";
+                    updatedUserAction = $"Updated SPAT Tag {value}";
                     break;
                 case "posX":
-                    actionNote = $"Updated SPAT position X : {value}";
+                    updatedUserAction = $"Updated SPAT position X : {value}";
                     break;
                 case "posY":
-                    actionNote = $"Updated SPAT position Y : {value}";
+                    updatedUserAction = $"Updated SPAT position Y : {value}";
                     break;
                 case "posZ":
-                    actionNote = $"Updated SPAT position Z : {value}";
+                    updatedUserAction = $"Updated SPAT position Z : {value}";
                     break;
                 case "HAngle":
-                    actionNote = $"Updated SPAT HAngle : {value}";
+                    updatedUserAction = $"Updated SPAT HAngle : {value}";
                     break;
             }
-            return actionNote;
+            return updatedUserAction;
         }
+        #endregion
     }
 }
