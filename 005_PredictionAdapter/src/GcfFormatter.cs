@@ -50,11 +50,11 @@ namespace PredictionAdapter
                     // Only corner ids shaped "v<int>" or "tmp_<int>" are kept. Other names still
                     // add a corner point if the vertex exists, so Corner_Ids can end up shorter
                     // than Corners.
-                    if (plane_vertices_value.StartsWith("v") && int.TryParse(plane_vertices_value.AsSpan(1), out int id))
+                    if (plane_vertices_value.StartsWith("v") && int.TryParse(plane_vertices_value.AsSpan(PredictionConstants.New_VertexId_PlaneId_Span), out int id))
                     {
                         corners_Ids.Add(id);
                     }
-                    else if (plane_vertices_value.StartsWith("tmp_") && int.TryParse(plane_vertices_value.AsSpan(4), out int tmpId))
+                    else if (plane_vertices_value.StartsWith("tmp_") && int.TryParse(plane_vertices_value.AsSpan(PredictionConstants.TempIdSpan), out int tmpId))
                     {
                         corners_Ids.Add(tmpId);
                     }
@@ -147,7 +147,7 @@ namespace PredictionAdapter
                         // The first character of each token is skipped whatever it is. Tokens that
                         // do not parse are dropped, and an empty TriangulatedValues string gives
                         // an empty list.
-                        if (PlaneTriangularvalue.Length > 0 && int.TryParse(PlaneTriangularvalue.AsSpan(1), out int id))
+                        if (PlaneTriangularvalue.Length > 0 && int.TryParse(PlaneTriangularvalue.AsSpan(PredictionConstants.New_VertexId_PlaneId_Span), out int id))
                         {
                             PlaneTriangularvalue_Ids.Add(id);
                         }
@@ -156,7 +156,7 @@ namespace PredictionAdapter
                     var corners_Ids = new List<long>();
                     foreach (var plane_vertices_value in item.Value.Value)
                     {
-                        if (int.TryParse(plane_vertices_value.AsSpan(1), out int id))
+                        if (int.TryParse(plane_vertices_value.AsSpan(PredictionConstants.New_VertexId_PlaneId_Span), out int id))
                         {
                             corners_Ids.Add(id);
                         }

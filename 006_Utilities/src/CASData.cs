@@ -222,7 +222,7 @@ namespace Utilities
                             break;
                         case _FormatControl.NORMALIZED:
                             // Precision defaults to one decimal when none is given.
-                            value = MathHelper.GetDeNormalizedValue(Convert.ToDouble(_value), min, max, precision == null ? 1 : precision.Value);
+                            value = MathHelper.GetDeNormalizedValue(Convert.ToDouble(_value), min, max, precision == null ? CASConstants.DEFAULT_PRECISION : precision.Value);
                             break;
                         case _FormatControl.STRING:
                             // Enum-class strings hold a numeric code, returned as an int.
@@ -234,7 +234,7 @@ namespace Utilities
                             }
                             break;
                         case _FormatControl.NUMBER:
-                            value = Math.Round(Convert.ToDouble(_value), precision == null ? 1 : precision.Value);
+                            value = Math.Round(Convert.ToDouble(_value), precision == null ? CASConstants.DEFAULT_PRECISION : precision.Value);
                             break;
                         default:
                             {
@@ -270,13 +270,13 @@ namespace Utilities
                         case _FormatControl.NUMBER:
                             // The format string always shows one decimal and uses the invariant
                             // culture, so the separator is always a dot.
-                            value = ((decimal)Math.Round(Convert.ToSingle(_value), precision == null ? 1 : precision ?? default(int))).ToString("#0.0", CultureInfo.InvariantCulture);
+                            value = ((decimal)Math.Round(Convert.ToSingle(_value), precision == null ? CASConstants.DEFAULT_PRECISION : precision ?? default(int))).ToString("#0.0", CultureInfo.InvariantCulture);
                             break;
                         case _FormatControl.INTEGER:
                             value = Convert.ToInt32(_value).ToString();
                             break;
                         case _FormatControl.NORMALIZED:
-                            value = MathHelper.GetDeNormalizedValue(Convert.ToDouble(_value), min, max, precision == null ? 1 : precision.Value).ToString();
+                            value = MathHelper.GetDeNormalizedValue(Convert.ToDouble(_value), min, max, precision == null ? CASConstants.DEFAULT_PRECISION : precision.Value).ToString();
                             break;
                         case _FormatControl.STRING:
                             if (className == CLASS_ENUM)

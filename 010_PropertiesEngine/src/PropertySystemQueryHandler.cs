@@ -63,7 +63,7 @@ namespace PropertiesEngine
             {
                 // Waits up to 5 seconds for the active tab signal, then goes on whether or not it
                 // was signalled.
-                _signallingEvents.ActiveTabSignal.WaitOne(5000);
+                _signallingEvents.ActiveTabSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT);
                 var propertyModels = _propertiesHandler.GetPropertyModels(assetIds, false);
 
                 int i = 0;

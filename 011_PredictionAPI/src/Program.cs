@@ -315,7 +315,7 @@ public class Program
     /// </summary>
     public static int GetAvailablePort(string[] args)
     {
-        int iPort = 1234;
+        int iPort = PredictionConstants.SOLROZO_TO_QT_PORT_DEBUG;
         try
         {
             if (args.Count() > 2)

@@ -32,7 +32,7 @@ namespace PredictionAPI
             {
                 // GetValue<int> yields 0 when the key is absent or empty, so 0 is read as "not
                 // given" and an explicit port of 0 can never be selected.
-                TcpIpPort = 1234;
+                TcpIpPort = PredictionConstants.SOLROZO_TO_QT_PORT_DEBUG;
             }
         }
 

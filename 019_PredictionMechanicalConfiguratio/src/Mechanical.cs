@@ -574,7 +574,7 @@ namespace PredictionMechanicalConfiguration {
             // always add default frame first and then the cabinets
             unitsInArray.Add(new UnitInArray() {
                 ProductId = string.IsNullOrEmpty(defaultArrayMechanicalProperties.DefaultHardwareID) ? "NO_FRAME" : defaultArrayMechanicalProperties.DefaultHardwareID,
-                AngleLabel = 0,
+                AngleLabel = SystemGroupConstants.DEFAULT_POINT_SOURCE_FRAME_ANGLE,
                 unitType = UnitType.Mechanical,
                 Config = GetConfigForArrayFrame(defaultArrayMechanicalProperties),
                 SuspensionPoints = GetSuspensionPointsForArrayFrame(defaultArrayMechanicalProperties.ArrayFrameSuspensionType),
@@ -1385,7 +1385,7 @@ namespace PredictionMechanicalConfiguration {
             if (needsAngleSuggestionFromME) {
                 // 999 on the first unit is the marker that asks the engine to suggest the angle.
                 // It overwrites the stored angle.
-                arrayInputs.UnitsInArray[0].AngleLabel = 999;
+                arrayInputs.UnitsInArray[0].AngleLabel = LoudSpeakerConstants.SB_AngleLabelForMESuggestion;
             }
             var isPointSourceWithAF = this.IsPointSourceWithAF(systemGroupArrayId, arrayFrameOptionsDTO.ArrayFrameType);
             // A non-short-circuit OR, so IsPointSourceWithAF is evaluated in every case.
@@ -1442,7 +1442,7 @@ namespace PredictionMechanicalConfiguration {
                 HandlePullBack(arrayInputsForDxf, loudSpeakerSystemId, uniqueMechanicalId, _mechanicsDataAccess.GetPullBackFrame(uniqueMechanicalId), configuration);
             }
             if (needsAngleSuggestionFromME) {
-                arrayInputsForDxf.UnitsInArray[0].AngleLabel = 999;
+                arrayInputsForDxf.UnitsInArray[0].AngleLabel = LoudSpeakerConstants.SB_AngleLabelForMESuggestion;
             }
             HandleAngleCompensation(loudSpeakerSystemId, configuration, arrayFrameOptionsDTO, arrayInputsForDxf);
             var isPointSourceWithAF = this.IsPointSourceWithAF(systemGroupArrayId, arrayFrameOptionsDTO.ArrayFrameType);
@@ -1465,7 +1465,7 @@ namespace PredictionMechanicalConfiguration {
                 HandlePullBackForEaseGll(arrayInputsForEaseGll, loudSpeakerSystemId, uniqueMechanicalId, _mechanicsDataAccess.GetPullBackFrame(uniqueMechanicalId), configuration);
             }
             if (needsAngleSuggestionFromME) {
-                arrayInputsForEaseGll.UnitsInArray[0].AngleLabel = 999;
+                arrayInputsForEaseGll.UnitsInArray[0].AngleLabel = LoudSpeakerConstants.SB_AngleLabelForMESuggestion;
             }
 
             var isPointSourceWithAF = this.IsPointSourceWithAF(systemGroupArrayId, arrayFrameOptionsDTO.ArrayFrameType);

@@ -32,7 +32,7 @@ namespace PredictionMechanicalConfiguration
                 {
                     // 999 is the label that marks the end-fire case on an aux pole; callers
                     // compare against this value, so changing it changes that check too.
-                    angleLabel = 999;
+                    angleLabel = LoudSpeakerConstants.SB_AngleLabelForMESuggestion;
                 }
             }
 

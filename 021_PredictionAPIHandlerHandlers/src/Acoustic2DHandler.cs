@@ -63,7 +63,7 @@ public class Acoustic2DHandler : IAcoustic2DHandler, IArrayLoaderWatcher
     {
         // Waits up to five seconds for the geometry snapshot and then carries on anyway. The
         // failure is only logged, so the planes may be built from stale geometry.
-        if (!_signallingEvents.GcfSnapshotSignal.WaitOne(5000))
+        if (!_signallingEvents.GcfSnapshotSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
         {
             PredictionLogger.Error("GcfSnapshot is not ready. The Planes data sent to ACE may not be correct with Geom3Dto2D request");
         }

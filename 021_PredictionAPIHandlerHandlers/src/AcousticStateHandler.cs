@@ -115,7 +115,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // Waits at most 5000 ms for acoustic initialisation; on timeout the SPL request still
             // fires and only an error is logged.
-            var initialized = _signallingEvents.InitializeAcousticSignal.WaitOne(5000);
+            var initialized = _signallingEvents.InitializeAcousticSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT);
             if (!initialized)
             {
                 PredictionLogger.Error("The SPL you see, may be wrong as the Acoustic Data is not ready yet with the Open Project");

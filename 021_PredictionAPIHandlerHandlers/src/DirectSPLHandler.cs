@@ -126,7 +126,7 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
 
         // Waits at most 5000 ms for the planes snapshot. On timeout it logs an error and
         // continues, so ACE may be sent stale planes.
-        if (!_signallingEvents.GcfSnapshotSignal.WaitOne(5000))
+        if (!_signallingEvents.GcfSnapshotSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
         {
             PredictionLogger.Error("GcfSnapshot is not ready. The Planes data sent to ACE may not be correct with DirectSPL request");
         }

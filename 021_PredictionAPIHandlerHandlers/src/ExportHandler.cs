@@ -194,7 +194,7 @@ namespace PredictionAPIHandler.Handlers
             // Stores duplicate vertex with unique vertex
             var duplicateToUniqueVertex = new Dictionary<string, string>();
             // Vertices Sorted by numerical value as V might have V1, V11, V12, V2.
-            var sortedVertices = gcf.Vertices.OrderBy(x => int.Parse(x.Id.AsSpan(1), NumberStyles.Integer)).ToList();
+            var sortedVertices = gcf.Vertices.OrderBy(x => int.Parse(x.Id.AsSpan(PredictionConstants.New_VertexId_PlaneId_Span), NumberStyles.Integer)).ToList();
             foreach (var vertex in sortedVertices)
             {
                 // Positions are matched by exact text of their coordinates, so two vertices merge
@@ -241,7 +241,7 @@ namespace PredictionAPIHandler.Handlers
                             // Rebuilds the numeric corner id from the surviving vertex id by
                             // dropping its one-character prefix, e.g. "v3" becomes 3, the same
                             // parsing used to sort the vertices.
-                            var newUniqueCornerId = (int.Parse(uniqueCornerId.AsSpan(1), NumberStyles.Integer));
+                            var newUniqueCornerId = (int.Parse(uniqueCornerId.AsSpan(PredictionConstants.New_VertexId_PlaneId_Span), NumberStyles.Integer));
                             uniqueCornerIds.Add(newUniqueCornerId);
                         }
                     }

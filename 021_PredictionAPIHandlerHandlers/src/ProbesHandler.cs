@@ -514,7 +514,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // Waits up to 5000 ms for pending probe removal, so that stale probes are not read. On
             // timeout it logs and carries on anyway.
-            if(!_signallingEvents.RemoveProbesSignal.WaitOne(5000))
+            if(!_signallingEvents.RemoveProbesSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
             {
                 PredictionLogger.Error("You may have dangling probes seen, as the probes were not deleted within timeout of 5 seconds");
             }

@@ -101,7 +101,7 @@ namespace PredictionAPIHandler.Handlers
                 {
                     // 1.2 and 1.7 must match the values ResetAudienceHeights restores. Otherwise
                     // probes drift from their planes.
-                    UpdateProbesAndASPoints(previousAudienceHeights, new AudienceHeights() { Sitting = 1.2, Standing = 1.7 });
+                    UpdateProbesAndASPoints(previousAudienceHeights, new AudienceHeights() { Sitting = PredictionConstants.DEFAULTSITTINGHEIGHT, Standing = PredictionConstants.DEFAULTSTANDINGHEIGHT });
                 }
                 ProjectSettingsEventArgs projectSettingsEventArgs = new()
                 {

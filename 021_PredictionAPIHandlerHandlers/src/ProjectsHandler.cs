@@ -981,9 +981,9 @@ public class ProjectsHandler : IProjectsHandler
                 // Timeout after 10 seconds (10000ms) to prevent infinite blocking if SetThemeInitialized is never called
                 PredictionLogger.Information($"FEReady is waiting for SetThemeInitialized to be called");
                 // On timeout the reload still continues. It only logs an error.
-                if (!_signallingEvents.IsThemeInitialized.WaitOne(10000))
+                if (!_signallingEvents.IsThemeInitialized.WaitOne(PredictionConstants.THEME_INITIALIZATION_WAIT_TIME))
                 {
-                    PredictionLogger.Error($"SetThemeInitialized timed out after {10000}ms in ReloadApplication");
+                    PredictionLogger.Error($"SetThemeInitialized timed out after {PredictionConstants.THEME_INITIALIZATION_WAIT_TIME}ms in ReloadApplication");
                 }
 
                 NavigateToVenueResponseDTO navDTO = new NavigateToVenueResponseDTO("applicationReload", "prediction.geometry.navigatetovenue", "SUCCESS");

@@ -222,7 +222,7 @@ namespace PredictionAPIHandler.Handlers
         {
             // Waits up to 5000 ms for the snapshot signal; on timeout it only logs and carries on,
             // so the planes sent may be out of date.
-            if (!_signallingEvents.GcfSnapshotSignal.WaitOne(5000))
+            if (!_signallingEvents.GcfSnapshotSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
             {
                 PredictionLogger.Error("GcfSnapshot is not ready. The Planes data sent to ACE may not be correct with QuickSPL request");
             }

@@ -175,7 +175,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 // Waits for the active tab to be settled before reading ActiveTabInfo. On timeout
                 // the event is dropped without updating the DTOs or taking a snapshot.
-                if (!_signallingEvents.ActiveTabSignal.WaitOne(5000))
+                if (!_signallingEvents.ActiveTabSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
                 {
                     PredictionLogger.Error("Timeout while waiting for ActiveTabSignal in " + MethodBase.GetCurrentMethod()?.Name);
                     return;

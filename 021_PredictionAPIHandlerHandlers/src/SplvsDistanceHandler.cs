@@ -73,7 +73,7 @@ namespace PredictionAPIHandler.Handlers
             {
                 // Waits up to 5000 ms for the GCF snapshot. On timeout the request still goes
                 // ahead and only logs an error, so the planes sent to the engine may be stale.
-                if (!_signallingEvents.GcfSnapshotSignal.WaitOne(5000))
+                if (!_signallingEvents.GcfSnapshotSignal.WaitOne(PredictionConstants.FIVE_SECONDS_TIMEOUT))
                 {
                     PredictionLogger.Error("GcfSnapshot is not ready. The Planes data sent to ACE may not be correct with SPLoverDist request");
                 }

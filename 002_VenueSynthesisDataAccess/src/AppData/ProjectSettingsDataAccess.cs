@@ -47,8 +47,8 @@ namespace VenueSynthesisDataAccess.AppData
         {
             return new AudienceHeights()
             {
-                Sitting = 1.2,
-                Standing = 1.7
+                Sitting = PredictionConstants.DEFAULTSITTINGHEIGHT,
+                Standing = PredictionConstants.DEFAULTSTANDINGHEIGHT
             };
         }
 
@@ -83,7 +83,7 @@ namespace VenueSynthesisDataAccess.AppData
         {
             // These literals repeat the defaults from GetDefaultAudienceHeights and must be kept
             // in step with them.
-            SetAudienceHeights(1.2, 1.7);
+            SetAudienceHeights(PredictionConstants.DEFAULTSITTINGHEIGHT, PredictionConstants.DEFAULTSTANDINGHEIGHT);
             return true;
         }
 

@@ -1515,7 +1515,7 @@ public class VSVenueDataAccess : IVSVenueDataAccess
         return _venueData.GeometryData.PlaneDataCollection.FirstOrDefault(x =>
         (includeAudience && x.Value.Type == (int)PlaneType.Audience && !x.Value.IsHidden) ||
         (includeVirtual && x.Value.Type == (int)PlaneType.Virtual && !x.Value.IsHidden) ||
-        (includeArchitectural && x.Value.IsMapped == 1 && !x.Value.IsHidden)).Value != null;
+        (includeArchitectural && x.Value.IsMapped == PredictionConstants.PLANE_MAPPED && !x.Value.IsHidden)).Value != null;
     }
 
     public bool IsVisibleAudiencePlaneExists()

@@ -415,7 +415,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 // A parent type of 1 forces the slope to 6.
                 if (dependentParamKey.EndsWith("p_slope") && 1 == (int)dataForKey)
                 {
-                    valueFordependentParamKey = 6;
+                    valueFordependentParamKey = CASConstants.DEFAULT_SLOPE_FOR_6_DB_OCTAVE;
                     ret = true;
                 }
             }

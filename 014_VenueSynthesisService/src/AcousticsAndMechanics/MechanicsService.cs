@@ -765,7 +765,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         {
             ArrayFrameOptionsDTO arrayFrameOptions = new();
             PointSource pointSource = _predictionAccousticsAPIs.GetPointSourceSystem(arrayId);
-            arrayFrameOptions.CableWeight = 0;
+            arrayFrameOptions.CableWeight = PredictionConstants.DefaultCableWeight;
             arrayFrameOptions.SuspensionPoints = pointSource.DefaultSuspensionType;
             arrayFrameOptions.ArrayFrameType = pointSource.GetDefaultArrayFrameName(pointSource.DefaultSuspensionType);
             arrayFrameOptions.PullbackFrame = pointSource.GetArrayFramePropertyDefault(pointSource.GetDefaultArrayFrame(), ArrayFrameOptionType.BottomFrameType);
@@ -788,7 +788,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         {
             ArrayFrameOptionsDTO arrayFrameOptions = new();
             SuspendedArray suspendedArray = _predictionAccousticsAPIs.GetDefaultSuspendedArray(arrayId: arrayId, configuration: configuration);
-            arrayFrameOptions.CableWeight = 0;
+            arrayFrameOptions.CableWeight = PredictionConstants.DefaultCableWeight;
             arrayFrameOptions.SuspensionMode = (int)suspendedArray.ArrayMode;
             arrayFrameOptions.MakeType = (int)suspendedArray.ArrayMake;
             arrayFrameOptions.SuspensionPoints = suspendedArray.DefaultSuspensionType;

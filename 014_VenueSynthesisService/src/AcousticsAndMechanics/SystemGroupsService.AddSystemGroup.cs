@@ -348,8 +348,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             // max TopPosY of 2 and a max local Y of 1.2 give y2top = 3.7.
             var y2 = ys2.Max();
             var y1 = ys1.Min();
-            var y2top = (float)(topLeftPosYs.Max() + y2 + 0.5);
-            var y1bottom = (float)(topLeftPosYs.Min() + y1 - 0.5);
+            var y2top = (float)(topLeftPosYs.Max() + y2 + MeldavelConstants.VERTICALOFFSET);
+            var y1bottom = (float)(topLeftPosYs.Min() + y1 - MeldavelConstants.VERTICALOFFSET);
 
             // Count - 1 iterations, one per gap between neighbours. For example, 4 loudspeakers
             // give 3 gaps.

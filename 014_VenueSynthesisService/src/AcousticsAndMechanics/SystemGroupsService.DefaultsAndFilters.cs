@@ -348,7 +348,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         {
             systemGroupDto.IsMute = ButtonState.Off;
             systemGroupDto.CoverageAngle = _defaultCoverageAngle;
-            systemGroupDto.SystemGroupVAngle = 0.0;
+            systemGroupDto.SystemGroupVAngle = SystemGroupConstants.SYSTEMGROUPVANGLE;
             // Spacing, symmetry and layout depend on the group's arrays, so LoudSpeakerDTO must be
             // filled before this call.
             AddDefaultSpacingMethod(systemGroupDto);
@@ -391,7 +391,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
         private void AddDefaultSpacing(SystemGroupDTO systemGroupDto, bool isMeldavel)
         {
             // The default spacing is 2.5 for MELDAVEL groups and 5 otherwise.
-            systemGroupDto.LoudSpeakerSpacing = isMeldavel ? 2.5 : 5;
+            systemGroupDto.LoudSpeakerSpacing = isMeldavel ? SystemGroupConstants.ARRAYSPACING_MELDAVEL : SystemGroupConstants.ARRAYSPACING;
         }
 
         private void AddDefaultAnglesAndMute(LoudSpeakerDTO arrayDto)
@@ -435,7 +435,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                 lineArrayDto.SystemGroupLoudSpeakerName = $"{name} {position}";
                 lineArrayDto.Position = position++;
                 lineArrayDto.Boundary = isDistributedSubwoofer ? "Below" : Attachments.None.ToString();
-                lineArrayDto.Offset = 0.0;
+                lineArrayDto.Offset = LoudSpeakerConstants.DEFAULT_OFFSET;
                 // Distributed subwoofers default to portrait and boundary "Below". All other
                 // systems default to landscape with no attachment.
                 lineArrayDto.Orientation = isDistributedSubwoofer ? CommonSgfEnums.SubWooferOrientation.Column : CommonSgfEnums.SubWooferOrientation.Row;

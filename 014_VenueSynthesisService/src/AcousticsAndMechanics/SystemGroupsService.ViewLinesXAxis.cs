@@ -316,8 +316,8 @@ namespace VenueSynthesisService.AcousticsAndMechanics {
             // The measurement rows are placed 0.5 above the highest top Z and 0.5 below the lowest
             // bottom Z, so they clear every loudspeaker. For example, a highest top Z of 4.2 puts
             // topOffset at 4.7.
-            var topOffset = (float)(topZCoordinates.Max() + 0.5);
-            var belowOffset = (float)(bottomZCoordinates.Min() - 0.5);
+            var topOffset = (float)(topZCoordinates.Max() + MeldavelConstants.VERTICALOFFSET);
+            var belowOffset = (float)(bottomZCoordinates.Min() - MeldavelConstants.VERTICALOFFSET);
 
             var firstPosition = systemGroupDto.LoudSpeakerDTO[0];
             var lastPosition = systemGroupDto.LoudSpeakerDTO.Last();

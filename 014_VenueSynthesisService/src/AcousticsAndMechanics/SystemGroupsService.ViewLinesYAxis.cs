@@ -85,10 +85,10 @@ namespace VenueSynthesisService.AcousticsAndMechanics
             // The dimension lines sit 0.5 past the widest top view edge of the group. For example,
             // if the largest LoudSpeakerTopPosX is 2.0 and the largest top view MaxX is 0.3,
             // topOffset is 2.8.
-            var topOffset = (float)(maxPositionX.Max() + maxX + 0.5);
+            var topOffset = (float)(maxPositionX.Max() + maxX + MeldavelConstants.VERTICALOFFSET);
             // This mirrors topOffset on the low X side. For example, if the smallest position is
             // -1.0 and the smallest MinX is -0.2, belowOffset is -1.7.
-            var belowOffset = (float)(maxPositionX.Min() + minX - 0.5);
+            var belowOffset = (float)(maxPositionX.Min() + minX - MeldavelConstants.VERTICALOFFSET);
 
             // Pairs run over neighbours i and i + 1, so a group with one speaker adds no lines,
             // and the list order decides which speakers count as neighbours.
@@ -383,7 +383,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
             // The front view below line sits 0.5 under the lowest bottom Z. Min throws on an empty
             // group, as does the index 0 read below.
-            var belowOffset = (float)(bottomPosZValues.Min() - 0.5);
+            var belowOffset = (float)(bottomPosZValues.Min() - MeldavelConstants.VERTICALOFFSET);
             var loudspeakerDto = systemGroupDto.LoudSpeakerDTO[0];
             var lastLoudSpeaker = systemGroupDto.LoudSpeakerDTO[systemGroupDto.LoudSpeakerDTO.Count - 1];
 
@@ -397,7 +397,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics
 
             // This sits 0.5 above the highest top Z. For example, top Z values of 3.0 and 4.2 give
             // 4.7. The below lines are added before the top lines.
-            var topOffset = (float)(topPosZValues.Max() + 0.5);
+            var topOffset = (float)(topPosZValues.Max() + MeldavelConstants.VERTICALOFFSET);
             AddFrontViewTopLinesYAxis(systemGroupDto, topOffset);
         }
     }

@@ -1334,8 +1334,8 @@ namespace VenueSynthesisService.General
         /// <summary>
         /// This expects ids of at least two characters. Shorter ids make AsSpan(2) throw.
         /// </summary>
-        private string GetNewPlaneId(string oldPlaneId) => string.Concat("p", oldPlaneId.AsSpan(2));
-        private string GetNewVertexId(string oldVertexId) => string.Concat("v", oldVertexId.AsSpan(2));
+        private string GetNewPlaneId(string oldPlaneId) => string.Concat("p", oldPlaneId.AsSpan(PredictionConstants.Old_VertexId_PlaneId_Span));
+        private string GetNewVertexId(string oldVertexId) => string.Concat("v", oldVertexId.AsSpan(PredictionConstants.Old_VertexId_PlaneId_Span));
 
         private void RoundVerticesTo8Decimals(SaveProjectModel saveProjectModel)
         {
@@ -1624,15 +1624,15 @@ namespace VenueSynthesisService.General
         {
             // Two tags are left out of the count before the index is taken modulo the 12 tag
             // colours.
-            int tagCount = saveProjectModel.ThreeJs.Tags.Count - 2;
-            int selectedIndex = tagCount % 12;
+            int tagCount = saveProjectModel.ThreeJs.Tags.Count - PredictionConstants.DEFAULTTAGSCOUNT;
+            int selectedIndex = tagCount % PredictionConstants.UNIQUETAGSCOLORCOUNT;
             TagColorPicker.SetSelectedIndex(selectedIndex);
         }
 
         private void SetSystemGroupColorIndex(SaveProjectModel saveProjectModel)
         {
             int systemGroupCount = saveProjectModel.SystemGroups.Count;
-            int selectedIndex = systemGroupCount % 9;
+            int selectedIndex = systemGroupCount % PredictionConstants.UNIQUESYSTEMGROUPSCOLORCOUNT;
             ColorPicker.SetSelectedIndex(selectedIndex);
         }
 

@@ -665,7 +665,7 @@ namespace MechEngLib
                 {
 
                     // A label of 999 or more means no angle was given, so the top unit hangs at 0.
-                    if (arrayMdl.First.AngleLabel >= 999)
+                    if (arrayMdl.First.AngleLabel >= LoudSpeakerConstants.SB_AngleLabelForMESuggestion)
                         arrayMdl.First.AngleRelative = 0;
                     else
                         arrayMdl.First.AngleRelative = arrayMdl.First.AngleLabel;

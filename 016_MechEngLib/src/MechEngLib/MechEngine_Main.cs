@@ -85,7 +85,7 @@ public partial class MechEngine
                             // An AngleLabel of 999 or more means the angle is to be derived from
                             // the CoG. The angle is zeroed first so that the CoG is measured on an
                             // unrotated frame. The solved angle is then written back further down.
-                            if (arrayModel.First.AngleLabel >= 999)
+                            if (arrayModel.First.AngleLabel >= LoudSpeakerConstants.SB_AngleLabelForMESuggestion)
                             {
                                 isAngleLabelForCoG = true;
                                 arrayModel.First.AngleAbsolute = 0;

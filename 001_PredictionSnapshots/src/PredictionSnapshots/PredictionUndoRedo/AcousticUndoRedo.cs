@@ -151,11 +151,11 @@ public class AcousticUndoRedo : IAcousticUndoRedo
 
         // Once more than 100 actions exist, the oldest keys are hidden from the lists and recorded
         // in the above-limit map.
-        if (totalCount > 100
+        if (totalCount > PredictionConstants.UNDO_REDO_MAX_COUNT
             || AcousticsSnapshotKeysAboveMaxLimit.Count > 0)
         {
             //for FE to know if there are more undo/redo items than we're provided
-            int excessItemCount = totalCount - 100;
+            int excessItemCount = totalCount - PredictionConstants.UNDO_REDO_MAX_COUNT;
 
             // items greater than 100 mark them as blank
             List<string> itemKeysBelowMaxLimit = new List<string>();
@@ -196,7 +196,7 @@ public class AcousticUndoRedo : IAcousticUndoRedo
     {
         // Undo needs an older snapshot below the current one; a pointer of exactly 100 also blocks
         // it.
-        return currentpointerPosition != 100 && (currentpointerPosition + 1) < stackCount;
+        return currentpointerPosition != PredictionConstants.UNDO_REDO_MAX_COUNT && (currentpointerPosition + 1) < stackCount;
     }
 
     //if current index is zero then no redo is not possible

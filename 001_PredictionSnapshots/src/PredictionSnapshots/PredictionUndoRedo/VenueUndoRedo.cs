@@ -144,11 +144,11 @@ public class VenueUndoRedo : IVenueUndoRedo
         // "ThreeJsSnapshot1".."ThreeJsSnapshot4" are hidden and recorded.
         int totalCount = VenueSnapshotIndex - 1;
 
-        if (totalCount > 100 
+        if (totalCount > PredictionConstants.UNDO_REDO_MAX_COUNT 
             || VenueSnapshotKeysAboveMaxLimit.Count>0)
         {
             //for FE to know if there are more undo/redo items than we're provided
-            int excessItemCount = totalCount - 100;
+            int excessItemCount = totalCount - PredictionConstants.UNDO_REDO_MAX_COUNT;
                        
             // items greater than 100 mark them as blank
             List<string> itemKeysBelowMaxLimit = new List<string>();
@@ -189,7 +189,7 @@ public class VenueUndoRedo : IVenueUndoRedo
     {
         // Undo needs an older snapshot than the current one, and is also blocked when the pointer
         // is exactly 100.
-        return currentpointerPosition != 100 && (currentpointerPosition + 1) < stackCount;
+        return currentpointerPosition != PredictionConstants.UNDO_REDO_MAX_COUNT && (currentpointerPosition + 1) < stackCount;
     }
 
     //if current index is zero then no redo is not possible

@@ -645,7 +645,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			// For the X axis the result is -(h+90)-90, which equals -h-180. Otherwise it is -h.
 			// Example: h = 30 gives -210 for the X axis and -30 otherwise.
 			double hAngle = (axisAlignment.Equals(EnumHelper.GetEnumDescription(SymmetryAxis.XAxis))) 
-						? -(firstHalfSystemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle + 90) - 90 
+						? -(firstHalfSystemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle + SystemGroupConstants.HANGLE_CORRECTION) - SystemGroupConstants.HANGLE_CORRECTION 
 						: -firstHalfSystemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle;
 			return hAngle;
 		}
@@ -656,11 +656,11 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			{
 				// The X axis turns the aim by -90 and any other value by +90.
 				// ArrayInfoCalc.ComputeAngle then normalises the result before it is stored.
-				systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle -= 90;
+				systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle -= SystemGroupConstants.HANGLE_CORRECTION;
 			}
 			else
 			{
-				systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle += 90;
+				systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle += SystemGroupConstants.HANGLE_CORRECTION;
 			}
 			systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle = ArrayInfoCalc.ComputeAngle(systemGroupArray.LoudSpeakerAiming.LoudSpeakerHAngle);
 			var loudSpeaker = _loudspeakersDataAccess.GetArrayDefinition(systemGroupArray.GeneratedLoudSpeakerId);

@@ -373,7 +373,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                 // group, so no offset is left over from an earlier plane.
                 if (propertyValue.Equals("None"))
                 {
-                    _loudSpeakerGeneralDataAccess.UpdateBoundaryPlaneOffset(systemGroupArrayId, 0d);
+                    _loudSpeakerGeneralDataAccess.UpdateBoundaryPlaneOffset(systemGroupArrayId, LoudSpeakerConstants.DEFAULT_OFFSET);
                 }
             }
 
