@@ -161,16 +161,9 @@ namespace VenueSynthesisService.AcousticsAndMechanics
                         }
                         else
                         {
-                            // An empty list means no angle choices; 0..0 with null Angles marks the
+                            // An empty list means no angle choices; GetCabinetAngles then marks the
                             // cabinet as fixed, as in the path below.
-                            IList<double> cabinetAnglesOfHardware = _arraySystemsService.GetPossibleAnglesForSpeakerByconfiguration(hardwareId, config);
-                            acoustic2DPlanes.CabinetAngles.Add("uRel_" + uniqueId, new CabinetAngles()
-                            {
-                                MinAngle = cabinetAnglesOfHardware.Count == 0 ? 0 : cabinetAnglesOfHardware.Min(),
-                                MaxAngle = cabinetAnglesOfHardware.Count == 0 ? 0 : cabinetAnglesOfHardware.Max(),
-                                Angles = cabinetAnglesOfHardware.Count == 0 ? null : cabinetAnglesOfHardware,
-                                PropertyName = propertyName
-                            });
+                            acoustic2DPlanes.CabinetAngles.Add("uRel_" + uniqueId, GetCabinetAngles(config, hardwareId, propertyName));
                         }
                     }
                     else

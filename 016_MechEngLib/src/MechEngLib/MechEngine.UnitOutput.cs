@@ -496,7 +496,7 @@ namespace MechEngLib
 
                 // The last unit of a pull-back array uses its absolute angle. Every other unit
                 // uses its angle including any sub-angle.
-                angle = arrayModel.PullBack && arrayModel.IndexOfLast == arrayModel.unitsInArray.IndexOf(singleUnit) ?
+                angle = arrayModel.PullBack && arrayModel.IndexOfLast == lUnitIndex ?
                         arrayModel.unitsInArray[lUnitIndex].AngleAbsoluteInRad : singleUnit.AngleIncludeSubAngleRad;
 
 

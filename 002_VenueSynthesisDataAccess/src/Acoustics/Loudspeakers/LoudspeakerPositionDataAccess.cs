@@ -330,7 +330,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			{
 				return;
 			}
-			var input = (ArrayInputsMechanical)inputsMechanical?.Clone();
+			var input = (ArrayInputsMechanical)inputsMechanical.Clone();
 			input.UniqueMechanicalId = uniqueMechIdToPaste;
 			// Takes the text after the first underscore as the numeric array id. Example: "A_3"
 			// gives 3. An id with no underscore, or with a non-numeric second part, makes this
@@ -498,7 +498,7 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
 			{
 				return;
 			}
-			var ascFilter = (ArraySizeCompensation)asc?.Clone();
+			var ascFilter = (ArraySizeCompensation)asc.Clone();
 			ascFilter.SystemGroupArrayId = linkedSystemGroupArrayId;
 			_loudspeakersDataAccess.AddASC(new List<ArraySizeCompensation> { ascFilter });
 		}

@@ -293,14 +293,14 @@ namespace VenueSynthesisDataAccess.Acoustics.Loudspeakers
                                 acousticUnit.CircuitId = circuitGrouping.CircuitGroupId;
                                 acousticUnit.CircuitName = circuitGrouping.CircuitGroupName;
                                 acousticUnit.Color = circuitGrouping.Color;
-                            }
 
-                            // The acoustic unit is matched by Position, not Id, so the
-                            // circuit-group entry and the acoustic unit must share the same
-                            // position numbering.
-                            UnitsRelativeAcoustics unit = acousticUnit == null ? null : unitsRelativeAcoustics.FirstOrDefault(x => x.Position.Equals(acousticUnit.Position));
-                            if (unit != null)
-                                unit.Cgroup = acousticUnit.CircuitId;
+                                // The acoustic unit is matched by Position, not Id, so the
+                                // circuit-group entry and the acoustic unit must share the same
+                                // position numbering.
+                                UnitsRelativeAcoustics unit = unitsRelativeAcoustics.FirstOrDefault(x => x.Position.Equals(acousticUnit.Position));
+                                if (unit != null)
+                                    unit.Cgroup = acousticUnit.CircuitId;
+                            }
                         }
                     }
                 }
