@@ -168,8 +168,12 @@ namespace PredictionAPI.Hubs
                 }
             }
 
-            // Allow a future client to claim CurrentConnectionId.
-            CurrentConnectionId = null;
+            // Allow a future client to claim CurrentConnectionId, unless a newer client already
+            // has.
+            if (CurrentConnectionId == connId)
+            {
+                CurrentConnectionId = null;
+            }
             // Closes the readiness gate again so later messages wait for the next client to call
             // FeReadyForMessages.
             _signallingEvents.FeSignalRConnected.Reset();

@@ -24,6 +24,33 @@ public class HubTests(ProgramHost program)
     }
 
     [Fact]
+    public async Task MessagesReachTheNewestFrontEndWhenAnOlderOneDisconnectsAfterIt()
+    {
+        await using var newest = new HubConnectionBuilder().WithUrl("http://localhost:11007/signalr").Build();
+        var details = new TaskCompletionSource<JsonElement>();
+        newest.On<string, JsonElement>("Notify", (_, message) =>
+        {
+            if (message.GetProperty("eventTypeName").GetString() == "prediction.geometry.projectdetails") details.TrySetResult(message);
+        });
+        await newest.StartAsync();
+        await program.Hub.StopAsync();
+        await Task.Delay(500);
+        try
+        {
+            await newest.InvokeAsync("FeReadyForMessages");
+            await program.Post("api/Projects/CreateNewProject");
+            await details.Task.WaitAsync(TimeSpan.FromSeconds(15));
+        }
+        finally
+        {
+            await newest.StopAsync();
+            await Task.Delay(500);
+            await program.Hub.StartAsync();
+            await program.Hub.InvokeAsync("FeReadyForMessages");
+        }
+    }
+
+    [Fact]
     public async Task CasHubAnswersConnectAndRejectsACommandOfAnotherConnection()
     {
         await using var cas = new HubConnectionBuilder().WithUrl("http://localhost:11007/cas").Build();
