@@ -173,10 +173,10 @@ namespace PredictionAPI.Hubs
             if (CurrentConnectionId == connId)
             {
                 CurrentConnectionId = null;
+                // Closes the readiness gate again so later messages wait for the next client to call
+                // FeReadyForMessages.
+                _signallingEvents.FeSignalRConnected.Reset();
             }
-            // Closes the readiness gate again so later messages wait for the next client to call
-            // FeReadyForMessages.
-            _signallingEvents.FeSignalRConnected.Reset();
 
             // Belt-and-suspenders: wipe everything in case tracking was off.
             JsonCacheHelper.ClearCache();

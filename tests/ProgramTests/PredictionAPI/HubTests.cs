@@ -1,6 +1,7 @@
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
+using SOLROZOHub = PredictionAPI.Hubs.SOLROZOHub;
 
 namespace PredictionTests.PredictionAPI;
 
@@ -11,6 +12,13 @@ public class HubTests(ProgramHost program)
     public async Task MessagesWaitForTheFrontEndToCallFeReadyForMessagesOnSignalR()
     {
         await program.Hub.StopAsync();
+        // StopAsync can return before the program has handled the disconnect; a late one would
+        // leave the gate open for the new connection.
+        for (var waited = 0; SOLROZOHub.CurrentConnectionId != null; waited += 50)
+        {
+            Assert.True(waited < 10000, "the program did not handle the disconnect");
+            await Task.Delay(50);
+        }
         await program.Hub.StartAsync();
         var from = program.Count;
 
@@ -33,11 +41,11 @@ public class HubTests(ProgramHost program)
             if (message.GetProperty("eventTypeName").GetString() == "prediction.geometry.projectdetails") details.TrySetResult(message);
         });
         await newest.StartAsync();
+        await newest.InvokeAsync("FeReadyForMessages");
         await program.Hub.StopAsync();
         await Task.Delay(500);
         try
         {
-            await newest.InvokeAsync("FeReadyForMessages");
             await program.Post("api/Projects/CreateNewProject");
             await details.Task.WaitAsync(TimeSpan.FromSeconds(15));
         }
