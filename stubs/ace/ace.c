@@ -1,5 +1,5 @@
 /* Stand-in for the native acoustic engine ACE.dll, which is not part of this repository.
- * 013_AceProcessor/AceProcessor.csproj builds it with gcc into libACE.dll.so, the name that .NET
+ * AceProcessor/AceProcessor.csproj builds it with gcc into libACE.dll.so, the name that .NET
  * probes for [DllImport("ACE.dll")] on Linux. It exports the five functions of AceDllImport.cs,
  * keeps the registered callbacks and answers each request, in order, on one worker thread through
  * the response callback: the request's id and operation type, status 0 (SUCCESS), 4 (CANCEL) once

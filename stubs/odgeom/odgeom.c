@@ -1,5 +1,5 @@
-/* Stand-in for the CAD library OdGeom that 016_MechEngLib loads with NativeLibrary.Load (ReadDXF.cs,
- * Obj2Dxf.cs); the library is not part of this repository. 016_MechEngLib/MechEngLib.csproj builds it
+/* Stand-in for the CAD library OdGeom that MechEngLib loads with NativeLibrary.Load (ReadDXF.cs,
+ * Obj2Dxf.cs); the library is not part of this repository. MechEngLib/MechEngLib.csproj builds it
  * with gcc into libOdGeom.dylib, the file name that the code loads on Linux from the folder of
  * MechEngLib.dll, and copies it there. It exports only the functions that ReadDXF and Obj2Dxf bind.
  * Reader: ASCII DXF. $INSUNITS in the program's unit numbering (ImportUnits; -1 when the file names

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PredictionTests.VenueSynthesisService;
 
-/// <summary>014's services as the running program resolves them from its container, each test on a new project.</summary>
+/// <summary>VenueSynthesisService's services as the running program resolves them from its container, each test on a new project.</summary>
 [Collection("Program")]
 public class ServiceTests
 {
