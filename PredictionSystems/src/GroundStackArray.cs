@@ -157,9 +157,9 @@ namespace PredictionSystems
           });
         }
 
-        // Mixing only applies when this unit has an identical speaker. Without one, the presets
-        // stay separate.
-        if (isMixedWithIdenticalSpeaker && identicalSpeaker != null)
+        // Mixing only applies when this unit has an identical primary speaker. Without one, the
+        // presets stay separate.
+        if (isMixedWithIdenticalSpeaker && identicalSpeaker != null && identicalSpeaker.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker))
         {
           // These lookups scan everything collected so far, not just this unit's entries, so they
           // return the first primary and identical models in the list.

@@ -216,8 +216,8 @@ namespace PredictionSystems
                 }
                 // Merges presets pairwise into "primary/identical", e.g. "A" and "B" give "A/B".
                 // This needs an earlier primary entry, and at least as many identical presets as
-                // primary ones, or it throws.
-                if (isMixedWithIdenticalSpeaker && identicalSpeaker != null) 
+                // primary ones, or it throws. Only an identical primary speaker is merged.
+                if (isMixedWithIdenticalSpeaker && identicalSpeaker != null && identicalSpeaker.AcousticUnitType.Equals(AcousticUnitType.IdenticalPrimarySpeaker)) 
                 {
                     // Looks up the first primary and identical entries in the whole list, not just
                     // those of this unit.

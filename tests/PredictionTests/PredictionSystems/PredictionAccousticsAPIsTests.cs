@@ -15,7 +15,8 @@ public class PredictionAccousticsAPIsTests
     }
 
     // A catalogue in the form of Backend/PredictionJson/NewPredictionSystems.json: one array id
-    // with a suspended system (a standalone and a mixed array) and two plain systems.
+    // with a suspended system (a standalone and two mixed arrays) and two plain systems, and one
+    // with a ground-stacked system.
     private const string Catalogue = """
     { "PredictionSystems": { "VTX": { "Enabled": true, "ArraySystems": { "A12": [
       { "$type": "PredictionSystems.SuspendedSystem, PredictionSystems", "ArrayID": "A12", "Series": "VTX",
@@ -34,10 +35,25 @@ public class PredictionAccousticsAPIsTests
             "PrimarySpeaker": { "AcousticUnitName": "A12", "AcousticUnitType": "PrimarySpeaker", "ProductId": "VTX_A12" },
             "Subwoofer": { "AcousticUnitName": "B28", "AcousticUnitType": "Subwoofer", "ProductId": "VTX_B28",
               "DefaultPresetID": "s1", "Presets": { "s1": "Sub" },
-              "CasterSubwoofer": { "AcousticUnitName": "B28 Caster", "AcousticUnitType": "CasterSubwoofer", "ProductId": "VTX_B28C" } } } } ] } } },
+              "CasterSubwoofer": { "AcousticUnitName": "B28 Caster", "AcousticUnitType": "CasterSubwoofer", "ProductId": "VTX_B28C" } } } },
+            { "Enabled": true, "AcousticUnits": {
+            "SecondarySpeaker": { "AcousticUnitName": "A12i", "AcousticUnitType": "SecondarySpeaker", "ProductId": "VTX_A12i",
+              "Presets": { "i1": "Inf" }, "IdenticalSpeaker": { "AcousticUnitName": "A12iW",
+                "AcousticUnitType": "IdenticalSecondarySpeaker", "ProductId": "VTX_A12iW", "Presets": { "j1": "InfW" } } },
+            "PrimarySpeaker": { "AcousticUnitName": "A12", "AcousticUnitType": "PrimarySpeaker", "ProductId": "VTX_A12",
+              "Presets": { "p1": "Std", "p2": "Far" }, "IdenticalSpeaker": { "AcousticUnitName": "A12W",
+                "AcousticUnitType": "IdenticalPrimarySpeaker", "ProductId": "VTX_A12W", "Presets": { "w1": "Wide", "w2": "Near" } } } } } ] } } },
       { "ArrayID": "A12", "ArrayConfiguration": "Ground-stacked Array",
         "DefaultAndMaxArrayCabinetCount": { "DefaultCabinetCount": 2, "MaxCabinetCount": 6 } },
-      { "ArrayID": "A12", "ArrayConfiguration": "Distributed Subwoofer Array" } ] } } } }
+      { "ArrayID": "A12", "ArrayConfiguration": "Distributed Subwoofer Array" } ],
+    "G1": [ { "$type": "PredictionSystems.GroundStackSystem, PredictionSystems", "ArrayID": "G1",
+        "ArrayConfiguration": "Ground-stacked Array", "GroundStackArrays": { "MixedArray": [ { "AcousticUnits": {
+          "SecondarySpeaker": { "AcousticUnitName": "A12i", "AcousticUnitType": "SecondarySpeaker", "ProductId": "VTX_A12i",
+            "Presets": { "i1": "Inf" }, "IdenticalSpeaker": { "AcousticUnitName": "A12iW",
+              "AcousticUnitType": "IdenticalSecondarySpeaker", "ProductId": "VTX_A12iW", "Presets": { "j1": "InfW" } } },
+          "PrimarySpeaker": { "AcousticUnitName": "A12", "AcousticUnitType": "PrimarySpeaker", "ProductId": "VTX_A12",
+            "Presets": { "p1": "Std" }, "IdenticalSpeaker": { "AcousticUnitName": "A12W",
+              "AcousticUnitType": "IdenticalPrimarySpeaker", "ProductId": "VTX_A12W", "Presets": { "w1": "Wide" } } } } } ] } } ] } } } }
     """;
 
     private static PredictionAccousticsAPIs Apis() => new(new Model
@@ -106,6 +122,21 @@ public class PredictionAccousticsAPIsTests
 
         Assert.Equal(new[] { "Std/Wide", "Far/Near" }, presets[0].PossiblePresets);
         Assert.Same(presets[0].PossiblePresets, presets[1].PossiblePresets);
+    }
+
+    [Fact]
+    public void MixingLeavesAnIdenticalSecondarySpeakerListedFirstApart()
+    {
+        var presets = Apis().GetPresetsForCurrentArray("A12", "Suspended Array", null,
+            new Dictionary<string, string> { ["PrimarySpeaker"] = "A12", ["IdenticalPrimarySpeaker"] = "A12W", ["SecondarySpeaker"] = "A12i" },
+            isMixedWithIdenticalSpeaker: true);
+
+        Assert.Equal(new[] { "Inf" }, presets[0].PossiblePresets);
+        Assert.Equal(new[] { "Std/Wide", "Far/Near" }, presets[2].PossiblePresets);
+        presets = Apis().GetPresetsForCurrentArray("G1", "Ground-stacked Array", null,
+            new Dictionary<string, string> { ["PrimarySpeaker"] = "A12", ["IdenticalPrimarySpeaker"] = "A12W", ["SecondarySpeaker"] = "A12i" },
+            isMixedWithIdenticalSpeaker: true);
+        Assert.Equal(new[] { "Std/Wide" }, presets[2].PossiblePresets);
     }
 
     [Theory]
