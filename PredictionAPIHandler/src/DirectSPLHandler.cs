@@ -378,12 +378,13 @@ public class DirectSPLHandler : IDirectSPLHandler, IArrayLoaderWatcher
     }
 
     /// <summary>
-    /// Cancels the first pending entry only. With several pending requests, which one is cancelled
-    /// depends on the dictionary's order. Nothing is done when no requests are pending.
+    /// Cancels the first pending entry of the given trigger only, or of any trigger when none is
+    /// given. With several such requests, which one is cancelled depends on the dictionary's
+    /// order. Nothing is done when no such request is pending.
     /// </summary>
-    public void CancelDirectSPLRequest()
+    public void CancelDirectSPLRequest(DirectSPLTrigger? directSPLTrigger = null)
     {
-        var rectSplRequest = _requestIds.FirstOrDefault();
+        var rectSplRequest = _requestIds.FirstOrDefault(r => directSPLTrigger == null || r.Value.DirectSPLTrigger == directSPLTrigger);
 
         // default(KeyValuePair) has a null key, so this comparison detects an empty dictionary.
         if (!rectSplRequest.Equals(default(KeyValuePair<string, DirectSplRequest>)))

@@ -108,8 +108,8 @@ public class Meldavel2dMappingHandler : IMeldavel2dMappingHandler
     {
         try
         {
-            // Cancels whichever request is pending first, which may not be a MELDAVEL mapping request.
-            _directSPLHandler.CancelDirectSPLRequest();
+            // Cancels the first pending MELDAVEL mapping request only.
+            _directSPLHandler.CancelDirectSPLRequest(DirectSPLTrigger.MeldavelMapping);
         }
         catch (Exception ex)
         {

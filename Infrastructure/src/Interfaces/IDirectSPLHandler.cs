@@ -40,9 +40,9 @@ namespace Infrastructure.Interfaces
         bool GetAutoCalculateForDelaySpread();
 
         /// <summary>
-        /// Cancels a directSPL trigger operation which is calculated by FE in MELDAVEL2DMapping mode
+        /// Cancels a pending directSPL operation of the given trigger, or of any trigger when none is given
         /// </summary>
-        void CancelDirectSPLRequest();
+        void CancelDirectSPLRequest(DirectSPLTrigger? directSPLTrigger = null);
 
         /// <summary>
         /// Sets delay spread settings.
