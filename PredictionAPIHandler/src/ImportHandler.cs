@@ -315,12 +315,12 @@ namespace PredictionAPIHandler.Handlers
                 switch (extension)
                 {
                     // A PDF is returned whole as base64 in the first field, with an empty image
-                    // map. The status is Success even if the read failed and the string is empty.
+                    // map. A read that failed is answered with Failure and its error message.
                     case ProjectConstants.PdfExtension:
                         {
                             var base64String = ReadPdfAndConvertToBase64String(filepath, out errorMsg, out string filename);
                             ImageResponseDTO pdfResponse = new ImageResponseDTO(base64String, filename, filepath, new Dictionary<int, string>(),
-                                ProjectConstants.ImportImageEvent, ProjectConstants.Success, string.Empty);
+                                ProjectConstants.ImportImageEvent, string.IsNullOrEmpty(errorMsg) ? ProjectConstants.Success : ProjectConstants.Failure, errorMsg);
                             return pdfResponse;
                         }
 

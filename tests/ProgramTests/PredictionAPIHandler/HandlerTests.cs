@@ -137,6 +137,14 @@ public class HandlerTests
         Assert.Null(reply.Data);
     }
 
+    [Fact]
+    public async Task ImageImportOfAPdfThatCannotBeReadReportsTheFailure()
+    {
+        var reply = await Get<IImportHandler>().LoadImage("""{"filePath":"/nonexistent-folder/plan.pdf"}""");
+
+        Assert.Equal(("FAILURE", "Import failed. Unable to convert PDF to image. "), (reply.Status, reply.StatusMessage));
+    }
+
     [Theory]
     [InlineData(0, "prediction.geometry.systemgroupmute", true)]
     [InlineData(1, "prediction.geometry.systemgrouphide", false)]
