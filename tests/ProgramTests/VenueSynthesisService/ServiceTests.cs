@@ -176,10 +176,11 @@ public class ServiceTests
         Assert.Equal(gain, Get<ISPLService>().GetSPLSettingsACE(trigger).Gain);
     }
 
-    /// <summary>A suspended group of one VTX A8 array of six cabinets, added as the front end asks for it (ArraySystemsHandler).</summary>
-    private SystemGroupDTO AddSystemGroup()
+    /// <summary>A suspended group of VTX A8 arrays of six cabinets (one by default), added as the front end asks for it (ArraySystemsHandler).</summary>
+    private SystemGroupDTO AddSystemGroup(int arrays = 1)
     {
-        var group = new SystemGroupDTO { LoudSpeakerSystemId = "VTX_A8", Configuration = "Suspended Array", NoOfLoudSpeakers = 1, NoOfCabinets = 6, LoudSpeakerDTO = { new LoudSpeakerDTO() }, MechanicalData = new() };
+        var group = new SystemGroupDTO { LoudSpeakerSystemId = "VTX_A8", Configuration = "Suspended Array", NoOfLoudSpeakers = arrays, NoOfCabinets = 6, MechanicalData = new() };
+        group.LoudSpeakerDTO.AddRange(Enumerable.Range(0, arrays).Select(_ => new LoudSpeakerDTO()));
         Get<IArraySystemsService>().AddSystemGroupTransaction(group);
         Get<IArraySystemsService>().PostProcessingAddSystemsGrpTransaction(group);
         return group;
@@ -214,5 +215,29 @@ public class ServiceTests
         circuits.RemoveTransaction(array.GeneratedLoudSpeakerId, new() { "acousticunit_1", "acousticunit_2" });
 
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Get<IArraySystemsService>().GetCircuitGroupInfo(array.UniqueMechanicalId).OrderBy(x => x.Position).Select(x => x.CircuitId));
+    }
+
+    [Fact]
+    public void EdgeToEdgeSpacingOfThreeArraysIsSymmetricAboutTheGroupCentre()
+    {
+        var group = AddSystemGroup(3);
+        group.SpacingMethod = "Edge to Edge";
+        group.LoudSpeakerSpacing = 2;
+        group.CenterPositions = new ArrayCenterPositions { TopX = 5, BottomX = 0 };
+
+        Get<ILoudSpeakerSpacingPropertyService>().UpdateLoudspeakerPositions(group);
+
+        var x = group.LoudSpeakerDTO.Select(a => a.LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosX).ToList();
+        Assert.Equal(x[0], -x[2], 6);
+    }
+
+    [Fact]
+    public void ACabinetThatNoGainResponseMatchesGetsAnEmptyGainCell()
+    {
+        var responses = new List<UnitRelativeResponseDTO> { new() { MechanicalUnitId = "acousticunit_1", CircuitGrouping = 1, Gain = 3 } };
+
+        var cell = Get<ILoudSpeakerPropertiesService>().GetCabinetGain(new() { new PredictionDTO.Mechanics.AcousticUnitModel { AcousticUnitId = "acousticunit_2" } }, responses, 0);
+
+        Assert.Null(cell.Value);
     }
 }

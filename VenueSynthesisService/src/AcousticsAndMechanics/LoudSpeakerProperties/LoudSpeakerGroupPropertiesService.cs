@@ -218,16 +218,18 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             {
                 // For other properties, we need to fetch and update ME data for each array
                 StatusCheck.Status status = StatusCheck.Status.Failure;
+                bool isAnyFetchFailed = false;
                 var uniqueMechIdArrayIdsPairs = _mechanicsService.GetUniqueMechIdArrayIdsPairs(loudSpeakerPropertyUpdateOutParam.ImpactedSystemGroupArrayIds);
                 // Arrays are grouped by unique mechanical id so ME data is fetched once per
                 // mechanical definition, with its first array as the reference.
                 foreach (var item in uniqueMechIdArrayIdsPairs)
                 {
                     status = _mechanicsService.FetchAndUpdateMEData(item.Value, item.Value.FirstOrDefault(), item.Key, property,false, false);
+                    isAnyFetchFailed |= !StatusCheck.IsSuccess(status);
                 }
-                // Only the status of the last pair decides the result; earlier failures are
-                // overwritten. If there are no pairs, status stays Failure.
-                if (StatusCheck.IsSuccess(status))
+                // The result is a success only when every pair succeeded. If there are no pairs,
+                // status stays Failure.
+                if (StatusCheck.IsSuccess(status) && !isAnyFetchFailed)
                 {
                     propertyUpdateStatus = StatusCheck.Status.Success;
                 }

@@ -99,6 +99,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             else
             {
                 var status = Status.Failure;
+                bool isAnyFetchFailed = false;
                 // Impacted arrays are grouped by unique mechanical id, so each mechanical layout
                 // is fetched once for all arrays that share it.
                 var uniqueMechIdArrayIdsPairs = _mechanicsService.GetUniqueMechIdArrayIdsPairs(impactedSystemGroupArrayIds);
@@ -108,11 +109,12 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
                     // The first array id of each group is passed as the reference array for that
                     // mechanical id.
                     status = _mechanicsService.FetchAndUpdateMEData(arrayIdsPairs.Value, arrayIdsPairs.Value.FirstOrDefault(), arrayIdsPairs.Key, property, isCabinetAngleUpdate, false);
+                    isAnyFetchFailed |= !status.IsSuccess();
                 }
 
                 // Circuit and display-name updates run only after the mechanical data has been
-                // fetched successfully.
-                if (status.IsSuccess())
+                // fetched successfully for every mechanical id.
+                if (status.IsSuccess() && !isAnyFetchFailed)
                 {
                     // Only acoustic-unit keys can change a speaker type, which affects circuits
                     // and cabinet names.
@@ -286,7 +288,7 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudspeakerProperties
             // group has its control hidden (ControlVisibility false); every later member shows it.
             // For example, in groups A, A, B the first A and the B are hidden, and the second A is
             // visible.
-            var firstInstance = unitRelativeResponseDTOs.FirstOrDefault(x => x.CircuitGrouping.Equals(currentUnit.CircuitGrouping));
+            var firstInstance = unitRelativeResponseDTOs.FirstOrDefault(x => x.CircuitGrouping.Equals(currentUnit?.CircuitGrouping));
             propertyDataModel.ControlVisibility = !(firstInstance == currentUnit);
             return propertyDataModel;
         }

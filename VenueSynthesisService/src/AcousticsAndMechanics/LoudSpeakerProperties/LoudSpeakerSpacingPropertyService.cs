@@ -138,9 +138,6 @@ namespace VenueSynthesisService.AcousticsAndMechanics.LoudSpeakerProperties
 
             loudSpeakerDTOList[count / 2].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerTopPosX = systemGroup.CenterPositions.TopX;
             loudSpeakerDTOList[count / 2].LoudSpeakerLayout.LoudSpeakerAbsolutePosition.LoudSpeakerBottomPosX = systemGroup.CenterPositions.BottomX;
-            // Setting i here means the i == 0 branch below never runs, so every left array uses
-            // its right neighbour's stored X.
-            i++;
 
             for (int index = (count / 2) - 1; index >= 0; index--)
             {
