@@ -525,8 +525,9 @@ public class CalcSplay
 
     joined[planeCount - 1] = false;
 
-    // Advances startBox past mechanical adapters to the first acoustic non-sub after the top box.
-    // Each check reads arrayModel[startBox], not arrayModel[box].
+    // Advances startBox to the first acoustic non-sub after the top box, but stops on a mechanical
+    // adapter, which takes its own splay in the per-box loop below. Each check reads
+    // arrayModel[startBox], not arrayModel[box].
     int startBox = firstBox + 1;
     float currentAngle = minAngle;
     for (int box = startBox; box < NumberOfBoxes; box++)

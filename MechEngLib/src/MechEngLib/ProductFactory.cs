@@ -442,10 +442,9 @@ namespace MechEngLib
                     JArray angle = misc.Value<JArray>("ROOSTER_ANGLE");
                     products.CaptureConfigInfo(id, pmdt);
                     ATokenValue = pmdt.Value<JToken>(TOP_REAR_POINT);
-                    // Only a multi-entry "i" gives a per-configuration base plate. A scalar or
-                    // one-element "i" builds a single unit with rooster angle 0, and ROOSTER_ANGLE
-                    // is not read there.
-                    if (configIndex.Count() > 1)
+                    // An array "i" gives a per-configuration base plate. A scalar "i" builds a
+                    // single unit with rooster angle 0, and ROOSTER_ANGLE is not read there.
+                    if (configIndex.Type == JTokenType.Array)
                     {
                         foreach (string thisConfigIndex in configIndex.Values<string>())
                         {

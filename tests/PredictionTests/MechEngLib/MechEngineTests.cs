@@ -81,6 +81,22 @@ public class MechEngineTests
     }
 
     [Fact]
+    public void SetUpProducts_TakesABasePlateWithOneConfigurationListedAsAnArray()
+    {
+        string pmd = "";
+        Engine.SetUpProducts("""
+            [{"id":"VTX_A8_BP1","name":"Base plate","pmdt":{"i":[1],"configs":[{"id":1,"fields":{"ANGLE":0}}],"misc":{"TYPE":5,"MAX_BOX":6,"ROOSTER_ANGLE":[0]},
+              "MASS":[15],"G":{"X":[-0.25],"Y":[-0.03]},"A":{"X":[-0.25],"Y":[0]},"H":{"X":[0],"Y":[0]},
+              "suspensionPoints":[[{"LIMIT":0,"X":0.05,"Y":-0.06},{"LIMIT":0,"X":-0.55,"Y":-0.06}]]}}]
+            """, ref pmd);
+
+        var output = Render(GroundStack(2).Replace("VTX_A8_BP", "VTX_A8_BP1"));
+
+        Assert.Equal(0.36, (double)output["units"][0]["position"]["Z"], 3);
+        Assert.Equal(75f, (float)output["otherDetails"]["TotalWeight"]);
+    }
+
+    [Fact]
     public void FlownArray_AccumulatesSplayFromTheFrameAngleAndPicksTheRiggingPointAboveTheCoG()
     {
         var output = Render(Flown("", 0, 0, 2, 4));
