@@ -121,8 +121,8 @@ namespace PredictionPDFExport.Providers
         {
             bool isDualFrontBackOrQuad = false;
             var suspensionPointType = (ArrayFrameSuspensionType)_pdfGeneratorDataAccess.GetSuspensionPointType();
-            // Only DualFront and Quad set this; every other suspension type, dual-back included,
-            // gives false.
+            // Only Dual Front/Rear and Quad, which have front and rear rig points, set this; every
+            // other suspension type gives false.
             isDualFrontBackOrQuad = (suspensionPointType == ArrayFrameSuspensionType.DualPoint_FrontBack) ||
                 (suspensionPointType == ArrayFrameSuspensionType.QuadPoint);
             return isDualFrontBackOrQuad;

@@ -34,13 +34,12 @@ namespace VenueSynthesisDataAccess.Acoustics
                     CurrentSystemGroup = systemGroup,
                 };
 
-                // The list includes the current group. GetSystemGroup is not null-checked for the
-                // other ids.
+                // The list includes the current group. Ids with no system group are skipped.
                 foreach (var id in systemGroupIds)
                 {
                     var systemGroupModel = _loudspeakersDataAccess.GetSystemGroup(id);
-                    // Only groups whose IsHidden is not Visible are added.
-                    if (systemGroupModel.IsHidden != ButtonState.Off)
+                    // Only groups that are not fully hidden are added.
+                    if (systemGroupModel != null && systemGroupModel.IsHidden != ButtonState.On)
                     {
                         _data.AllSystemGroups.Add(systemGroupModel);
                     }

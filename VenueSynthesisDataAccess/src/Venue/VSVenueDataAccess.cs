@@ -3234,10 +3234,19 @@ public class VSVenueDataAccess : IVSVenueDataAccess
     {
         var isHidden = false;
         var isIndeterminate = false;
-        var firstSpecialGeometry = this.GetSpecialGoemtriesByTagId(tagId).FirstOrDefault();
+        var specialGeometries = this.GetSpecialGoemtriesByTagId(tagId);
+        var firstSpecialGeometry = specialGeometries.FirstOrDefault();
         if (firstSpecialGeometry != null)
         {
             isHidden = firstSpecialGeometry.IsHidden;
+            foreach (var specialGeometry in specialGeometries)
+            {
+                if (specialGeometry.IsHidden != isHidden)
+                {
+                    isIndeterminate = true;
+                    break;
+                }
+            }
         }
         var planes = this._venueData.GeometryData.PlaneDataCollection.Where(x => x.Value.TagId == tagId);
         if (planes.Any())

@@ -3,6 +3,7 @@ using PredictionDTO.ArrayTemplate;
 using PredictionDTO.Mechanics;
 using Utilities;
 using VenueSynthesisData;
+using VenueSynthesisDataAccess.Acoustics;
 using VenueSynthesisDataAccess.Acoustics.Loudspeakers;
 using Xunit;
 
@@ -101,6 +102,19 @@ public class SystemGroupsTests
         Assert.Equal(((string)null, (string)null), _access.GetSoloedCabinetInfo());
         Assert.False(Muted("a", "a1") || Muted("a", "a2") || Muted("b", "b1"));
         Assert.Equal(ButtonState.Off, _access.GetLoudspeaker("b").LoudSpeakerProperties.IsMute);
+    }
+
+    [Fact]
+    public void RiggingData_ListsTheShownGroupsAndSkipsAnIdWithNoSystemGroup()
+    {
+        AddGroup();
+        _data.SystemGroups["sg_2"] = new SystemGroupDTO { SystemGroupId = "sg_2", IsHidden = ButtonState.On };
+        var rigging = new RiggingPDFData(_access);
+
+        Assert.True(rigging.Initialize(["sg_1", "sg_9", "sg_2"]));
+        Assert.Equal("sg_1", rigging.GetSystemGroup().SystemGroupId);
+        Assert.Equal("a", rigging.GetFirstSystemGroupArray().GeneratedLoudSpeakerId);
+        Assert.Equal(["sg_1"], rigging.GetAllSystemGroups().Select(g => g.SystemGroupId));
     }
 
     [Fact]
