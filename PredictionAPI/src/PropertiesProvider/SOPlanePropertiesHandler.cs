@@ -95,8 +95,8 @@ namespace PredictionAPI.PropertiesProvider
                             GetVenueDrawintProperty(soPlanePropertyModel, VenueDrawingInvertColorsAsset, selectedVenueDrawing.ImageInvertColors, isEdit);
                             GetVenueDrawintProperty(soPlanePropertyModel, VenueDrawingOpacityAsset, selectedVenueDrawing.ImageOpacity, isEdit);
                             SetSectionState(soPlanePropertyModel, PlaneGeneralSessionAsset, "hidden");
-                            // The drawing section is read-only while plane editing is allowed, and
-                            // enabled otherwise.
+                            // isEdit is the read-only flag that the other rows take as well (set
+                            // only for several planes with an image), so here the section is enabled.
                             SetSectionState(soPlanePropertyModel, VenueDrawingSessionAsset, isEdit ? "read-only" : "enabled");
                         }
                     }
