@@ -127,15 +127,12 @@ public class PredictionAccousticsAPIsTests
     [Fact]
     public void MixingLeavesAnIdenticalSecondarySpeakerListedFirstApart()
     {
-        var presets = Apis().GetPresetsForCurrentArray("A12", "Suspended Array", null,
-            new Dictionary<string, string> { ["PrimarySpeaker"] = "A12", ["IdenticalPrimarySpeaker"] = "A12W", ["SecondarySpeaker"] = "A12i" },
-            isMixedWithIdenticalSpeaker: true);
+        var units = new Dictionary<string, string> { ["PrimarySpeaker"] = "A12", ["IdenticalPrimarySpeaker"] = "A12W", ["SecondarySpeaker"] = "A12i" };
+        var presets = Apis().GetPresetsForCurrentArray("A12", "Suspended Array", null, units, isMixedWithIdenticalSpeaker: true);
 
         Assert.Equal(new[] { "Inf" }, presets[0].PossiblePresets);
         Assert.Equal(new[] { "Std/Wide", "Far/Near" }, presets[2].PossiblePresets);
-        presets = Apis().GetPresetsForCurrentArray("G1", "Ground-stacked Array", null,
-            new Dictionary<string, string> { ["PrimarySpeaker"] = "A12", ["IdenticalPrimarySpeaker"] = "A12W", ["SecondarySpeaker"] = "A12i" },
-            isMixedWithIdenticalSpeaker: true);
+        presets = Apis().GetPresetsForCurrentArray("G1", "Ground-stacked Array", null, units, isMixedWithIdenticalSpeaker: true);
         Assert.Equal(new[] { "Std/Wide" }, presets[2].PossiblePresets);
     }
 
